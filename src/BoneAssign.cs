@@ -1,0 +1,64 @@
+using UnityEngine;
+
+/// <summary>
+/// While the animation plays, rebuilds the mesh every frame so it appears fixed to ModelTarg
+/// instead of this object's own transform.
+/// </summary>
+public class BoneAssign : MonoBehaviour {
+
+	public MeshFilter rend;
+	public MeshFilter target;
+	public Transform ModelTarg;
+	private GameObject newtrans;
+	public Vector3[] Vpossave;
+
+	public Animation anim;
+
+	// Use this for initialization
+	void Awake () {
+
+		// Vertex positions are saved once from a copy, so each frame starts again from the
+		// original pose and offsets do not add up.
+		Mesh cur2 = Instantiate(rend.sharedMesh) as Mesh;
+
+		Vpossave = cur2.vertices;
+
+		newtrans = new GameObject("NEWTRANS");
+		newtrans.transform.position = transform.position;
+		newtrans.transform.rotation = transform.rotation;
+		newtrans.transform.parent = transform.parent;
+
+	
+	}
+	
+	// Update is called once per frame
+	void LateUpdate () {
+
+
+		if(anim.isPlaying)
+			{
+
+		newtrans.transform.position = ModelTarg.position;
+		newtrans.transform.rotation = ModelTarg.rotation;
+		
+		Vector3 MoveBy = newtrans.transform.localPosition - transform.localPosition;
+		
+		// A new mesh is created every frame, and the previous one is not destroyed.
+		Mesh cur = Instantiate(rend.sharedMesh) as Mesh;
+		Vector3[] V3s = cur.vertices;
+		
+		for(int i = 0; i < V3s.Length; i++)
+			{
+				Vector3 wsp = ModelTarg.TransformPoint (Vpossave[i]);
+				Vector3 wsp2 = transform.TransformPoint (Vpossave[i]);
+				// The offset is taken in world space but added to local coordinates, so it fits
+				// only when this object has no rotation or scale.
+				V3s[i] = Vpossave[i] + (wsp - wsp2);
+			}
+		
+		cur.vertices = V3s;
+				cur.RecalculateBounds();
+		rend.sharedMesh = cur;
+		}
+	}
+}

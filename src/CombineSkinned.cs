@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class CombineSkinned : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

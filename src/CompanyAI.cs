@@ -1,0 +1,1856 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Drives one company: lays out rank markers, spawns its soldiers, picks the nearest enemy company
+/// that still has units, and runs per-soldier combat, death, sound and body-pile handling each
+/// frame. Soldiers are also registered in ThreadedMovement.Units, so they are shared with the
+/// movement code outside this class.
+/// </summary>
+public class CompanyAI : MonoBehaviour
+{
+	public bool Render = true;
+	public bool AvoidCliffs = true;
+	public float Accuracy = 0.1f;
+	public string ProjectileTag = "Arrows";
+	public float ProjectileStartHeight = 0.3f;
+	public bool ScatterAtStart;
+	private int scatterstart;
+	public bool DisableAI;
+	public bool LimitAIByDistance;
+	public string DisplayedName = "Soldier";
+	public int UnitHealth = 100;
+	public int UnitDamage = 10;
+	public int SplashDamage = 20;
+	public float SplashRange;
+	public float BlockChance;
+	public float CounterAttackChance;
+	public float VisionRange = 200f;
+	public int Amount = 100;
+	public float Spacing = 3f;
+	public float SpacingRanks = 2f;
+	public int FrontRow = 20;
+	public float CharacterWidth = 0.4f;
+	public float TrueWidth = 0.6f;
+	public float CharacterHeight = 1f;
+	public int GridSpaces = 1;
+	public float CharacterWeight = 150f;
+	public int Team;
+	public float HitForce = 1f;
+	public float DeadBodyBoost = 0.2f;
+	public float RamSpeedMin = 2f;
+	public float RamWidth = 1f;
+	public float UnitHeight = 1f;
+	public bool ShowGSpace;
+	public bool TestPath;
+	private int lastfront;
+	public int MaxRays = 20;
+	public int raycounter;
+	private int looptracker;
+	private int arrangecounter;
+	public LayerMask GroundCollision;
+	public float SmoothTurnDist = 20f;
+	public int DistanceTurningFrames = 4;
+	public float RayInc = 0.5f;
+	public int MaxAvoids = 6;
+	public int MaxReArrange = 20;
+	public float SquadWalkSpeed = 1f;
+	public float UnitMoveSpeed = 1f;
+	public float MinAcceleration = 1.5f;
+	public float MaxAcceleration = 6f;
+	public float MaxTurn = 5f;
+	public float ProximitySpeed = 2f;
+	public int MaxUnitWayPoint = 6;
+	public bool MoveForward;
+	public bool RunForward;
+	private bool lastmove;
+	public bool Ranged;
+	public bool Scatter;
+	public bool ScatterMap;
+	public bool StayInFormation;
+	public bool AttackCompany;
+	public bool Defend;
+	public bool HoldPosition;
+	public bool Cheer;
+	private bool lastcheer;
+	public float CompanyAttackRange = 20f;
+	public float UnitAttackRange = 2f;
+	public bool AttackNow;
+	public float VisibilityGridRange = 1f;
+	public int LocalSearchSpeed = 2;
+	public bool FourLegs;
+	public CompanyAI EnemyCompany;
+	private CompanyAI LastEnemy;
+	private Vector3 EnemyCompanyPosition;
+	private Vector3 EnemyCompanyDirection;
+	private GameObject[] All;
+	public List<Transform> Enemys;
+	public List<CompanyAI> EnemysAI;
+	public List<CompanyAI> Allies;
+	public List<CompanyAI> CurrentEnemies;
+	private MassProjectile Proj;
+	public string CharacterName;
+	public GameObject CharacterPrefab;
+	public bool DefenseHotKey = true;
+	private bool SearchAgain;
+	public int WalkAnimId = 1;
+	public int RunAnimId = 2;
+	public int IdleAnimId;
+	public int[] AttackAnimsId;
+	public int DeathAnimId;
+	public int CheerAnim;
+	public int BlockAnimId;
+	public int FallAnimId;
+	public float IdleAnimationSpeed = 0.3f;
+	public float CheerAnimationSpeed = 0.5f;
+	public float WalkAnimationSpeed = 1f;
+	public float RunAnimationSpeed = 1f;
+	public float AttackAnimationSpeed = 1f;
+	public float SlowestAttackAnim = 1f;
+	public float AttackTimeDamage = 0.6f;
+	public float AttackRandomRange = 0.1f;
+	public float DeathAnimationSpeed = 1f;
+	public float BlockAnimationSpeed = 2f;
+	public float Cowardice = 3f;
+	public Transform MyAllie;
+	private bool lastscat;
+	public List<Transform> Ranks;
+	public List<Vector3> RankPosition;
+	public List<SpriteManager.Soldier> Units;
+	private List<SpriteManager.Soldier> DeadMove;
+	public bool RaiseDead;
+	private Vector3 middle;
+	private Vector3 lastpos;
+	private int pcounter;
+	private bool Move;
+	private bool arrange;
+	private Vector3 complastpos;
+	private Quaternion complastrot;
+	private bool watfrt;
+	private bool AddCharacter;
+	private int characterslot;
+	private float IdleTime;
+	private float timesincestart;
+	private float delttime;
+	private bool Resettime;
+	private bool NoEnemy;
+	private int rcount;
+	public int acount;
+	private int ccount;
+	private bool offset;
+	public Vector3 SquadForward;
+	public Vector3 SquadRight;
+	private float frameadd;
+	private Quaternion SquadRot;
+	private bool startchr;
+	public int UnitsLeft;
+	public int EnemiesKilled;
+	public int UnitsFighting;
+	public int UnitsRunning;
+	public float limitmove;
+	private float movelimited;
+	private bool PathFind;
+	private int PathId;
+	public bool Retreat;
+	private int AllieUnitsArea;
+	public float OutNumer;
+	public float TimeMult;
+	public string BloodTag = "blood";
+	public string BloodExplodeTag = "bloodsplat";
+	public PartielRender BloodParticle;
+	public bool NoBlood;
+	public PartielRender BloodExplodeParticle;
+	public AudioClip SplatSound;
+	public bool DisableRendererOnDeath;
+	public CharacterRenderer.RendererDisable[] MuzzleFlash;
+	public bool UseMuzzle;
+	public float FlashTime = 0.05f;
+	public float FireRate = 0.2f;
+	public int FlashesPerShot = 3;
+	public AudioClip[] SwordHits;
+	public AudioClip[] SwordBlocks;
+	public float LocalSoundRange = 50f;
+	public float SwordPitchVar = 0.5f;
+	public float HitVolume = 0.7f;
+	public float BlockVolume = 1f;
+	private UnitSoundManage LocalSounds;
+	public AudioClip[] InBattle;
+	public AudioClip[] ChargingSounds;
+	public AudioClip[] DeathSounds;
+	public AudioClip[] Rally;
+	public AudioClip[] FireSound;
+	public float CheerTime = 4f;
+	public float DialogTime = 15f;
+	public float FirePitchVar = 0.1f;
+	public float BattlePitchVar = 0.2f;
+	public float VoicePitchStart = 1f;
+	public float BattleVolume = 0.7f;
+	public bool DisableMove;
+	public float framemlt;
+	public int RandomMaterialAmount;
+	public int SetRandom = -1;
+	public int ColorsPerTeam = 1;
+	private bool MoveThreadDone;
+	private RaycastHit hit;
+	private Vector3 zero;
+	private bool UseTransforms;
+	public bool LeapTest;
+	public int MultipleEnemies;
+	private bool notfound;
+	public static List<string> Instantiated;
+	public static bool BattleOver;
+	public static bool ChuckError;
+	public bool IsChuck;
+	private List<float> LODs;
+	public bool NoCombat;
+	private System.Random rnd;
+	public bool NoFly;
+	public bool RemoveZombieCount;
+
+	private void Awake()
+	{
+		this.characterslot = -1;
+		CompanyAI.ChuckError = false;
+		if (this.FireSound == null)
+		{
+			this.FireSound = new AudioClip[0];
+		}
+		// Static list, reset by every company's Awake. Start instantiates a character prefab only
+		// once per name across all companies created in the same batch.
+		CompanyAI.Instantiated = new List<string>();
+	}
+
+	private void Start()
+	{
+		this.rnd = new System.Random();
+		// SplashDamage is always overwritten here, so splash hits deal the same damage as direct
+		// hits.
+		this.SplashDamage = this.UnitDamage;
+		this.LODs = new List<float>();
+		this.Proj = (MassProjectile)GameObject.FindGameObjectWithTag(this.ProjectileTag).GetComponent("MassProjectile");
+		// Run speed is capped at 22 whatever the inspector value.
+		this.UnitMoveSpeed = Mathf.Min(22f, this.UnitMoveSpeed);
+		GameObject gameObject = GameObject.FindGameObjectWithTag(this.BloodTag);
+		this.BloodParticle = (PartielRender)gameObject.GetComponent("PartielRender");
+		if (this.NoBlood)
+		{
+			this.BloodParticle = null;
+		}
+		gameObject = GameObject.FindGameObjectWithTag(this.BloodExplodeTag);
+		this.BloodExplodeParticle = (PartielRender)gameObject.GetComponent("PartielRender");
+		this.IdleTime = 0f;
+		if (this.AttackAnimationSpeed < this.SlowestAttackAnim)
+		{
+			// Idle time between swings stretches when attacks play faster than SlowestAttackAnim.
+			// Example: SlowestAttackAnim 1 and AttackAnimationSpeed 0.5 give IdleTime 2. Otherwise
+			// it stays 0.
+			this.IdleTime = this.SlowestAttackAnim / this.AttackAnimationSpeed;
+		}
+		this.startchr = true;
+		this.hit = default(RaycastHit);
+		this.MoveThreadDone = true;
+		this.DeadMove = new List<SpriteManager.Soldier>();
+		gameObject = GameObject.FindGameObjectWithTag("unitsounds");
+		this.LocalSounds = (UnitSoundManage)gameObject.GetComponent("UnitSoundManage");
+		this.notfound = true;
+		if (CharacterRenderer.AllCharacters != null)
+		{
+			for (int i = 0; i < CharacterRenderer.AllCharacters.Count; i++)
+			{
+				if (this.CharacterName == CharacterRenderer.AllCharacters[i].CharacterName)
+				{
+					this.characterslot = i;
+					this.notfound = false;
+				}
+			}
+		}
+		// The prefab is spawned only when no renderer with this CharacterName exists yet. Update
+		// keeps polling (notfound) until it registers itself.
+		if (this.notfound && this.CharacterPrefab)
+		{
+			bool flag = false;
+			for (int j = 0; j < CompanyAI.Instantiated.Count; j++)
+			{
+				if (this.CharacterName == CompanyAI.Instantiated[j])
+				{
+					flag = true;
+				}
+			}
+			if (!flag)
+			{
+				GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.CharacterPrefab, this.zero, this.CharacterPrefab.transform.rotation);
+				CompanyAI.Instantiated.Add(this.CharacterName);
+			}
+		}
+		this.frameadd = 1f / (float)this.MaxAvoids;
+		CrowdSounds.CheeringMedium = false;
+		CrowdSounds.CheeringLoud = false;
+		this.offset = true;
+		this.All = GameObject.FindGameObjectsWithTag("company");
+		for (int k = 0; k < this.All.Length; k++)
+		{
+			CompanyAI companyAI = (CompanyAI)this.All[k].GetComponent("CompanyAI");
+			// Companies flagged NoCombat are neither enemies nor allies, and a NoCombat company
+			// collects no lists at all.
+			if (!this.NoCombat && !companyAI.NoCombat)
+			{
+				if (companyAI.Team != this.Team)
+				{
+					this.Enemys.Add(this.All[k].transform);
+					this.EnemysAI.Add(companyAI);
+				}
+				else
+				{
+					this.Allies.Add(companyAI);
+				}
+			}
+		}
+		// Nearest enemy company first. Update re-sorts every frame because positions change.
+		this.Enemys.Sort((Transform p1, Transform p2) => Vector3.Distance(p1.transform.position, base.transform.position).CompareTo(Vector3.Distance(p2.transform.position, base.transform.position)));
+		this.timesincestart = 1f;
+		this.lastpos = base.transform.position;
+		this.middle = base.transform.position;
+		this.Units = new List<SpriteManager.Soldier>();
+		this.AddRank();
+		this.AddAll();
+		this.AddCharacter = true;
+		this.lastfront = this.FrontRow;
+	}
+
+	private void Update()
+	{
+		Vector3 zero = new Vector3(0f, 0f, 0f);
+		if (this.NoCombat)
+		{
+			CrowdSounds.UnitsTotal += this.Units.Count;
+			CrowdSounds.CheeringFight = true;
+		}
+		if (this.notfound)
+		{
+			for (int i = 0; i < CharacterRenderer.AllCharacters.Count; i++)
+			{
+				if (this.CharacterName == CharacterRenderer.AllCharacters[i].CharacterName)
+				{
+					this.characterslot = i;
+					this.notfound = false;
+				}
+			}
+		}
+		// Without a matching renderer slot nothing below can index AllCharacters, so the whole
+		// frame is skipped.
+		if (this.characterslot < 0)
+		{
+			return;
+		}
+		this.MultipleEnemies = 0;
+		if (this.ScatterAtStart)
+		{
+			// Scatter is switched on only after 11 frames, so the first layout is built in ranks.
+			this.scatterstart++;
+			if (this.scatterstart > 10)
+			{
+				this.Scatter = true;
+				this.ScatterAtStart = false;
+				this.scatterstart = 0;
+			}
+		}
+		// Keeps RankPosition in step with the rank marker transforms every frame. WaitForFront
+		// reads RankPosition unless UseTransforms is set.
+		if (!this.UseTransforms)
+		{
+			for (int k = 0; k < this.Ranks.Count; k++)
+			{
+				this.RankPosition[k] = this.Ranks[k].position;
+			}
+		}
+		if (this.TestPath)
+		{
+			this.PathFind = true;
+			this.TestPath = false;
+			this.PathId = UnitGrid.ComputePathToTarget(base.transform);
+		}
+		this.SquadForward = base.transform.forward;
+		this.SquadRight = base.transform.right;
+		this.delttime = Time.deltaTime * this.TimeMult;
+		// Caps the step used for turning at 0.034 s. movelimited is the ratio of capped to real
+		// step: delttime 0.05 gives 0.034 / 0.05 = 0.68, and any frame shorter than the cap gives
+		// 1.
+		this.limitmove = Mathf.Min(0.034f, this.delttime);
+		// Divides by delttime, so this becomes NaN or infinite when TimeMult or Time.deltaTime is
+		// zero.
+		this.movelimited = this.limitmove / this.delttime;
+		// Damping factor clamped to [0.1, 1]. Example: delttime 0.02 with UnitMoveSpeed 1 and
+		// ProximitySpeed 2 gives 1 - 0.02 * 4 = 0.92.
+		this.framemlt = Mathf.Max(0.1f, Mathf.Min(1f, 1f - this.delttime * (this.UnitMoveSpeed + 1f + this.ProximitySpeed)));
+		if (!this.Ranged)
+		{
+			CrowdSounds.UnitsFighting += this.UnitsFighting;
+		}
+		CrowdSounds.UnitsRunning += this.UnitsRunning;
+		CrowdSounds.UnitsTotal += this.UnitsLeft;
+		this.UnitsFighting = 0;
+		this.UnitsRunning = 0;
+		if (InGameMenu.Ready && CharacterRenderer.AllCharacters[this.characterslot].IsComplete && this.DefenseHotKey && Input.GetKeyUp(CustomControl.StartBattle))
+		{
+			this.Defend = !this.Defend;
+			if (this.startchr)
+			{
+				this.startchr = false;
+				CrowdSounds.CheeringLoud = true;
+				CrowdSounds.CheeringMedium = false;
+				CrowdSounds.CheeringFight = true;
+			}
+		}
+		if (this.lastfront != this.FrontRow || this.lastscat != this.Scatter)
+		{
+			this.arrange = true;
+			this.lastscat = this.Scatter;
+			// When the front row grows, waypoints to the current slots are queued before ReArrange
+			// rebuilds the ranks. When it shrinks, they are queued after, so they point at the new
+			// slots.
+			if (this.MoveForward && this.lastfront < this.FrontRow)
+			{
+				this.watfrt = false;
+				this.WaitForFront();
+			}
+			this.ReArrange();
+			if (this.MoveForward && this.lastfront > this.FrontRow)
+			{
+				this.watfrt = true;
+				this.WaitForFront();
+			}
+			this.lastfront = this.FrontRow;
+		}
+		if (InGameMenu.Ready && CharacterRenderer.AllCharacters[this.characterslot].IsComplete)
+		{
+			if (this.lastcheer != this.Cheer)
+			{
+				if (this.Cheer)
+				{
+					CrowdSounds.CheeringMedium = true;
+				}
+				else
+				{
+					CrowdSounds.CheeringMedium = false;
+				}
+				this.lastcheer = this.Cheer;
+			}
+			if (this.Enemys.Count > 0 && InGameMenu.Ready && CharacterRenderer.AllCharacters[this.characterslot].IsComplete)
+			{
+				this.Enemys.Sort((Transform p1, Transform p2) => Vector3.Distance(p1.transform.position, base.transform.position).CompareTo(Vector3.Distance(p2.transform.position, base.transform.position)));
+				// ccount walks the sorted list one company per frame past empty companies. It
+				// returns to 0 once a live one is found, so the next frame starts again from the
+				// nearest.
+				CompanyAI companyAI = (CompanyAI)this.Enemys[this.ccount].GetComponent("CompanyAI");
+				if (companyAI)
+				{
+					if (companyAI.UnitsLeft > 0)
+					{
+						this.EnemyCompany = companyAI;
+						this.ccount = 0;
+						// Defending companies pick a target but do not charge until it comes
+						// inside CompanyAttackRange, which clears Defend.
+						if (!this.Defend)
+						{
+							this.AttackCompany = true;
+						}
+					}
+					else if (this.ccount < this.Enemys.Count - 1)
+					{
+						this.ccount++;
+					}
+					else
+					{
+						this.ccount = 0;
+					}
+				}
+			}
+			if (this.AttackCompany && this.EnemyCompany)
+			{
+				this.EnemyCompanyPosition = this.EnemyCompany.transform.position;
+				this.EnemyCompanyDirection = Vector3.Normalize(this.EnemyCompany.transform.position - base.transform.position);
+				float num = Vector3.Distance(base.transform.position, this.EnemyCompany.transform.position);
+				if (num < this.CompanyAttackRange && this.Defend)
+				{
+					this.Defend = false;
+				}
+				if (num > this.CompanyAttackRange)
+				{
+					if (!this.Defend)
+					{
+						this.Cheer = false;
+						this.RunForward = true;
+						if (!this.StayInFormation)
+						{
+							this.Scatter = true;
+						}
+					}
+				}
+				else
+				{
+					// Registers this company in the new target's CurrentEnemies and removes it
+					// from the previous target, so each target lists only current attackers.
+					if (this.EnemyCompany != this.LastEnemy && !this.NoCombat)
+					{
+						CompanyAI companyAI2 = (CompanyAI)base.GetComponent("CompanyAI");
+						if (!companyAI2.NoCombat)
+						{
+							if (this.LastEnemy != null)
+							{
+								this.LastEnemy.CurrentEnemies.Remove(companyAI2);
+							}
+							this.LastEnemy = this.EnemyCompany;
+							this.EnemyCompany.CurrentEnemies.Add(companyAI2);
+						}
+					}
+					// Retreat when OutNumer reaches Cowardice, for example OutNumer 3 with the
+					// default Cowardice 3.
+					if (this.OutNumer < this.Cowardice)
+					{
+						this.Retreat = false;
+						this.AttackNow = true;
+						this.RunForward = false;
+						this.MoveForward = false;
+						this.Defend = false;
+					}
+					else
+					{
+						this.Retreat = true;
+						this.RunForward = true;
+						this.MoveForward = true;
+					}
+					// The dead company is also released from its own target, so it stops
+					// attacking.
+					if (this.EnemyCompany.UnitsLeft <= 0)
+					{
+						this.Scatter = false;
+						this.AttackNow = false;
+						this.AttackCompany = false;
+						this.EnemyCompany.EnemyCompany = null;
+						this.EnemyCompany.AttackNow = false;
+						this.EnemyCompany = null;
+					}
+				}
+			}
+			if (this.MoveForward || this.RunForward)
+			{
+				if (this.lastmove != this.RunForward)
+				{
+					this.offset = true;
+					this.lastmove = this.RunForward;
+				}
+				if (this.Resettime)
+				{
+					this.timesincestart = 0f;
+					this.Resettime = false;
+				}
+				// Ramps from 0 to 1 over 10 seconds of scaled time after movement restarts.
+				this.timesincestart += this.delttime * 0.1f;
+				this.timesincestart = Mathf.Min(1f, this.timesincestart);
+				float d = this.SquadWalkSpeed;
+				if (this.RunForward)
+				{
+					d = this.UnitMoveSpeed;
+				}
+				// With no target, the company walks toward a point 10 units to its right.
+				Vector3 b = base.transform.position + base.transform.right * 10f;
+				if (this.AttackCompany)
+				{
+					b = this.EnemyCompany.transform.position;
+				}
+				if (this.Retreat)
+				{
+					if (this.MyAllie)
+					{
+						b = this.MyAllie.position;
+					}
+					else if (this.AttackCompany)
+					{
+						Vector3 lhs = this.EnemyCompany.transform.position - base.transform.position;
+						// Retreat target lies 100 times the enemy offset away on the opposite
+						// side, far enough that MoveTowards never reaches it.
+						b = base.transform.position - lhs * 100f;
+					}
+				}
+				base.transform.position = Vector3.MoveTowards(base.transform.position, b, d * Time.deltaTime * this.TimeMult);
+			}
+			if (!this.MoveForward && !this.RunForward)
+			{
+				this.Resettime = true;
+			}
+		}
+		this.middle = base.transform.position;
+		// Any company move or turn clears GoalReached on every soldier through DrawPaths, so they
+		// re-path to their slots.
+		if (this.complastpos != base.transform.position || this.complastrot != base.transform.rotation)
+		{
+			this.Move = true;
+			this.lastpos = this.middle;
+			this.complastpos = base.transform.position;
+			this.complastrot = base.transform.rotation;
+		}
+		if (this.Move)
+		{
+			this.DrawPaths();
+		}
+		if (this.AddCharacter)
+		{
+			for (int n = 0; n < CharacterRenderer.AllCharacters.Count; n++)
+			{
+				if (this.CharacterName == CharacterRenderer.AllCharacters[n].CharacterName)
+				{
+					this.characterslot = n;
+				}
+			}
+		}
+		if (this.AttackCompany && this.EnemyCompany && !this.Defend)
+		{
+			// Forces the target company to fight back even if it had not chosen this company
+			// itself.
+			this.EnemyCompany.AttackCompany = true;
+		}
+		if (this.AddCharacter)
+		{
+			for (int num7 = 0; num7 < this.Units.Count; num7++)
+			{
+				// Hands every soldier's transform to the shared renderer once, on the first frame
+				// after Start.
+				CharacterRenderer.AllCharacters[this.characterslot].CharacterRenders.Add(this.Units[num7].Trans);
+				this.Units[num7].Trans.Animation = this.IdleAnimId;
+				this.Units[num7].Trans.Speed = this.IdleAnimationSpeed;
+				this.Units[num7].PlayDeath = true;
+			}
+			this.AddCharacter = false;
+		}
+		if (!this.DisableAI && InGameMenu.Ready && CharacterRenderer.AllCharacters[this.characterslot].IsComplete)
+		{
+			int num8 = this.IdleAnimId;
+			for (int num9 = 0; num9 < this.DeadMove.Count; num9++)
+			{
+				// Bodies in DeadMove slide toward DeadPosition at UnitMoveSpeed while playing the
+				// death animation. Within 0.001 they release their grid cells and leave the list.
+				float num10 = Vector3.Distance(this.DeadMove[num9].Trans.Position, this.DeadMove[num9].DeadPosition);
+				if (num10 > 0.001f)
+				{
+					if (this.DeadMove[num9].Trans.Animation != this.DeathAnimId)
+					{
+						this.DeadMove[num9].Trans.Animation = this.DeathAnimId;
+						this.DeadMove[num9].Trans.Loop = false;
+						this.DeadMove[num9].Trans.Reset = true;
+						this.DeadMove[num9].Trans.PlayOnce = true;
+						this.DeadMove[num9].Trans.Speed = this.DeathAnimationSpeed;
+						this.DeadMove[num9].PlayDeath = false;
+					}
+					this.DeadMove[num9].Trans.Position = Vector3.MoveTowards(this.DeadMove[num9].Trans.Position, this.DeadMove[num9].DeadPosition, this.UnitMoveSpeed * this.delttime);
+				}
+				else
+				{
+					UnitGrid.UnoccupyPosition(this.DeadMove[num9].Trans.GridPoint, this.DeadMove[num9].Trans, this.GridSpaces);
+					this.DeadMove.RemoveAt(num9);
+				}
+			}
+			for (int num11 = 0; num11 < this.Units.Count; num11++)
+			{
+				// IsChuck units are refilled to full health and never reach the death branch.
+				if (this.IsChuck && this.Units[num11].HP <= 0)
+				{
+					this.Units[num11].HP = this.UnitHealth;
+				}
+				bool flag = false;
+				// A unit with no HP that is flying or airborne is still treated as alive, so death
+				// is handled only after it lands.
+				if (this.Units[num11].HP > 0 || this.Units[num11].Flying || !this.Units[num11].Trans.Grounded)
+				{
+					flag = true;
+				}
+				if (this.Units[num11].HP <= 0 && !flag)
+				{
+					this.Units[num11].Trans.AttackingPlayer = false;
+					if (this.Units[num11].PlayDeath)
+					{
+						if (this.Units[num11].InputMove)
+						{
+							PlayerControl.PlayerDeath++;
+						}
+						if (this.DisableRendererOnDeath)
+						{
+							this.Units[num11].Trans.RenderCharacter = false;
+						}
+						this.Units[num11].Trans.EnableDisabled = false;
+						PlayerControl.AiToCommand.Remove(this.Units[num11].Trans);
+						Vector3 position = this.Units[num11].Trans.Position;
+						this.Units[num11].DeadPosition = this.Units[num11].Trans.Position;
+						// Frees the cells first so the pile search below can look at the
+						// neighbours without this unit blocking its own cell.
+						UnitGrid.UnoccupyPosition(this.Units[num11].Trans.GridPoint, this.Units[num11].Trans, this.GridSpaces);
+						// Explosive blood when the unit died on landing, when the last hit
+						// exceeded half of UnitHealth (above 50 for 100 HP), or when the renderer
+						// is hidden on death.
+						if (this.Units[num11].Trans.DeathOnLand || this.Units[num11].LastDamage > (float)this.UnitHealth / 2f || this.DisableRendererOnDeath)
+						{
+							if (this.BloodExplodeParticle)
+							{
+								if (this.SplatSound)
+								{
+									this.LocalSounds.RequestLocalSound(this.Units[num11], this.SplatSound, this.SwordPitchVar, 1f, true, this.VoicePitchStart);
+								}
+								this.BloodExplodeParticle.SpawnParticle(new Vector3(this.Units[num11].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[num11].GroundHeight, this.Units[num11].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[num11].Trans.PlayerDistance, this.Units[num11].Trans.GroundNorm, this.Units[num11].Trans.Rotation);
+							}
+							else if (this.BloodParticle)
+							{
+								this.BloodParticle.SpawnParticle(new Vector3(this.Units[num11].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[num11].GroundHeight, this.Units[num11].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[num11].Trans.PlayerDistance, this.Units[num11].Trans.GroundNorm, this.Units[num11].Trans.Rotation);
+							}
+						}
+						else if (this.BloodParticle)
+						{
+							this.BloodParticle.SpawnParticle(new Vector3(this.Units[num11].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[num11].GroundHeight, this.Units[num11].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[num11].Trans.PlayerDistance, this.Units[num11].Trans.GroundNorm, this.Units[num11].Trans.Rotation);
+						}
+						bool flag2 = false;
+						// Body piling: when the cell's pile is higher than one body, the corpse
+						// moves to the lowest free neighbour whose pile is under 1/1.3 of this
+						// one. It lands at a random offset of up to 1 inside that cell.
+						if (UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost > this.DeadBodyBoost)
+						{
+							int num12 = -1;
+							float num13 = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundHeight;
+							for (int num14 = 0; num14 < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections.Length; num14++)
+							{
+								UnitGrid.GridPoint gridPoint = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[num14]];
+								if (!gridPoint.Occupied)
+								{
+									float num15 = gridPoint.GroundBoost + gridPoint.GroundHeight;
+									if (num15 < num13 && gridPoint.GroundBoost < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost / 1.3f)
+									{
+										num13 = num15;
+										num12 = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[num14];
+									}
+								}
+							}
+							if (num12 != -1)
+							{
+								UnitGrid.GridPoint gridPoint2 = UnitGrid.TheGrid[num12];
+								this.Units[num11].Trans.Position = new Vector3(gridPoint2.Position.x + UnityEngine.Random.value, gridPoint2.GroundHeight + gridPoint2.GroundBoost, gridPoint2.Position.y + UnityEngine.Random.value);
+								this.Units[num11].Trans.GridPoint = num12;
+							}
+						}
+						// A second, stricter pass for tall piles above two bodies: the neighbour's
+						// pile must be under a quarter of the current one.
+						if (UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost > this.DeadBodyBoost * 2f)
+						{
+							int num16 = -1;
+							float num17 = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundHeight;
+							for (int num18 = 0; num18 < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections.Length; num18++)
+							{
+								UnitGrid.GridPoint gridPoint3 = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[num18]];
+								if (!gridPoint3.Occupied)
+								{
+									float num19 = gridPoint3.GroundBoost + gridPoint3.GroundHeight;
+									if (num19 < num17 && gridPoint3.GroundBoost < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost / 4f)
+									{
+										num17 = num19;
+										num16 = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[num18];
+									}
+								}
+							}
+							if (num16 != -1)
+							{
+								UnitGrid.GridPoint gridPoint4 = UnitGrid.TheGrid[num16];
+								this.Units[num11].Trans.Position = new Vector3(gridPoint4.Position.x + UnityEngine.Random.value, gridPoint4.GroundHeight + gridPoint4.GroundBoost, gridPoint4.Position.y + UnityEngine.Random.value);
+								this.Units[num11].Trans.GridPoint = num16;
+							}
+						}
+						float num20 = this.DeadBodyBoost;
+						// Piles grow by DeadBodyBoost per body up to UnitGrid.RoofBody unless
+						// InfinitePiles is set. Past the cap the body is marked Groundmaxed
+						// instead.
+						if (UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost < UnitGrid.RoofBody || ThreadedMovement.InfinitePiles)
+						{
+							UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost += num20;
+						}
+						else
+						{
+							this.Units[num11].Trans.Groundmaxed = true;
+						}
+						if (this.DeathSounds.Length > 0 && this.Units[num11].Trans.PlayerDistance < this.LocalSoundRange)
+						{
+							if (this.Units[num11].Trans.DeathOnLand && this.SplatSound)
+							{
+								this.LocalSounds.RequestLocalSound(this.Units[num11], this.SplatSound, this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
+							}
+							this.LocalSounds.RequestLocalSound(this.Units[num11], this.DeathSounds[(int)((this.DeathSounds.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
+						}
+						if (this.RemoveZombieCount)
+						{
+							InvasionGame.ZombiesRemaining--;
+							InvasionGame.TotalZombiesKilled++;
+						}
+						this.Units[num11].Trans.Animation = this.DeathAnimId;
+						this.Units[num11].Trans.Loop = false;
+						this.Units[num11].Trans.Reset = true;
+						this.Units[num11].Trans.PlayOnce = true;
+						this.Units[num11].Trans.Speed = this.DeathAnimationSpeed;
+						this.Units[num11].PlayDeath = false;
+						if (this.Units[num11].Enemy != null && !this.NoCombat)
+						{
+							this.Units[num11].Enemies.Remove(this.Units[num11].Trans);
+						}
+						UnitGrid.UnoccupyPosition(this.Units[num11].Trans.GridPoint, this.Units[num11].Trans, this.GridSpaces);
+						Vector3 position2 = this.Units[num11].Trans.Position;
+						position2.y = 999f;
+						if (flag2)
+						{
+							this.Units[num11].Trans.Position = new Vector3(this.Units[num11].Trans.Position.x, this.GetGroundHeight2(position2, this.Units[num11].Trans.GridPoint, num11) - this.DeadBodyBoost, this.Units[num11].Trans.Position.z);
+						}
+						else
+						{
+							this.Units[num11].Trans.Position = new Vector3(this.Units[num11].Trans.Position.x, this.GetGroundHeight2(position2, this.Units[num11].Trans.GridPoint, num11), this.Units[num11].Trans.Position.z);
+						}
+						// If snapping to ground changed the position, the snapped spot becomes
+						// DeadPosition and the body is put back where it fell. DeadMove then
+						// slides it there over the following frames.
+						if (position != this.Units[num11].Trans.Position)
+						{
+							if (!this.NoCombat)
+							{
+								this.Units[num11].DeadPosition = this.Units[num11].Trans.Position;
+							}
+							this.DeadMove.Add(this.Units[num11]);
+							this.Units[num11].Trans.Position = position;
+						}
+						// The dead soldier leaves Units here but keeps its renderer entry, so the
+						// corpse stays visible.
+						this.Units.RemoveAt(num11);
+					}
+				}
+			}
+			// Recounted from scratch each frame. Units still falling or flying count as alive.
+			this.UnitsLeft = 0;
+			for (int num23 = 0; num23 < this.Units.Count; num23++)
+			{
+				bool flag3 = false;
+				if (this.Units[num23].HP > 0 || this.Units[num23].Flying || !this.Units[num23].Trans.Grounded)
+				{
+					flag3 = true;
+				}
+				if (flag3 && !this.NoCombat)
+				{
+					this.UnitsLeft++;
+					if (this.Units[num23].BleedNow)
+					{
+						this.Units[num23].BleedNow = false;
+						if (this.BloodParticle)
+						{
+							this.BloodParticle.SpawnParticle(new Vector3(this.Units[num23].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[num23].GroundHeight, this.Units[num23].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[num23].Trans.PlayerDistance, this.Units[num23].Trans.GroundNorm, this.Units[num23].Trans.Rotation);
+						}
+					}
+					// offset is true only for the frame after a walk/run switch or after Start, so
+					// animation offsets are reapplied once.
+					if (this.offset)
+					{
+						this.Units[num23].Trans.ApplyOffset = true;
+						if (this.Cheer)
+						{
+							this.Units[num23].Trans.Animation = num8;
+						}
+					}
+					if (this.Units[num23].DeathSound)
+					{
+						this.Units[num23].DeathSound = false;
+						if (this.DeathSounds.Length > 0 && this.Units[num23].Trans.PlayerDistance < this.LocalSoundRange)
+						{
+							if (this.Units[num23].Trans.DeathOnLand && this.SplatSound)
+							{
+								this.LocalSounds.RequestLocalSound(this.Units[num23], this.SplatSound, this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
+							}
+							this.LocalSounds.RequestLocalSound(this.Units[num23], this.DeathSounds[(int)((this.DeathSounds.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
+						}
+					}
+					if (this.Units[num23].AttackIdle)
+					{
+						this.Units[num23].ATTimer += this.delttime;
+						bool flag4 = true;
+						// Player-controlled units skip the idle wait. They swing again only while
+						// PlayerControl.PlayerAttack is held.
+						if (this.Units[num23].InputMove)
+						{
+							this.Units[num23].ATTimer = this.Units[num23].IdleTime;
+							if (this.Units[num23].ATTimer >= this.Units[num23].IdleTime)
+							{
+								flag4 = PlayerControl.PlayerAttack;
+							}
+						}
+						if (this.Units[num23].ATTimer >= this.Units[num23].IdleTime && flag4)
+						{
+							this.Units[num23].ATTimer = 0f;
+							this.Units[num23].AttackIdle = false;
+							this.Units[num23].Block = false;
+						}
+					}
+					// Muzzle mode fires during the flash window of each FireRate cycle until
+					// FlashesPerShot is reached. Example: FlashTime 0.05 and FireRate 0.2 give a
+					// 0.05 s flash every 0.2 s.
+					if (this.UseMuzzle)
+					{
+						if (this.Units[num23].Attacking)
+						{
+							if (this.Units[num23].FlashCounter < this.FlashesPerShot)
+							{
+								// The fire sound plays once per shot, on the first flash.
+								if (this.Units[num23].FlashCounter == 0 && this.Units[num23].FireSound)
+								{
+									this.Units[num23].FireSound = false;
+									if (this.FireSound.Length > 0)
+									{
+										this.LocalSounds.RequestLocalSound(this.Units[num23], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
+									}
+								}
+								if (this.Units[num23].MuzzleTimer < this.FlashTime)
+								{
+									// EnableDisabled marks the flash as shown, so one projectile
+									// spawns per flash window rather than every frame.
+									if (!this.Units[num23].Trans.EnableDisabled)
+									{
+										Vector3 position3 = this.Units[num23].Trans.Position;
+										position3.y += this.ProjectileStartHeight;
+										Vector3 position4 = this.Units[num23].Enemy.Trans.Position;
+										position4.y += this.Units[num23].Enemy.MyMaster.CharacterHeight;
+										if (this.Units[num23].InputMove)
+										{
+											position4 = PlayerControl.PlayerLook;
+										}
+										if (this.Units[num23].InputMove)
+										{
+											this.Proj.SpawnProjectile(position3, position4, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy * 0.5f, this.Units[num23].Enemy.MoveDirection);
+										}
+										else
+										{
+											this.Proj.SpawnProjectile(position3, position4, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy, this.Units[num23].Enemy.MoveDirection);
+										}
+										this.Units[num23].FlashCounter++;
+									}
+									this.Units[num23].Trans.EnableDisabled = true;
+								}
+								if (this.Units[num23].MuzzleTimer >= this.FlashTime)
+								{
+									this.Units[num23].Trans.EnableDisabled = false;
+								}
+								if (this.Units[num23].MuzzleTimer >= this.FireRate)
+								{
+									this.Units[num23].MuzzleTimer = 0f;
+								}
+							}
+							else
+							{
+								this.Units[num23].Trans.EnableDisabled = false;
+							}
+							this.Units[num23].MuzzleTimer += this.delttime;
+						}
+						else
+						{
+							this.Units[num23].MuzzleTimer = 0f;
+							this.Units[num23].Trans.EnableDisabled = false;
+						}
+					}
+					bool flag5 = false;
+					// Retreating drops every soldier's target, so none of them fights while
+					// withdrawing.
+					if (this.Retreat)
+					{
+						this.Units[num23].Enemy = null;
+					}
+					// Fight when the company is attacking or this soldier already has a target,
+					// but never while retreating or with no enemy company.
+					if (!this.Retreat && ((this.AttackNow && this.EnemyCompany) || this.Units[num23].Enemy != null))
+					{
+						flag5 = true;
+					}
+					if (!this.EnemyCompany)
+					{
+						flag5 = false;
+					}
+					// Charging shouts repeat every CheerTime while advancing without contact.
+					// Timers start random in AddAll so soldiers do not shout in unison.
+					if (!flag5 && !this.Defend && this.AttackCompany)
+					{
+						this.Units[num23].CheerTimer += this.delttime;
+						if (this.Units[num23].CheerTimer >= this.CheerTime)
+						{
+							this.Units[num23].CheerTimer = 0f;
+							if (this.ChargingSounds.Length > 0 && this.Units[num23].Trans.PlayerDistance < this.LocalSoundRange)
+							{
+								this.LocalSounds.RequestLocalSound(this.Units[num23], this.ChargingSounds[(int)((this.ChargingSounds.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, true, this.VoicePitchStart);
+							}
+						}
+					}
+					if (flag5 || this.Cheer)
+					{
+						this.Units[num23].DialogTimer += this.delttime;
+						if (this.Units[num23].InputMove && PlayerControl.PlayerOrdered && this.Rally.Length > 0)
+						{
+							PlayerControl.PlayerOrdered = false;
+							this.LocalSounds.RequestLocalSound(this.Units[num23], this.Rally[(int)((this.Rally.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, true, this.VoicePitchStart);
+						}
+						if (this.Units[num23].DialogTimer >= this.DialogTime)
+						{
+							this.Units[num23].DialogTimer = 0f;
+							if (this.InBattle.Length > 0 && this.Units[num23].Trans.PlayerDistance < this.LocalSoundRange)
+							{
+								this.LocalSounds.RequestLocalSound(this.Units[num23], this.InBattle[(int)((this.InBattle.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, true, this.VoicePitchStart);
+							}
+						}
+					}
+					if (flag5 || this.Units[num23].InputMove)
+					{
+						// Drops targets that are dead or have died on landing before any range or
+						// damage checks use them.
+						if (this.Units[num23].Enemy != null && (this.Units[num23].Enemy.HP <= 0 || this.Units[num23].Enemy.Trans.DeathOnLand))
+						{
+							this.Units[num23].Enemy = null;
+							this.Units[num23].Attacking = false;
+						}
+						if (this.Units[num23].Enemy != null || this.Units[num23].InputMove)
+						{
+							bool flag7 = false;
+							// Ramming: a melee unit moving faster than RamSpeedMin and more than
+							// 1.5 times heavier than its target keeps running through it instead
+							// of stopping to swing.
+							if (this.Units[num23].Enemy != null && this.Units[num23].CurrentSpeed > this.RamSpeedMin && this.CharacterWeight > this.Units[num23].Enemy.MyMaster.CharacterWeight * 1.5f && !this.Ranged)
+							{
+								flag7 = true;
+							}
+							bool flag8 = false;
+							if (this.Units[num23].GotoLocation && !this.Units[num23].ForceAttack)
+							{
+								flag8 = true;
+							}
+							bool flag9 = false;
+							if (this.Units[num23].InputMove && PlayerControl.PlayerAttack)
+							{
+								flag9 = true;
+								this.Units[num23].EnemyVisible = true;
+							}
+							else if ((double)this.Units[num23].edst < (double)this.UnitAttackRange)
+							{
+								flag9 = true;
+							}
+							// Keep moving toward the target while out of range, ramming, sent to a
+							// location, unable to see the enemy, or airborne. Moves are not
+							// changed during a one-shot animation.
+							if (!flag9 || flag7 || flag8 || !this.Units[num23].EnemyVisible || this.Units[num23].Flying || !this.Units[num23].Trans.Grounded)
+							{
+								if (!this.Units[num23].Trans.PlayOnce)
+								{
+									this.Units[num23].Trans.Loop = true;
+									this.GetTargetPos(num23, this.Units[num23].enemydr);
+									this.Units[num23].Moving = true;
+								}
+							}
+							else
+							{
+								if (this.Units[num23].InputDirection == this.zero)
+								{
+									this.Units[num23].Moving = false;
+								}
+								this.UnitsFighting++;
+								if (this.Units[num23].Trans.DeathOnLand)
+								{
+									this.Units[num23].HP = 0;
+								}
+								if (this.Units[num23].DoDamage && !this.Units[num23].Trans.DeathOnLand && !this.Units[num23].AttackIdle)
+								{
+									// Damage lands once the attack animation has played
+									// AttackTimeDamage of its length. At 0.6 that is 60%. Looping
+									// animations apply it at once.
+									float num24 = this.Units[num23].Trans.PlayTime / this.Units[num23].Trans.MaxPlay;
+									if (num24 >= this.AttackTimeDamage || !this.Units[num23].Trans.PlayOnce)
+									{
+										this.Units[num23].DoDamage = false;
+										this.Units[num23].MuzzleTimer = 0f;
+										this.Units[num23].Trans.EnableDisabled = false;
+										this.Units[num23].AttackIdle = true;
+										// Random idle between 50% and 100% of IdleTime, so
+										// soldiers fall out of step.
+										this.Units[num23].IdleTime = this.IdleTime * 0.5f * UnityEngine.Random.value + this.IdleTime * 0.5f;
+										if (!this.NoCombat)
+										{
+											// Remove then Add moves this attacker to the end of
+											// the target's Enemies list without duplicating it.
+											this.Units[num23].Enemy.Enemies.Remove(this.Units[num23].Trans);
+											this.Units[num23].Enemy.Enemies.Add(this.Units[num23].Trans);
+										}
+										this.Units[num23].GroundHeight = this.GetGroundHeight2(this.zero, this.Units[num23].Trans.GridPoint, num23);
+										this.Units[num23].Trans.Position.y = this.Units[num23].GroundHeight;
+										if (this.Ranged)
+										{
+											if (!this.UseMuzzle)
+											{
+												Vector3 position5 = this.Units[num23].Trans.Position;
+												position5.y += this.ProjectileStartHeight;
+												Vector3 position6 = this.Units[num23].Enemy.Trans.Position;
+												position6.y += this.Units[num23].Enemy.MyMaster.CharacterHeight;
+												if (this.Units[num23].InputMove)
+												{
+													position6 = PlayerControl.PlayerLook;
+												}
+												this.Proj.SpawnProjectile(position5, position6, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy, this.Units[num23].Enemy.MoveDirection);
+												if (!this.UseMuzzle && this.FireSound.Length > 0)
+												{
+													this.LocalSounds.RequestLocalSound(this.Units[num23], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
+												}
+											}
+										}
+										else
+										{
+											int hp = this.Units[num23].Enemy.HP;
+											bool flag10 = false;
+											if (this.Units[num23].Enemy.MyMaster.BlockChance > 0f && this.Units[num23].Enemy.AttackIdle)
+											{
+												float num25 = UnityEngine.Random.value;
+												// Block roll succeeds when the random value exceeds
+												// 1 - BlockChance. BlockChance 0.25 means a value
+												// above 0.75. A player block always passes. Blocks
+												// are rolled only while the defender is idle between
+												// swings.
+												if (num25 > 1f - this.Units[num23].Enemy.MyMaster.BlockChance || this.Units[num23].Enemy.PlayerBlock)
+												{
+													Vector3 lhs = this.Units[num23].Trans.Position - this.Units[num23].Enemy.Trans.Position;
+													Vector3 normalized = lhs.normalized;
+													// A positive dot means the attacker stands in front
+													// of the defender, so only front-facing defenders
+													// play the block animation.
+													float num26 = Vector3.Dot(normalized, this.Units[num23].Enemy.Trans.Rotation * Vector3.forward);
+													flag10 = true;
+													if (num26 > 0f && this.Units[num23].Enemy.PlayerBlock)
+													{
+														Debug.Log("player blocked");
+													}
+													if (num26 > 0f && !this.Units[num23].Enemy.Trans.PlayOnce && this.Units[num23].Enemy.AttackIdle)
+													{
+														this.Units[num23].Enemy.Block = true;
+													}
+												}
+											}
+											if ((double)this.Units[num23].edst < (double)this.UnitAttackRange)
+											{
+												if (!flag10)
+												{
+													this.Units[num23].Enemy.HP -= this.UnitDamage;
+													// Knockback only when HitForce exceeds the target's
+													// weight. The push is horizontal with 0.4 added
+													// upward.
+													if (this.HitForce > this.Units[num23].Enemy.MyMaster.CharacterWeight)
+													{
+														Vector3 lhs2 = this.Units[num23].Enemy.Trans.Position - this.Units[num23].Trans.Position;
+														zero = lhs2.normalized;
+														zero.y = 0f;
+														zero.y += 0.4f;
+														this.ApplyFlyForce(this.Units[num23].Enemy, zero, this.HitForce);
+													}
+													if (this.Units[num23].InputMove)
+													{
+														PlayerControl.PlayerDamage += (float)this.UnitDamage;
+														if (this.Units[num23].Enemy.HP <= 0)
+														{
+															PlayerControl.PlayerKill++;
+															PlayerControl.KillName = this.Units[num23].Enemy.MyMaster.DisplayedName;
+														}
+													}
+													if (this.IsChuck && this.Units[num23].Enemy.MyMaster.IsChuck)
+													{
+														CompanyAI.ChuckError = true;
+													}
+												}
+												if (this.SplashRange > 0f)
+												{
+													// Splash reaches non-team living units registered in
+													// the target's grid cell only, within SplashRange of
+													// the attacker. It deals its damage even when the
+													// block roll succeeds.
+													for (int num27 = 0; num27 < UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits.Count; num27++)
+													{
+														if (UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.Team != this.Team && UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP > 0)
+														{
+															float num28 = Vector3.Distance(UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Position, this.Units[num23].Trans.Position);
+															if (num28 < this.SplashRange)
+															{
+																float num29 = UnityEngine.Random.value;
+																Vector3 rhs = this.Units[num23].Trans.Position - UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Position;
+																Vector3 normalized2 = rhs.normalized;
+																float num30 = Vector3.Dot(normalized2, UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.RotationDirection);
+																bool playerBlock = false;
+																if (num30 > 0f && num29 > UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.BlockChance)
+																{
+																	if (this.Units[num23].Enemy.PlayerBlock)
+																	{
+																		playerBlock = true;
+																	}
+																	if (num30 > 0f && !this.Units[num23].Enemy.Trans.PlayOnce && this.Units[num23].Enemy.AttackIdle)
+																	{
+																		this.Units[num23].Enemy.Block = true;
+																	}
+																}
+																UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP -= this.SplashDamage;
+																if (this.HitForce > UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.CharacterWeight)
+																{
+																	Vector3 lhs3 = UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.Trans.Position - this.Units[num23].Trans.Position;
+																	zero = lhs3.normalized;
+																	zero.y = 0f;
+																	zero.y += 0.4f;
+																	this.ApplyFlyForce(UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold, zero, this.HitForce);
+																}
+																if (this.Units[num23].InputMove)
+																{
+																	PlayerControl.PlayerDamage += (float)this.SplashDamage;
+																	if (UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP <= 0)
+																	{
+																		PlayerControl.PlayerKill++;
+																		PlayerControl.KillName = UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.DisplayedName;
+																	}
+																}
+																UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.BleedNow = true;
+																this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
+																// Splash kills other than the main target are
+																// counted here. The main target is counted below,
+																// once, using its HP from before the hit.
+																if (UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP <= 0 && UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold != this.Units[num23].Enemy && !UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.IsChuck)
+																{
+																	this.EnemiesKilled++;
+																}
+															}
+														}
+													}
+												}
+												// The hp > 0 check counts a kill only on the hit
+												// that took the target to zero.
+												if (this.Units[num23].Enemy.HP <= 0 && hp > 0)
+												{
+													if (!this.Units[num23].Enemy.MyMaster.IsChuck)
+													{
+														this.EnemiesKilled++;
+													}
+													if (this.RaiseDead)
+													{
+														// RaiseDead spawns a new soldier for this company
+														// where the enemy fell.
+														this.SpawnIndividual(this.Units[num23].Enemy.Trans.Position, this.Units[num23].Enemy.Trans.Rotation, this.zero);
+													}
+												}
+												this.Units[num23].Trans.Position.y = this.Units[num23].GroundHeight;
+												if (this.Units[num23].Trans.PlayerDistance < this.LocalSoundRange)
+												{
+													if (this.SwordHits.Length > 0 && !flag10)
+													{
+														this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
+													}
+													if (this.SwordBlocks.Length > 0 && flag10)
+													{
+														this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordBlocks[(int)(UnityEngine.Random.value * (float)(this.SwordBlocks.Length - 1))], this.SwordPitchVar, this.BlockVolume, false, 1f);
+													}
+												}
+												if ((double)this.Units[num23].edst < (double)this.UnitAttackRange)
+												{
+													if (!flag10)
+													{
+														this.Units[num23].Enemy.BleedNow = true;
+													}
+													this.Units[num23].Enemy.LastDamage = (float)this.UnitDamage;
+												}
+												// Makes the target fight back against this attacker
+												// when it is not currently attacking its own target.
+												if (!this.Ranged && this.Units[num23].Enemy.Enemy != null && (!this.Units[num23].Enemy.Enemy.Attacking || !this.Units[num23].Enemy.Enemy.Attacking))
+								                {
+													this.Units[num23].Enemy.Enemy = this.Units[num23];
+												}
+												// Getting hit into combat cancels Defend for
+												// companies that were not attacking.
+												if (!this.AttackCompany)
+												{
+													this.Defend = false;
+												}
+											}
+										}
+									}
+								}
+								if (this.Units[num23].AttackIdle)
+								{
+									if (this.Units[num23].Block)
+									{
+										if (this.Units[num23].Trans.Animation != this.BlockAnimId)
+										{
+											this.Units[num23].Block = false;
+											this.Units[num23].Trans.Loop = false;
+											this.Units[num23].Trans.PlayOnce = true;
+											this.Units[num23].Trans.Reset = true;
+											this.Units[num23].Trans.Animation = this.BlockAnimId;
+											this.Units[num23].Trans.Speed = this.BlockAnimationSpeed;
+										}
+									}
+									else if (!this.Units[num23].Trans.PlayOnce)
+									{
+										this.Units[num23].Trans.Loop = true;
+										if (this.Units[num23].Trans.Animation != this.IdleAnimId)
+										{
+											this.Units[num23].Trans.PlayTime = 0f;
+										}
+										this.Units[num23].Trans.Animation = this.IdleAnimId;
+										this.Units[num23].Trans.Speed = this.IdleAnimationSpeed;
+									}
+								}
+								bool flag11 = true;
+								if (this.Units[num23].InputMove)
+								{
+									flag11 = PlayerControl.PlayerAttack;
+									if (!this.Units[num23].Trans.PlayOnce && !this.Units[num23].AttackIdle && !flag11)
+									{
+										this.Units[num23].AttackIdle = true;
+									}
+								}
+								// A new swing starts only when no one-shot animation is playing
+								// and the idle wait is over.
+								if (!this.Units[num23].Trans.PlayOnce && !this.Units[num23].AttackIdle && flag11)
+								{
+									this.Units[num23].Trans.PlayOnce = true;
+									this.Units[num23].Trans.Loop = false;
+									if (!this.Ranged && !this.UseMuzzle && this.FireSound != null && this.FireSound.Length > 0)
+									{
+										this.LocalSounds.RequestLocalSound(this.Units[num23], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
+									}
+									// Index is in [0, Length), since Random.value lies in [0, 1].
+									// An empty AttackAnimsId would throw here.
+									int num31 = (int)(UnityEngine.Random.value * (float)this.AttackAnimsId.Length);
+									this.Units[num23].Trans.Animation = this.AttackAnimsId[num31];
+									float num32 = this.AttackAnimationSpeed;
+									if (this.AttackAnimationSpeed < this.SlowestAttackAnim)
+									{
+										num32 = this.SlowestAttackAnim;
+									}
+									// Speed multiplier lies in [1 - AttackRandomRange, 1]. The
+									// default 0.1 gives 0.9 to 1.0 times.
+									this.Units[num23].Trans.Speed = num32 * (UnityEngine.Random.value * this.AttackRandomRange + (1f - this.AttackRandomRange));
+									this.Units[num23].Trans.Reset = true;
+									if (this.Units[num23].Enemy.HP <= 0 || this.Units[num23].Enemy.Trans.DeathOnLand)
+									{
+										this.Units[num23].Attacking = false;
+										this.Units[num23].Enemy = null;
+									}
+									else
+									{
+										Vector3 position7 = this.Units[num23].Trans.Position;
+										position7.y = this.Units[num23].GroundHeight;
+										this.Units[num23].Trans.Position = position7;
+										// The first waypoint is dropped when a swing starts, so
+										// movement does not resume toward a stale point.
+										if (this.Units[num23].WayPoints.Count > 0)
+										{
+											this.Units[num23].WayPoints.RemoveAt(0);
+										}
+										this.Units[num23].Attacking = true;
+										this.Units[num23].DoDamage = true;
+										this.Units[num23].FireSound = true;
+										this.Units[num23].FlashCounter = 0;
+									}
+								}
+								if (this.Units[num23].enemydr != this.zero)
+								{
+									Quaternion b = Quaternion.LookRotation(this.Units[num23].enemydr);
+									if (this.Units[num23].InputMove && this.Ranged)
+									{
+										Vector3 position8 = PlayerControl.PlayerLook;
+										position8.y = this.Units[num23].Trans.Position.y;
+										b = Quaternion.LookRotation((position8 - this.Units[num23].Trans.Position).normalized);
+									}
+									// Turns toward the target at MaxTurn times the capped step per
+									// frame.
+									this.Units[num23].Trans.Rotation = Quaternion.Lerp(this.Units[num23].Trans.Rotation, b, this.MaxTurn * this.limitmove);
+								}
+							}
+						}
+					}
+					else if (!this.Units[num23].GoalReached)
+					{
+						this.Units[num23].Trans.Loop = true;
+						if (this.Units[num23].WayPoints.Count > 0)
+						{
+							// acount cycles 0 to MaxAvoids-1. Each soldier resumes moving only on
+							// the frame matching its CheckAvoid, which spreads the work over
+							// MaxAvoids frames.
+							if (this.acount == this.Units[num23].CheckAvoid)
+							{
+								this.Units[num23].Moving = true;
+							}
+						}
+						else
+						{
+							this.Units[num23].Moving = false;
+							if (this.Cheer)
+							{
+								if (!this.Units[num23].Trans.PlayOnce)
+								{
+									this.Units[num23].Trans.Animation = this.CheerAnim;
+									// Idle and cheer play once at half speed, then this branch
+									// picks one again when they finish.
+									this.Units[num23].Trans.Speed = this.CheerAnimationSpeed / 2f;
+									this.Units[num23].Trans.PlayOnce = true;
+								}
+							}
+							else if (!this.Units[num23].Trans.PlayOnce)
+							{
+								this.Units[num23].Trans.Animation = this.IdleAnimId;
+								this.Units[num23].Trans.Speed = this.IdleAnimationSpeed / 2f;
+								this.Units[num23].Trans.PlayOnce = true;
+							}
+						}
+					}
+				}
+			}
+			this.acount++;
+			if (this.acount >= this.MaxAvoids)
+			{
+				this.acount = 0;
+			}
+			this.offset = false;
+		}
+	}
+
+	/// <summary>
+	/// Clears GoalReached on every soldier so the movement code sends them back to their slots.
+	/// </summary>
+	private void DrawPaths()
+	{
+		for (int i = 0; i < this.Units.Count; i++)
+		{
+			this.Units[i].GoalReached = false;
+		}
+		this.Move = false;
+	}
+
+	/// <summary>
+	/// Spawns Amount soldiers, filling FrontRow slots per rank and then stepping back one rank.
+	/// Spots that fail CheckWalkable are skipped, so fewer soldiers than Amount may exist.
+	/// </summary>
+	private void AddAll()
+	{
+		int num = 0;
+		int num2 = 0;
+		for (int i = 0; i < this.Amount; i++)
+		{
+			Vector3 position = this.Ranks[num].position;
+			if (this.ScatterMap)
+			{
+				position = UnitGrid.GridCenter;
+				float num3 = UnitGrid.gs * 0.75f;
+				// ScatterMap places soldiers randomly over 75% of the grid, shifted 20 cells from
+				// the grid centre along x and z.
+				position.x += UnitGrid.us * (num3 * UnityEngine.Random.value) + UnitGrid.us * 20f;
+				position.z += UnitGrid.us * (num3 * UnityEngine.Random.value) + UnitGrid.us * 20f;
+			}
+			Quaternion rotation = this.Ranks[num].rotation;
+			// Each further rank is set back by SpacingRanks along the rank marker's right axis.
+			position -= this.Ranks[num].right * this.SpacingRanks * (float)num2;
+			// Height comes from a downward ray against GroundCollision, starting at the rank
+			// marker 500 units above the centre. If the ray misses, hit keeps the previous result.
+			Physics.Raycast(position, Vector3.down, out this.hit, 2000f, this.GroundCollision);
+			position = this.hit.point;
+			position.y += this.UnitHeight;
+			position.x += UnityEngine.Random.value * (this.Spacing * 0.4f);
+			position.z += UnityEngine.Random.value * (this.Spacing * 0.4f);
+			if (this.CheckWalkable(position))
+			{
+				SpriteManager.Soldier soldier = new SpriteManager.Soldier();
+				soldier.GoalReached = true;
+				soldier.SpinDirection = new Vector3(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
+				soldier.Spin.y = UnityEngine.Random.value * 360f;
+				soldier.Rank = num2;
+				soldier.FireSound = true;
+				soldier.RankFront = num;
+				soldier.MyMaster = (CompanyAI)base.GetComponent("CompanyAI");
+				soldier.Trans = new CharacterRenderer.CharacterTransform();
+				soldier.Trans.Position = position;
+				soldier.Trans.Rotation = rotation;
+				soldier.GroundedTimer = -1f;
+				soldier.Trans.Grounded = true;
+				soldier.Trans.mymat = new Matrix4x4[1];
+				soldier.Trans.mymat[0].SetTRS(position, rotation, new Vector3(1f, 1f, 1f));
+				soldier.Trans.ApplyOffset = true;
+				soldier.Surrounded = true;
+				soldier.Trans.Speed = this.IdleAnimationSpeed;
+				soldier.Trans.OffSet = UnityEngine.Random.value * 0.9f;
+				soldier.Trans.Loop = true;
+				soldier.Trans.StartOffset = true;
+				soldier.Trans.Animation = 0;
+				soldier.HP = this.UnitHealth;
+				soldier.WayPoints = new List<Vector3>();
+				soldier.Trans.RenderCharacter = true;
+				soldier.CheckGround = this.rcount;
+				soldier.CheckAvoid = this.acount;
+				soldier.GroundHeight = position.y;
+				soldier.Enemies = new List<CharacterRenderer.CharacterTransform>();
+				soldier.Trans.OffSet = UnityEngine.Random.value;
+				soldier.Team = this.Team;
+				soldier.RotationDirection = this.SquadRight;
+				soldier.Trans.Sold = soldier;
+				soldier.DistanceTravel = 999f;
+				soldier.Trans.LodTest = (int)(UnityEngine.Random.value * 4f);
+				soldier.FramesHeld = 1f;
+				soldier.Trans.CWidth = this.CharacterWidth;
+				soldier.Trans.CWeight = this.CharacterWeight;
+				soldier.Trans.RendererToDisable = this.MuzzleFlash;
+				soldier.DialogTimer = this.DialogTime * UnityEngine.Random.value;
+				soldier.CheerTimer = this.CheerTime * UnityEngine.Random.value;
+				soldier.Path = new List<int>();
+				if (this.SetRandom < 0)
+				{
+					soldier.Trans.SelectedMaterial = (int)((float)this.RandomMaterialAmount * UnityEngine.Random.value);
+				}
+				else
+				{
+					// Team colours: SetRandom 2 with ColorsPerTeam 3 picks a material from 6 to 8.
+					float num4 = (float)this.SetRandom * (float)this.ColorsPerTeam;
+					soldier.Trans.SelectedMaterial = (int)UnityEngine.Random.Range(num4, num4 + (float)this.ColorsPerTeam);
+				}
+				this.rcount++;
+				this.acount++;
+				if (this.rcount >= this.MaxRays)
+				{
+					this.rcount = 0;
+				}
+				if (this.acount >= this.MaxAvoids)
+				{
+					this.acount = 0;
+				}
+				if (this.Scatter)
+				{
+					// Scattered soldiers stand 1.25 times farther back per rank, plus up to one
+					// Spacing of random depth and sideways offset.
+					soldier.FrontRowDistance.x = this.Spacing * (float)num2 * 1.25f + UnityEngine.Random.value * this.Spacing;
+					soldier.FrontRowDistance.y = UnityEngine.Random.value * this.Spacing;
+				}
+				else
+				{
+					soldier.FrontRowDistance.x = this.Spacing * (float)num2;
+					soldier.FrontRowDistance.y = 0f;
+				}
+				this.Units.Add(soldier);
+				ThreadedMovement.Units.Add(soldier);
+			}
+			// Slot index wraps after FrontRow. With FrontRow 20, soldier 45 lands in rank 2, slot
+			// 5.
+			if (num >= this.FrontRow - 1)
+			{
+				num = 0;
+				num2++;
+			}
+			else
+			{
+				num++;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Rebuilds the rank markers as children of the company, centred on middle and raised 500 units
+	/// for the ground ray. Example: FrontRow 20 with Spacing 3 starts 30 units back along forward.
+	/// Scatter uses 2/3 of Spacing per slot for the start offset and adds up to one Spacing of
+	/// random gap.
+	/// </summary>
+	private void AddRank()
+	{
+		Vector3 lhs = base.transform.forward;
+		Quaternion rotation = base.transform.rotation;
+		for (int i = 0; i < this.Ranks.Count; i++)
+		{
+			UnityEngine.Object.Destroy(this.Ranks[i].gameObject);
+		}
+		this.Ranks.Clear();
+		Vector3 vector = this.middle;
+		vector.y += 500f;
+		float num = this.Spacing / 2f;
+		if (this.Scatter)
+		{
+			num = (this.Spacing + this.Spacing) / 3f;
+		}
+		vector -= lhs * ((float)this.FrontRow * num);
+		float num2 = 0f;
+		for (int j = 0; j < this.FrontRow; j++)
+		{
+			if (this.Scatter)
+			{
+				num2 = this.Spacing * UnityEngine.Random.value;
+			}
+			GameObject gameObject = new GameObject();
+			this.Ranks.Add(gameObject.transform);
+			this.RankPosition.Add(gameObject.transform.position);
+			gameObject.transform.position = vector;
+			gameObject.transform.rotation = rotation;
+			gameObject.transform.parent = base.transform;
+			vector += lhs * (this.Spacing + num2);
+		}
+	}
+
+	/// <summary>
+	/// Reassigns slots in Units order. Rank markers are rebuilt first so RankFront indices match
+	/// the new FrontRow.
+	/// </summary>
+	private void ReArrange()
+	{
+		this.AddRank();
+		int num = 0;
+		int num2 = 0;
+		for (int i = 0; i < this.Units.Count; i++)
+		{
+			this.Units[i].Rank = num2;
+			this.Units[i].RankFront = num;
+			if (this.Scatter)
+			{
+				this.Units[i].FrontRowDistance.x = this.Spacing * (float)num2 * 1.25f + UnityEngine.Random.value * this.Spacing;
+				this.Units[i].FrontRowDistance.y = UnityEngine.Random.value * this.Spacing;
+			}
+			else
+			{
+				this.Units[i].FrontRowDistance.x = this.Spacing * (float)num2;
+				this.Units[i].FrontRowDistance.y = 0f;
+			}
+			if (num >= this.FrontRow - 1)
+			{
+				num = 0;
+				num2++;
+			}
+			else
+			{
+				num++;
+			}
+		}
+		this.DrawPaths();
+	}
+
+	private void ClearPaths()
+	{
+		for (int i = 0; i < this.Units.Count; i++)
+		{
+			this.Units[i].WayPoints.Clear();
+		}
+	}
+
+	private float GetGroundHeight(Vector3 RayPos, int GridPoint, int unit)
+	{
+		return this.Units[unit].GroundHeight;
+	}
+
+	/// <summary>
+	/// Queues each soldier's rank slot as a waypoint at its current height, so the height is never
+	/// changed by this step.
+	/// </summary>
+	private void WaitForFront()
+	{
+		for (int i = 0; i < this.Units.Count; i++)
+		{
+			Vector3 b = this.RankPosition[this.Units[i].RankFront];
+			if (this.UseTransforms)
+			{
+				b = this.Ranks[this.Units[i].RankFront].position;
+			}
+			b.y = this.Units[i].Trans.Position.y;
+			this.Units[i].WayPoints.Add(b);
+		}
+	}
+
+	/// <summary>
+	/// Only the first waypoint is replaced, so any later queued waypoints survive.
+	/// </summary>
+	private void GetTargetPos(int unit, Vector3 TargDr)
+	{
+		if (this.Units[unit].WayPoints.Count <= 0)
+		{
+			this.Units[unit].WayPoints.Add(TargDr);
+		}
+		else
+		{
+			this.Units[unit].WayPoints[0] = TargDr;
+		}
+	}
+
+	/// <summary>
+	/// Blends cell height and body-pile boost with the eight neighbours. The weight is 1 - distance
+	/// / cell size, clamped at 0. Neighbours 2 or more units higher or lower are left out of the
+	/// height blend. Grid point 0 returns the raw height without boost. RayPos is not used.
+	/// </summary>
+	private float GetGroundHeight2(Vector3 RayPos, int GridPoint, int unit)
+	{
+		float num = UnitGrid.TheGrid[GridPoint].GroundHeight;
+		if (GridPoint != 0)
+		{
+			this.Units[unit].BodyBoost = UnitGrid.TheGrid[GridPoint].GroundBoost;
+			for (int i = 0; i < 8; i++)
+			{
+				float num2 = Vector3.Distance(this.Units[unit].Trans.Position, new Vector3(UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].Position.x, this.Units[unit].Trans.Position.y, UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].Position.y)) / UnitGrid.us;
+				num2 = Mathf.Min(1f, num2);
+				num2 = 1f - num2;
+				this.Units[unit].BodyBoost = Mathf.Lerp(this.Units[unit].BodyBoost, UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].GroundBoost, num2);
+				if (Mathf.Abs(UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].GroundHeight - num) < 2f)
+				{
+					num = Mathf.Lerp(num, UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].GroundHeight, num2);
+				}
+			}
+			num += this.Units[unit].BodyBoost;
+			this.Units[unit].Trans.GroundNorm = UnitGrid.TheGrid[GridPoint].GroundNorm;
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Adds one soldier at runtime and registers it with the renderer immediately, unlike AddAll,
+	/// which relies on the AddCharacter pass in Update.
+	/// </summary>
+	public void SpawnIndividual(Vector3 Position, Quaternion Rotation, Vector3 Force)
+	{
+		Vector3 vector = Position;
+		Quaternion rotation = Rotation;
+		SpriteManager.Soldier soldier = new SpriteManager.Soldier();
+		soldier.GoalReached = true;
+		soldier.FireSound = true;
+		soldier.SpinDirection = new Vector3(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
+		soldier.Spin.y = UnityEngine.Random.value * 360f;
+		soldier.MyMaster = (CompanyAI)base.GetComponent("CompanyAI");
+		soldier.Trans = new CharacterRenderer.CharacterTransform();
+		soldier.Trans.Position = vector;
+		soldier.Trans.Rotation = rotation;
+		soldier.Surrounded = true;
+		soldier.Trans.Speed = this.IdleAnimationSpeed;
+		soldier.Trans.OffSet = UnityEngine.Random.value * 0.9f;
+		soldier.Trans.Loop = true;
+		soldier.Trans.StartOffset = true;
+		soldier.Trans.Animation = 0;
+		soldier.HP = this.UnitHealth;
+		soldier.WayPoints = new List<Vector3>();
+		soldier.Trans.RenderCharacter = true;
+		soldier.CheckGround = this.rcount;
+		soldier.CheckAvoid = this.acount;
+		soldier.GroundHeight = vector.y;
+		soldier.Enemies = new List<CharacterRenderer.CharacterTransform>();
+		soldier.Trans.OffSet = UnityEngine.Random.value;
+		soldier.Team = this.Team;
+		soldier.RotationDirection = this.SquadRight;
+		soldier.Trans.Sold = soldier;
+		soldier.DistanceTravel = 999f;
+		soldier.Trans.LodTest = (int)(UnityEngine.Random.value * 4f);
+		soldier.FramesHeld = 1f;
+		soldier.Trans.CWidth = this.CharacterWidth;
+		soldier.Trans.CWeight = this.CharacterWeight;
+		soldier.Trans.RendererToDisable = this.MuzzleFlash;
+		soldier.DialogTimer = this.DialogTime * UnityEngine.Random.value;
+		soldier.CheerTimer = this.CheerTime * UnityEngine.Random.value;
+		soldier.Path = new List<int>();
+		soldier.PlayDeath = true;
+		soldier.Trans.Grounded = true;
+		soldier.MoveDirection = Force;
+		soldier.LastDr = Force;
+		if (this.SetRandom < 0)
+		{
+			soldier.Trans.SelectedMaterial = (int)((float)this.RandomMaterialAmount * UnityEngine.Random.value);
+		}
+		else
+		{
+			float num = (float)this.SetRandom * (float)this.ColorsPerTeam;
+			soldier.Trans.SelectedMaterial = (int)UnityEngine.Random.Range(num, num + (float)this.ColorsPerTeam);
+		}
+		soldier.Trans.GridPoint = UnitGrid.GetGridPosition(Position);
+		soldier.LastClear = soldier.Trans.GridPoint;
+		this.rcount++;
+		this.acount++;
+		if (this.rcount >= this.MaxRays)
+		{
+			this.rcount = 0;
+		}
+		if (this.acount >= this.MaxAvoids)
+		{
+			this.acount = 0;
+		}
+		CharacterRenderer.AllCharacters[this.characterslot].CharacterRenders.Add(soldier.Trans);
+		this.Units.Add(soldier);
+		ThreadedMovement.Units.Add(soldier);
+	}
+
+	/// <summary>
+	/// Rejects occupied cells, damage zones and spots within 80 units of the grid border. NoCombat
+	/// companies accept any spot.
+	/// </summary>
+	private bool CheckWalkable(Vector3 pos)
+	{
+		int gridPosition = UnitGrid.GetGridPosition(pos);
+		bool result = true;
+		if (!this.NoCombat)
+		{
+			if (UnitGrid.TheGrid[gridPosition].Occupied || UnitGrid.TheGrid[gridPosition].DamageZone > 0)
+			{
+				result = false;
+			}
+			else
+			{
+				float num = UnitGrid.gs / 2f;
+				Vector3 gridCenter = UnitGrid.GridCenter;
+				gridCenter.x += num;
+				gridCenter.z += num;
+				// Half the grid extent in world units, minus an 80-unit margin.
+				float num2 = UnitGrid.gs * UnitGrid.us / 2f - 80f;
+				float num3 = pos.x - gridCenter.x;
+				if (num3 > num2)
+				{
+					result = false;
+				}
+				if (num3 < -num2)
+				{
+					result = false;
+				}
+				num3 = pos.z - gridCenter.z;
+				if (num3 > num2)
+				{
+					result = false;
+				}
+				if (num3 < -num2)
+				{
+					result = false;
+				}
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Knockback divides force by weight, with weight treated as at least 100. Weight 50 hit with
+	/// 120 gives hforce 1.2. A force of 2.2 or more triggers the death cry.
+	/// </summary>
+	public void ApplyFlyForce(SpriteManager.Soldier unit, Vector3 push, float hitForce)
+	{
+		if (hitForce >= unit.MyMaster.CharacterWeight && !unit.MyMaster.NoFly)
+		{
+			float f = Mathf.Max(unit.MyMaster.CharacterWeight, 100f);
+			unit.hforce = hitForce / f;
+			float magnitude = (unit.MoveDirection + push * unit.hforce).magnitude;
+			push *= unit.hforce;
+			unit.Flying = true;
+			unit.Trans.Position.y = unit.Trans.Position.y + 0.3f;
+			unit.Trans.Loop = true;
+			unit.Trans.PlayOnce = false;
+			unit.MoveDirection += push;
+			unit.LastDr += push;
+			unit.Trans.CrossFading = false;
+			unit.MoveDirection.y = unit.MoveDirection.y + 0.1f;
+			unit.LastDr.y = unit.LastDr.y + 0.1f;
+			if (unit.hforce >= 2.2f)
+			{
+				unit.DeathSound = true;
+			}
+			// hforce ends as the magnitude of the combined motion, measured before the push was
+			// scaled.
+			unit.hforce = magnitude;
+			unit.GenerateRandomSpin = true;
+		}
+	}
+
+	private void OnDestroy()
+	{
+		this.Units = null;
+	}
+}

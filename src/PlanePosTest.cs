@@ -1,0 +1,36 @@
+using UnityEngine;
+[ExecuteInEditMode]
+public class PlanePosTest : MonoBehaviour {
+
+	public Transform testob;
+	
+	public float size=5;
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+		
+		if(testob!=null){
+			float dist=Vector3.Distance(transform.position,testob.transform.position);
+			
+			// These dot products give the target's offset along this object's forward, right and
+			// up axes.
+			float dist2=Vector3.Dot(testob.transform.position-transform.position,transform.forward);
+			float dist3=Vector3.Dot(testob.transform.position-transform.position,transform.right);
+			float dist4=Vector3.Dot(testob.transform.position-transform.position,transform.up);
+			
+			Debug.DrawRay(testob.transform.position,-transform.forward*dist2);
+			
+			
+			// The right and up offsets are turned into 0 to 1 map coordinates over a square of
+			// side size, with the centre at 0.5.
+			Vector2 osMap=new Vector2((dist3/size)+0.5f,(dist4/size)+0.5f);
+			
+		}
+		
+	}
+}
