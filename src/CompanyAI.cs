@@ -1150,7 +1150,7 @@ public class CompanyAI : MonoBehaviour
 													}
 													if (this.Units[num23].InputMove)
 													{
-														PlayerControl.PlayerDamage += (float)this.UnitDamage;
+														PlayerControl.PlayerDamage += this.UnitDamage;
 														if (this.Units[num23].Enemy.HP <= 0)
 														{
 															PlayerControl.PlayerKill++;
@@ -1202,7 +1202,7 @@ public class CompanyAI : MonoBehaviour
 																}
 																if (this.Units[num23].InputMove)
 																{
-																	PlayerControl.PlayerDamage += (float)this.SplashDamage;
+																	PlayerControl.PlayerDamage += this.SplashDamage;
 																	if (UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP <= 0)
 																	{
 																		PlayerControl.PlayerKill++;
@@ -1255,7 +1255,7 @@ public class CompanyAI : MonoBehaviour
 													{
 														this.Units[num23].Enemy.BleedNow = true;
 													}
-													this.Units[num23].Enemy.LastDamage = (float)this.UnitDamage;
+													this.Units[num23].Enemy.LastDamage = this.UnitDamage;
 												}
 												// Makes the target fight back against this attacker
 												// when it is not currently attacking its own target.

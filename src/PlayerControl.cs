@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using CharacterRenderer;
+using static CharacterRenderer;
 
 /// <summary>
 /// Drives possession of one soldier, its camera, the order menu and the kill/death/damage HUD. Most

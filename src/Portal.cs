@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CharacterRenderer;
+using static CharacterRenderer;
 
 /// <summary>
 /// Sends units that come within four grid spacings of this portal to the grid cell of

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SpriteManager;
+using static SpriteManager;
 using UnityEngine;
 
 public class WindAbility : MonoBehaviour {

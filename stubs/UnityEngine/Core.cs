@@ -254,4 +254,8 @@ namespace UnityEngine.SceneManagement
     }
 }
 
-namespace UnityEngine.Assertions { }
+namespace UnityEngine.Assertions
+{
+    // The scripts import the namespace but use nothing from it.
+    public static class Assert { }
+}

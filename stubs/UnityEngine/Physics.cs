@@ -71,13 +71,15 @@ namespace UnityEngine
     internal struct WorldBox
     {
         internal Vector3 center, half;
-        internal Vector3[] axes;
+        internal Vector3 ax, ay, az;
+
+        internal Vector3 Axis(int i) => i == 0 ? ax : i == 1 ? ay : az;
 
         // Half the box's thickness measured along a unit direction.
         internal float Extent(Vector3 d)
         {
             float e = 0;
-            for (int i = 0; i < 3; i++) e += half[i] * Math.Abs(Vector3.Dot(axes[i], d));
+            for (int i = 0; i < 3; i++) e += half[i] * Math.Abs(Vector3.Dot(Axis(i), d));
             return e;
         }
 
@@ -89,7 +91,8 @@ namespace UnityEngine
             Vector3 toCenter = center - origin;
             for (int i = 0; i < 3; i++)
             {
-                float e = Vector3.Dot(axes[i], toCenter), f = Vector3.Dot(axes[i], dir);
+                Vector3 axis = Axis(i);
+                float e = Vector3.Dot(axis, toCenter), f = Vector3.Dot(axis, dir);
                 if (Math.Abs(f) < 1e-9f)
                 {
                     if (Math.Abs(e) > half[i]) return false;
@@ -97,7 +100,7 @@ namespace UnityEngine
                 }
                 float t1 = (e - half[i]) / f, t2 = (e + half[i]) / f;
                 if (t1 > t2) (t1, t2) = (t2, t1);
-                if (t1 > enter) { enter = t1; normal = f > 0 ? -axes[i] : axes[i]; }
+                if (t1 > enter) { enter = t1; normal = f > 0 ? -axis : axis; }
                 if (t2 < exit) exit = t2;
                 if (enter > exit) return false;
             }
@@ -150,7 +153,7 @@ namespace UnityEngine
             {
                 center = t.TransformPoint(center),
                 half = new Vector3(Math.Abs(s.x * size.x), Math.Abs(s.y * size.y), Math.Abs(s.z * size.z)) * 0.5f,
-                axes = new[] { r * Vector3.right, r * Vector3.up, r * Vector3.forward },
+                ax = r * Vector3.right, ay = r * Vector3.up, az = r * Vector3.forward,
             };
             return true;
         }
@@ -222,17 +225,7 @@ namespace UnityEngine
             => Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask, queryTriggerInteraction);
 
         // The colliders that take part now: enabled, on live, active objects.
-        static List<Collider> Gather()
-        {
-            var found = new List<Collider>();
-            foreach (GameObject go in Engine.LiveObjects())
-            {
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                    if (c is Collider col && !col.destroyed && col.enabled) found.Add(col);
-            }
-            return found;
-        }
+        static List<Collider> Gather() => Engine.colliders.FindAll(c => c.Active);
 
         // Nearest hit along a unit direction among the colliders in the mask; colliders moved by
         // the body `skip` are left out.

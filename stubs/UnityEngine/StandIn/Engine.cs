@@ -11,6 +11,7 @@ namespace StandIn
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>();
         internal static readonly List<Camera> cameras = new List<Camera>();
+        internal static readonly List<Collider> colliders = new List<Collider>();
         static readonly List<Component> pendingAwake = new List<Component>();
         static readonly List<(UnityEngine.Object obj, float due)> destroyQueue = new List<(UnityEngine.Object, float)>();
         static readonly List<(MonoBehaviour target, string method, float due)> invokes = new List<(MonoBehaviour, string, float)>();
@@ -48,7 +49,7 @@ namespace StandIn
         {
             Resetting?.Invoke();
             foreach (GameObject go in objects) { go.destroyed = true; go.OnDestroyed(); }
-            objects.Clear(); scripts.Clear(); cameras.Clear(); pendingAwake.Clear();
+            objects.Clear(); scripts.Clear(); cameras.Clear(); colliders.Clear(); pendingAwake.Clear();
             destroyQueue.Clear(); invokes.Clear(); scenes.Clear(); sceneOrder.Clear(); loads.Clear();
             deferDepth = 0; fixedTime = 0; BuildingAssets = false; Current = null; ActiveScene = "";
             lock (Output) Output.Clear();
@@ -152,6 +153,7 @@ namespace StandIn
         internal static void ComponentAdded(Component c)
         {
             if (c is Camera cam) cameras.Add(cam);
+            if (c is Collider col) colliders.Add(col);
             if (c is MonoBehaviour mb) scripts.Add(mb);
             if (deferDepth > 0) pendingAwake.Add(c);
             else Wake(c);
@@ -246,7 +248,7 @@ namespace StandIn
                     t.gameObject.destroyed = true;
                     t.gameObject.OnDestroyed();
                     objects.Remove(t.gameObject);
-                    foreach (Component c in t.gameObject.components) if (c is Camera cam) cameras.Remove(cam);
+                    foreach (Component c in t.gameObject.components) Unregister(c);
                 }
             }
             else if (obj is Component c)
@@ -259,13 +261,19 @@ namespace StandIn
                 }
                 c.owner?.components.Remove(c);
                 c.destroyed = true;
-                if (c is Camera cam) cameras.Remove(cam);
+                Unregister(c);
             }
             else
             {
                 obj.destroyed = true;
                 obj.OnDestroyed();
             }
+        }
+
+        static void Unregister(Component c)
+        {
+            if (c is Camera cam) cameras.Remove(cam);
+            if (c is Collider col) colliders.Remove(col);
         }
 
         internal static void QueueInvoke(MonoBehaviour target, string method, float delay) => invokes.Add((target, method, Time.time + delay));
