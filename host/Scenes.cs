@@ -4,14 +4,20 @@ using UnityEngine;
 using UnityEngine.UI;
 using StandIn;
 
-public static class Scenes
+public static partial class Scenes
 {
     public const string Intro = "Intro";
 
     public static void Register()
     {
         Engine.RegisterScene(Intro, BuildIntro);
+        RegisterDemoScenes();
+        RegisterToolScenes();
     }
+
+    // The demo and sample scenes (S6) and the mesh-tool scenes, each in its own file.
+    static partial void RegisterDemoScenes();
+    static partial void RegisterToolScenes();
 
     static GameObject Object(string name, Vector3 position, Transform parent = null)
     {

@@ -33,6 +33,17 @@ namespace StandIn
         /// <summary>Raised by Reset, so that library stand-ins stop their threads.</summary>
         public static event Action Resetting;
 
+        /// <summary>The editor's edit mode: Application.isPlaying is false and only the scripts
+        /// marked [ExecuteInEditMode] receive messages.</summary>
+        public static bool EditMode
+        {
+            get => !Application.isPlaying;
+            set => Application.isPlaying = !value;
+        }
+
+        static bool Runs(MonoBehaviour mb) => Application.isPlaying
+            || Attribute.IsDefined(mb.GetType(), typeof(ExecuteInEditMode), true);
+
         /// <summary>The name of the scene loaded last.</summary>
         public static string ActiveScene { get; private set; } = "";
 
@@ -101,7 +112,7 @@ namespace StandIn
             Time.Advance();
             Input.BeginFrame();
             foreach (MonoBehaviour mb in scripts.ToArray())
-                if (!mb.started && mb.awoken && mb.Running) { mb.started = true; mb.Send("Start"); }
+                if (!mb.started && mb.awoken && mb.Running && Runs(mb)) { mb.started = true; mb.Send("Start"); }
             fixedTime += Time.deltaTime;
             while (fixedTime >= Time.fixedDeltaTime)
             {
@@ -128,7 +139,7 @@ namespace StandIn
         static void Each(string message)
         {
             foreach (MonoBehaviour mb in scripts.ToArray())
-                if (mb.started && mb.Running) mb.Send(message);
+                if (mb.started && mb.Running && Runs(mb)) mb.Send(message);
         }
 
         // ---- registry and lifecycle ----
@@ -179,7 +190,7 @@ namespace StandIn
             if (c.destroyed || c.owner == null || !c.owner.activeInHierarchy) return;
             if (c is MonoBehaviour mb)
             {
-                if (mb.awoken) return;
+                if (mb.awoken || !Runs(mb)) return;
                 mb.awoken = true;
                 mb.Send("Awake");
                 if (mb.Running) mb.Send("OnEnable");
