@@ -11,6 +11,8 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.RegisterScene(Intro, BuildIntro);
+        Engine.RegisterScene(MainMenu, BuildMainMenu);
+        Engine.RegisterScene(DesertCity, BuildDesertCity);
         RegisterDemoScenes();
         RegisterToolScenes();
     }
@@ -35,13 +37,54 @@ public static partial class Scenes
         return go.AddComponent<Camera>();
     }
 
-    static Text Label(string name, string text, bool active = true)
+    static Text Label(string name, string text, bool active = true, Transform parent = null)
     {
-        GameObject go = Object(name, Vector3.zero);
+        GameObject go = Object(name, Vector3.zero, parent);
         go.SetActive(active);
         Text t = go.AddComponent<Text>();
         t.text = text;
         return t;
+    }
+
+    static T Control<T>(string name, Transform parent = null) where T : Component
+        => Object(name, Vector3.zero, parent).AddComponent<T>();
+
+    static Dropdown Dropdown(string name, Transform parent, params string[] options)
+    {
+        var d = Control<Dropdown>(name, parent);
+        d.image = Control<Image>(name + "Image", d.transform);
+        d.captionText = Label(name + "Caption", "", true, d.transform);
+        foreach (string o in options) d.options.Add(new Dropdown.OptionData(o));
+        d.RefreshShownValue();
+        return d;
+    }
+
+    static InputField Field(string name, string text, Transform parent = null)
+    {
+        var f = Control<InputField>(name, parent);
+        f.text = text;
+        return f;
+    }
+
+    // Placeholder art: a unit cube.
+    static Mesh Cube()
+    {
+        var m = new Mesh { name = "Cube" };
+        var v = new Vector3[8];
+        for (int i = 0; i < 8; i++) v[i] = new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f);
+        m.vertices = v;
+        m.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+        m.RecalculateNormals();
+        return m;
+    }
+
+    static Material Material(string name) => new Material(Shader.Find("Standard")) { name = name };
+
+    static AudioClip[] Sounds(string name, int count)
+    {
+        var clips = new AudioClip[count];
+        for (int i = 0; i < count; i++) clips[i] = Assets.AudioClip(name + i, 1);
+        return clips;
     }
 
     // S1: the title rises out of the water, the theme starts, the screen fades and MainMenu loads.

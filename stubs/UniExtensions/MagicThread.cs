@@ -2,6 +2,9 @@
 // MagicThread2..MagicThread8): each class owns one real background worker thread that runs the
 // routines handed to its Start one after another, stepping each with MoveNext until it ends.
 // A routine that throws is logged once and dropped, and that class's RestartThreadN flag is raised.
+// A routine handed over during a frame starts when the frame ends (after the caller has set its
+// own "running" flags), and the frame ends once it has run, within a time limit: the work a real
+// machine's threads would do between two frames.
 // StandIn.Engine.Reset() drops queued routines, stops the running ones at their next yield and
 // waits for every worker to go idle, so no routine of one test runs on into the next.
 using System;
@@ -18,12 +21,19 @@ namespace UniExtensions
         const int ResetTimeoutMs = 5000;
         static readonly List<Worker> all = new List<Worker>();
 
-        static Worker() => StandIn.Engine.Resetting += ResetAll;
+        const int FrameTimeoutMs = 5000;
+
+        static Worker()
+        {
+            StandIn.Engine.Resetting += ResetAll;
+            StandIn.Engine.FrameEnding += AwaitAll;
+        }
 
         readonly string name;
         readonly Action<bool> setRestart;
         readonly object gate = new object();
         readonly Queue<IEnumerator> queue = new Queue<IEnumerator>();
+        readonly List<IEnumerator> handedOver = new List<IEnumerator>();
         Thread thread;
         bool busy;
         volatile int generation;
@@ -38,9 +48,17 @@ namespace UniExtensions
         internal void Start(IEnumerator routine)
         {
             if (routine == null) return;
+            lock (gate) handedOver.Add(routine);
+        }
+
+        // Queues what was handed over this frame and wakes the thread.
+        void Release()
+        {
             lock (gate)
             {
-                queue.Enqueue(routine);
+                foreach (IEnumerator routine in handedOver) queue.Enqueue(routine);
+                handedOver.Clear();
+                if (queue.Count == 0) return;
                 if (thread == null)
                 {
                     thread = new Thread(Loop) { IsBackground = true, Name = name };
@@ -103,6 +121,7 @@ namespace UniExtensions
             lock (gate)
             {
                 queue.Clear();
+                handedOver.Clear();
                 generation++;
                 while (busy)
                 {
@@ -119,6 +138,19 @@ namespace UniExtensions
                 }
                 return true;
             }
+        }
+
+        // The frame ends once the routines handed over during it have run, or the time is up.
+        static void AwaitAll()
+        {
+            Worker[] workers;
+            lock (all) workers = all.ToArray();
+            int deadline = Environment.TickCount + FrameTimeoutMs;
+            foreach (Worker w in workers) w.Release();
+            foreach (Worker w in workers)
+                lock (w.gate)
+                    while ((w.busy || w.queue.Count > 0) && deadline - Environment.TickCount > 0)
+                        Monitor.Wait(w.gate, deadline - Environment.TickCount);
         }
 
         static void ResetAll()

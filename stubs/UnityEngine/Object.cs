@@ -33,7 +33,7 @@ namespace UnityEngine
 
         public override bool Equals(object other) => ReferenceEquals(this, other) || (other == null && !Alive);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name + " (" + GetType().Name + ")";
+        public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null);
 

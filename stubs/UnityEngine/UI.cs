@@ -33,7 +33,7 @@ namespace UnityEngine.UI
                 value = value ?? "";
                 if (value == m_Text) return;
                 m_Text = value;
-                if (Running && !gameObject.isAsset) Show();
+                if (Running && awoken) Show();
             }
         }
 

@@ -21,9 +21,9 @@ public class IntroTests : GameTest
         Assert.True(fade.FadeOut);
         Assert.True(title.position.y > -6);
 
-        RunUntil(() => Printed("Scene 'MainMenu' couldn't be loaded"), 80);
+        RunUntil(() => Engine.ActiveScene == Scenes.MainMenu, 90);
         Assert.True(Printed("Loading.. 1%"));
-        Assert.True(Device.Find("LoadingText").activeSelf);
+        Assert.True(Printed("Loading.. 100%"));
         Assert.True(Time.frameCount < 150, "the skip starts the load early: frame " + Time.frameCount);
     }
 }

@@ -33,6 +33,11 @@ namespace StandIn
         /// <summary>Raised by Reset, so that library stand-ins stop their threads.</summary>
         public static event Action Resetting;
 
+        /// <summary>Raised at the end of every frame, before the destroys: library stand-ins
+        /// let the work their threads were given this frame finish, as the frames of a real
+        /// machine give it time to.</summary>
+        public static event Action FrameEnding;
+
         /// <summary>The editor's edit mode: Application.isPlaying is false and only the scripts
         /// marked [ExecuteInEditMode] receive messages.</summary>
         public static bool EditMode
@@ -130,6 +135,7 @@ namespace StandIn
             GUI.BeginFrame();
             Each("OnGUI");
             GUI.EndFrame();
+            FrameEnding?.Invoke();
             RunDestroys();
             AdvanceLoads();
             Input.EndFrame();
@@ -192,6 +198,8 @@ namespace StandIn
             {
                 if (mb.awoken || !Runs(mb)) return;
                 mb.awoken = true;
+                // Scene data is never null once loaded, whatever the builder left unset.
+                Serializer.FillDefaults(mb);
                 mb.Send("Awake");
                 if (mb.Running) mb.Send("OnEnable");
             }

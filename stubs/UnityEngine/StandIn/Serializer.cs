@@ -31,7 +31,7 @@ namespace StandIn
             }
         }
 
-        static bool IsCustom(Type t) => !t.IsPrimitive && !t.IsEnum && t != typeof(string)
+        static bool IsCustom(Type t) => !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !t.IsArray && !t.IsGenericType
             && (t.IsClass || (t.IsValueType && t.Assembly != typeof(Serializer).Assembly))
             && (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t)
             && t.Assembly != typeof(object).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(t);
