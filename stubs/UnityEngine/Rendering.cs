@@ -2,8 +2,7 @@
 // renderers. Rendering itself is a plain state holder; mesh data is real.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
+using BigGustave;
 using StandIn;
 
 namespace UnityEngine
@@ -384,61 +383,20 @@ namespace UnityEngine
                 }
         }
 
-        // An 8-bit RGBA PNG; Unity's rows go bottom-up, a PNG's top-down.
+        // An 8-bit RGBA PNG, encoded by BigGustave; Unity's rows go bottom-up, a PNG's top-down.
         public byte[] EncodeToPNG()
         {
-            var raw = new MemoryStream();
-            using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
-                for (int y = height - 1; y >= 0; y--)
+            PngBuilder png = PngBuilder.Create(width, height, true);
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
                 {
-                    z.WriteByte(0);
-                    for (int x = 0; x < width; x++)
-                    {
-                        Color c = pixels[y * width + x];
-                        z.WriteByte(Byte(c.r)); z.WriteByte(Byte(c.g)); z.WriteByte(Byte(c.b)); z.WriteByte(Byte(c.a));
-                    }
+                    Color c = pixels[y * width + x];
+                    png.SetPixel(new Pixel(Byte(c.r), Byte(c.g), Byte(c.b), Byte(c.a), false), x, height - 1 - y);
                 }
-            var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-            var header = new byte[13];
-            BigEndian(header, 0, (uint)width);
-            BigEndian(header, 4, (uint)height);
-            header[8] = 8; header[9] = 6;
-            Chunk(png, "IHDR", header);
-            Chunk(png, "IDAT", raw.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
+            return png.Save();
         }
 
         static byte Byte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-
-        static void BigEndian(byte[] b, int at, uint v)
-        {
-            b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v;
-        }
-
-        static void Chunk(Stream s, string type, byte[] data)
-        {
-            var block = new byte[8 + data.Length];
-            BigEndian(block, 0, (uint)data.Length);
-            for (int i = 0; i < 4; i++) block[4 + i] = (byte)type[i];
-            Array.Copy(data, 0, block, 8, data.Length);
-            var crc = new byte[4];
-            BigEndian(crc, 0, Crc32(block, 4, block.Length - 4));
-            s.Write(block, 0, block.Length);
-            s.Write(crc, 0, 4);
-        }
-
-        static uint Crc32(byte[] b, int start, int count)
-        {
-            uint crc = 0xFFFFFFFF;
-            for (int i = start; i < start + count; i++)
-            {
-                crc ^= b[i];
-                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-            }
-            return ~crc;
-        }
 
         // Lays the textures out left to right in rows, bottom row first, in the smallest
         // power-of-two square that holds them; this texture becomes that atlas.
