@@ -1,5 +1,5 @@
 // Part of the Unity engine stand-in: the host's way to make the assets that Unity would load
-// from files (animation and audio clips, animator controllers).
+// from files (animation and audio clips, animator controllers, what a Resources folder holds).
 using UnityEngine;
 
 namespace StandIn
@@ -16,6 +16,9 @@ namespace StandIn
         /// <summary>Makes the clip available under its name; the first clip added also becomes
         /// the default clip when none is set.</summary>
         public static void AddClip(Animation animation, UnityEngine.AnimationClip clip) => animation.AddClip(clip);
+
+        /// <summary>Puts the asset where Resources.Load(path) finds it, as a Resources folder would.</summary>
+        public static void Resource(string path, UnityEngine.Object asset) => Resources.Add(path, asset);
 
         public static RuntimeAnimatorController Controller(string[] parameters, params UnityEngine.AnimationClip[] clips)
         {

@@ -16,7 +16,8 @@ namespace StandIn
 
         public const string Help =
             "frames N | key K | hold K | release K | mouse DX DY | mousepos X Y | axis NAME VALUE | " +
-            "set OBJECT VALUE | gui LABEL | call OBJECT METHOD [ARGS] | watch OBJECT | show OBJECT | quit";
+            "set OBJECT VALUE | gui LABEL | call OBJECT METHOD [ARGS] | inspect OBJECT [COMPONENT.]MEMBER [VALUE] | " +
+            "watch OBJECT | show OBJECT | quit";
 
         static Device() => Engine.Resetting += watched.Clear;
 
@@ -48,6 +49,7 @@ namespace StandIn
                 case "set": Set(Find(w[1]), rest.Substring(w[1].Length).Trim()); break;
                 case "gui": GUI.Click(rest); break;
                 case "call": Call(Find(w[1]), w[2], w[3..]); break;
+                case "inspect": Inspect(Find(w[1]), w[2], w.Length > 3 ? w[3] : null); break;
                 case "watch": Watch(Find(w[1])); break;
                 case "show": Show(Find(w[1])); break;
                 default: Engine.Print("Device: unknown command '" + w[0] + "'. Commands: " + Help); break;
@@ -103,6 +105,44 @@ namespace StandIn
                 return;
             }
             throw new ArgumentException(target.name + " has no public method " + method + " taking " + args.Length + " arguments");
+        }
+
+        /// <summary>Prints a public field or property of a component on the object, as the editor's
+        /// inspector shows it; given a value, sets it first, as a tick or a typed number would.</summary>
+        public static void Inspect(GameObject target, string member, string value = null)
+        {
+            int dot = member.IndexOf('.');
+            string type = dot < 0 ? null : member.Substring(0, dot), name = member.Substring(dot + 1);
+            foreach (Component c in target.components.ToArray())
+            {
+                if (type != null && c.GetType().Name != type) continue;
+                FieldInfo f = c.GetType().GetField(name, BindingFlags.Public | BindingFlags.Instance);
+                PropertyInfo p = f == null ? c.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance) : null;
+                if (f == null && p == null) continue;
+                Type valueType = f != null ? f.FieldType : p.PropertyType;
+                if (value != null)
+                {
+                    object v = valueType.IsEnum ? Enum.Parse(valueType, value, true) : Convert.ChangeType(value, valueType, CultureInfo.InvariantCulture);
+                    if (f != null) f.SetValue(c, v); else p.SetValue(c, v);
+                }
+                Engine.Print("[" + target.name + "] " + c.GetType().Name + "." + name + " = " + Shown(f != null ? f.GetValue(c) : p.GetValue(c)));
+                return;
+            }
+            throw new ArgumentException(target.name + " has no public member " + member);
+        }
+
+        // A mesh shows its counts, a texture its size, a list its items (only their number past four).
+        static string Shown(object value)
+        {
+            if (value is Mesh mesh && mesh)
+                return mesh.vertexCount + " vertices, " + mesh.triangles.Length / 3 + " triangles, " + mesh.subMeshCount + " sub-meshes";
+            if (value is Texture texture && texture) return (texture.name + " " + texture.width + " x " + texture.height).Trim();
+            if (value == null || (value is UnityEngine.Object o && !o)) return "None";
+            if (value is UnityEngine.Object named) return named.name;
+            if (value is string || !(value is System.Collections.IEnumerable list)) return Convert.ToString(value, CultureInfo.InvariantCulture);
+            var items = new List<string>();
+            foreach (object item in list) items.Add(Shown(item));
+            return items.Count + " items" + (items.Count > 0 && items.Count <= 4 ? ": " + string.Join("; ", items) : "");
         }
 
         /// <summary>Prints the object's position whenever it has moved a unit or more.</summary>
