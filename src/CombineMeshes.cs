@@ -23,7 +23,7 @@ public class CombineMeshes : MonoBehaviour {
 					Debug.LogError("MeshFilter does not have a coresponding MeshRenderer.");
 					continue;
 				}
-				if(renderer.materials.Length!=filter.sharedMesh.subMeshCount){
+				if(renderer.sharedMaterials.Length!=filter.sharedMesh.subMeshCount){
 					Debug.LogError("Mismatch between material count and submesh count. Is this the correct MeshRenderer?");
 					continue;
 				}
