@@ -25,13 +25,12 @@ namespace Voxeland
             array = new T[sizeX * sizeZ];
         }
 
-        public Matrix2(Matrix2<T> source)
+        /// <summary>A matrix over the same cells as source, every value default (the glen generator
+        /// builds its bedrock and its added layer, from zero, on these).</summary>
+        public Matrix2(Matrix2<T> source) : this(source.sizeX, source.sizeZ)
         {
             offsetX = source.offsetX;
             offsetZ = source.offsetZ;
-            sizeX = source.sizeX;
-            sizeZ = source.sizeZ;
-            array = (T[])source.array.Clone();
         }
 
         /// <summary>The cell at absolute coordinates (x, z).</summary>
