@@ -49,6 +49,19 @@ namespace UnityEngine.UI
     {
         float m_FillAmount = 1f;
 
+        // A panel faded in or out through its alpha prints when it appears and when it goes.
+        public override Color color
+        {
+            get => base.color;
+            set
+            {
+                bool was = base.color.a > 0;
+                base.color = value;
+                if (was != value.a > 0 && awoken && Running && !gameObject.isAsset)
+                    Engine.Print("[" + gameObject.name + "] " + (value.a > 0 ? "shown" : "hidden"));
+            }
+        }
+
         public Sprite sprite { get; set; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
     }

@@ -12,7 +12,7 @@ namespace StandIn
 {
     public static class Device
     {
-        static readonly Dictionary<GameObject, Vector3> watched = new Dictionary<GameObject, Vector3>();
+        static readonly Dictionary<GameObject, (Vector3 at, string state)> watched = new Dictionary<GameObject, (Vector3, string)>();
 
         public const string Help =
             "frames N | key K | hold K | release K | mouse DX DY | mousepos X Y | axis NAME VALUE | " +
@@ -105,17 +105,21 @@ namespace StandIn
             throw new ArgumentException(target.name + " has no public method " + method + " taking " + args.Length + " arguments");
         }
 
-        /// <summary>Prints the object's position whenever it has moved a unit or more.</summary>
+        /// <summary>Prints the object's position whenever it has moved a unit or more, or has
+        /// appeared or gone.</summary>
         public static void Watch(GameObject target)
         {
-            watched[target] = target.transform.position;
+            watched[target] = (target.transform.position, State(target));
             Show(target);
         }
 
-        static void Show(GameObject target) =>
-            Engine.Print("[" + target.name + "] at " + target.transform.position + (target.activeInHierarchy ? "" : " (inactive)"));
+        // Whether the object is seen: inactive, or its renderer switched off.
+        static string State(GameObject target) => !target.activeInHierarchy ? " (inactive)"
+            : target.GetComponent<Renderer>() is Renderer r && !r.enabled ? " (hidden)" : "";
 
-        /// <summary>Runs frames, printing the watched objects that moved.</summary>
+        static void Show(GameObject target) => Engine.Print("[" + target.name + "] at " + target.transform.position + State(target));
+
+        /// <summary>Runs frames, printing the watched objects that moved, appeared or went.</summary>
         public static void Frames(int count)
         {
             for (int i = 0; i < count; i++)
@@ -124,9 +128,9 @@ namespace StandIn
                 foreach (GameObject go in new List<GameObject>(watched.Keys))
                 {
                     if (!go) { watched.Remove(go); continue; }
-                    if (Vector3.Distance(go.transform.position, watched[go]) < 1) continue;
-                    watched[go] = go.transform.position;
-                    Show(go);
+                    var (at, state) = watched[go];
+                    if (Vector3.Distance(go.transform.position, at) < 1 && State(go) == state) continue;
+                    Watch(go);
                 }
             }
         }

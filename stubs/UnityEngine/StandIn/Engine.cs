@@ -127,6 +127,7 @@ namespace StandIn
             Animation.Tick();
             RunInvokes();
             Each("LateUpdate");
+            Render();
             GUI.BeginFrame();
             Each("OnGUI");
             GUI.EndFrame();
@@ -140,6 +141,18 @@ namespace StandIn
         {
             foreach (MonoBehaviour mb in scripts.ToArray())
                 if (mb.started && mb.Running && Runs(mb)) mb.Send(message);
+        }
+
+        // Each camera that renders tells the scripts of objects with a renderer on, then every script.
+        static void Render()
+        {
+            foreach (Camera cam in cameras.ToArray())
+            {
+                if (!cam.Running) continue;
+                foreach (MonoBehaviour mb in scripts.ToArray())
+                    if (mb.started && mb.Running && Runs(mb) && mb.GetComponent<Renderer>() is Renderer r && r.enabled) mb.Send("OnWillRenderObject");
+                Each("OnRenderObject");
+            }
         }
 
         // ---- registry and lifecycle ----
