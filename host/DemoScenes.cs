@@ -8,11 +8,13 @@ using StandIn;
 public static partial class Scenes
 {
     public const string Longbow = "Longbow";
-    const int PlayerLayer = 8;
+    public const string Bots = "Bots";
+    const int PlayerLayer = 8, WallLayer = 9;
 
     static partial void RegisterDemoScenes()
     {
         Engine.RegisterScene(Longbow, BuildLongbow);
+        Engine.RegisterScene(Bots, BuildBots);
     }
 
     static GameObject Box(string name, Vector3 position, Vector3 size, Transform parent = null)
@@ -104,5 +106,54 @@ public static partial class Scenes
             Slider(controls, "Set" + name, min, max, value);
         }
         Device.Watch(bale);
+    }
+
+    // J30: two bot teams in a lit yard with a wall; a blocker by the blue gate follows the red bot.
+    static void BuildBots()
+    {
+        Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(80, 1, 80));
+        Box("Wall", new Vector3(-10, 1.5f, 0), new Vector3(1, 3, 12)).layer = WallLayer;
+        GameObject lamp = Object("Lamp", new Vector3(0, 6, 0));
+        lamp.tag = "light";
+        Light light = lamp.AddComponent<Light>();
+        light.intensity = 2;
+        light.range = 40;
+        light.shadows = LightShadows.Hard;
+
+        GameObject red = Bot("RedBot", 0, new Vector3(0, 1, -12), 0, 25);
+        GameObject blue = Bot("BlueBot", 1, new Vector3(2, 1, 12), 180, 10);
+        Transform gate = Object("BlueGate", new Vector3(0, 0, 16)).transform;
+        var blocker = Object("Blocker", new Vector3(0, 1, 16), gate).AddComponent<AIBlocker>();
+        blocker.TargetDefend = red.transform;
+        Device.Watch(red);
+        Device.Watch(blue);
+    }
+
+    static GameObject Bot(string name, int team, Vector3 position, float yaw, int damage)
+    {
+        GameObject go = Object(name, position);
+        go.transform.eulerAngles = new Vector3(0, yaw, 0);
+        go.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
+        go.AddComponent<Rigidbody>().mass = 80;
+        go.AddComponent<TeamHealth>().MyTeam = team;
+        go.AddComponent<ObjectVisibility>().Layers = 1 << WallLayer;
+        Animation anim = Object("Model", position - Vector3.up, go.transform).AddComponent<Animation>();
+        var bot = go.AddComponent<Bot>();
+        bot.source = go.AddComponent<AudioSource>();
+        bot.SawSomething = new[] { Assets.AudioClip("Huh", 1) };
+        bot.ChargeEnemy = new[] { Assets.AudioClip("Charge", 1) };
+        bot.HuntEnemy = new[] { Assets.AudioClip("WhereAreYou", 1) };
+        bot.Eye = Object("Eye", position + new Vector3(0, 0.7f, 0.3f), go.transform).transform;
+        bot.CharacterToAnimate = anim;
+        bot.Walk = Clip(anim, "Walk", 1);
+        bot.Run = Clip(anim, "Run", 0.8f);
+        bot.Idle = Clip(anim, "Idle", 2);
+        bot.IdleAlert = Clip(anim, "IdleAlert", 2);
+        bot.Hit = Clip(anim, "Hit", 0.5f);
+        bot.Death = Clip(anim, "Death", 1.5f);
+        bot.Attacks = new[] { Clip(anim, "Slash", 1), Clip(anim, "Stab", 1) };
+        bot.VisionLayers = 1 << WallLayer;
+        bot.Damage = damage;
+        return go;
     }
 }

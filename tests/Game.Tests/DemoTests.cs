@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -85,5 +86,98 @@ public class LongbowTests : GameTest
         Engine.Run(80);
         Device.Execute("set MaxPower 2");
         Assert.Equal(20, Loose(70).velocity.magnitude, 0);
+    }
+}
+
+// J30: physics bots in teams that see what the lights show.
+public class BotTests : GameTest
+{
+    readonly Bot red, blue;
+
+    public BotTests()
+    {
+        TeamHealth.initalized = false;
+        Engine.LoadScene(Scenes.Bots);
+        red = Device.Find("RedBot").GetComponent<Bot>();
+        blue = Device.Find("BlueBot").GetComponent<Bot>();
+    }
+
+    static void Place(Bot bot, float x, float z, float yaw)
+    {
+        bot.transform.position = new Vector3(x, 1, z);
+        bot.transform.eulerAngles = new Vector3(0, yaw, 0);
+    }
+
+    [Fact]
+    public void TwoTeamsChargeAndFightUntilTheWeakerBotDies()
+    {
+        var blueHealth = blue.GetComponent<TeamHealth>();
+        Assert.Contains(TeamHealth.Teams[0].EnemyUnits, u => u.HP == blueHealth);
+        Assert.Contains(TeamHealth.Teams[1].Units, u => u.HP == blueHealth);
+        Engine.Run(30);
+        Assert.True(red.Charge && blue.Charge);
+        Assert.Equal(blue.transform, red.Target);
+        Assert.InRange(red.GetComponent<ObjectVisibility>().Visibility, 0.05f, 1f);
+
+        RunUntil(() => blue.HP.CurrentHealth <= 0, 600);
+        Engine.Run(2);
+        Assert.True(red.HP.CurrentHealth > 0 && red.HP.CurrentHealth < 100);
+        Assert.Null(red.Target);
+        Assert.False(red.Attack);
+        Assert.True(blue.GetComponent<Rigidbody>().isKinematic);
+        Assert.False(blue.GetComponent<Collider>().enabled);
+        Assert.True(blue.CharacterToAnimate.IsPlaying("Death"));
+        Assert.True(Vector3.Distance(red.transform.position, blue.transform.position) < red.AttackRange);
+
+        Transform blocker = Device.Find("Blocker").transform;
+        Assert.True(blocker.localPosition.x <= 0.4f);
+        Assert.Equal(-(0.4f - blocker.localPosition.x) * 0.5f, blocker.localPosition.z, 3);
+        Assert.Equal(red.transform.position.y, blocker.position.y, 1);
+    }
+
+    // Red stands at (0, -12) facing +z; blue stands where given, facing away from red.
+    [Theory]
+    [InlineData(2, 12, 180, 2, true)]    // lit, 24 m ahead
+    [InlineData(2, 8, 0, 0, false)]      // dark: seen only within 80 x 0.05 = 4 m
+    [InlineData(0, -9, 0, 0, true)]      // dark but 3 m ahead
+    [InlineData(0, -20, 180, 2, false)]  // lit, behind red's back
+    [InlineData(-14, 0, 270, 2, false)]  // behind the wall
+    public void ABotSeesOnlyLitEnemiesInFrontAndNotThroughWalls(float x, float z, float yaw, float light, bool seen)
+    {
+        Light lamp = Device.Find("Lamp").GetComponent<Light>();
+        lamp.intensity = light;
+        lamp.shadows = LightShadows.None;
+        Place(blue, x, z, yaw);
+        Engine.Run(40);
+        Assert.Equal(seen, red.Target == blue.transform);
+        Assert.Equal(seen, red.Charge || red.Attack);
+    }
+
+    [Fact]
+    public void DamageLandsOncePerAttackCycleAndAnIdleVictimTurnsOnItsAttacker()
+    {
+        Place(blue, 0, -9, 0);
+        TeamHealth hp = blue.GetComponent<TeamHealth>();
+        var drops = new List<(int frame, int damage)>();
+        int last = hp.CurrentHealth;
+        for (int frame = 0; frame < 240 && hp.CurrentHealth > 0; frame++)
+        {
+            Engine.Frame();
+            if (hp.CurrentHealth == last) continue;
+            drops.Add((frame, last - hp.CurrentHealth));
+            if (drops.Count == 1)
+            {
+                Assert.Equal(red.transform, blue.Target);
+                Assert.True(blue.Charge || blue.Attack);
+            }
+            last = hp.CurrentHealth;
+        }
+        Assert.Equal(4, drops.Count);
+        // A cycle is AttackSpeedAnimation 0.5 plus 0.5 to 1 of AttackSpeedWait 1: 30 to 45 frames.
+        for (int i = 0; i < drops.Count; i++)
+        {
+            Assert.Equal(25, drops[i].damage);
+            if (i > 0) Assert.InRange(drops[i].frame - drops[i - 1].frame, 29, 46);
+        }
     }
 }
