@@ -3,18 +3,21 @@
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityStandardAssets.Characters.FirstPerson;
 using StandIn;
 
 public static partial class Scenes
 {
     public const string Longbow = "Longbow";
     public const string Bots = "Bots";
+    public const string Interior = "Interior";
     const int PlayerLayer = 8, WallLayer = 9;
 
     static partial void RegisterDemoScenes()
     {
         Engine.RegisterScene(Longbow, BuildLongbow);
         Engine.RegisterScene(Bots, BuildBots);
+        Engine.RegisterScene(Interior, BuildInterior);
     }
 
     static GameObject Box(string name, Vector3 position, Vector3 size, Transform parent = null)
@@ -155,5 +158,52 @@ public static partial class Scenes
         bot.VisionLayers = 1 << WallLayer;
         bot.Damage = damage;
         return go;
+    }
+
+    // J31: a walker (the project's first-person controller, keys from the saved bindings, the gun
+    // holstered) in front of a house with two joined rooms, a hall and a kitchen.
+    static void BuildInterior()
+    {
+        Object("Controls", Vector3.zero).AddComponent<CustomControl>();
+        GameObject player = Object("Player", new Vector3(0, 1, -14));
+        player.tag = "Player";
+        player.AddComponent<FirstPersonController>();
+        GameObject gun = Object("Gun", new Vector3(0.3f, 1.4f, -13.5f), player.transform);
+        gun.AddComponent<AnimateGun>().enabled = false;
+        player.AddComponent<SprintDisable>().AnimateGun = gun.transform;
+        player.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.8f, 0.6f);
+        player.AddComponent<Rigidbody>().isKinematic = true;
+        Camera cam = MainCamera(new Vector3(0, 1.7f, -14));
+        cam.transform.SetParent(player.transform, true);
+
+        GameObject garden = Box("Garden", new Vector3(0, 0.5f, -20), new Vector3(4, 1, 4));
+        GameObject house = Object("House", new Vector3(0, 0, 5));
+        OCRoom hall = Room("Hall", new Vector3(0, 1.5f, 0), house.transform, player, garden);
+        OCRoom kitchen = Room("Kitchen", new Vector3(0, 1.5f, 10), house.transform, player, garden);
+        hall.Partners = new[] { kitchen };
+        kitchen.Partners = new[] { hall };
+        var load = house.AddComponent<LoadInterior>();
+        load.Interior = new[] { hall.Visible[0], kitchen.Visible[0] };
+        var probe = Object("RoomProbe", Vector3.zero).AddComponent<PositionRoom>();
+        probe.Player = player.transform;
+        probe.YOff = 0.7f;
+        foreach (string shown in new[] { "Garden", "HallTable", "KitchenTable" }) Device.Watch(Device.Find(shown));
+        Device.Watch(player);
+    }
+
+    // A room: a trigger volume, its furniture shown while the player is inside and the garden hidden.
+    static OCRoom Room(string name, Vector3 position, Transform house, GameObject player, GameObject outside)
+    {
+        GameObject room = Object(name, position, house);
+        room.transform.localScale = new Vector3(8, 3, 10);
+        room.AddComponent<BoxCollider>().isTrigger = true;
+        GameObject furniture = Object(name + "Furniture", position, house);
+        Box(name + "Table", position + new Vector3(2, -1, 0), new Vector3(2, 1, 1), furniture.transform);
+        Box(name + "Lamp", position + new Vector3(-3, 0, 3), new Vector3(0.3f, 2, 0.3f), furniture.transform);
+        var oc = room.AddComponent<OCRoom>();
+        oc.Player = player.transform;
+        oc.Visible = new[] { furniture };
+        oc.NotVisible = new[] { outside };
+        return oc;
     }
 }

@@ -181,3 +181,66 @@ public class BotTests : GameTest
         }
     }
 }
+
+// J31: rooms show their furniture and hide the garden while the walker is inside.
+public class InteriorTests : GameTest
+{
+    readonly OCRoom hall, kitchen;
+
+    public InteriorTests()
+    {
+        Engine.LoadScene(Scenes.Interior);
+        hall = Device.Find("Hall").GetComponent<OCRoom>();
+        kitchen = Device.Find("Kitchen").GetComponent<OCRoom>();
+        Engine.Run(2);
+    }
+
+    static bool Shown(string name) => Device.Find(name).GetComponent<Renderer>().enabled;
+
+    static void Walk(string key, Func<bool> until, int limit)
+    {
+        Device.Execute("hold " + key);
+        RunUntil(until, limit);
+        Device.Execute("release " + key);
+        Engine.Run(2);
+    }
+
+    [Fact]
+    public void WalkingThroughTheHouseShowsItsRoomsAndWalkingAwayUnloadsThem()
+    {
+        Transform player = Device.Find("Player").transform;
+        Assert.False(Shown("HallTable") || Shown("KitchenLamp"));
+        Assert.True(Shown("Garden"));
+        Walk("W", () => hall.PlayerPresent, 90);
+        Assert.True(Shown("HallTable") && Shown("HallLamp"));
+        Assert.False(Shown("Garden") || Shown("KitchenTable"));
+
+        Walk("W", () => !hall.PlayerPresent && !kitchen.PlayerPresent && player.position.z > 10, 200);
+        Assert.False(Shown("HallTable") || Shown("KitchenTable"));
+        Assert.True(Shown("Garden"));
+        Assert.Equal(player.position + new Vector3(0, 0.7f, 0), Device.Find("RoomProbe").transform.position);
+
+        GameObject furniture = Device.Find("HallFurniture");
+        Walk("W", () => player.position.z > 5 + 38, 200);
+        Assert.False(furniture.activeSelf);
+        Walk("S", () => player.position.z < 5 + 30, 60);
+        Assert.True(furniture.activeSelf);
+    }
+
+    [Fact]
+    public void APartnerRoomHoldingThePlayerLeavesTheOtherRoomAsItWas()
+    {
+        Walk("W", () => kitchen.PlayerPresent, 200);
+        Assert.True(hall.PlayerPresent, "the doorway lies in both rooms");
+        Assert.False(Shown("KitchenTable"));
+        Walk("W", () => !hall.PlayerPresent, 30);
+        Assert.True(Shown("KitchenTable") && Shown("HallTable"));
+        Assert.False(Shown("Garden"));
+
+        Walk("S", () => hall.PlayerPresent && !kitchen.PlayerPresent, 60);
+        Assert.True(Shown("KitchenTable") && Shown("HallTable"));
+        Walk("S", () => !hall.PlayerPresent, 120);
+        Assert.False(Shown("KitchenTable") || Shown("HallTable"));
+        Assert.True(Shown("Garden"));
+    }
+}
