@@ -11,6 +11,7 @@ public static partial class Scenes
     public const string Longbow = "Longbow";
     public const string Bots = "Bots";
     public const string Interior = "Interior";
+    public const string AnimationDemo = "AnimationDemo";
     const int PlayerLayer = 8, WallLayer = 9;
 
     static partial void RegisterDemoScenes()
@@ -18,6 +19,7 @@ public static partial class Scenes
         Engine.RegisterScene(Longbow, BuildLongbow);
         Engine.RegisterScene(Bots, BuildBots);
         Engine.RegisterScene(Interior, BuildInterior);
+        Engine.RegisterScene(AnimationDemo, BuildAnimationDemo);
     }
 
     static GameObject Box(string name, Vector3 position, Vector3 size, Transform parent = null)
@@ -205,5 +207,76 @@ public static partial class Scenes
         oc.Visible = new[] { furniture };
         oc.NotVisible = new[] { outside };
         return oc;
+    }
+
+    // J32: a soldier driven by the event buttons, a clip tester, and a rig whose helpers follow a
+    // viewer that the mouse turns.
+    static void BuildAnimationDemo()
+    {
+        Object("EventManager", Vector3.zero).AddComponent<EventManager>();
+        string[] clipNames = { "Idle", "Walk", "Run", "Shoot", "Aim" };
+        var clips = System.Array.ConvertAll(clipNames, n => Assets.AnimationClip(n, 1));
+        GameObject soldier = Object("Soldier", new Vector3(0, 0, 3));
+        Animator animator = soldier.AddComponent<Animator>();
+        animator.runtimeAnimatorController = Assets.Controller(new[] { "jump", "dodgeRight", "dodgeLeft", "speed", "direction",
+            "shot", "turnLeft", "turnRight", "death_1", "death_2" }, clips);
+        soldier.AddComponent<AnimatorControl>();
+        var mec = soldier.AddComponent<MecTest>();
+        mec.Anim = animator;
+        mec.Clips = clips[..4];
+        mec.Idle = clips[0];
+        mec.Speed = 1;
+        mec.CrossFade = false;
+
+        GameObject viewer = Object("Viewer", new Vector3(0, 1.7f, 0));
+        viewer.AddComponent<FirstPersonController>();
+        Transform head = MainCamera(new Vector3(0, 1.7f, 0)).transform;
+        head.name = "Head";
+        head.SetParent(viewer.transform, true);
+        Transform body = Object("Body", new Vector3(0, 1, 0)).transform;
+        body.gameObject.AddComponent<RotateView>().Head = head;
+        body.gameObject.AddComponent<VisualizeJoint>();
+        Object("Swivel", new Vector3(0, 1.2f, 0), body).AddComponent<Swivel>().Cam = head;
+        GameObject hand = Object("Hand", new Vector3(0.3f, 1.2f, 0.3f), body);
+        var pos = hand.AddComponent<Poshand>();
+        pos.HeadPos = head;
+        pos.HandPos = hand.transform;
+        var loc = hand.AddComponent<HandLoc>();
+        loc.ControllerPos = hand.transform;
+        Transform focus = Object("Focus", new Vector3(0, 1.6f, 5)).transform;
+        Object("Neck", new Vector3(0, 1.5f, 0), body).AddComponent<JointLook>().Target = focus;
+        GameObject hips = Object("Hips", new Vector3(0, 1, 0), body);
+        var offset = hips.AddComponent<BoneOffset>();
+        offset.Offset = new Vector3(0, 0.05f, 0);
+        offset.KeepStartLocal = true;
+        var spine = Object("Spine", new Vector3(0, 1.2f, 0), hips.transform).AddComponent<FreezRotation>();
+        spine.anim = animator;
+        spine.Animations = new[] { clips[4] };
+
+        Transform right = Object("RightArm", new Vector3(0.4f, 1.3f, 0), body).transform;
+        Transform left = Object("LeftArm", new Vector3(-0.4f, 1.3f, 0), body).transform;
+        var mirror = body.gameObject.AddComponent<Animationmirror>();
+        mirror.Bones.Add(new Animationmirror.BoneMirror { Mybone = left, BoneToMirror = right, MirrorLocalStartPos = new Vector3(-0.8f, 0, 0) });
+        var group = Object("MirrorGroup", new Vector3(0, 1, 0), body).AddComponent<GroupMirrorControl>();
+        group.mirrorKey = KeyCode.M;
+        group.mirrorYZ = true;
+        Object("Sword", new Vector3(0.6f, 1, 0.2f), group.transform).AddComponent<SimpleMirrorAnimation>();
+
+        GameObject shield = Object("Shield", new Vector3(-0.5f, 1, 0), body);
+        Mesh plate = new Mesh { name = "Shield" };
+        plate.vertices = new[] { new Vector3(-0.3f, -0.3f, 0), new Vector3(0.3f, -0.3f, 0), new Vector3(0, 0.3f, 0) };
+        var assign = shield.AddComponent<BoneAssign>();
+        assign.rend = shield.AddComponent<MeshFilter>();
+        assign.rend.sharedMesh = plate;
+        assign.target = assign.rend;
+        assign.ModelTarg = left;
+        assign.anim = Clips(shield, ("Swing", 1));
+        assign.anim["Swing"].wrapMode = WrapMode.Loop;
+        assign.anim.Play("Swing");
+
+        GameObject face = Object("Face", new Vector3(0, 1.7f, 0.1f), body);
+        var driver = face.AddComponent<WrinkleMapsDriver>();
+        driver.Target = face.AddComponent<MeshRenderer>();
+        Object("AnimSaver", Vector3.zero).AddComponent<saveanim>().Save = true;
     }
 }

@@ -244,3 +244,77 @@ public class InteriorTests : GameTest
         Assert.True(Shown("Garden"));
     }
 }
+
+// J32: the event buttons drive the animator; the clip tester and the rig helpers.
+public class AnimationDemoTests : GameTest
+{
+    public AnimationDemoTests() => Engine.LoadScene(Scenes.AnimationDemo);
+
+    [Fact]
+    public void TheButtonsSetTheTriggersAndTheSpeedEasesToHalfTheTarget()
+    {
+        Animator animator = Device.Find("Soldier").GetComponent<Animator>();
+        Engine.Run(2);
+        Assert.True(Printed("Animation is: Idle"));
+        string[] buttons = { "jump", "dodgeRight", "dodgeLeft", "gunShot", "turnLeft", "turnRight", "death_1", "death_2" };
+        string[] triggers = { "jump", "dodgeRight", "dodgeLeft", "shot", "turnLeft", "turnRight", "death_1", "death_2" };
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            Assert.False(animator.GetBool(Animator.StringToHash(triggers[i])));
+            Device.Execute("call EventManager " + buttons[i]);
+            Assert.True(animator.GetBool(Animator.StringToHash(triggers[i])), triggers[i]);
+        }
+
+        Device.Execute("call Soldier ChangeSpeed 2");
+        Device.Execute("call Soldier ChangeDirection -1");
+        Engine.Run(30);
+        float speed = animator.GetFloat(Animator.StringToHash("speed"));
+        Assert.InRange(speed, 0.5f, 0.99f);
+        Assert.InRange(animator.GetFloat(Animator.StringToHash("direction")), -0.49f, -0.1f);
+        RunUntil(() => animator.GetFloat(Animator.StringToHash("speed")) == 1, 400);
+
+        Device.Find("Soldier").GetComponent<MecTest>().CurrentAnim = 2;
+        Engine.Run(1);
+        Assert.True(Printed("Animation is: Run"));
+        Assert.Equal("Run", animator.GetCurrentAnimatorClipInfo(0)[0].clip.name);
+    }
+
+    [Fact]
+    public void TheRigHelpersFollowTheViewerAndTheMirrorKey()
+    {
+        Engine.Run(2);
+        Transform head = Device.Find("Head").transform, hand = Device.Find("Hand").transform;
+        Assert.Null(hand.parent);
+        Assert.Equal(270f, Device.Find("Body").transform.eulerAngles.y, 1);
+        Device.Execute("mouse 45 0");
+        Engine.Run(2);
+        Assert.Equal(90f, head.eulerAngles.y, 1);
+        Assert.Equal(270f, Device.Find("Swivel").transform.eulerAngles.y, 1);
+        Assert.Equal(0, Vector3.Distance(head.position - head.up * 0.3f + head.right * 0.3f, hand.position), 3);
+        Device.Execute("mouse 45 0");
+        Engine.Run(2);
+        Assert.Equal(0f, Device.Find("Body").transform.eulerAngles.y, 1);
+
+        Transform left = Device.Find("LeftArm").transform, sword = Device.Find("Sword").transform;
+        Assert.Equal(Device.Find("RightArm").transform, left.parent);
+        Assert.Equal(new Vector3(-0.8f, 0, 0), left.localPosition);
+        float x = sword.localPosition.x;
+        Device.Execute("key M");
+        Engine.Run(2);
+        Assert.True(sword.GetComponent<SimpleMirrorAnimation>().mirrorYZ);
+        Assert.Equal(-x, sword.localPosition.x, 4);
+
+        Transform bone = Device.Find("NEWTRANS").transform;
+        Assert.Equal(left.position, bone.position);
+        MeshFilter filter = Device.Find("Shield").GetComponent<MeshFilter>();
+        Mesh mesh = filter.sharedMesh;
+        Engine.Run(1);
+        Assert.NotSame(mesh, filter.sharedMesh);
+        Vector3 shift = left.position - Device.Find("Shield").transform.position;
+        Assert.Equal(0, Vector3.Distance(new Vector3(-0.3f, -0.3f, 0) + shift, mesh.vertices[0]), 3);
+        Assert.Equal(0.05f, Device.Find("Hips").transform.localPosition.y, 3);
+        var wrinkles = Device.Find("Face").GetComponent<WrinkleMapsDriver>();
+        Assert.True(wrinkles.willRenderCalls >= 4 && wrinkles.renderCalls == wrinkles.willRenderCalls);
+        Assert.False(Device.Find("AnimSaver").GetComponent<saveanim>().Save);
+    }
+}
