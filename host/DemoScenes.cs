@@ -12,6 +12,7 @@ public static partial class Scenes
     public const string Bots = "Bots";
     public const string Interior = "Interior";
     public const string AnimationDemo = "AnimationDemo";
+    public const string Showcase = "Showcase";
     const int PlayerLayer = 8, WallLayer = 9;
 
     static partial void RegisterDemoScenes()
@@ -20,6 +21,7 @@ public static partial class Scenes
         Engine.RegisterScene(Bots, BuildBots);
         Engine.RegisterScene(Interior, BuildInterior);
         Engine.RegisterScene(AnimationDemo, BuildAnimationDemo);
+        Engine.RegisterScene(Showcase, BuildShowcase);
     }
 
     static GameObject Box(string name, Vector3 position, Vector3 size, Transform parent = null)
@@ -30,6 +32,9 @@ public static partial class Scenes
         go.AddComponent<MeshRenderer>();
         return go;
     }
+
+    static T Named<T>(string name, Vector3 position, Transform parent = null) where T : Component
+        => Object(name, position, parent).AddComponent<T>();
 
     static Animation Clips(GameObject go, params (string name, float length)[] clips)
     {
@@ -278,5 +283,41 @@ public static partial class Scenes
         var driver = face.AddComponent<WrinkleMapsDriver>();
         driver.Target = face.AddComponent<MeshRenderer>();
         Object("AnimSaver", Vector3.zero).AddComponent<saveanim>().Save = true;
+    }
+
+    // J33: a unit preview stage: an orbiting showcase camera, a turntable, a preview dude shown
+    // with key 5, its render into a texture, a video screen (key 6), and the MeshBaker sample
+    // notes and movers (key 7).
+    static void BuildShowcase()
+    {
+        Transform stage = Object("Stage", Vector3.zero).transform;
+        var cam = MainCamera(new Vector3(0, 2, -10));
+        cam.gameObject.AddComponent<showcasecam>().rotationPoint = stage;
+        Named<spin>("Turntable", Vector3.zero, stage);
+
+        GameObject dude = Engine.Prefab("Dude");
+        dude.AddComponent<MeshRenderer>();
+        GameObject view = Object("DudeView", new Vector3(0, 0.5f, 0), stage);
+        view.SetActive(false);
+        view.AddComponent<SpawnDudeView>().DudeToSpawn = dude;
+        var render = Named<RenderDude>("DudeCam", new Vector3(0, 1, 3), view.transform);
+        render.cam = render.gameObject.AddComponent<Camera>();
+        render.mat = new Material(Shader.Find("Standard")) { name = "DudePortrait" };
+
+        GameObject screen = Object("VideoScreen", new Vector3(5, 2, 0));
+        screen.AddComponent<MeshRenderer>();
+        screen.AddComponent<PlayVideo>().tex = new MovieTexture { name = "Trailer" };
+        GameObject notes = Object("Samples", Vector3.zero);
+        notes.AddComponent<MB_ExampleSkinnedMeshDescription>();
+        notes.AddComponent<MB_PrepareObjectsForDynamicBatchingDescription>();
+        notes.AddComponent<MB_BatchPrepareObjectsForDynamicBatchingDescription>();
+        for (int axis = 0; axis < 3; axis++)
+            Named<MB_ExampleMover>("Mover" + axis, Vector3.zero, notes.transform).axis = axis;
+        var group = Named<GroupOnOff>("Switches", Vector3.zero);
+        group.object1 = view;
+        group.object2 = screen;
+        group.object3 = notes;
+        Device.Watch(cam.gameObject);
+        Device.Watch(view);
     }
 }

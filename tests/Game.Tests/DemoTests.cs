@@ -318,3 +318,44 @@ public class AnimationDemoTests : GameTest
         Assert.False(Device.Find("AnimSaver").GetComponent<saveanim>().Save);
     }
 }
+
+// J33: the showcase: orbiting camera, turntable, preview dude, render texture, video, samples.
+public class ShowcaseTests : GameTest
+{
+    [Fact]
+    public void TheCameraOrbitsTheTableTurnsAndTheKeysSwitchThePreviews()
+    {
+        Engine.LoadScene(Scenes.Showcase);
+        Transform cam = Device.Find("Main Camera").transform, table = Device.Find("Turntable").transform;
+        Engine.Run(30);
+        // One second: 20 degrees round the stage, and two 2-degree steps of the turntable.
+        Assert.Equal(-20f, Mathf.Atan2(cam.position.x, -cam.position.z) * Mathf.Rad2Deg, 0);
+        Assert.Equal(10f, new Vector2(cam.position.x, cam.position.z).magnitude, 3);
+        Assert.Equal(20f, cam.eulerAngles.y, 0);
+        Assert.Equal(2f, table.eulerAngles.y, 3);
+        Assert.Equal(5 * Mathf.Sin(Time.time), Device.Find("Mover0").transform.position.x, 3);
+        Assert.True(Printed("[GUI] This scene is set up to create a combined material"));
+
+        Device.Execute("key Alpha5");
+        Engine.Run(2);
+        var view = Device.Find("DudeView").GetComponent<SpawnDudeView>();
+        Assert.Equal("Dude(Clone)", view.Spawned.name);
+        Assert.Equal(view.transform.position, view.Spawned.transform.position);
+        var render = Device.Find("DudeCam").GetComponent<RenderDude>();
+        Assert.Equal(128, render.tex.width);
+        Assert.Same(render.tex, render.cam.targetTexture);
+        Assert.Same(render.tex, render.mat.mainTexture);
+        GameObject dude = view.Spawned;
+        Device.Execute("key Alpha5");
+        Engine.Run(2);
+        Assert.False(dude);
+
+        var video = Device.Find("VideoScreen").GetComponent<PlayVideo>();
+        video.PlayMovie = true;
+        Engine.Run(1);
+        Assert.True(video.tex.isPlaying);
+        Device.Execute("key Alpha6");
+        Engine.Run(2);
+        Assert.False(video.gameObject.activeSelf);
+    }
+}
