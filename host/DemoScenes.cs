@@ -13,7 +13,8 @@ public static partial class Scenes
     public const string Interior = "Interior";
     public const string AnimationDemo = "AnimationDemo";
     public const string Showcase = "Showcase";
-    const int PlayerLayer = 8, WallLayer = 9;
+    public const string DebugTools = "DebugTools";
+    const int PlayerLayer = 8, WallLayer = 9, GroundLayer = 10;
 
     static partial void RegisterDemoScenes()
     {
@@ -22,6 +23,7 @@ public static partial class Scenes
         Engine.RegisterScene(Interior, BuildInterior);
         Engine.RegisterScene(AnimationDemo, BuildAnimationDemo);
         Engine.RegisterScene(Showcase, BuildShowcase);
+        Engine.RegisterScene(DebugTools, BuildDebugTools);
     }
 
     static GameObject Box(string name, Vector3 position, Vector3 size, Transform parent = null)
@@ -319,5 +321,65 @@ public static partial class Scenes
         group.object3 = notes;
         Device.Watch(cam.gameObject);
         Device.Watch(view);
+    }
+
+    // J34: a field with one small company (its grid, movement, projectiles, blood, sounds and
+    // character renderer), a spawner that adds soldiers to it (Space), and the debug helpers.
+    static void BuildDebugTools()
+    {
+        MainCamera(new Vector3(100, 20, 60));
+        GameObject ground = Box("Ground", new Vector3(100, -5, 100), new Vector3(400, 10, 400));
+        ground.layer = GroundLayer;
+        ground.AddComponent<GetLayer>();
+        UnitGrid grid = Named<UnitGrid>("Grid", Vector3.zero);
+        grid.GridSize = 200;
+        grid.GroundLayers = 1 << GroundLayer;
+        Named<ThreadedMovement>("Movement", Vector3.zero);
+        var arrows = Named<MassProjectile>("Arrows", Vector3.zero);
+        arrows.tag = "Arrows";
+        arrows.gameObject.AddComponent<AudioSource>();
+        foreach (string tag in new[] { "blood", "bloodsplat" })
+        {
+            var blood = Named<PartielRender>(tag, Vector3.zero);
+            blood.tag = tag;
+            blood.Particle = Box(tag + "Drop", Vector3.zero, Vector3.one * 0.1f, blood.transform);
+        }
+        Named<UnitSoundManage>("UnitSounds", Vector3.zero).tag = "unitsounds";
+
+        GameObject dude = Engine.Prefab("Dude");
+        var look = dude.AddComponent<CharacterRenderer>();
+        Animation pose = Clips(dude, ("Idle", 1));
+        look.TheDude.CharacterName = "Dude";
+        look.TheDude.CharacterAnimator = pose;
+        look.TheDude.Animations = new[] { new CharacterRenderer.SolidAnimation { AnimationName = "Idle", TheAnimation = pose.clip, FrameRate = 10 } };
+        look.TheDude.CharacterMeshLOD = new[] { new CharacterRenderer.SkinnedRenderers { LODDistance = 100,
+            CharacterMeshs = new[] { new CharacterRenderer.SkinnedMeshes { MMesh = dude.AddComponent<MeshRenderer>(),
+                CombineSkins = new SkinnedMeshRenderer[0], CombineSolids = new Renderer[0] } } } };
+        dude.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "Dude" };
+
+        GameObject company = Object("Company", new Vector3(100, 0, 100));
+        company.tag = "company";
+        var ai = company.AddComponent<CompanyAI>();
+        ai.Amount = 4;
+        ai.FrontRow = 2;
+        ai.CharacterName = "Dude";
+        ai.CharacterPrefab = dude;
+        ai.GroundCollision = 1 << GroundLayer;
+        ai.NoCombat = true;
+        var battalion = company.AddComponent<BattalionDebug>();
+        battalion.Battalion = ai;
+        battalion.Grid = grid;
+        var limit = company.AddComponent<AILimit>();
+        limit.myai = ai;
+
+        GameObject spawner = Object("Spawner", new Vector3(100, 1, 90), company.transform);
+        spawner.AddComponent<TestAISpawn>().ai = ai;
+        spawner.AddComponent<TestGridPos>();
+        spawner.AddComponent<NoParent>();
+        Named<PlanePosTest>("Map", new Vector3(100, 0, 100)).testob = spawner.transform;
+        var banner = Named<DisableAtStart>("StartBanner", new Vector3(100, 3, 95));
+        Named<DisableCols>("SpawnFence", new Vector3(100, 1, 92)).gameObject.AddComponent<BoxCollider>();
+        Named<ScrollButton>("ScrollButton", Vector3.zero);
+        Device.Watch(banner.gameObject);
     }
 }

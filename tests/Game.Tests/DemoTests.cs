@@ -359,3 +359,35 @@ public class ShowcaseTests : GameTest
         Assert.False(video.gameObject.activeSelf);
     }
 }
+
+// J34: the debug spawner adds soldiers to a company; the debug helpers.
+public class DebugToolsTests : GameTest
+{
+    [Fact]
+    public void HoldingSpaceAddsASoldierToTheCompanyEachFrame()
+    {
+        CharacterRenderer.MadeList = false;
+        Engine.LoadScene(Scenes.DebugTools);
+        var ai = Device.Find("Company").GetComponent<CompanyAI>();
+        Transform spawner = Device.Find("Spawner").transform;
+        Engine.Run(20);
+        Assert.True(Printed("Ground layer is 10"));
+        Assert.Null(spawner.parent);
+        Assert.Equal(2, ai.FrontRow);
+        Assert.False(Device.Find("StartBanner").activeSelf);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<DisableCols>());
+        Assert.Equal(UnitGrid.GetGridPosition(spawner.position), spawner.GetComponent<TestGridPos>().mygridpoint);
+
+        int before = ai.Units.Count;
+        Device.Execute("hold Space");
+        Engine.Run(3);
+        Device.Execute("release Space");
+        Engine.Run(5);
+        Assert.Equal(before + 3, ai.Units.Count);
+        var soldier = ai.Units[ai.Units.Count - 1];
+        Assert.Equal(spawner.position, soldier.Trans.Position);
+        Assert.Equal(spawner.forward * 25, soldier.MoveDirection);
+        Assert.Contains(soldier, ThreadedMovement.Units);
+        Assert.Equal(ai.Units.Count, CharacterRenderer.AllCharacters[0].CharacterRenders.Count);
+    }
+}
