@@ -336,7 +336,7 @@ public class ShowcaseTests : GameTest
         Assert.Equal(5 * Mathf.Sin(Time.time), Device.Find("Mover0").transform.position.x, 3);
         Assert.True(Printed("[GUI] This scene is set up to create a combined material"));
 
-        Device.Execute("key Alpha5");
+        Device.Execute("key 5");
         Engine.Run(2);
         var view = Device.Find("DudeView").GetComponent<SpawnDudeView>();
         Assert.Equal("Dude(Clone)", view.Spawned.name);
@@ -346,7 +346,7 @@ public class ShowcaseTests : GameTest
         Assert.Same(render.tex, render.cam.targetTexture);
         Assert.Same(render.tex, render.mat.mainTexture);
         GameObject dude = view.Spawned;
-        Device.Execute("key Alpha5");
+        Device.Execute("key 5");
         Engine.Run(2);
         Assert.False(dude);
 
@@ -354,7 +354,7 @@ public class ShowcaseTests : GameTest
         video.PlayMovie = true;
         Engine.Run(1);
         Assert.True(video.tex.isPlaying);
-        Device.Execute("key Alpha6");
+        Device.Execute("key 6");
         Engine.Run(2);
         Assert.False(video.gameObject.activeSelf);
     }

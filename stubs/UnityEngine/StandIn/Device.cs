@@ -59,7 +59,8 @@ namespace StandIn
 
         static KeyCode Key(string name)
         {
-            if (Enum.TryParse(name, true, out KeyCode k)) return k;
+            // A digit is the number key above the letters, not the enum value.
+            if (!char.IsDigit(name[0]) && Enum.TryParse(name, true, out KeyCode k)) return k;
             KeyCode byName = Input.KeyByName(name);
             if (byName == KeyCode.None) throw new ArgumentException("no key named " + name);
             return byName;
