@@ -19,10 +19,10 @@ public static partial class Scenes
         cam.transform.SetParent(rig.transform, true);
         var ms = cam.gameObject.AddComponent<MousetimeC>();
 
-        Box("Ground", new Vector3(GridSize / 2f, -5, GridSize / 2f), new Vector3(GridSize * 2, 10, GridSize * 2));
+        Box("Ground", new Vector3(GridSize / 2f, -5, GridSize / 2f), new Vector3(GridSize * 2, 10, GridSize * 2)).layer = GroundLayer;
         // The city: a few blocks of houses away from the middle of the map.
         for (int i = 0; i < 4; i++)
-            Box("House" + i, new Vector3(70 + 160 * (i % 2), 4, 70 + 160 * (i / 2)), new Vector3(16, 8, 12));
+            Box("House" + i, new Vector3(70 + 160 * (i % 2), 4, 70 + 160 * (i / 2)), new Vector3(16, 8, 12)).layer = GroundLayer;
 
         var grid = Object("UnitGrid", Vector3.zero).AddComponent<UnitGrid>();
         grid.GridSize = GridSize;
@@ -82,15 +82,6 @@ public static partial class Scenes
         string[] orders = { "1. Rally", "2. Attack Target", "3. Guard", "4. Hold Ground", "5. Follow Me", "6. Disband", "V. Cancel" };
         player.Orders = new Text[orders.Length];
         for (int i = 0; i < orders.Length; i++) player.Orders[i] = Label("Order" + (i + 1), orders[i], true, player.OrderOptions);
-    }
-
-    static GameObject Box(string name, Vector3 position, Vector3 size)
-    {
-        GameObject go = Object(name, position);
-        go.layer = GroundLayer;
-        go.transform.localScale = size;
-        go.AddComponent<BoxCollider>();
-        return go;
     }
 
     static GameObject Tagged(string name, string tag)

@@ -29,6 +29,16 @@ public static partial class Scenes
         return go;
     }
 
+    // A solid box: a collider the size of the object, and a renderer.
+    static GameObject Box(string name, Vector3 position, Vector3 size, Transform parent = null)
+    {
+        GameObject go = Object(name, position, parent);
+        go.transform.localScale = size;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<MeshRenderer>();
+        return go;
+    }
+
     static Camera MainCamera(Vector3 position)
     {
         GameObject go = Object("Main Camera", position);
