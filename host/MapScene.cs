@@ -10,7 +10,30 @@ public static partial class Scenes
     public const string DesertCity = "DesertCity";
     public const int GridSize = 300;
 
-    static void BuildDesertCity()
+    // What the parts of a battle map share: the camera rig, the HUD canvas and the scripts on it.
+    public class MapParts
+    {
+        public GameObject Rig;
+        public Camera Cam;
+        public MousetimeC Ms, Ms2;
+        public Transform Canvas;
+        public InGameMenu Hud;
+        public PlayerControl Player;
+        public UnitGrid Grid;
+    }
+
+    // The parts of the battle maps that belong to other jobs, each in its own file.
+    static partial void AddFlight(MapParts map);
+    static partial void AddPlayer(MapParts map);
+    static partial void AddGodPowers(MapParts map);
+    static partial void AddWeather(MapParts map);
+    static partial void AddSounds(MapParts map);
+
+    static void BuildDesertCity() => BuildBattleMap();
+
+    // A battle map: ground and houses under the grid, the crowd simulation, the tagged managers,
+    // the camera and the HUD. Other maps build on it.
+    static MapParts BuildBattleMap()
     {
         Engine.Layers["Ground"] = GroundLayer;
         GameObject rig = Object("CameraRig", new Vector3(GridSize / 2f, 20, GridSize / 2f));
@@ -82,6 +105,14 @@ public static partial class Scenes
         string[] orders = { "1. Rally", "2. Attack Target", "3. Guard", "4. Hold Ground", "5. Follow Me", "6. Disband", "V. Cancel" };
         player.Orders = new Text[orders.Length];
         for (int i = 0; i < orders.Length; i++) player.Orders[i] = Label("Order" + (i + 1), orders[i], true, player.OrderOptions);
+
+        var parts = new MapParts { Rig = rig, Cam = cam, Ms = ms, Ms2 = ms2, Canvas = canvas, Hud = hud, Player = player, Grid = grid };
+        AddFlight(parts);
+        AddPlayer(parts);
+        AddGodPowers(parts);
+        AddWeather(parts);
+        AddSounds(parts);
+        return parts;
     }
 
     static GameObject Tagged(string name, string tag)

@@ -133,7 +133,10 @@ public static partial class Scenes
         map.SceneName = DesertCity;
         map.CenterPos = new Vector3(GridSize / 2f, 0, GridSize / 2f);
         map.MapWidth = GridSize / 2f;
-        menu.MapsDat = new[] { map };
+        var maps = new List<MapData> { map };
+        AddFpsMap(maps);
+        AddHazardMap(maps);
+        menu.MapsDat = maps.ToArray();
         menu.BattleLibrary = units;
         menu.MapImage = Control<Image>("MapImage", canvas);
         menu.MapSel = Dropdown("MapSel", canvas);
@@ -192,6 +195,25 @@ public static partial class Scenes
         menu.MusicPlayer = music.gameObject;
 
         BuildUnitEditor(menu, units, canvas);
+        AddImporting(menu, units, canvas);
+        AddSettings(menu, canvas);
+    }
+
+    // The menu's parts and extra maps that belong to other jobs, each in its own file.
+    static partial void AddImporting(BattleMenu menu, TheBattleMaker units, Transform canvas);
+    static partial void AddSettings(BattleMenu menu, Transform canvas);
+    static partial void AddFpsMap(List<MapData> maps);
+    static partial void AddHazardMap(List<MapData> maps);
+
+    // A map the menu offers: its name, the scene that holds it and where its middle is.
+    static MapData MapEntry(string name, string scene)
+    {
+        var map = Engine.Prefab(scene + " Map").AddComponent<MapData>();
+        map.MapName = name;
+        map.SceneName = scene;
+        map.CenterPos = new Vector3(GridSize / 2f, 0, GridSize / 2f);
+        map.MapWidth = GridSize / 2f;
+        return map;
     }
 
     // J21's editor: preview models, the stat fields and the projectiles the maps carry.
