@@ -7,37 +7,6 @@ using Xunit;
 // J02 to J04: a battle set up in the main menu, handed over to the map, spawned and fought.
 public class BattleTests : GameTest
 {
-    public BattleTests()
-    {
-        InGameMenu.Ready = InGameMenu.BattleStarted = CompanyAI.BattleOver = false;
-        CharacterRenderer.AllCharacters = null;
-        CharacterRenderer.MadeList = false;
-    }
-
-    // Opens the menu and fills slots as a player would: category (1 Infantry, 2 Archers), team, amount.
-    static BattleMenu Menu(params (int category, int team, int amount)[] slots)
-    {
-        Engine.LoadScene(Scenes.MainMenu);
-        Engine.Run(2);
-        for (int i = 0; i < slots.Length; i++)
-        {
-            string n = (i + 1).ToString();
-            Device.Execute("set Category" + n + " " + slots[i].category);
-            Device.Execute("set Team" + n + " " + slots[i].team);
-            Device.Execute("set Amount" + n + " " + slots[i].amount);
-        }
-        return Device.Find("BattleMenu").GetComponent<BattleMenu>();
-    }
-
-    // Starts the battle and runs until the armies have spawned and the start prompt shows.
-    static CompanyAI[] StartAndSpawn()
-    {
-        Device.Execute("call BattleMenu StartBattle");
-        RunUntil(() => Engine.ActiveScene == Scenes.DesertCity, 20);
-        RunUntil(() => InGameMenu.Ready, 400);
-        return Object.FindObjectsOfType<CompanyAI>().OrderBy(c => c.Team).ToArray();
-    }
-
     static SlowTime Referee() => GameObject.FindGameObjectWithTag("battle").GetComponent<SlowTime>();
 
     [Fact]

@@ -366,7 +366,6 @@ public class DebugToolsTests : GameTest
     [Fact]
     public void HoldingSpaceAddsASoldierToTheCompanyEachFrame()
     {
-        CharacterRenderer.MadeList = false;
         Engine.LoadScene(Scenes.DebugTools);
         var ai = Device.Find("Company").GetComponent<CompanyAI>();
         Transform spawner = Device.Find("Spawner").transform;

@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using StandIn;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,6 +19,36 @@ public abstract class GameTest
         Environment.SetEnvironmentVariable("GAME_DATA", data);
         Engine.Reset();
         Scenes.Register();
+        // The battle's statics outlive a scene; the scripts reset them only when they start.
+        InGameMenu.Ready = InGameMenu.BattleStarted = CompanyAI.BattleOver = false;
+        CharacterRenderer.AllCharacters = null;
+        CharacterRenderer.MadeList = false;
+    }
+
+    /// <summary>Opens the menu and fills slots as a player would: category (1 Infantry, 2
+    /// Archers), team, amount.</summary>
+    protected static BattleMenu Menu(params (int category, int team, int amount)[] slots)
+    {
+        Engine.LoadScene(Scenes.MainMenu);
+        Engine.Run(2);
+        for (int i = 0; i < slots.Length; i++)
+        {
+            string n = (i + 1).ToString();
+            Device.Execute("set Category" + n + " " + slots[i].category);
+            Device.Execute("set Team" + n + " " + slots[i].team);
+            Device.Execute("set Amount" + n + " " + slots[i].amount);
+        }
+        return Device.Find("BattleMenu").GetComponent<BattleMenu>();
+    }
+
+    /// <summary>Starts the battle and runs until the armies have spawned and the start prompt
+    /// shows; the companies come ordered by team.</summary>
+    protected static CompanyAI[] StartAndSpawn()
+    {
+        Device.Execute("call BattleMenu StartBattle");
+        RunUntil(() => Engine.ActiveScene != Scenes.MainMenu, 20);
+        RunUntil(() => InGameMenu.Ready, 400);
+        return UnityEngine.Object.FindObjectsOfType<CompanyAI>().OrderBy(c => c.Team).ToArray();
     }
 
     protected static bool Printed(string text) => Engine.Output.Exists(line => line.Contains(text));
