@@ -15,11 +15,16 @@ public static partial class Scenes
         Engine.RegisterScene(DesertCity, BuildDesertCity);
         RegisterDemoScenes();
         RegisterToolScenes();
+        RegisterFpsMap();
+        RegisterHazardMap();
     }
 
-    // The demo and sample scenes (S6) and the mesh-tool scenes, each in its own file.
+    // The demo and sample scenes (S6), the mesh-tool scenes and the other battle maps, each in
+    // its own file.
     static partial void RegisterDemoScenes();
     static partial void RegisterToolScenes();
+    static partial void RegisterFpsMap();
+    static partial void RegisterHazardMap();
 
     static GameObject Object(string name, Vector3 position, Transform parent = null)
     {
