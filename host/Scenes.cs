@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene(Intro, BuildIntro);
         Engine.RegisterScene(MainMenu, BuildMainMenu);
         Engine.RegisterScene(DesertCity, BuildDesertCity);
+        Engine.RegisterScene(SoundDemo, BuildSoundDemo);
         RegisterDemoScenes();
         RegisterToolScenes();
         RegisterFpsMap();

@@ -95,6 +95,8 @@ namespace UnityEngine
     {
         const int OutputRate = 44100;
 
+        static AudioListener() => Engine.Resetting += () => volume = 1;
+
         public static float volume { get; set; } = 1;
 
         // The mix that plays from now on, at 44.1 kHz; the clips are mono, so both channels match.
