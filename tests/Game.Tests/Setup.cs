@@ -23,6 +23,9 @@ public abstract class GameTest
         InGameMenu.Ready = InGameMenu.BattleStarted = CompanyAI.BattleOver = false;
         CharacterRenderer.AllCharacters = null;
         CharacterRenderer.MadeList = false;
+        Languages.SelectedLanguage = GraphicsSettings.TerrainQuality = GraphicsSettings.PostQuality = 0;
+        GraphicsSettings.ShadowQual = 4;
+        GraphicsSettings.animationResolution = GraphicsSettings.CharacterLOD = 1;
     }
 
     /// <summary>Opens the menu and fills slots as a player would: category (1 Infantry, 2
