@@ -84,38 +84,47 @@ public static partial class Scenes
         };
     }
 
-    // A character the crowd renderer bakes: a legacy-animated model with one skinned mesh.
+    // A character the crowd renderer bakes: a legacy-animated model with a near and a far skinned
+    // mesh, its seven animations and a baked transition from Idle into Walk.
     static GameObject CharacterPrefab(string name)
     {
         GameObject root = Engine.Prefab(name + " Character");
         var renderer = root.AddComponent<CharacterRenderer>();
         GameObject model = Engine.Prefab("Model", root.transform);
         var animation = model.AddComponent<Animation>();
-        var body = Engine.Prefab("Body", model.transform).AddComponent<SkinnedMeshRenderer>();
-        body.sharedMesh = Cube();
-        body.sharedMaterials = new[] { Material(name) };
-        var animations = new CharacterRenderer.SolidAnimation[AnimationNames.Length];
-        for (int i = 0; i < animations.Length; i++)
+        var animations = new CharacterRenderer.SolidAnimation[AnimationNames.Length + 1];
+        for (int i = 0; i < AnimationNames.Length; i++)
         {
             AnimationClip clip = Assets.AnimationClip(AnimationNames[i], AnimationLengths[i]);
             Assets.AddClip(animation, clip);
             animations[i] = new CharacterRenderer.SolidAnimation { AnimationName = AnimationNames[i], TheAnimation = clip, FrameRate = 15 };
         }
+        animations[AnimationNames.Length] = new CharacterRenderer.SolidAnimation
+        {
+            AnimationName = "IdleToWalk", FromAnimation = animations[0].TheAnimation, TheAnimation = animations[1].TheAnimation,
+            IsCrossFade = true, CrossFadeTime = 0.3f, FrameRate = 15,
+        };
+        animations[1].AnimationsToCross = new[] { new Vector2(0, AnimationNames.Length) };
         renderer.TheDude = new CharacterRenderer.Character
         {
             CharacterName = name,
             CharacterAnimator = animation,
             Animations = animations,
-            CharacterMeshLOD = new[]
-            {
-                new CharacterRenderer.SkinnedRenderers
-                {
-                    LODDistance = 1000,
-                    CharacterMeshs = new[] { new CharacterRenderer.SkinnedMeshes { CMesh = body, RenderAllMaterials = true } },
-                },
-            },
+            CharacterMeshLOD = new[] { Lod(model, name, 0, "Body"), Lod(model, name, 60, "BodyFar") },
         };
         return root;
+    }
+
+    static CharacterRenderer.SkinnedRenderers Lod(GameObject model, string name, float distance, string part)
+    {
+        var body = Engine.Prefab(part, model.transform).AddComponent<SkinnedMeshRenderer>();
+        body.sharedMesh = Cube();
+        body.sharedMaterials = new[] { Material(name) };
+        return new CharacterRenderer.SkinnedRenderers
+        {
+            LODDistance = distance,
+            CharacterMeshs = new[] { new CharacterRenderer.SkinnedMeshes { CMesh = body, RenderAllMaterials = true } },
+        };
     }
 
     static void BuildMainMenu()
