@@ -222,7 +222,8 @@ public static partial class Scenes
         var editor = Object("UnitCustomize", Vector3.zero).AddComponent<UnitCustomize>();
         editor.bm = units;
         editor.BattleMen = menu;
-        editor.DefaultCharacter = 0;
+        // Start selects the default character; a change of the dropdown (from 0) loads its stats.
+        editor.DefaultCharacter = 1;
         editor.CharactersView = new List<UnitCustomize.CharacterView>();
         for (int i = 0; i < units.UnitLibrary.Count; i++)
         {
