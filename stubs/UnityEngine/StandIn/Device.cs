@@ -132,7 +132,8 @@ namespace StandIn
             throw new ArgumentException(target.name + " has no public member " + member);
         }
 
-        // A mesh shows its counts, a texture its size, a list its items (only their number past four).
+        // A mesh shows its counts, a texture its size, a dropdown option its text, a list its items (only
+        // their number past four).
         static string Shown(object value)
         {
             if (value is Mesh mesh && mesh)
@@ -140,6 +141,7 @@ namespace StandIn
             if (value is Texture texture && texture) return (texture.name + " " + texture.width + " x " + texture.height).Trim();
             if (value == null || (value is UnityEngine.Object o && !o)) return "None";
             if (value is UnityEngine.Object named) return named.name;
+            if (value is Dropdown.OptionData option) return option.text;
             if (value is string || !(value is System.Collections.IEnumerable list)) return Convert.ToString(value, CultureInfo.InvariantCulture);
             var items = new List<string>();
             foreach (object item in list) items.Add(Shown(item));
