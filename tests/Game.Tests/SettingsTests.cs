@@ -17,7 +17,10 @@ public class SettingsTests : GameTest
     [Fact]
     public void GraphicsChosenInTheMenuApplyInTheNextBattle()
     {
-        Menu((1, 0, 10), (1, 1, 10));
+        BattleMenu menu = Menu((1, 0, 10), (1, 1, 10));
+        CharacterRenderer.Character dude = menu.BattleLibrary.UnitLibrary[0].CharacterPrefab.GetComponent<CharacterRenderer>().TheDude;
+        int[] rates = dude.Animations.Select(a => (int)(a.FrameRate * 0.3f)).ToArray();
+        float[] lods = dude.CharacterMeshLOD.Select(l => l.LODDistance * 0.3f).ToArray();
         Device.Execute("set Overall 0");
         Device.Execute("set TerrainQ 2");
         Device.Execute("set Shad 4");
@@ -32,13 +35,13 @@ public class SettingsTests : GameTest
             (QualitySettings.shadows, QualitySettings.shadowDistance, QualitySettings.shadowCascades, QualitySettings.shadowResolution));
         Assert.Equal(AnisotropicFiltering.Disable, QualitySettings.anisotropicFiltering);
         Assert.True(ThreadedMovement.InfinitePiles);
-        // Very low animation and detail (0.3) on the baked characters; ultra shadows turn theirs on.
+        // Very low animation and detail (0.3) on the baked swordsmen; ultra shadows turn theirs on.
         CharacterRenderer[] characters = Object.FindObjectsOfType<CharacterRenderer>();
         Assert.NotEmpty(characters);
         Assert.All(characters, c =>
         {
-            Assert.All(c.TheDude.Animations, a => Assert.Equal(4, a.FrameRate));
-            Assert.Equal(300f, c.TheDude.CharacterMeshLOD[0].LODDistance, 3);
+            Assert.Equal(rates, c.TheDude.Animations.Select(a => a.FrameRate));
+            Assert.Equal(lods, c.TheDude.CharacterMeshLOD.Select(l => l.LODDistance));
             Assert.True(c.CastShadows);
         });
     }
