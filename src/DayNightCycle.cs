@@ -8,12 +8,12 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class DayNightCycle : MonoBehaviour {
 
-	public static bool SetTime;		// set by the battle menu: apply TimeSet on the next Start
+	public static bool SetTime;		// set by the battle menu: apply TimeSet on the next Awake
 	public static int TimeSet;		// index of the menu's time-of-day dropdown
 	public static float DayScale = 1;	// day-speed multiplier
 	public static Color CurrentSkyHor;	// current horizon colour, read by WaterLight
 
-	public float DayLength = 600;	// seconds of game time per 24 hours
+	public float DayLength = 50;	// minutes of game time per 24 hours
 	public float CurrentHour = 12;	// 0 <= CurrentHour < 24
 
 	public Color SkyDayTop, SkyDayHor;
@@ -24,7 +24,9 @@ public class DayNightCycle : MonoBehaviour {
 	public RenderGIPlane GI;
 	public Light Sun;
 
-	void Start () {
+	// Awake, not Start: WeatherGenerator reads CurrentHour in its own Awake, which comes after this
+	// one (earlier in the scene, or in the Script Execution Order).
+	void Awake () {
 		if (Application.isPlaying && SetTime)
 		{
 			// The dropdown lists the whole hours 00:00 to 23:00, so the index is the hour; the
@@ -38,7 +40,9 @@ public class DayNightCycle : MonoBehaviour {
 		if (Application.isPlaying && DayLength > 0)
 		{
 			// Repeat wraps 24 back to 0, so the hour passes through (23, 24) on every day.
-			CurrentHour = Mathf.Repeat(CurrentHour + Time.deltaTime * DayScale * 24 / DayLength, 24);
+			// In minutes, a weather's sky blend (WeatherGenerator: 200/DayLength) settles well
+			// within its hour.
+			CurrentHour = Mathf.Repeat(CurrentHour + Time.deltaTime * DayScale * 24 / (DayLength * 60), 24);
 		}
 
 		// Sun height: 0 at 06:00 and 18:00, 1 at noon, -1 at midnight.
