@@ -300,6 +300,15 @@ namespace UnityEngine
         public static Texture GetGlobalTexture(string name) => globalTextures.TryGetValue(name, out Texture t) ? t : null;
         public static bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
 
+        // What the device's shader command shows: a keyword's state or a global's value.
+        internal static object Global(string name)
+        {
+            if (keywords.Contains(name)) return "on";
+            if (globalFloats.TryGetValue(name, out float f)) return f;
+            if (globalVectors.TryGetValue(name, out Vector4 v)) return v;
+            return globalTextures.TryGetValue(name, out Texture t) ? t : "off (or not set)";
+        }
+
         // Called by Engine.Reset: drops the shaders, the shader globals and the other static
         // rendering state.
         internal static void Reset()

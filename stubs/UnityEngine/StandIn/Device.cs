@@ -17,7 +17,7 @@ namespace StandIn
         public const string Help =
             "frames N | key K | hold K | release K | mouse DX DY | mousepos X Y | axis NAME VALUE | " +
             "set OBJECT VALUE | gui LABEL | call OBJECT METHOD [ARGS] | inspect OBJECT [COMPONENT.]MEMBER [VALUE] | " +
-            "watch OBJECT | show OBJECT | quit";
+            "watch OBJECT | show OBJECT | shader NAME | quit";
 
         static Device() => Engine.Resetting += watched.Clear;
 
@@ -52,6 +52,7 @@ namespace StandIn
                 case "inspect": Inspect(Find(w[1]), w[2], w.Length > 3 ? w[3] : null); break;
                 case "watch": Watch(Find(w[1])); break;
                 case "show": Show(Find(w[1])); break;
+                case "shader": Engine.Print("[Shader] " + w[1] + " = " + Shown(Shader.Global(w[1]))); break;
                 default: Engine.Print("Device: unknown command '" + w[0] + "'. Commands: " + Help); break;
             }
             return true;
