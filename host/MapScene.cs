@@ -20,6 +20,8 @@ public static partial class Scenes
         public InGameMenu Hud;
         public PlayerControl Player;
         public UnitGrid Grid;
+        public DayNightCycle DayNight;
+        public RenderGIPlane GI;
     }
 
     // The parts of the battle maps that belong to other jobs, each in its own file.
@@ -109,8 +111,9 @@ public static partial class Scenes
         var parts = new MapParts { Rig = rig, Cam = cam, Ms = ms, Ms2 = ms2, Canvas = canvas, Hud = hud, Player = player, Grid = grid };
         AddFlight(parts);
         AddPlayer(parts);
-        AddGodPowers(parts);
+        // Before the god powers: the nuke flashes the sky through the weather's DayNight and GI.
         AddWeather(parts);
+        AddGodPowers(parts);
         AddSounds(parts);
         return parts;
     }
