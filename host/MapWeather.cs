@@ -57,8 +57,47 @@ public static partial class Scenes
             Weather("Rain", "Rain", new Color(0.3f, 0.33f, 0.38f), new Color(0.45f, 0.47f, 0.5f), 12000, 1, 1),
         };
 
+        // J14: the sun's shadow and GI camera, pointed by the sun.
+        GameObject shadows = Object("SunShadows", sun.transform.position);
+        Camera shadowCam = shadows.AddComponent<Camera>();
+        shadowCam.orthographic = true;
+        shadowCam.enabled = false;
+        var sunGI = shadows.AddComponent<SunLightGI>();
+        sunGI.MyLight = sun;
+        sunGI.Cam = shadowCam;
+        sunGI.DepthShader = Shader.Find("Hidden/SunDepth");
+        sunGI.CloudMap = new Texture2D(64, 64) { name = "Clouds" };
+        sunGI.StaticSetting = 1 << GroundLayer;
+        sunGI.DynamicSetting = -1;
+        sunGI.Res = 512;
+
+        // The oasis: its depth is captured once from above; its light takes the horizon's colour.
+        var depth = DownCamera("Water", new Vector3(150, 30, 230), 20).gameObject.AddComponent<WaterDepthRender>();
+        depth.WaterObject = Object("WaterSurface", new Vector3(150, 0.2f, 230)).transform;
+        depth.shad = Shader.Find("Hidden/WaterDepth");
+        depth.Res = 512;
         Light waterLight = Object("WaterLight", new Vector3(150, 5, 230)).AddComponent<Light>();
         waterLight.gameObject.AddComponent<WaterLight>().MyLight = waterLight;
+
+        // A dome that the shaders darken round, and a fire playing an 8 x 8 flipbook.
+        GameObject dome = Object("Dome", new Vector3(230, 8, 70));
+        dome.transform.localScale = Vector3.one * 12;
+        dome.AddComponent<SphereOcclude>();
+        GameObject fire = Object("Fire", new Vector3(86, 9, 70));
+        var fireRenderer = fire.AddComponent<MeshRenderer>();
+        fireRenderer.sharedMaterial = Material("Fire");
+        fire.AddComponent<ParticleAnim>().Mat = fireRenderer.sharedMaterial;
+    }
+
+    // An orthographic camera looking straight down.
+    static Camera DownCamera(string name, Vector3 position, float size)
+    {
+        GameObject go = Object(name, position);
+        go.transform.rotation = Quaternion.Euler(90, 0, 0);
+        Camera cam = go.AddComponent<Camera>();
+        cam.orthographic = true;
+        cam.orthographicSize = size;
+        return cam;
     }
 
     // A weather's colours from its day sky and sun: an orange morning, a dark blue night.

@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene(MeshTools, BuildMeshTools);
         Engine.RegisterScene(MeshOperatorDemo, BuildMeshOperatorDemo);
         Engine.RegisterScene(MapAuthoring, BuildMapAuthoring);
+        Engine.RegisterScene(LightBaking, BuildLightBaking);
         // The Resources folder's cat that the reducer's demo loads.
         GameObject cat = Engine.Prefab("catlast");
         cat.tag = "RuntimeMeshOperator";
