@@ -30,7 +30,8 @@ public class RenderHelperTests : GameTest
         Engine.Run(2);
         Assert.False(cam.enabled);
 
-        // One frame in five is a GI frame; the far pass comes about 0.4 s after the close one.
+        // One frame in five (counted from the first) is a GI frame; the far pass comes about
+        // 0.4 s after the close one.
         int gi = 0, frames = 0;
         while (!Shader.IsKeywordEnabled("FarOn"))
         {
@@ -41,7 +42,7 @@ public class RenderHelperTests : GameTest
             Assert.True(frames < 20, "no far pass");
         }
         Assert.InRange(frames, 9, 13);
-        Assert.Equal(frames / 5, gi);
+        Assert.Equal((4 + frames) / 5, gi);
         Assert.Same(sun.FarDepth, cam.targetTexture);
         Assert.Equal(250, cam.orthographicSize);
         Assert.Same(sun.FarDepth, Shader.GetGlobalTexture("SunFarDepth"));
@@ -50,7 +51,8 @@ public class RenderHelperTests : GameTest
         Engine.Frame();
         Assert.Equal(-sun.CloudMoveSpeed * DayNightCycle.DayScale * Time.deltaTime, Shader.GetGlobalFloat("CloudMove") - clouds, 3);
 
-        // Without shadows the camera stays off and so does the keyword.
+        // Without shadows the keyword is off, and even a dynamic sun's close pass leaves the
+        // camera off: only GI frames use it.
         sun.EnableShadows = false;
         sun.Dynamic = true;
         Engine.Run(6);
