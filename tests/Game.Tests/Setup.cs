@@ -26,6 +26,8 @@ public abstract class GameTest
         Languages.SelectedLanguage = GraphicsSettings.TerrainQuality = GraphicsSettings.PostQuality = 0;
         GraphicsSettings.ShadowQual = 4;
         GraphicsSettings.animationResolution = GraphicsSettings.CharacterLOD = 1;
+        WeatherGenerator.GenerateRandom = true;
+        DayNightCycle.SetTime = false;
     }
 
     /// <summary>Opens the menu and fills slots as a player would: category (1 Infantry, 2
