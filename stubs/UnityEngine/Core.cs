@@ -228,7 +228,14 @@ namespace UnityEngine
     {
         public static int width => 1280;
         public static int height => 720;
-        public static bool lockCursor { get; set; }
+        static bool locked;
+
+        // A locked cursor is hidden too.
+        public static bool lockCursor
+        {
+            get => locked;
+            set { locked = value; Cursor.visible = !value; }
+        }
     }
 
     public static class Cursor

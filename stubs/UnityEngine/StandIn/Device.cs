@@ -68,12 +68,14 @@ namespace StandIn
             return byName;
         }
 
-        /// <summary>Finds a live object by name, preferring an active one.</summary>
+        /// <summary>Finds a live object by name, preferring an active one; underscores in the name
+        /// stand for spaces (Main_Camera) when no object has it as written.</summary>
         public static GameObject Find(string name)
         {
             GameObject found = null;
             foreach (GameObject go in Engine.LiveObjects())
                 if (go.name == name && (found == null || (!found.activeInHierarchy && go.activeInHierarchy))) found = go;
+            if (found == null && name.Contains('_')) return Find(name.Replace('_', ' '));
             if (found == null) throw new ArgumentException("no object named " + name);
             return found;
         }
