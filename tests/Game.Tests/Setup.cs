@@ -19,8 +19,8 @@ public abstract class GameTest
         Environment.SetEnvironmentVariable("GAME_DATA", data);
         Engine.Reset();
         Scenes.Register();
-        // The battle's statics outlive a scene; the scripts reset them only when they start.
-        InGameMenu.Ready = InGameMenu.BattleStarted = CompanyAI.BattleOver = false;
+        // The battle's statics outlive a scene; the scripts reset them only when a battle starts or ends.
+        InGameMenu.Ready = InGameMenu.BattleStarted = InGameMenu.Cinimatic = CompanyAI.BattleOver = CompanyAI.ChuckError = false;
         CharacterRenderer.AllCharacters = null;
         CharacterRenderer.MadeList = false;
     }
@@ -31,6 +31,12 @@ public abstract class GameTest
     {
         Engine.LoadScene(Scenes.MainMenu);
         Engine.Run(2);
+        return Slots(slots);
+    }
+
+    /// <summary>Fills slots of the open menu.</summary>
+    protected static BattleMenu Slots(params (int category, int team, int amount)[] slots)
+    {
         for (int i = 0; i < slots.Length; i++)
         {
             string n = (i + 1).ToString();

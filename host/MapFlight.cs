@@ -1,0 +1,25 @@
+// J05-J08 on the battle maps: the free fly camera and the cinematic camera on the main camera,
+// and the in-game menu's buttons (Exit To Menu, Cinematic).
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static partial void AddFlight(MapParts map)
+    {
+        // The flycam moves the camera itself, so it flies free of the rig: under a turning rig
+        // the mouse would swing it round the rig and turn it twice over. Esc then stops its own
+        // mouse look (ms), since ms2 is no longer its parent's.
+        map.Cam.transform.SetParent(null, true);
+        var fly = map.Cam.gameObject.AddComponent<ExtendedFlycam>();
+        fly.GroundCollision = 1 << GroundLayer;
+        // The camera keeps 40 units inside the grid's edge.
+        fly.CamRestrict = 40;
+
+        var cinematic = map.Cam.gameObject.AddComponent<AutoCinematic>();
+        cinematic.PressAny = Label("PressAny", "Press Any Key To Start", false, map.Canvas).gameObject;
+
+        // The menu's button to the main menu, wired to fly.LoadMenu; its Cinematic button is the
+        // HUD's CinematicText, wired to map.Hud.Cini.
+        Label("ExitToMenu", "Exit To Menu", true, map.Hud.Menu.transform);
+    }
+}
