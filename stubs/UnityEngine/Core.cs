@@ -221,7 +221,7 @@ namespace UnityEngine
         public static string streamingAssetsPath => dataPath + "/StreamingAssets";
         public static string persistentDataPath => Path.Combine(root, "Persistent").Replace('\\', '/');
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        public static void LoadLevelAdditive(string name) => Engine.LoadSceneAsync(name, true);
+        public static void LoadLevelAdditive(string name) => Engine.LoadLevelAdditive(name);
     }
 
     public static class Screen

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: ParticleSystem as play/stop state, WWW and AssetBundle for mod
-// loading (no bundle format yet, so every download yields no bundle), and NetworkView.
+// loading (a local bundle file is read at once; StandIn/Bundles.cs has its form), and NetworkView.
 using System;
 using System.Collections.Generic;
 
@@ -28,7 +28,8 @@ namespace UnityEngine
 
         WWW(string url) { address = url; }
 
-        public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
+        // The version only matters to Unity's cache, which is not kept here.
+        public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url) { bundle = StandIn.Bundles.Load(url) };
 
         public string url => address;
         public bool isDone => true;

@@ -18,6 +18,7 @@ namespace StandIn
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<string> sceneOrder = new List<string>();
         static readonly List<(string name, AsyncOperation op, bool additive)> loads = new List<(string, AsyncOperation, bool)>();
+        static readonly List<string> additiveNow = new List<string>();
         static int deferDepth;
         static float fixedTime;
 
@@ -66,7 +67,7 @@ namespace StandIn
             Resetting?.Invoke();
             foreach (GameObject go in objects) { go.destroyed = true; go.OnDestroyed(); }
             objects.Clear(); scripts.Clear(); cameras.Clear(); colliders.Clear(); pendingAwake.Clear();
-            destroyQueue.Clear(); invokes.Clear(); scenes.Clear(); sceneOrder.Clear(); loads.Clear();
+            destroyQueue.Clear(); invokes.Clear(); scenes.Clear(); sceneOrder.Clear(); loads.Clear(); additiveNow.Clear();
             deferDepth = 0; fixedTime = 0; BuildingAssets = false; Current = null; ActiveScene = "";
             lock (Output) Output.Clear();
             ResetLayers();
@@ -332,9 +333,18 @@ namespace StandIn
             return op;
         }
 
+        // Application.LoadLevelAdditive: unlike the async form, the scene is in by the next frame.
+        internal static void LoadLevelAdditive(string name)
+        {
+            if (scenes.ContainsKey(name)) additiveNow.Add(name);
+            else LoadSceneAsync(name);
+        }
+
         // A load request moves its progress up to 0.9 over four frames, then the scene is switched.
         static void AdvanceLoads()
         {
+            foreach (string scene in additiveNow.ToArray()) SwitchScene(scene, true);
+            additiveNow.Clear();
             if (loads.Count == 0) return;
             var (name, op, additive) = loads[0];
             if (op.progress < 0.9f) { op.progress = Math.Min(0.9f, op.progress + 0.225f); return; }
