@@ -94,13 +94,8 @@ public static partial class Scenes
         var body = Engine.Prefab("Body", model.transform).AddComponent<SkinnedMeshRenderer>();
         body.sharedMesh = Cube();
         body.sharedMaterials = new[] { Material(name) };
-        var animations = new CharacterRenderer.SolidAnimation[AnimationNames.Length];
-        for (int i = 0; i < animations.Length; i++)
-        {
-            AnimationClip clip = Assets.AnimationClip(AnimationNames[i], AnimationLengths[i]);
-            Assets.AddClip(animation, clip);
-            animations[i] = new CharacterRenderer.SolidAnimation { AnimationName = AnimationNames[i], TheAnimation = clip, FrameRate = 15 };
-        }
+        var animations = BakedAnimations();
+        foreach (var a in animations) Assets.AddClip(animation, a.TheAnimation);
         renderer.TheDude = new CharacterRenderer.Character
         {
             CharacterName = name,
@@ -116,6 +111,18 @@ public static partial class Scenes
             },
         };
         return root;
+    }
+
+    // The clips a library character bakes, one per animation name.
+    static CharacterRenderer.SolidAnimation[] BakedAnimations()
+    {
+        var animations = new CharacterRenderer.SolidAnimation[AnimationNames.Length];
+        for (int i = 0; i < animations.Length; i++)
+            animations[i] = new CharacterRenderer.SolidAnimation
+            {
+                AnimationName = AnimationNames[i], TheAnimation = Assets.AnimationClip(AnimationNames[i], AnimationLengths[i]), FrameRate = 15,
+            };
+        return animations;
     }
 
     static void BuildMainMenu()

@@ -216,8 +216,8 @@ public class Importing : MonoBehaviour {
                 }
                 else
                 {
-                    // The failed bundle is named by the last backslash-separated part of its URL.
-                    string[] split = LoadingMods[i].url.Split("\\"[0]);
+                    // The failed bundle is named by the last path-separated part of its URL.
+                    string[] split = LoadingMods[i].url.Split(Path.DirectorySeparatorChar);
                     Debug.LogError("Mod could not be loaded: " + split[split.Length - 1]);
                     ErrorMods.Add(split[split.Length - 1]);
                 }
@@ -739,7 +739,7 @@ public class Importing : MonoBehaviour {
             {
                 bool skipping = false;
                 // The last path segment is the folder name, which is what UnSubbedFolders stores.
-                string[] split = allfiles[j].Split("\\"[0]);
+                string[] split = allfiles[j].Split(Path.DirectorySeparatorChar);
                 for (int i = 0; i < UnSubbedFolders.Count; i++)
                 {
                     if (UnSubbedFolders[i] == split[split.Length-1])

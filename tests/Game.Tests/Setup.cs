@@ -23,6 +23,9 @@ public abstract class GameTest
         InGameMenu.Ready = InGameMenu.BattleStarted = CompanyAI.BattleOver = false;
         CharacterRenderer.AllCharacters = null;
         CharacterRenderer.MadeList = false;
+        // A menu imports mods only while no mod characters are known, as at the game's start.
+        CharacterSetup.AllImportedDudes = null;
+        Importing.AddedRender = Importing.Subbed = Importing.UnSubbed = false;
     }
 
     /// <summary>Opens the menu and fills slots as a player would: category (1 Infantry, 2
