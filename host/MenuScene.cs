@@ -121,6 +121,7 @@ public static partial class Scenes
             animations[i] = new CharacterRenderer.SolidAnimation
             {
                 AnimationName = AnimationNames[i], TheAnimation = Assets.AnimationClip(AnimationNames[i], AnimationLengths[i]), FrameRate = 15,
+                AnimationsToCross = new Vector2[0],
             };
         return animations;
     }

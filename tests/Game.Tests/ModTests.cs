@@ -80,9 +80,9 @@ public class ModTests : GameTest
             "CharacterWidth = 0.8", "soundSettings.Voices = Spartan", "AnimationSettings.AnimationSet = ArcherHumanoid");
         Import();
         PickModded(1);
-        Device.Execute("set Amount1 20");
+        Device.Execute("set Amount1 10");
         Device.Execute("set Category2 1");
-        Device.Execute("set Amount2 20");
+        Device.Execute("set Amount2 10");
         Engine.Run(1);
         AudioClip[] spartans = Importing.soundRef[(int)CharacterSetup.Voices.Spartan - 1].InBattle;
         CompanyAI slingers = StartAndSpawn()[0];
@@ -97,6 +97,10 @@ public class ModTests : GameTest
         // The mod's character baked from the library's archer clips, so the start prompt shows.
         Assert.True(CharacterRenderer.AllCharacters.Single(c => c.CharacterName == "Slinger").IsComplete);
         Assert.Equal("Press K To Start Battle", Device.Find("PressK").GetComponent<Text>().text);
+        // The fight is drawn from the clips the mod borrowed, to its end.
+        Device.Execute("key K");
+        RunUntil(() => CompanyAI.BattleOver, 3000);
+        Assert.DoesNotContain(Engine.Output, l => l.StartsWith("Error") && l.Contains("CharacterRenderer"));
     }
 
     [Fact]
