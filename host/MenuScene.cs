@@ -92,19 +92,16 @@ public static partial class Scenes
         var renderer = root.AddComponent<CharacterRenderer>();
         GameObject model = Engine.Prefab("Model", root.transform);
         var animation = model.AddComponent<Animation>();
-        var animations = new CharacterRenderer.SolidAnimation[AnimationNames.Length + 1];
-        for (int i = 0; i < AnimationNames.Length; i++)
+        CharacterRenderer.SolidAnimation[] baked = BakedAnimations();
+        foreach (var a in baked) Assets.AddClip(animation, a.TheAnimation);
+        var animations = new CharacterRenderer.SolidAnimation[baked.Length + 1];
+        baked.CopyTo(animations, 0);
+        animations[baked.Length] = new CharacterRenderer.SolidAnimation
         {
-            AnimationClip clip = Assets.AnimationClip(AnimationNames[i], AnimationLengths[i]);
-            Assets.AddClip(animation, clip);
-            animations[i] = new CharacterRenderer.SolidAnimation { AnimationName = AnimationNames[i], TheAnimation = clip, FrameRate = 15 };
-        }
-        animations[AnimationNames.Length] = new CharacterRenderer.SolidAnimation
-        {
-            AnimationName = "IdleToWalk", FromAnimation = animations[0].TheAnimation, TheAnimation = animations[1].TheAnimation,
-            IsCrossFade = true, CrossFadeTime = 0.3f, FrameRate = 15,
+            AnimationName = "IdleToWalk", FromAnimation = baked[0].TheAnimation, TheAnimation = baked[1].TheAnimation,
+            IsCrossFade = true, CrossFadeTime = 0.3f, FrameRate = 15, AnimationsToCross = new Vector2[0],
         };
-        animations[1].AnimationsToCross = new[] { new Vector2(0, AnimationNames.Length) };
+        animations[1].AnimationsToCross = new[] { new Vector2(0, baked.Length) };
         renderer.TheDude = new CharacterRenderer.Character
         {
             CharacterName = name,
@@ -127,6 +124,19 @@ public static partial class Scenes
         };
     }
 
+    // The clips a library character bakes, one per animation name.
+    static CharacterRenderer.SolidAnimation[] BakedAnimations()
+    {
+        var animations = new CharacterRenderer.SolidAnimation[AnimationNames.Length];
+        for (int i = 0; i < animations.Length; i++)
+            animations[i] = new CharacterRenderer.SolidAnimation
+            {
+                AnimationName = AnimationNames[i], TheAnimation = Assets.AnimationClip(AnimationNames[i], AnimationLengths[i]), FrameRate = 15,
+                AnimationsToCross = new Vector2[0],
+            };
+        return animations;
+    }
+
     static void BuildMainMenu()
     {
         TheBattleMaker units = Library();
@@ -137,12 +147,7 @@ public static partial class Scenes
 
         Transform canvas = Control<RectTransform>("Canvas");
         var menu = Object("BattleMenu", Vector3.zero).AddComponent<BattleMenu>();
-        var map = Engine.Prefab("DesertCity Map").AddComponent<MapData>();
-        map.MapName = "Desert City";
-        map.SceneName = DesertCity;
-        map.CenterPos = new Vector3(GridSize / 2f, 0, GridSize / 2f);
-        map.MapWidth = GridSize / 2f;
-        var maps = new List<MapData> { map };
+        var maps = new List<MapData> { MapEntry("Desert City", DesertCity) };
         AddFpsMap(maps);
         AddHazardMap(maps);
         menu.MapsDat = maps.ToArray();
