@@ -23,6 +23,8 @@ public abstract class GameTest
         InGameMenu.Ready = InGameMenu.BattleStarted = CompanyAI.BattleOver = false;
         CharacterRenderer.AllCharacters = null;
         CharacterRenderer.MadeList = false;
+        PlayerControl.Posses = false;
+        PlayerControl.Dude = null;
     }
 
     /// <summary>Opens the menu and fills slots as a player would: category (1 Infantry, 2
