@@ -31,6 +31,8 @@ public abstract class GameTest
         // A menu imports mods only while no mod characters are known, as at the game's start.
         CharacterSetup.AllImportedDudes = null;
         Importing.AddedRender = Importing.Subbed = Importing.UnSubbed = false;
+        PlayerControl.Posses = false;
+        PlayerControl.Dude = null;
     }
 
     /// <summary>Opens the menu and fills slots as a player would: category (1 Infantry, 2
