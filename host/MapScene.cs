@@ -109,8 +109,9 @@ public static partial class Scenes
         var parts = new MapParts { Rig = rig, Cam = cam, Ms = ms, Ms2 = ms2, Canvas = canvas, Hud = hud, Player = player, Grid = grid };
         AddFlight(parts);
         AddPlayer(parts);
-        AddGodPowers(parts);
         AddWeather(parts);
+        // After the weather: the nuke's flash uses the sky the weather part sets up.
+        AddGodPowers(parts);
         AddSounds(parts);
         return parts;
     }
@@ -122,8 +123,8 @@ public static partial class Scenes
         return go;
     }
 
-    // A blood decal emitter: a burst of particles baked once into mesh frames, replayed per hit.
-    static void Blood(string name, string tag, int amount)
+    // A blood (or dust) decal emitter: a burst of particles baked once into mesh frames, replayed per hit.
+    static PartielRender Blood(string name, string tag, int amount)
     {
         GameObject particle = Engine.Prefab(name + "Drop");
         particle.AddComponent<MeshFilter>().sharedMesh = Cube();
@@ -133,5 +134,6 @@ public static partial class Scenes
         blood.Amount = amount;
         blood.BakeParticles = true;
         blood.CaptureTime = 1;
+        return blood;
     }
 }

@@ -41,6 +41,19 @@ public abstract class GameTest
         return Device.Find("BattleMenu").GetComponent<BattleMenu>();
     }
 
+    /// <summary>Drags the slot's army marker to the map point (x, z), as a player would: the menu's
+    /// map is 400 pixels wide for the 300 units of the grid.</summary>
+    protected static void Place(int slot, float x, float z)
+    {
+        Vector3 screen = Device.Find("Army" + slot).transform.parent.TransformPoint(new Vector3(x, z, 0) / 0.75f);
+        Device.Execute("hold Mouse0");
+        Engine.Run(2);
+        Device.Execute(FormattableString.Invariant($"mousepos {screen.x} {screen.y}"));
+        Device.Execute("call Army" + slot + " OnDrag");
+        Device.Execute("release Mouse0");
+        Engine.Run(2);
+    }
+
     /// <summary>Starts the battle and runs until the armies have spawned and the start prompt
     /// shows; the companies come ordered by team.</summary>
     protected static CompanyAI[] StartAndSpawn()
