@@ -130,6 +130,7 @@ namespace StandIn
             Each("Update");
             AudioSource.Tick();
             Animation.Tick();
+            ParticleSystem.Tick();
             RunInvokes();
             Each("LateUpdate");
             Render();
