@@ -38,9 +38,9 @@ public static partial class Scenes
         nuke.TestRange = 50;
         nuke.SkyFlash = new Color(1, 0.8f, 0.6f);
         nuke.Dust = Blood("Dust", "Untagged", 12);
-        // The flash needs the sky of the map: the weather's own when the map has it.
-        nuke.gi = Existing<RenderGIPlane>("GI");
-        nuke.dn = Existing<DayNightCycle>("DayNight");
+        // The flash needs the sky of the map, the weather's.
+        nuke.gi = map.GI;
+        nuke.dn = map.DayNight;
         GameObject blast = Engine.Prefab("Explosion");
         blast.AddComponent<MeshRenderer>().sharedMaterial = Material("Explosion");
         blast.AddComponent<DestroyTime>().DestroyIn = 6;
@@ -54,12 +54,5 @@ public static partial class Scenes
         fade.Volume = sound;
         fade.VolBoost = 1;
         nuke.ExplosionSound = boom;
-    }
-
-    // The component another part of the map holds, or a bare one on a new object.
-    static T Existing<T>(string name) where T : Component
-    {
-        T[] found = UnityEngine.Object.FindObjectsOfType<T>();
-        return found.Length > 0 ? found[0] : Object(name, Vector3.zero).AddComponent<T>();
     }
 }

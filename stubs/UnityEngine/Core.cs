@@ -221,14 +221,21 @@ namespace UnityEngine
         public static string streamingAssetsPath => dataPath + "/StreamingAssets";
         public static string persistentDataPath => Path.Combine(root, "Persistent").Replace('\\', '/');
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        public static void LoadLevelAdditive(string name) => Engine.LoadSceneAsync(name, true);
+        public static void LoadLevelAdditive(string name) => Engine.LoadLevelAdditive(name);
     }
 
     public static class Screen
     {
         public static int width => 1280;
         public static int height => 720;
-        public static bool lockCursor { get; set; }
+        static bool locked;
+
+        // A locked cursor is hidden too.
+        public static bool lockCursor
+        {
+            get => locked;
+            set { locked = value; Cursor.visible = !value; }
+        }
     }
 
     public static class Cursor

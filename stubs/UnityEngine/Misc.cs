@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: ParticleSystem as play/stop state (one that no longer loops stops
-// after its cycle), WWW and AssetBundle for mod loading (no bundle format yet, so every download
-// yields no bundle), and NetworkView.
+// after its cycle), WWW and AssetBundle for mod loading (a local bundle file is read at once;
+// StandIn/Bundles.cs has its form), and NetworkView.
 using System;
 using System.Collections.Generic;
 
@@ -57,7 +57,8 @@ namespace UnityEngine
 
         WWW(string url) { address = url; }
 
-        public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
+        // The version only matters to Unity's cache, which is not kept here.
+        public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url) { bundle = StandIn.Bundles.Load(url) };
 
         public string url => address;
         public bool isDone => true;

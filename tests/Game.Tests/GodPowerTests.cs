@@ -13,8 +13,8 @@ public class GodPowerTests : GameTest
     static int Blasts => Object.FindObjectsOfType<AudioSource>().Count(s => s.name == "ExplosionSound(Clone)");
     static bool Nuked(SpriteManager.Soldier s) => s.HP <= -90000;
 
-    // Two companies of ten holding their ground, 65 apart: the camera starts above the first,
-    // under the pivot of its rig.
+    // Two companies of ten holding their ground, 65 apart; the camera starts above the first and
+    // flies free once Space ends the opening cinematic.
     static CompanyAI[] HoldingCompanies()
     {
         Menu((1, 0, 10), (1, 1, 10));
@@ -22,7 +22,9 @@ public class GodPowerTests : GameTest
         Device.Execute("set Orders2 1");
         Place(1, 150, 150);
         Place(2, 150, 85);
-        return StartAndSpawn();
+        CompanyAI[] companies = StartAndSpawn();
+        Press("Space", 5);
+        return companies;
     }
 
     static void Press(string key, int frames = 2)

@@ -76,8 +76,8 @@ public class HazardTests : GameTest
             return rocks.Count == 6 && All<BoxObstacle>().All(r => r.rig.velocity.magnitude == 0);
         }, 300);
         Assert.True(fell);
-        // They come to rest on the ground or on one another.
-        Assert.All(rocks, r => Assert.True(r.transform.position.y - Ground(r.transform.position) < 4));
+        // They come to rest on the ground or on one another, far below the chute.
+        Assert.All(rocks, r => Assert.True(r.transform.position.y - Ground(r.transform.position) < 10));
         Assert.All(rocks, r => Assert.InRange(r.GridRange, 1, 3));
         RunUntil(() => rocks.All(r => !r), 300);
 

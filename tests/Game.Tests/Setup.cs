@@ -19,10 +19,18 @@ public abstract class GameTest
         Environment.SetEnvironmentVariable("GAME_DATA", data);
         Engine.Reset();
         Scenes.Register();
-        // The battle's statics outlive a scene; the scripts reset them only when they start.
-        InGameMenu.Ready = InGameMenu.BattleStarted = CompanyAI.BattleOver = false;
+        // The battle's statics outlive a scene; the scripts reset them only when a battle starts or ends.
+        InGameMenu.Ready = InGameMenu.BattleStarted = InGameMenu.Cinimatic = CompanyAI.BattleOver = CompanyAI.ChuckError = false;
         CharacterRenderer.AllCharacters = null;
         CharacterRenderer.MadeList = false;
+        Languages.SelectedLanguage = GraphicsSettings.TerrainQuality = GraphicsSettings.PostQuality = 0;
+        GraphicsSettings.ShadowQual = 4;
+        GraphicsSettings.animationResolution = GraphicsSettings.CharacterLOD = 1;
+        WeatherGenerator.GenerateRandom = true;
+        DayNightCycle.SetTime = false;
+        // A menu imports mods only while no mod characters are known, as at the game's start.
+        CharacterSetup.AllImportedDudes = null;
+        Importing.AddedRender = Importing.Subbed = Importing.UnSubbed = false;
     }
 
     /// <summary>Opens the menu and fills slots as a player would: category (1 Infantry, 2
@@ -31,6 +39,12 @@ public abstract class GameTest
     {
         Engine.LoadScene(Scenes.MainMenu);
         Engine.Run(2);
+        return Slots(slots);
+    }
+
+    /// <summary>Fills slots of the open menu.</summary>
+    protected static BattleMenu Slots(params (int category, int team, int amount)[] slots)
+    {
         for (int i = 0; i < slots.Length; i++)
         {
             string n = (i + 1).ToString();

@@ -17,7 +17,7 @@ namespace StandIn
         public const string Help =
             "frames N | key K | hold K | release K | mouse DX DY | mousepos X Y | axis NAME VALUE | " +
             "set OBJECT VALUE | gui LABEL | call OBJECT METHOD [ARGS] | inspect OBJECT [COMPONENT.]MEMBER [VALUE] | " +
-            "watch OBJECT | show OBJECT | quit";
+            "watch OBJECT | show OBJECT | shader NAME | quit";
 
         static Device() => Engine.Resetting += watched.Clear;
 
@@ -52,6 +52,7 @@ namespace StandIn
                 case "inspect": Inspect(Find(w[1]), w[2], w.Length > 3 ? w[3] : null); break;
                 case "watch": Watch(Find(w[1])); break;
                 case "show": Show(Find(w[1])); break;
+                case "shader": Engine.Print("[Shader] " + w[1] + " = " + Shown(Shader.Global(w[1]))); break;
                 default: Engine.Print("Device: unknown command '" + w[0] + "'. Commands: " + Help); break;
             }
             return true;
@@ -68,12 +69,14 @@ namespace StandIn
             return byName;
         }
 
-        /// <summary>Finds a live object by name, preferring an active one.</summary>
+        /// <summary>Finds a live object by name, preferring an active one; underscores in the name
+        /// stand for spaces (Main_Camera) when no object has it as written.</summary>
         public static GameObject Find(string name)
         {
             GameObject found = null;
             foreach (GameObject go in Engine.LiveObjects())
                 if (go.name == name && (found == null || (!found.activeInHierarchy && go.activeInHierarchy))) found = go;
+            if (found == null && name.Contains('_')) return Find(name.Replace('_', ' '));
             if (found == null) throw new ArgumentException("no object named " + name);
             return found;
         }
@@ -132,7 +135,8 @@ namespace StandIn
             throw new ArgumentException(target.name + " has no public member " + member);
         }
 
-        // A mesh shows its counts, a texture its size, a list its items (only their number past four).
+        // A mesh shows its counts, a texture its size, a dropdown option its text, a list its items (only
+        // their number past four).
         static string Shown(object value)
         {
             if (value is Mesh mesh && mesh)
@@ -140,6 +144,7 @@ namespace StandIn
             if (value is Texture texture && texture) return (texture.name + " " + texture.width + " x " + texture.height).Trim();
             if (value == null || (value is UnityEngine.Object o && !o)) return "None";
             if (value is UnityEngine.Object named) return named.name;
+            if (value is Dropdown.OptionData option) return option.text;
             if (value is string || !(value is System.Collections.IEnumerable list)) return Convert.ToString(value, CultureInfo.InvariantCulture);
             var items = new List<string>();
             foreach (object item in list) items.Add(Shown(item));
