@@ -125,8 +125,8 @@ public static partial class Scenes
         return go;
     }
 
-    // A blood decal emitter: a burst of particles baked once into mesh frames, replayed per hit.
-    static void Blood(string name, string tag, int amount)
+    // A blood (or dust) decal emitter: a burst of particles baked once into mesh frames, replayed per hit.
+    static PartielRender Blood(string name, string tag, int amount)
     {
         GameObject particle = Engine.Prefab(name + "Drop");
         particle.AddComponent<MeshFilter>().sharedMesh = Cube();
@@ -136,5 +136,6 @@ public static partial class Scenes
         blood.Amount = amount;
         blood.BakeParticles = true;
         blood.CaptureTime = 1;
+        return blood;
     }
 }

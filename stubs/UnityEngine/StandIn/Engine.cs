@@ -131,6 +131,7 @@ namespace StandIn
             Each("Update");
             AudioSource.Tick();
             Animation.Tick();
+            ParticleSystem.Tick();
             RunInvokes();
             Each("LateUpdate");
             Render();
