@@ -26,7 +26,17 @@ namespace StandIn
         {
             string line;
             while ((line = input.ReadLine()) != null)
-                if (!Execute(line)) return;
+            {
+                try
+                {
+                    if (!Execute(line)) return;
+                }
+                catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+                {
+                    // A command the device cannot carry out is reported; the game goes on.
+                    Engine.Print("Device: " + e.Message);
+                }
+            }
         }
 
         /// <summary>Runs one command; false when it is quit.</summary>
