@@ -711,6 +711,5 @@ namespace UnityEngine
 
         // Callers hold s_Lock.
         private static float NextUnit() => s_Rng.Next(0, 0x800000) / (float)0x7FFFFF;
-        private static float NextSigned() => NextUnit() * 2f - 1f;
     }
 }
