@@ -285,14 +285,12 @@ namespace UnityEngine
         }
 
         // The base layer weighs 1, the others 0 until set.
-        public float GetLayerWeight(int layerIndex) => layerIndex >= 0 && layerIndex < layerWeights.Count ? layerWeights[layerIndex] : layerIndex == 0 ? 1 : 0;
 
         public void SetTrigger(int id)
         {
             if (!triggers.Contains(id)) triggers.Add(id);
         }
 
-        public void ResetTrigger(int id) => triggers.Remove(id);
 
         public void SetFloat(int id, float value)
         {

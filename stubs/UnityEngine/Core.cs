@@ -84,7 +84,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetKeyUp(string name) => up.Contains(KeyByName(name));
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0;
 
@@ -200,7 +199,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static void DeleteAll() { values = new Dictionary<string, object>(); if (File.Exists(FilePath)) File.Delete(FilePath); }
     }
 
     // Every path comes from the environment variable GAME_DATA (default: ./GameData).
@@ -219,7 +217,6 @@ namespace UnityEngine
         public static bool isPlaying { get; internal set; } = true;
         public static string dataPath => Path.Combine(root, "Data").Replace('\\', '/');
         public static string streamingAssetsPath => dataPath + "/StreamingAssets";
-        public static string persistentDataPath => Path.Combine(root, "Persistent").Replace('\\', '/');
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
         public static void LoadLevelAdditive(string name) => Engine.LoadLevelAdditive(name);
     }

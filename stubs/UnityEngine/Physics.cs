@@ -59,12 +59,10 @@ namespace UnityEngine
         internal ContactPoint[] contactPoints;
         internal Collider other;
         internal Transform otherTransform;
-        internal Vector3 velocity;
 
         public ContactPoint[] contacts => contactPoints;
         public Transform transform => otherTransform;
         public Collider collider => other;
-        public Vector3 relativeVelocity => velocity;
     }
 
     // A box in world space: centre, unit axes and half-lengths along them.
@@ -303,7 +301,6 @@ namespace UnityEngine
                 {
                     move = dir * (hit.distance - reach);
                     Vector3 n = hit.normal;
-                    Vector3 before = v;
                     float into = Vector3.Dot(v, n);
                     if (into < 0)
                     {
@@ -312,7 +309,7 @@ namespace UnityEngine
                         float speed = along.magnitude, slowed = Math.Max(0, speed + Friction * into);
                         if (speed > 0) v -= along * (1 - slowed / speed);
                     }
-                    Contact(rb, own, hit, before, nowTouching, messages);
+                    Contact(rb, own, hit, nowTouching, messages);
                 }
                 for (int i = 0; i < 3; i++) if (rb.Frozen(i)) move[i] = 0;
                 t.position += move;
@@ -320,16 +317,14 @@ namespace UnityEngine
             rb.velocity = v;
         }
 
-        static void Contact(Rigidbody rb, Collider own, RaycastHit hit, Vector3 velocity, HashSet<(Rigidbody, Collider)> nowTouching, List<(GameObject, string, object)> messages)
+        static void Contact(Rigidbody rb, Collider own, RaycastHit hit, HashSet<(Rigidbody, Collider)> nowTouching, List<(GameObject, string, object)> messages)
         {
             var pair = (rb, hit.collider);
             if (!nowTouching.Add(pair) || touching.Contains(pair)) return;
-            Rigidbody other = hit.collider.Body;
-            Vector3 relative = velocity - (other != null ? other.velocity : Vector3.zero);
             var contact = new[] { new ContactPoint(hit.point, hit.normal) };
-            messages.Add((rb.gameObject, "OnCollisionEnter", new Collision { contactPoints = contact, other = hit.collider, otherTransform = hit.transform, velocity = relative }));
+            messages.Add((rb.gameObject, "OnCollisionEnter", new Collision { contactPoints = contact, other = hit.collider, otherTransform = hit.transform }));
             var back = new[] { new ContactPoint(hit.point, -hit.normal) };
-            messages.Add((hit.collider.gameObject, "OnCollisionEnter", new Collision { contactPoints = back, other = own, otherTransform = rb.transform, velocity = -relative }));
+            messages.Add((hit.collider.gameObject, "OnCollisionEnter", new Collision { contactPoints = back, other = own, otherTransform = rb.transform }));
         }
 
         // Trigger colliders against the other colliders; a pair counts only when one of the two

@@ -294,9 +294,7 @@ namespace UnityEngine
         public static void DisableKeyword(string keyword) => keywords.Remove(keyword);
 
         public static float GetGlobalFloat(string name) => globalFloats.TryGetValue(name, out float f) ? f : 0f;
-        public static int GetGlobalInt(string name) => (int)GetGlobalFloat(name);
         public static Vector4 GetGlobalVector(string name) => globalVectors.TryGetValue(name, out Vector4 v) ? v : default;
-        public static Color GetGlobalColor(string name) { Vector4 v = GetGlobalVector(name); return new Color(v.x, v.y, v.z, v.w); }
         public static Texture GetGlobalTexture(string name) => globalTextures.TryGetValue(name, out Texture t) ? t : null;
         public static bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
 
