@@ -26,9 +26,6 @@ public static partial class Scenes
         Engine.RegisterScene(DebugTools, BuildDebugTools);
     }
 
-    static T Named<T>(string name, Vector3 position, Transform parent = null) where T : Component
-        => Object(name, position, parent).AddComponent<T>();
-
     static Animation Clips(GameObject go, params (string name, float length)[] clips)
     {
         Animation anim = go.AddComponent<Animation>();
@@ -36,9 +33,9 @@ public static partial class Scenes
         return anim;
     }
 
-    static AnimationClip Clip(Animation anim, string name, float length)
+    static AnimationClip Clip(Animation anim, string name, float length, WrapMode wrap = WrapMode.Default)
     {
-        AnimationClip clip = Assets.AnimationClip(name, length);
+        AnimationClip clip = Assets.AnimationClip(name, length, wrap);
         Assets.AddClip(anim, clip);
         return clip;
     }
@@ -295,7 +292,7 @@ public static partial class Scenes
         view.AddComponent<SpawnDudeView>().DudeToSpawn = dude;
         var render = Named<RenderDude>("DudeCam", new Vector3(0, 1, 3), view.transform);
         render.cam = render.gameObject.AddComponent<Camera>();
-        render.mat = new Material(Shader.Find("Standard")) { name = "DudePortrait" };
+        render.mat = Material("DudePortrait");
 
         GameObject screen = Object("VideoScreen", new Vector3(5, 2, 0));
         screen.AddComponent<MeshRenderer>();

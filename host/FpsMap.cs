@@ -32,19 +32,13 @@ public static partial class Scenes
 
         var animation = view.AddComponent<Animation>();
         var gun = view.AddComponent<AnimateGun>();
-        AnimationClip Clip(string name, float length, WrapMode wrap = WrapMode.Default)
-        {
-            AnimationClip clip = Assets.AnimationClip(name, length, wrap);
-            Assets.AddClip(animation, clip);
-            return clip;
-        }
-        gun.Idle = Clip("Idle", 2, WrapMode.Loop);
-        gun.Walk = Clip("Walk", 1, WrapMode.Loop);
-        gun.Sprint = Clip("Sprint", 0.7f, WrapMode.Loop);
-        gun.Sprint2 = Clip("Sprint2", 0.7f, WrapMode.Loop);
-        gun.Swap = Clip("Swap", 1);
-        gun.Fire = Clip("Fire", 0.2f);
-        gun.SwingMelee = Clip("SwingMelee", 0.5f);
+        gun.Idle = Clip(animation, "Idle", 2, WrapMode.Loop);
+        gun.Walk = Clip(animation, "Walk", 1, WrapMode.Loop);
+        gun.Sprint = Clip(animation, "Sprint", 0.7f, WrapMode.Loop);
+        gun.Sprint2 = Clip(animation, "Sprint2", 0.7f, WrapMode.Loop);
+        gun.Swap = Clip(animation, "Swap", 1);
+        gun.Fire = Clip(animation, "Fire", 0.2f);
+        gun.SwingMelee = Clip(animation, "SwingMelee", 0.5f);
         gun.Cam = cam;
         gun.grounded = true;
         gun.FootSteps = Sounds("Step", 3);

@@ -27,11 +27,7 @@ public static partial class Scenes
         wind.InventoryId = 1;
         GameObject gust = Object("WindPart", wind.transform.position, wind.transform);
         wind.WindPart = gust.AddComponent<ParticleSystem>();
-        var howl = gust.AddComponent<AudioSource>();
-        howl.clip = Assets.AudioClip("Wind", 6);
-        howl.loop = true;
-        howl.volume = 0;
-        howl.Play();
+        Looping(gust, Assets.AudioClip("Wind", 6)).volume = 0;
 
         var nuke = Object("Nuke", Vector3.zero).AddComponent<DeathShockWave>();
         nuke.InventoryId = NukeId;

@@ -10,9 +10,8 @@ public static partial class Scenes
     static partial void AddPlayer(MapParts map)
     {
         PlayerControl player = map.Player;
-        // The flight part puts a configured flycam on the camera; without it a bare one does.
+        // The flycam that the flight part puts on the camera.
         player.fly = map.Cam.GetComponent<ExtendedFlycam>();
-        if (player.fly == null) player.fly = map.Cam.gameObject.AddComponent<ExtendedFlycam>();
 
         player.PressV = Label("PressV", "Press V: Orders", false, map.Canvas).gameObject;
         player.DamageInd = Label("DamageInd", "", false, map.Canvas);

@@ -29,9 +29,13 @@ public static partial class Scenes
 
     // A looping source that plays from the start (Play On Awake) with a tone of the given loudness.
     static AudioSource Loop(string name, Transform parent, float loudness)
+        => Looping(Object(name, parent.position, parent), Tone(name, 10, loudness));
+
+    // A source on the object that loops the clip from the start (Play On Awake).
+    static AudioSource Looping(GameObject go, AudioClip clip)
     {
-        var source = Object(name, parent.position, parent).AddComponent<AudioSource>();
-        source.clip = Tone(name, 10, loudness);
+        var source = go.AddComponent<AudioSource>();
+        source.clip = clip;
         source.loop = true;
         source.Play();
         return source;

@@ -35,11 +35,8 @@ public static partial class Scenes
         rain.SpawnRadius = new Vector3(80, 10, 80);
         rain.SpawnOffset = new Vector3(0, 25, 0);
         rain.LockVert = true;
-        var sound = rain.gameObject.AddComponent<AudioSource>();
-        sound.clip = Assets.AudioClip("Rain", 20);
-        sound.loop = true;
+        var sound = Looping(rain.gameObject, Assets.AudioClip("Rain", 20));
         sound.volume = 0;
-        sound.Play();
 
         var weather = Object("Weather", Vector3.zero).AddComponent<WeatherGenerator>();
         weather.DayNight = day;

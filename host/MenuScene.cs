@@ -205,7 +205,8 @@ public static partial class Scenes
         menu.LoadMenus = new[] { loading };
         menu.NotEnough = Label("NotEnough", "", false, canvas);
         var music = Engine.Prefab("MusicPlayer").AddComponent<MusicPlayer>();
-        music.Songs = Sounds("Song", 3);
+        // J19: the battle's songs, minutes long, with samples the listener mixes.
+        music.Songs = new[] { Tone("Song0", 150, 0.4f), Tone("Song1", 120, 0.4f), Tone("Song2", 180, 0.4f) };
         menu.MusicPlayer = music.gameObject;
 
         BuildUnitEditor(menu, units, canvas);

@@ -46,10 +46,7 @@ public static partial class Scenes
         }
 
         // J17: the menu's music and the limiter on its listener follow the volume sliders.
-        var music = Object("MenuMusic", Vector3.zero).AddComponent<AudioSource>();
-        music.clip = Tone("MenuTheme", 90, 0.5f);
-        music.loop = true;
-        music.Play();
+        var music = Looping(Object("MenuMusic", Vector3.zero), Tone("MenuTheme", 90, 0.5f));
         var limiter = Device.Find("MENUCAM1n3").AddComponent<AudioLimit>();
         limiter.music = music;
         var audio = Object("AudioSettings", Vector3.zero, panel).AddComponent<CustomControl>();
@@ -74,9 +71,6 @@ public static partial class Scenes
         languages.LanguageList = Dropdown("LanguageList", panel, "English", "中文");
         Translated("LanguageLabel", languages.LanguageList.transform, "Language", "语言");
         Device.Wire(languages.LanguageList, languages.ChangeLanguage);
-
-        // J19: the battle's songs, minutes long, with samples the listener mixes.
-        menu.MusicPlayer.GetComponent<MusicPlayer>().Songs = new[] { Tone("Song0", 150, 0.4f), Tone("Song1", 120, 0.4f), Tone("Song2", 180, 0.4f) };
     }
 
     // A text with its English and Chinese wording.

@@ -62,8 +62,10 @@ public static partial class Scenes
         return t;
     }
 
-    static T Control<T>(string name, Transform parent = null) where T : Component
-        => Object(name, Vector3.zero, parent).AddComponent<T>();
+    static T Named<T>(string name, Vector3 position, Transform parent = null) where T : Component
+        => Object(name, position, parent).AddComponent<T>();
+
+    static T Control<T>(string name, Transform parent = null) where T : Component => Named<T>(name, Vector3.zero, parent);
 
     static Dropdown Dropdown(string name, Transform parent, params string[] options)
     {

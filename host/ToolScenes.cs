@@ -19,7 +19,7 @@ public static partial class Scenes
         GameObject cat = Engine.Prefab("catlast");
         cat.tag = "RuntimeMeshOperator";
         cat.AddComponent<MeshFilter>().sharedMesh = SheetMesh("Cat", 4);
-        cat.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Cat" };
+        cat.AddComponent<MeshRenderer>().sharedMaterial = Material("Cat");
         Assets.Resource("Prefabs/catlast", cat);
     }
 
@@ -61,7 +61,7 @@ public static partial class Scenes
     {
         MainCamera(new Vector3(0, 6, -12));
         Object("Ground", new Vector3(0, -0.5f, 0)).AddComponent<BoxCollider>().size = new Vector3(40, 1, 40);
-        var blood = new Material(Shader.Find("Standard")) { name = "Blood" };
+        var blood = Material("Blood");
         GameObject drop = Engine.Prefab("BloodDrop");
         drop.transform.localScale = Vector3.one * 0.2f;
         drop.AddComponent<MeshFilter>().sharedMesh = SheetMesh("Drop", 1, true);
@@ -87,8 +87,8 @@ public static partial class Scenes
     // of two skinned pieces; a sheet to reduce, one to cut triangles from, one to mirror.
     static void BuildMeshTools()
     {
-        var red = new Material(Shader.Find("Standard")) { name = "Red" };
-        var blue = new Material(Shader.Find("Standard")) { name = "Blue" };
+        var red = Material("Red");
+        var blue = Material("Blue");
         Transform parts = Object("Parts", Vector3.zero).transform;
         MeshPiece("PartA", new Vector3(-2, 0, 0), SheetMesh("Quad", 1), red, parts);
         MeshPiece("PartB", new Vector3(0, 0, 0), SheetMesh("Quad", 1), blue, parts);
@@ -124,7 +124,8 @@ public static partial class Scenes
         var smr = Object(name, position, parent).AddComponent<SkinnedMeshRenderer>();
         smr.sharedMesh = mesh;
         smr.bones = new[] { bone };
-        smr.sharedMaterial = new Material(Shader.Find("Standard")) { name = name, mainTexture = new Texture2D(64, 64) { name = name } };
+        smr.sharedMaterial = Material(name);
+        smr.sharedMaterial.mainTexture = new Texture2D(64, 64) { name = name };
     }
 
     // J27: the runtime reducer's demo: its button reduces the cat tagged "RuntimeMeshOperator".
