@@ -1,26 +1,21 @@
 // Stand-in for the runtime mesh-reducer asset behind RuntimeMeshOperator*.cs (ThreadManager,
 // MeshUtils, MeshAdapter and its CagLib core). Mesh reduction itself is left out: the reducer
-// hands every mesh back whole, at once, so ThreadManager and the pools only keep their state and
-// no worker threads are started.
+// hands every mesh back whole, at once, so ThreadManager, the decimator and the pools have nothing
+// to do and no worker threads are started.
 using UnityEngine;
 
-/// <summary>The reducer's worker set: a singleton recreated with a worker count.</summary>
+/// <summary>The reducer's worker set: a singleton, with no workers here.</summary>
 public class ThreadManager
 {
     static ThreadManager instance;
 
-    readonly int threadCount;
-    bool started;
-
-    ThreadManager(int threadCount) => this.threadCount = threadCount;
-
     /// <summary>Drops the current worker set, if any.</summary>
     public static void ResetInstance() => instance = null;
 
-    /// <summary>The worker set, created with threadCount workers if there is none.</summary>
-    public static ThreadManager GetInstance(int threadCount) => instance ?? (instance = new ThreadManager(threadCount));
+    /// <summary>The worker set, created if there is none (the worker count is not used here).</summary>
+    public static ThreadManager GetInstance(int threadCount) => instance ?? (instance = new ThreadManager());
 
-    public void StartAll() => started = true;
+    public void StartAll() { }
 }
 
 public static class MeshUtils
@@ -86,24 +81,18 @@ namespace CagLib
 
     public static class Decimator
     {
-        static bool initialised;
-
         /// <summary>One-time set-up of the decimator.</summary>
-        public static void init() => initialised = true;
+        public static void init() { }
     }
 
     public static class Pools
     {
-        static bool ready;
-
-        public static void Init() => ready = true;
-        public static void free() => ready = false;
+        public static void Init() { }
+        public static void free() { }
     }
 
     public static class Pools2
     {
-        static bool ready = true;
-
-        public static void free() => ready = false;
+        public static void free() { }
     }
 }

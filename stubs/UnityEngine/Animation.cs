@@ -241,10 +241,8 @@ namespace UnityEngine
         RuntimeAnimatorController controller;
         AnimatorCullingMode culling;
         float playSpeed = 1;
-        // Per layer: the state last played and its normalized time, and the weight.
+        // Per layer: the state last played.
         List<string> layerStates = new List<string>();
-        List<float> layerTimes = new List<float>();
-        List<float> layerWeights = new List<float>();
         List<int> triggers = new List<int>();
         List<(int id, float value)> floats = new List<(int, float)>();
 
@@ -272,25 +270,17 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             if (layer < 0) layer = 0;
-            Grow(layer);
+            while (layerStates.Count <= layer) layerStates.Add(null);
             layerStates[layer] = stateName;
-            layerTimes[layer] = normalizedTime;
         }
 
-        public void SetLayerWeight(int layerIndex, float weight)
-        {
-            if (layerIndex < 0) return;
-            Grow(layerIndex);
-            layerWeights[layerIndex] = weight;
-        }
-
-        // The base layer weighs 1, the others 0 until set.
+        // Layer weights are not modelled: nothing poses.
+        public void SetLayerWeight(int layerIndex, float weight) { }
 
         public void SetTrigger(int id)
         {
             if (!triggers.Contains(id)) triggers.Add(id);
         }
-
 
         public void SetFloat(int id, float value)
         {
@@ -315,16 +305,6 @@ namespace UnityEngine
                 return new AnimatorClipInfo[0];
             AnimationClip clip = controller.clips.Find(c => c && c.name == layerStates[layerIndex]);
             return clip ? new[] { new AnimatorClipInfo(clip) } : new AnimatorClipInfo[0];
-        }
-
-        void Grow(int layer)
-        {
-            while (layerStates.Count <= layer)
-            {
-                layerStates.Add(null);
-                layerTimes.Add(0);
-                layerWeights.Add(layerWeights.Count == 0 ? 1 : 0);
-            }
         }
     }
 }

@@ -210,7 +210,7 @@ namespace UnityEngine
             hitInfo = default;
             float length = direction.magnitude;
             if (length < 1e-12f) return false;
-            return Cast(Gather(), origin, direction / length, maxDistance, layerMask, queryTriggerInteraction != QueryTriggerInteraction.Ignore, null, out hitInfo);
+            return Cast(Engine.colliders, origin, direction / length, maxDistance, layerMask, queryTriggerInteraction != QueryTriggerInteraction.Ignore, null, out hitInfo);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = -5, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -222,11 +222,8 @@ namespace UnityEngine
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = -5, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask, queryTriggerInteraction);
 
-        // The colliders that take part now: enabled, on live, active objects.
-        static List<Collider> Gather() => Engine.colliders.FindAll(c => c.Active);
-
-        // Nearest hit along a unit direction among the colliders in the mask; colliders moved by
-        // the body `skip` are left out.
+        // Nearest hit along a unit direction among the active colliders in the mask; colliders
+        // moved by the body `skip` are left out.
         static bool Cast(List<Collider> colliders, Vector3 origin, Vector3 dir, float maxDistance, int layerMask, bool triggers, Rigidbody skip, out RaycastHit hitInfo)
         {
             hitInfo = default;
@@ -249,7 +246,7 @@ namespace UnityEngine
         // One fixed step: moves the bodies, then sends the collision and trigger messages.
         internal static void Step(float dt)
         {
-            List<Collider> colliders = Gather();
+            List<Collider> colliders = Engine.colliders;
             var messages = new List<(GameObject target, string message, object arg)>();
             var nowTouching = new HashSet<(Rigidbody, Collider)>();
             foreach (GameObject go in Engine.LiveObjects())

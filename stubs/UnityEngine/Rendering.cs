@@ -125,8 +125,8 @@ namespace UnityEngine
             boundsMin = boundsMax = verts[0];
             foreach (Vector3 v in verts)
             {
-                boundsMin = new Vector3(Math.Min(boundsMin.x, v.x), Math.Min(boundsMin.y, v.y), Math.Min(boundsMin.z, v.z));
-                boundsMax = new Vector3(Math.Max(boundsMax.x, v.x), Math.Max(boundsMax.y, v.y), Math.Max(boundsMax.z, v.z));
+                boundsMin = Vector3.Min(boundsMin, v);
+                boundsMax = Vector3.Max(boundsMax, v);
             }
         }
 

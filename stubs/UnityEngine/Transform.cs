@@ -86,14 +86,14 @@ namespace UnityEngine
                 }
                 else localScl = scale;
             }
-            if (newParent != null && newParent.owner.isAsset) MarkAsset(true);
+            if (newParent != null && newParent.owner.isAsset) MarkAsset();
             bool nowActive = owner.activeInHierarchy;
             if (wasActive != nowActive) StandIn.Engine.ActivationChanged(owner, nowActive);
         }
 
-        void MarkAsset(bool asset)
+        void MarkAsset()
         {
-            foreach (Transform t in Descendants()) t.owner.isAsset = asset;
+            foreach (Transform t in Descendants()) t.owner.isAsset = true;
         }
 
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
@@ -106,7 +106,6 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-
 
         public void LookAt(Vector3 worldPosition)
         {

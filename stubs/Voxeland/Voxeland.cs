@@ -130,8 +130,7 @@ namespace Voxeland
         readonly Dictionary<(int, int), List<Run>> columns = new Dictionary<(int, int), List<Run>>();
 
         /// <summary>The height of the column at (x, z): 0 when it is empty.</summary>
-        public int GetHeight(int x, int z) =>
-            columns.TryGetValue((x, z), out List<Run> runs) && runs.Count > 0 ? runs[runs.Count - 1].top : 0;
+        public int GetHeight(int x, int z) => columns.TryGetValue((x, z), out List<Run> runs) ? Top(runs) : 0;
 
         /// <summary>The block type at (x, y, z): 0 when empty.</summary>
         public byte GetBlock(int x, int y, int z)

@@ -73,7 +73,7 @@ namespace StandIn
             ResetLayers();
             Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); UnityEngine.Random.Reset();
             GUI.Reset(); Screen.lockCursor = false; Cursor.visible = true; Shader.Reset();
-            Application.Reset(); AudioListener.volume = 1; Messages.Clear();
+            Application.Reset(); Messages.Clear();
         }
 
         internal static void Print(string line)
