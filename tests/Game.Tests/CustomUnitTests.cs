@@ -10,8 +10,6 @@ public class CustomUnitTests : GameTest
 {
     static string Text(string field) => Device.Find(field).GetComponent<InputField>().text;
 
-    static string[] Options(string dropdown) => Device.Find(dropdown).GetComponent<Dropdown>().options.Select(o => o.text).ToArray();
-
     /// <summary>Fills the editor as a player would: base character, then name and fields; saves.</summary>
     static void Save(int character, string name, params string[] fields)
     {

@@ -38,8 +38,6 @@ public class ModTests : GameTest
         return Device.Find("Importing").GetComponent<Importing>();
     }
 
-    static string[] Options(string dropdown) => Device.Find(dropdown).GetComponent<Dropdown>().options.Select(o => o.text).ToArray();
-
     static void PickModded(int slot) => Device.Execute("set Category" + slot + " " + Array.IndexOf(Options("Category" + slot), "Modded Units"));
 
     [Fact]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using StandIn;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -79,6 +80,9 @@ public abstract class GameTest
         RunUntil(() => InGameMenu.Ready, 400);
         return UnityEngine.Object.FindObjectsOfType<CompanyAI>().OrderBy(c => c.Team).ToArray();
     }
+
+    /// <summary>The texts of a dropdown's options.</summary>
+    protected static string[] Options(string dropdown) => Device.Find(dropdown).GetComponent<Dropdown>().options.Select(o => o.text).ToArray();
 
     protected static bool Printed(string text) => Engine.Output.Exists(line => line.Contains(text));
 
