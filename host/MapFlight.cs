@@ -1,5 +1,5 @@
 // J05-J08 on the battle maps: the free fly camera and the cinematic camera on the main camera,
-// and the in-game menu's buttons (Exit To Menu, Cinematic).
+// and the in-game menu's Exit To Menu label.
 using UnityEngine;
 
 public static partial class Scenes
@@ -18,8 +18,9 @@ public static partial class Scenes
         var cinematic = map.Cam.gameObject.AddComponent<AutoCinematic>();
         cinematic.PressAny = Label("PressAny", "Press Any Key To Start", false, map.Canvas).gameObject;
 
-        // The menu's button to the main menu, wired to fly.LoadMenu; its Cinematic button is the
-        // HUD's CinematicText, wired to map.Hud.Cini.
+        // Only the label of the menu's button to the main menu is made: no button is wired here.
+        // The device's `call Main_Camera LoadMenu` (fly.LoadMenu) and `call InGameMenu Cini`
+        // (map.Hud.Cini) stand in for the Exit To Menu and Cinematic buttons.
         Label("ExitToMenu", "Exit To Menu", true, map.Hud.Menu.transform);
     }
 }

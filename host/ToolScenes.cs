@@ -1,12 +1,14 @@
 // The small scenes of the tools and samples (S6): blood decals, the mesh tools, the runtime mesh
-// reducer's demo and map authoring in the editor. Art is a blank placeholder: flat sheets of quads.
+// reducer's demo, map authoring in the editor and the terrain generators. Art is a blank
+// placeholder: flat sheets of quads.
 using System.IO;
 using UnityEngine;
+using Voxeland;
 using StandIn;
 
 public static partial class Scenes
 {
-    public const string BloodDemo = "BloodDemo", MeshTools = "MeshTools", MeshOperatorDemo = "MeshOperatorDemo", MapAuthoring = "MapAuthoring";
+    public const string BloodDemo = "BloodDemo", MeshTools = "MeshTools", MeshOperatorDemo = "MeshOperatorDemo", MapAuthoring = "MapAuthoring", TerrainGenerators = "TerrainGenerators";
 
     static partial void RegisterToolScenes()
     {
@@ -15,6 +17,7 @@ public static partial class Scenes
         Engine.RegisterScene(MeshOperatorDemo, BuildMeshOperatorDemo);
         Engine.RegisterScene(MapAuthoring, BuildMapAuthoring);
         Engine.RegisterScene(LightBaking, BuildLightBaking);
+        Engine.RegisterScene(TerrainGenerators, () => Object("Terrain", Vector3.zero).AddComponent<TerrainTool>());
         // The Resources folder's cat that the reducer's demo loads.
         GameObject cat = Engine.Prefab("catlast");
         cat.tag = "RuntimeMeshOperator";
@@ -152,5 +155,51 @@ public static partial class Scenes
         map.MapGrid = grid;
         map.CameraMap = camera;
         map.MapDataPrefab = Engine.Prefab("DesertCityMap").AddComponent<MapData>();
+    }
+}
+
+// J28: the voxel terrain tool's part, which is not here: the generators as its inspector holds
+// them, run in order on a height map that each writes into the voxel data with its block type.
+public class TerrainTool : MonoBehaviour
+{
+    const int Size = 128;
+
+    public LevelGenerator level = new LevelGenerator();
+    public TextureGenerator texture = new TextureGenerator();
+    public NoiseGenerator noise = new NoiseGenerator();
+    public GlenGenerator glen = new GlenGenerator();
+
+    // The device's inspect reaches no field of a field: the two settings the example changes.
+    public float NoiseAmount { get => noise.amount; set => noise.amount = value; }
+    public float GlenDepth { get => glen.depth; set => glen.depth = value; }
+
+    public void Generate()
+    {
+        var heights = new Matrix2<float>(Size, Size);
+        var data = new Data();
+        if (level.active) { level.Generate(heights); level.ToData(data, heights); }
+        if (texture.active) { texture.Generate(heights); texture.ToData(data, heights); }
+        if (noise.active) { noise.Generate(heights); noise.ToData(data, heights); }
+        if (glen.active)
+        {
+            // The glens' places are drawn from the generator's seed, so a run repeats.
+            Random.InitState(glen.seed);
+            glen.Generate(heights, out Matrix2<float> bedrock, out Matrix2<float> additional);
+            glen.ToData(data, bedrock, additional);
+        }
+
+        // Cell i is column (i % Size, i / Size).
+        int Height(int i) => data.GetHeight(i % Size, i / Size);
+        string At(int i) => Height(i) + " at (" + i % Size + ", " + i / Size + ")";
+        int low = 0, high = 0;
+        for (int i = 1; i < Size * Size; i++)
+        {
+            if (Height(i) < Height(low)) low = i;
+            if (Height(i) > Height(high)) high = i;
+        }
+        var row = new string[Size / 8];
+        for (int i = 0; i < row.Length; i++) row[i] = data.GetHeight(i * 8, Size / 2).ToString();
+        Debug.Log("Terrain " + Size + " x " + Size + ": lowest column " + At(low) + ", highest " + At(high));
+        Debug.Log("Heights along z = " + Size / 2 + ", every 8th x: " + string.Join(" ", row));
     }
 }
