@@ -326,9 +326,12 @@ public class Importing : MonoBehaviour {
 
         if (!CharacterSetup.AllImportedDudes[i].AnimationSettings.UseCustomAnimations)
         {
-            // Without custom animations, the character reuses the controller and clip set of the
-            // library character picked by AnimationSet.
-            CharacterSetup.AllImportedDudes[i].CharacterAnimator.runtimeAnimatorController = AnimationLibrary[animtest].CharacterCopy.gameObject.GetComponent<Animator>().runtimeAnimatorController;
+            // Without custom animations, the character reuses the clip set of the library
+            // character picked by AnimationSet, and its controller when it has an Animator.
+            if (CharacterSetup.AllImportedDudes[i].CharacterAnimator)
+            {
+                CharacterSetup.AllImportedDudes[i].CharacterAnimator.runtimeAnimatorController = AnimationLibrary[animtest].CharacterCopy.gameObject.GetComponent<Animator>().runtimeAnimatorController;
+            }
             Render.CopyAnims = AnimationLibrary[animtest].CharacterCopy;
         }
 
@@ -404,9 +407,9 @@ public class Importing : MonoBehaviour {
             Render.TheDude.Animations[2].AnimationsToCross = new Vector2[1];
             Render.TheDude.Animations[2].AnimationsToCross[0] = new Vector2(1, Render.TheDude.Animations.Length - 2);
 
-            // startnum tracks the next free slot after the attacks. Block, Death and the
-            // crossfades are written from here, so each enabled optional attack pushes them one
-            // slot further.
+            // startnum tracks the next free slot after Attack1. The optional attacks, Block, Death
+            // and the crossfades are written from here, so each enabled optional clip pushes the
+            // ones after it one slot further.
             int startnum = 4;
 
             Render.TheDude.Animations[3] = new CharacterRenderer.SolidAnimation();
@@ -423,18 +426,18 @@ public class Importing : MonoBehaviour {
             }
             if (CharacterSetup.AllImportedDudes[i].AnimationSettings.CustomAnimationSettings.Attack3Optional)
             {
-                Render.TheDude.Animations[5] = new CharacterRenderer.SolidAnimation();
-                Render.TheDude.Animations[5].FrameRate = 40;
-                Render.TheDude.Animations[5].TheAnimation = CharacterSetup.AllImportedDudes[i].AnimationSettings.CustomAnimationSettings.Attack3Optional;
-                Render.TheDude.Animations[5].AnimationName = "Attack3";
+                Render.TheDude.Animations[startnum] = new CharacterRenderer.SolidAnimation();
+                Render.TheDude.Animations[startnum].FrameRate = 40;
+                Render.TheDude.Animations[startnum].TheAnimation = CharacterSetup.AllImportedDudes[i].AnimationSettings.CustomAnimationSettings.Attack3Optional;
+                Render.TheDude.Animations[startnum].AnimationName = "Attack3";
                 startnum++;
             }
             if (CharacterSetup.AllImportedDudes[i].AnimationSettings.CustomAnimationSettings.Attack4Optional)
             {
-                Render.TheDude.Animations[6] = new CharacterRenderer.SolidAnimation();
-                Render.TheDude.Animations[6].FrameRate = 40;
-                Render.TheDude.Animations[6].TheAnimation = CharacterSetup.AllImportedDudes[i].AnimationSettings.CustomAnimationSettings.Attack4Optional;
-                Render.TheDude.Animations[6].AnimationName = "Attack4";
+                Render.TheDude.Animations[startnum] = new CharacterRenderer.SolidAnimation();
+                Render.TheDude.Animations[startnum].FrameRate = 40;
+                Render.TheDude.Animations[startnum].TheAnimation = CharacterSetup.AllImportedDudes[i].AnimationSettings.CustomAnimationSettings.Attack4Optional;
+                Render.TheDude.Animations[startnum].AnimationName = "Attack4";
                 startnum++;
             }
             if (CharacterSetup.AllImportedDudes[i].AnimationSettings.CustomAnimationSettings.BlockOptional)

@@ -157,6 +157,31 @@ public class ModTests : GameTest
     }
 
     [Fact]
+    public void CustomAttacksFillTheSlotsInOrderAndALegacyAnimatedModIsSetUp()
+    {
+        Mod(Path.Combine(Workshop, "1001"), "Ogre", "AnimationSettings.UseCustomAnimations = true",
+            "AnimationSettings.CustomAnimationSettings.Idle = OgreIdle", "AnimationSettings.CustomAnimationSettings.Walk = OgreWalk",
+            "AnimationSettings.CustomAnimationSettings.Run = OgreRun", "AnimationSettings.CustomAnimationSettings.Death = OgreDeath",
+            "AnimationSettings.CustomAnimationSettings.Attack1 = OgreSwing", "AnimationSettings.CustomAnimationSettings.Attack3Optional = OgreStomp");
+        // A model with a legacy Animation and no Animator, on the library's clips.
+        Mod(Path.Combine(Workshop, "1002"), "Golem");
+        string golem = Path.Combine(Workshop, "1002", "Golem.unity3d");
+        File.WriteAllText(golem, File.ReadAllText(golem).Replace("CharacterAnimator =", "CharacterAnimationLegacy =").Replace("+ Animator", "+ Animation"));
+        Importing importing = Import();
+
+        Assert.Equal(new[] { "Ogre", "Golem" }, BattleMenu.ModdedUnits.Select(m => m.Name).OrderByDescending(n => n));
+        var ogre = BattleMenu.ModdedUnits.Single(m => m.Name == "Ogre").RiggedCharacter.CharacterAnimator.GetComponent<CharacterRenderer>();
+        Assert.Equal(new[] { "Idle", "Walk", "Run", "Attack", "Attack3", "Death", "Idletowalk", "Walktoidle", "Walktorun", "Runtowalk" },
+            ogre.TheDude.Animations.Select(a => a?.AnimationName));
+        Assert.Equal("OgreStomp", ogre.TheDude.Animations[4].TheAnimation.name);
+        CharacterSetup dude = BattleMenu.ModdedUnits.Single(m => m.Name == "Golem").RiggedCharacter;
+        var renderer = dude.CharacterAnimationLegacy.GetComponent<CharacterRenderer>();
+        Assert.Same(dude.CharacterAnimationLegacy, renderer.TheDude.CharacterAnimator);
+        Assert.Same(importing.AnimationLibrary[0].CharacterCopy, renderer.CopyAnims);
+        Assert.Same(dude.Meshes.SkinnedMeshes[0].Skinned, renderer.TheDude.CharacterMeshLOD[0].CharacterMeshs[0].CombineSkins.Single());
+    }
+
+    [Fact]
     public void WithoutAModFolderTheWorkshopPopupOpensAndImportingStops()
     {
         Menu((1, 0, 20));
