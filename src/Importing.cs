@@ -222,6 +222,11 @@ public class Importing : MonoBehaviour {
                     ErrorMods.Add(split[split.Length - 1]);
                 }
                 LoadingMods.RemoveAt(i);
+                // When the last request fails and no bundle waits, loading is done as well.
+                if (AssetBundles.Count <= 0 && LoadingMods.Count <= 0)
+                {
+                    DoneLoading = true;
+                }
             }
         }
 

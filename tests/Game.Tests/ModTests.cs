@@ -182,6 +182,22 @@ public class ModTests : GameTest
     }
 
     [Fact]
+    public void WhenEveryModFailsTheMenuStillOpens()
+    {
+        Directory.CreateDirectory(Path.Combine(Workshop, "1001"));
+        File.WriteAllText(Path.Combine(Workshop, "1001", "Broken.unity3d"), "not a bundle");
+        PlayerPrefs.SetString("modlocation", Workshop);
+        Engine.LoadScene(Scenes.MainMenu);
+        Engine.Run(10);
+
+        Importing importing = Device.Find("Importing").GetComponent<Importing>();
+        Assert.Equal(new[] { "Broken.unity3d" }, importing.ErrorMods);
+        Assert.False(importing.LoadModsUi.activeSelf);
+        Assert.True(importing.MainUi.activeSelf);
+        Assert.Empty(BattleMenu.ModdedUnits);
+    }
+
+    [Fact]
     public void WithoutAModFolderTheWorkshopPopupOpensAndImportingStops()
     {
         Menu((1, 0, 20));
