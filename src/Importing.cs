@@ -169,6 +169,7 @@ public class Importing : MonoBehaviour {
         // clears UnSubbed, so a subscribe wins if both are set in the same frame.
         if(Subbed)
         {
+            Subbed = false;
             UnSubbed = false;
             UnSubbedFolders.Remove(fileid);
             SaveSubbed();
@@ -182,6 +183,7 @@ public class Importing : MonoBehaviour {
                 UnSubbedFolders.Add(fileid);
             }
             Subbed = false;
+            UnSubbed = false;
             SaveSubbed();
         }
 

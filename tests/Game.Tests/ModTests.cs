@@ -198,6 +198,21 @@ public class ModTests : GameTest
     }
 
     [Fact]
+    public void AnUnsubscribeAfterASubscribeIsSaved()
+    {
+        Mod(Path.Combine(Workshop, "1001"), "Knight");
+        Import();
+        Importing.fileid = "1001";
+        Importing.Subbed = true;
+        Engine.Run(1);
+        Importing.fileid = "1002";
+        Importing.UnSubbed = true;
+        Engine.Run(1);
+        Assert.Equal("1002,", PlayerPrefs.GetString("subbed"));
+        Assert.False(Importing.Subbed || Importing.UnSubbed);
+    }
+
+    [Fact]
     public void WithoutAModFolderTheWorkshopPopupOpensAndImportingStops()
     {
         Menu((1, 0, 20));
