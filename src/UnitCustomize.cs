@@ -280,15 +280,15 @@ public class UnitCustomize : MonoBehaviour
 		this.Name.text = UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Name;
 		this.Damage.text = string.Empty + UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Damage;
 		this.Health.text = string.Empty + UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Hp;
-		// A non-positive stored range or accuracy is replaced by the base prefab's value, both in
-		// the fields and in the saved entry.
+		// A non-positive stored range or a negative stored accuracy is replaced by the base
+		// prefab's value, both in the fields and in the saved entry.
 		if (UnitCustomize.CustomUnits[this.CustomViewList.value - 1].AttackRange <= 0f)
 		{
 			CompanyAI comp = (CompanyAI)this.bm.UnitLibrary[UnitCustomize.CustomUnits[this.CustomViewList.value - 1].LibraryId].ArmyPrefab.GetComponent("CompanyAI");
 			this.AttackRange.text = string.Empty + comp.UnitAttackRange;
 			UnitCustomize.CustomUnits[this.CustomViewList.value - 1].AttackRange = comp.UnitAttackRange;
 		}
-		if (UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Accuracy <= 0f)
+		if (UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Accuracy < 0f)
 		{
 			CompanyAI comp2 = (CompanyAI)this.bm.UnitLibrary[UnitCustomize.CustomUnits[this.CustomViewList.value - 1].LibraryId].ArmyPrefab.GetComponent("CompanyAI");
 			this.AccuracyIn.text = string.Empty + (1f - comp2.Accuracy) * 100f;
@@ -298,7 +298,7 @@ public class UnitCustomize : MonoBehaviour
 		this.AccuracyIn.text = string.Empty + (1f - UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Accuracy) * 100f;
 		this.AttackRange.text = string.Empty + UnitCustomize.CustomUnits[this.CustomViewList.value - 1].AttackRange;
 		bool ai = false;
-		// Units whose Projectile is null or empty keep the current melee/ranged toggles unchanged.
+		// Units whose Projectile is null or empty are melee units.
 		if (UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Projectile != null && UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Projectile != string.Empty)
 		{
 			ai = true;
@@ -306,6 +306,8 @@ public class UnitCustomize : MonoBehaviour
 		if (!ai)
 		{
 			UnityEngine.Debug.Log("no saved ranged");
+			this.IsRanged.isOn = false;
+			this.IsMelee.isOn = true;
 		}
 		if (ai)
 		{

@@ -100,6 +100,28 @@ public class CustomUnitTests : GameTest
     }
 
     [Fact]
+    public void LoadingAUnitBringsBackFullAccuracyAndTheMeleeToggle()
+    {
+        Menu();
+        Save(1, "Sniper", "Accuracy 100");
+        Save(0, "Brute");
+        Device.Execute("set CustomView 1");
+        Device.Execute("call UnitCustomize LoadUnit");
+        Assert.Equal(100f, float.Parse(Text("Accuracy")), 3);
+        Assert.Equal(0f, UnitCustomize.CustomUnits[0].Accuracy);
+
+        // The melee unit saved just now is loaded over the ranged toggle, on its own base character.
+        Device.Execute("set CharacterView 0");
+        Device.Execute("set IsRanged 1");
+        Device.Execute("set CustomView 2");
+        Device.Execute("call UnitCustomize LoadUnit");
+        Assert.True(Device.Find("IsMelee").GetComponent<Toggle>().isOn);
+        Assert.False(Device.Find("IsRanged").GetComponent<Toggle>().isOn);
+        Device.Execute("call UnitCustomize SaveCharacter");
+        Assert.Equal("0,-1,", PlayerPrefs.GetString("projectile"));
+    }
+
+    [Fact]
     public void TheFieldsAreClampedEveryFrame()
     {
         Menu();
