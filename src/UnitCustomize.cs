@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -445,11 +446,11 @@ public class UnitCustomize : MonoBehaviour
 					}
 					if (a.Length > n && a.Length > 1)
 					{
-						cu.AttackMult = float.Parse(a[n]);
+						cu.AttackMult = float.Parse(a[n], CultureInfo.InvariantCulture);
 					}
 					if (s.Length > n && s.Length > 1)
 					{
-						cu.MoveMult = float.Parse(s[n]);
+						cu.MoveMult = float.Parse(s[n], CultureInfo.InvariantCulture);
 					}
 					if (i.Length > n && i.Length > 1)
 					{
@@ -483,17 +484,17 @@ public class UnitCustomize : MonoBehaviour
 					}
 					if (atrs.Length > n && atrs.Length > 1)
 					{
-						cu.AttackRange = float.Parse(atrs[n]);
+						cu.AttackRange = float.Parse(atrs[n], CultureInfo.InvariantCulture);
 					}
 					if (accs.Length > n && accs.Length > 1)
 					{
-						cu.Accuracy = float.Parse(accs[n]);
+						cu.Accuracy = float.Parse(accs[n], CultureInfo.InvariantCulture);
 					}
 					// Saves with no block data take the base prefab's chance, which needs a valid
 					// LibraryId; that is why the field starts at -1 before this.
 					if (blocks.Length > n && blocks.Length > 1)
 					{
-						cu.BlockChance = float.Parse(blocks[n]);
+						cu.BlockChance = float.Parse(blocks[n], CultureInfo.InvariantCulture);
 					}
 					else
 					{
@@ -541,18 +542,18 @@ public class UnitCustomize : MonoBehaviour
 				UnitCustomize.CustomUnits[n].Damage,
 				","
 			});
-			// Floats are written with the current culture, so a comma decimal separator would
+			// Floats are written with the invariant culture, so a comma decimal separator cannot
 			// break the split on reload.
 			a = string.Concat(new object[]
 			{
 				a,
-				UnitCustomize.CustomUnits[n].AttackMult,
+				UnitCustomize.CustomUnits[n].AttackMult.ToString(CultureInfo.InvariantCulture),
 				","
 			});
 			s = string.Concat(new object[]
 			{
 				s,
-				UnitCustomize.CustomUnits[n].MoveMult,
+				UnitCustomize.CustomUnits[n].MoveMult.ToString(CultureInfo.InvariantCulture),
 				","
 			});
 			i = string.Concat(new object[]
@@ -576,19 +577,19 @@ public class UnitCustomize : MonoBehaviour
 			atrs = string.Concat(new object[]
 			{
 				atrs,
-				UnitCustomize.CustomUnits[n].AttackRange,
+				UnitCustomize.CustomUnits[n].AttackRange.ToString(CultureInfo.InvariantCulture),
 				","
 			});
 			accs = string.Concat(new object[]
 			{
 				accs,
-				UnitCustomize.CustomUnits[n].Accuracy,
+				UnitCustomize.CustomUnits[n].Accuracy.ToString(CultureInfo.InvariantCulture),
 				","
 			});
 			blocks = string.Concat(new object[]
 			{
 				blocks,
-				UnitCustomize.CustomUnits[n].BlockChance,
+				UnitCustomize.CustomUnits[n].BlockChance.ToString(CultureInfo.InvariantCulture),
 				","
 			});
 		}

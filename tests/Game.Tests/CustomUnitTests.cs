@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -119,6 +120,32 @@ public class CustomUnitTests : GameTest
         Assert.False(Device.Find("IsRanged").GetComponent<Toggle>().isOn);
         Device.Execute("call UnitCustomize SaveCharacter");
         Assert.Equal("0,-1,", PlayerPrefs.GetString("projectile"));
+    }
+
+    [Fact]
+    public void UnitsSavedUnderACommaDecimalCultureComeBackWhole()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        try
+        {
+            CultureInfo.CurrentCulture = comma;
+            Menu();
+            Save(1, "Ranger", "Accuracy 75", "AttackSpeed 1,5", "Move 0,8", "BlockChance 12,5");
+            Save(0, "Knight", "Health 300");
+            Engine.Reset();
+            Scenes.Register();
+            Menu();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(new[] { "Ranger", "Knight" }, UnitCustomize.CustomUnits.Select(u => u.Name));
+        UnitCustomize.CustomUnit ranger = UnitCustomize.CustomUnits[0];
+        Assert.Equal((1.5f, 0.8f, 0.25f, 0.125f), (ranger.AttackMult, ranger.MoveMult, ranger.Accuracy, ranger.BlockChance));
+        Assert.Equal(300, UnitCustomize.CustomUnits[1].Hp);
     }
 
     [Fact]
