@@ -123,9 +123,11 @@ public class CrowdSounds : MonoBehaviour {
 		if(AverageTotal>=unitsTotal&&unitsTotal>0){
 			unitsInRange=UnitsInRange;
 			UnitsInRange=0;
-			// Dividing by the in-range count gives the mean position; with a count of zero this is
-			// a division by zero.
-			averagePosition=AveragePosition/unitsInRange;
+			// Dividing by the in-range count gives the mean position; with none in range the last
+			// mean is kept.
+			if(unitsInRange>0){
+				averagePosition=AveragePosition/unitsInRange;
+			}
 			AverageTotal=0;
 			
 			AveragePosition=new Vector3(0,0,0);
@@ -187,9 +189,8 @@ public class CrowdSounds : MonoBehaviour {
 		unitsFighting=UnitsFighting;
 		unitsRunning=UnitsRunning;
 		// This scales by the summed volume over last frame's total, so the running count is
-		// weighted by closeness to the listener; a total of zero makes this division produce NaN
-		// or infinity.
-		unitsRunning=(int)(unitsRunning*(averageVolume/unitsTotal));
+		// weighted by closeness to the listener; with a total of zero none is heard.
+		unitsRunning=unitsTotal>0?(int)(unitsRunning*(averageVolume/unitsTotal)):0;
 		unitsTotal=UnitsTotal;
 		
 		// The static counters are reset each frame, so units must add to them again every frame to

@@ -78,6 +78,26 @@ public class SoundTests : GameTest
     }
 
     [Fact]
+    public void TheCrowdKeepsItsPlaceWhileTheViewIsFarFromEveryUnit()
+    {
+        Menu((1, 0, 10), (1, 1, 10));
+        Place(1, 100, 100);
+        Place(2, 115, 100);
+        StartAndSpawn();
+        CrowdSounds crowd = Object.FindObjectsOfType<CrowdSounds>().Single();
+        Device.Execute("key Space");
+        Engine.Run(5);
+        // The view flies to the far corner of the map, high above it, out of every unit's range.
+        string[] keys = { "LeftShift", "D", "W", "Q" };
+        foreach (string k in keys) Device.Execute("hold " + k);
+        Engine.Run(300);
+        foreach (string k in keys) Device.Execute("release " + k);
+        Engine.Run(30);
+        Assert.Equal(0, crowd.unitsInRange);
+        Assert.True(Vector3.Distance(new Vector3(108, 1, 100), crowd.transform.position) < 15, crowd.transform.position.ToString());
+    }
+
+    [Fact]
     public void OnlyTheFirstFourImpactsOfAVolleySoundAndTheLimiterCutsThem()
     {
         Engine.LoadScene(Scenes.SoundDemo);
