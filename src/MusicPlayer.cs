@@ -75,8 +75,9 @@ public class MusicPlayer : MonoBehaviour {
 
                 NewSong = false;
 
-                // Random.value can return 1.0, which gives an index equal to Songs.Length.
-                int randSong = (int)(Random.value * Songs.Length);
+                // Random.value can return 1.0, which would give an index equal to Songs.Length, so
+                // the index is capped at the last song.
+                int randSong = Mathf.Min((int)(Random.value * Songs.Length), Songs.Length - 1);
 
                 // On a repeat, moves to the next song and wraps to 0, so the same song never plays
                 // twice in a row when there are at least two songs.

@@ -14,9 +14,9 @@ public class Volcano : MonoBehaviour {
 	void Update () {
 		stimer -= Time.deltaTime;
 		if(stimer <= 0f){
-			// Random.value can return exactly 1, which would index one past the end; an empty
-			// SpawnPoints array also fails here.
-			int spawnid = (int)(Random.value * SpawnPoints.Length);
+			// Random.value can return exactly 1, so the index is capped at the last spawn point;
+			// an empty SpawnPoints array fails here.
+			int spawnid = Mathf.Min((int)(Random.value * SpawnPoints.Length), SpawnPoints.Length - 1);
 			GameObject obj = Instantiate(Lava, SpawnPoints[spawnid].position, SpawnPoints[spawnid].rotation) as GameObject;
 			// stimer starts at zero, so the first lava drops on the first frame, then every
 			// SpawnTime seconds.

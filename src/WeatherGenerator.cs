@@ -233,13 +233,14 @@ public class WeatherGenerator : MonoBehaviour
                 {
 
                     // Each hour is drawn from the previous hour's weighted Connections list, so
-                    // the day drifts along linked weathers.
-                    Scheduale[j] = Weathers[Scheduale[j - 1]].Connections[(int)(Weathers[Scheduale[j - 1]].Connections.Count * Random.value)];
+                    // the day drifts along linked weathers. Random.value can return 1.0, so the
+                    // index is capped at the last entry.
+                    Scheduale[j] = Weathers[Scheduale[j - 1]].Connections[Mathf.Min((int)(Weathers[Scheduale[j - 1]].Connections.Count * Random.value), Weathers[Scheduale[j - 1]].Connections.Count - 1)];
                 }
                 else
                 {
                     // The first hour is picked uniformly from all weathers.
-                    Scheduale[j] = (int)(Random.value * Weathers.Length);
+                    Scheduale[j] = Mathf.Min((int)(Random.value * Weathers.Length), Weathers.Length - 1);
                 }
                 Weathers[Scheduale[j]].AmountToday++;
             }
