@@ -42,7 +42,7 @@ public class TextMove : MonoBehaviour {
 			if(sl>1){
 				load = false;
 				Application.backgroundLoadingPriority = ThreadPriority.Normal;
-				asyn = SceneManager.LoadSceneAsync("MainMenu");
+				asyn = SceneManager.LoadSceneAsync(MapToLoad);
 			}
 			 sl++;
 		}
