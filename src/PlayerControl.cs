@@ -335,11 +335,12 @@ public class PlayerControl : MonoBehaviour {
 			SelectedDude.HitDude.Sold.PlayerSelected = false;
 		
 		// Ray starts a little left of the camera; passing Dude keeps the held soldier from being
-		// picked.
+		// picked. It is not cast in the frame possession switches, so the switch takes the soldier
+		// chosen before it.
 		Vector3 plr = Cam.position;
 		plr -= Cam.right * 0.1f;
 		MassProjectile.RayHit temps = SelectedDude;
-		if (!InGameMenu.Cinimatic && InGameMenu.BattleStarted && !AutoCinematic.AutoActive) {
+		if (!InGameMenu.Cinimatic && InGameMenu.BattleStarted && !AutoCinematic.AutoActive && lastp == Posses) {
 			if (Dude != null){
 				SelectedDude = MassProjectile.RayCast (plr, Cam.forward, 200, Dude, true);
 			} else {
@@ -407,8 +408,7 @@ public class PlayerControl : MonoBehaviour {
 				HPUI.gameObject.SetActive (true);
 				Vector3 rs = UnitCam.forward;
 				if (!FPSActivation.FpsModeActive){
-					// Uses Dude even when no unit was hit this switch, so Dude must still hold a
-					// previous soldier.
+					// Uses Dude, which the switch above has just set.
 					Cam.position -= rs*Dude.Sold.MyMaster.CharacterHeight*1.3f;
 				} else {
 					Cam.position -= rs*0.01f;

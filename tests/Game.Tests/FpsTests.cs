@@ -20,7 +20,7 @@ public class FpsTests : GameTest
     static FPSWeapon Gun(AnimateGun view, int id) => view.Weapons[id].GetComponent<FPSWeapon>();
 
     // Starts a battle on the FPS map and waits until the player holds a soldier and a gun.
-    static AnimateGun StartFps()
+    static AnimateGun StartFps(System.Action beforeK = null)
     {
         Menu((1, 0, 6), (1, 1, 6));
         Device.Execute("set MapSel 1");
@@ -29,6 +29,7 @@ public class FpsTests : GameTest
         // The opening cinematic ends in FPS mode, and the free camera eases back to its own view
         // up the map (+Z), where the player starts looking.
         Engine.Run(60);
+        beforeK?.Invoke();
         Device.Execute("key K");
         Engine.Run(15);
         return GameObject.FindGameObjectWithTag("gunanim").GetComponent<AnimateGun>();
@@ -93,6 +94,20 @@ public class FpsTests : GameTest
         Assert.True(drop.HpPickedUp && drop.GunPickedUp);
         Assert.All(drop.InsideContents, c => Assert.False(c.gameObject.activeSelf));
         Assert.True(drop.GetComponent<AudioSource>().isPlaying);
+    }
+
+    [Fact]
+    public void TheBattleStartsInTheSquadsFirstSoldierWhateverTheCameraAimsAt()
+    {
+        StartFps(() =>
+        {
+            CharacterRenderer.CharacterTransform other = Squad.Units[Squad.Units.Count - 1].Trans;
+            Transform cam = Camera.main.transform;
+            cam.position = other.Position + (other.Position - Squad.Units[0].Trans.Position).normalized * 4 + Vector3.up * 1.2f;
+            cam.LookAt(new Vector3(other.Position.x, 0.5f, other.Position.z));
+        });
+        Assert.True(PlayerControl.Posses);
+        Assert.Same(Squad.Units[0].Trans, PlayerControl.Dude);
     }
 
     [Fact]

@@ -178,6 +178,21 @@ public class PossessionTests : GameTest
     }
 
     [Fact]
+    public void ThePossessKeyTakesTheSoldierStillHeldAsTheAimLeavesIt()
+    {
+        StartAndAim(20, 12, out SpriteManager.Soldier aimed);
+        // The aim leaves the soldier; the key comes up in the frame the quarter second of grace
+        // runs out.
+        Camera.main.transform.position += Vector3.up * 40;
+        Engine.Run(6);
+        Device.Execute("key Mouse1");
+        Engine.Run(3);
+        Assert.True(PlayerControl.Posses);
+        Assert.Same(aimed.MyMaster, PlayerControl.Dude.Sold.MyMaster);
+        Assert.Same(Player.UnitCam, Player.Cam.parent);
+    }
+
+    [Fact]
     public void APossessedSoldierThatFallsCountsAsThePlayersDeath()
     {
         // The player's side is outnumbered two to one and its soldier stands in the fight.
