@@ -425,12 +425,13 @@ public class PlayerControl : MonoBehaviour {
 				// Releasing drops orders for followers, frees the soldier for AI, and hands the
 				// camera back to the fly and mouse scripts.
 				CancelOrders ();
-				// Dude is used before its null check further down.
-				Dude.Sold.InputMove = false;
-				if (Dude.Grounded) {
-					Dude.Sold.InputDirection = new Vector3 (0, 0, 0);
+				if (Dude != null) {
+					Dude.Sold.InputMove = false;
+					if (Dude.Grounded) {
+						Dude.Sold.InputDirection = new Vector3 (0, 0, 0);
+					}
+					Dude.IsPlayer = false;
 				}
-				Dude.IsPlayer = false;
 				Cam.parent = null;
 				mousecam.enabled = true;
 				fly.enabled = true;
