@@ -108,8 +108,8 @@ public class FPSWeapon : MonoBehaviour
 	void Update()
 	{
 		// AnimateGun is looked up every frame; later steps use "a" whenever GunAnimator is set, so
-		// that transform must carry an AnimateGun.
-		AnimateGun a = (AnimateGun)GunAnimator.GetComponent("AnimateGun");
+		// that transform must carry an AnimateGun. Without a GunAnimator "a" stays null.
+		AnimateGun a = GunAnimator ? (AnimateGun)GunAnimator.GetComponent("AnimateGun") : null;
 		if (a)
 		{
 			if (a.Aiming == true)
@@ -557,7 +557,7 @@ public class FPSWeapon : MonoBehaviour
 	void OnDisable()
 	{
 		SniperMode = false;
-		AnimateGun a = (AnimateGun)GunAnimator.GetComponent("AnimateGun");
+		AnimateGun a = GunAnimator ? (AnimateGun)GunAnimator.GetComponent("AnimateGun") : null;
 		if (ScopeUI)
 		{
 			ScopeUI.SetActive(false);

@@ -179,6 +179,16 @@ public class FpsTests : GameTest
     }
 
     [Fact]
+    public void AGunWithoutAnAnimatorFires()
+    {
+        AnimateGun view = StartFps();
+        FPSWeapon pistol = Gun(view, 0);
+        pistol.GunAnimator = null;
+        Shoot(1);
+        Assert.Equal(11, pistol.CurrentClipAmmo);
+    }
+
+    [Fact]
     public void AHitAboveTheHeadLineDoublesTheBulletsDamage()
     {
         AnimateGun view = StartFps();
