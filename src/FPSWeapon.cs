@@ -445,10 +445,11 @@ public class FPSWeapon : MonoBehaviour
 							Camera ca = Cam.GetComponent<Camera>(); 
 							Ray ray = ca.ScreenPointToRay(Input.mousePosition); 
 							RaycastHit hit = new RaycastHit();
-							// When the ray misses, hit.point stays at its default, so the
-							// projectile is aimed at that point before spread is added.
-							if (Physics.Raycast(ray, out hit, 100))
+							// When the ray misses, the projectile is aimed at the ray's point
+							// 100 units out before spread is added.
+							if (!Physics.Raycast(ray, out hit, 100))
 							{
+								hit.point = ray.origin + ray.direction * 100;
 							}
 							obj.transform.LookAt(hit.point);
 

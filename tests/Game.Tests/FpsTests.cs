@@ -179,13 +179,24 @@ public class FpsTests : GameTest
     }
 
     [Fact]
-    public void AGunWithoutAnAnimatorFires()
+    public void AGunWithoutAnAnimatorFiresAndAnAimerAimsAtThePointerOverTheSky()
     {
         AnimateGun view = StartFps();
         FPSWeapon pistol = Gun(view, 0);
         pistol.GunAnimator = null;
         Shoot(1);
         Assert.Equal(11, pistol.CurrentClipAmmo);
+
+        // With an aimer the shot goes where the pointer is, high above the horizon.
+        pistol.Aimer = new GameObject("Aimer").AddComponent<RectTransform>();
+        Device.Execute("mousepos 900 700");
+        Engine.Run(2);
+        var flying = Object.FindObjectsOfType<Projectile>();
+        Device.Execute("key Mouse0");
+        Engine.Run(2);
+        Projectile bullet = Object.FindObjectsOfType<Projectile>().Except(flying).Single();
+        Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        Assert.InRange(Vector3.Dot(ray.direction, bullet.transform.forward), 0.9998f, 1.0001f);
     }
 
     [Fact]
