@@ -113,7 +113,9 @@ public class MassProjectile : MonoBehaviour
         Debug.DrawLine(transform.position, UnitGrid.ActualCenter);
         CamPos = Cam.position;
         // Removing by index while i moves forward skips every other entry, so a frame may play
-        // only some of the queued hit sounds and leave the rest for later frames.
+        // only some of the queued hit sounds and leave the rest for later frames. The physics
+        // thread adds to the list, so both hold its lock.
+        lock (HitSounds)
         if (HitSounds.Count > 0)
         {
             for (int i = 0; i < HitSounds.Count; i++)
@@ -150,6 +152,8 @@ public class MassProjectile : MonoBehaviour
             ttest = 0;
 
         }
+        // The physics thread changes the list too, so both hold its lock.
+        lock (AllProjectiles)
         for (int i = 0; i < AllProjectiles.Count; i++)
         {
             if (AllProjectiles[i] != null)
@@ -203,7 +207,7 @@ public class MassProjectile : MonoBehaviour
         p.Self = me;
         p.accuracy = accuracy;
         p.TargMove = TargMove;
-        AllProjectiles.Add(p);
+        lock (AllProjectiles) AllProjectiles.Add(p);
     }
     public PartielRender Impact;
     public List<SpriteManager.Soldier> HitSounds;
@@ -296,11 +300,13 @@ public class MassProjectile : MonoBehaviour
     /// <summary>
     /// Runs as one pass over all projectiles. Items removed with RemoveAt are not matched by a step
     /// back in o, so the item after a removed one waits for the next pass. Every access below is
-    /// therefore guarded with o &lt; Count.
+    /// therefore guarded with o &lt; Count. The pass holds the list's lock, as Update and
+    /// SpawnProjectile do.
     /// </summary>
     private IEnumerator ProjectilePhysics()
     {
         float gdst = 0;
+        lock (AllProjectiles)
         for (int o = 0; o < AllProjectiles.Count; o++)
         {
             if (AllProjectiles[o] == null)
@@ -431,7 +437,7 @@ public class MassProjectile : MonoBehaviour
                                 AllProjectiles[o].Target.Sold.BleedNow = true;
                                 if (BulletHits.Length > 0)
                                 {
-                                    HitSounds.Add(AllProjectiles[o].Target.Sold);
+                                    lock (HitSounds) HitSounds.Add(AllProjectiles[o].Target.Sold);
                                 }
                             }
                             if (AllProjectiles[o].Target.Sold.HP <= 0)
