@@ -565,7 +565,8 @@ public class MassProjectile : MonoBehaviour
     /// <summary>
     /// Leads the target by TargMove multiplied by the flight time, distance / MoveSpeed. The
     /// returned y is not a height: it is the lower launch angle from atan((v^2 - sqrt(v^4 - g(g x^2
-    /// + 2 h v^2))) / (g x)), slightly raised, or 0.65 when the target is out of reach.
+    /// + 2 h v^2))) / (g x)), slightly raised, or 0.65 when the target is out of reach. Without
+    /// gravity it is the straight line's angle, atan(h / x).
     /// </summary>
     private Vector3 CalculateCompensation(Vector3 StartPos, Vector3 Goal,Vector3 TargMove)
     {
@@ -593,7 +594,7 @@ public class MassProjectile : MonoBehaviour
              Num = (v2 - Mathf.Sqrt(v4 - g * (g * x2 + 2 * Height * v2)));
             float Denom = (g * XZ);
 
-             Finval = Mathf.Atan(Num / Denom);
+             Finval = g > 0 ? Mathf.Atan(Num / Denom) : Mathf.Atan(Height / XZ);
         }
         
 

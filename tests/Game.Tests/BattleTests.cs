@@ -162,4 +162,17 @@ public class BattleTests : GameTest
         Assert.NotEmpty(piles);
         Assert.All(piles, b => Assert.True(b <= UnitGrid.RoofBody + 0.001f));
     }
+
+    [Fact]
+    public void ArrowsWithoutGravityFlyAtTheirTargets()
+    {
+        Menu((2, 0, 10), (1, 1, 10));
+        Device.Execute("set Orders2 1");
+        CompanyAI archers = StartAndSpawn()[0];
+        var arrows = GameObject.FindGameObjectWithTag("Arrows").GetComponent<MassProjectile>();
+        arrows.GravSpeed = 0;
+        Device.Execute("key K");
+        RunUntil(() => arrows.AllProjectiles.Count > 0, 1000);
+        RunUntil(() => archers.EnemiesKilled >= 1, 1500);
+    }
 }
