@@ -168,7 +168,8 @@ public class Projectile : MonoBehaviour {
 						pig += h.normal * .25f;
 						GameObject Bloodobj = (GameObject)Instantiate(Blood, pig, transform.rotation);
 						// Falloff by distance from the spawn point: each threshold overwrites the
-						// last, so past DamageDis3 Damage becomes 60% of its prior value.
+						// last, so past DamageDis3 Damage becomes 60% of its prior value. The
+						// target then takes that damage.
 						float dis = Vector3.Distance(StartPos, h.point);
 						float damnt = (float)Damage;
 						if (dis >= DamageDis1 )
@@ -183,6 +184,7 @@ public class Projectile : MonoBehaviour {
 						{
 							this.Damage = (int)(damnt * DamageRed3);
 						}
+						th.CurrentHealth -= this.Damage;
 
 					}
 					else

@@ -112,4 +112,17 @@ public class SoundTests : GameTest
         Assert.True(Source("Wind").enabled);
         Assert.False(Source("Birds").enabled);
     }
+
+    [Fact]
+    public void BulletsHittingATeamHealthTargetDamageItByDistance()
+    {
+        TeamHealth.initalized = false;
+        Engine.LoadScene(Scenes.SoundDemo);
+        var wall = Device.Find("Wall").AddComponent<TeamHealth>();
+        foreach (Projectile bullet in Object.FindObjectsOfType<Projectile>()) bullet.Blood = bullet.Impact;
+        Engine.Run(60);
+        Assert.Empty(Object.FindObjectsOfType<Projectile>());
+        // Six bullets from 14.5 away lose a tenth of their 10, the late one from 54.5 three tenths.
+        Assert.Equal(100 - 6 * 9 - 7, wall.CurrentHealth);
+    }
 }
