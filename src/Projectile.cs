@@ -56,6 +56,8 @@ public class Projectile : MonoBehaviour {
 
 	void Start()
 	{
+		// Open in the editor (not playing), the bullet is left as it is.
+		if (!Application.isPlaying) return;
 		forw = transform.forward;
 		// Speed is scaled down by 3.33 once on Start; a Speed of 500 moves about 150 units per
 		// second.
@@ -72,6 +74,7 @@ public class Projectile : MonoBehaviour {
 
 	void Update()
 	{
+		if (!Application.isPlaying) return;
 		counter ++;
 		if (!stop)
 		{

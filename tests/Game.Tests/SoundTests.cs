@@ -125,4 +125,18 @@ public class SoundTests : GameTest
         // Six bullets from 14.5 away lose a tenth of their 10, the late one from 54.5 three tenths.
         Assert.Equal(100 - 6 * 9 - 7, wall.CurrentHealth);
     }
+
+    [Fact]
+    public void BulletsOpenInTheEditorStayAsTheyAre()
+    {
+        // The demo is played for a moment, then opened in the editor.
+        Engine.LoadScene(Scenes.SoundDemo);
+        Engine.Run(1);
+        Engine.EditMode = true;
+        Engine.LoadScene(Scenes.SoundDemo);
+        Projectile bullet = Device.Find("Bullet1").GetComponent<Projectile>();
+        Engine.Run(40);
+        Assert.True(bullet);
+        Assert.Equal((500f, new Vector3(-6, 1.5f, 0)), (bullet.Speed, bullet.transform.position));
+    }
 }
