@@ -50,13 +50,13 @@ public class LongbowShoot : MonoBehaviour {
 
 			if (drawSpeed > 1f) {
 				
-				// With a 2 s clip, drawSpeed 2 gives 1 s and drawSpeed 0.5 also gives 1 s before
-				// BowAim runs.
+				// BowAim runs when the draw clip ends: with a 2 s clip, drawSpeed 2 gives 1 s and
+				// drawSpeed 0.5 gives 4 s.
 				timer = longbow.GetComponent<Animation>()["Bow_draw"].length / drawSpeed;
 				
 			} else {
 				
-				timer = longbow.GetComponent<Animation>()["Bow_draw"].length * drawSpeed;
+				timer = longbow.GetComponent<Animation>()["Bow_draw"].length / drawSpeed;
 				
 			}
 

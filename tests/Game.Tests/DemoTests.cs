@@ -33,7 +33,8 @@ public class LongbowTests : GameTest
     public void AFullDrawSticksAnArrowInTheTargetAndEscPausesTheBow()
     {
         Transform target = Device.Find("Target").transform;
-        Rigidbody arrow = Loose(70);
+        // At the default draw speed 0.5 the 2 s draw takes 4 s.
+        Rigidbody arrow = Loose(125);
         // Full power 5 pushes the 2 kg arrow with 5000 N for one 0.02 s step.
         Assert.Equal(50, arrow.velocity.magnitude, 0);
         Assert.True(arrow.velocity.z > 49);
@@ -61,6 +62,20 @@ public class LongbowTests : GameTest
         Assert.Equal(paused, Cursor.visible);
         Assert.Equal(!paused, bow.enabled);
         Assert.Equal(paused ? 0.75f : 0f, Device.Find("PausePanel").GetComponent<UnityEngine.UI.Image>().color.a);
+    }
+
+    [Fact]
+    public void TheDrawLastsItsLengthOverTheDrawSpeed()
+    {
+        Animation anim = bow.longbow.GetComponent<Animation>();
+        // At the default speed 0.5 the bow still draws after 1.5 s; three eighths of the draw
+        // (power 1.9) loose nothing.
+        Device.Execute("hold Mouse0");
+        Engine.Run(45);
+        Assert.True(anim.IsPlaying("Bow_draw"));
+        Device.Execute("release Mouse0");
+        Engine.Run(2);
+        Assert.Empty(Arrows());
     }
 
     [Fact]
