@@ -136,8 +136,9 @@ public class LongbowShoot : MonoBehaviour {
 					
 				}
 				
-				// Force is power times 1000, e.g. power 5 pushes with 5000 along the arrow.
-				instArrow.transform.GetComponent<Rigidbody>().AddForce(instArrow.transform.forward * power * 1000);
+				// Force is power times powerMultiplier, e.g. power 5 at 2000 pushes with 10000 along
+				// the arrow.
+				instArrow.transform.GetComponent<Rigidbody>().AddForce(instArrow.transform.forward * power * powerMultiplier);
 				
 				if (destroyArrows) {
 					

@@ -35,9 +35,10 @@ public class LongbowTests : GameTest
         Transform target = Device.Find("Target").transform;
         // At the default draw speed 0.5 the 2 s draw takes 4 s.
         Rigidbody arrow = Loose(125);
-        // Full power 5 pushes the 2 kg arrow with 5000 N for one 0.02 s step.
-        Assert.Equal(50, arrow.velocity.magnitude, 0);
-        Assert.True(arrow.velocity.z > 49);
+        // Full power 5 times the multiplier 2000 pushes the 2 kg arrow with 10000 N for one
+        // 0.02 s step.
+        Assert.Equal(100, arrow.velocity.magnitude, 0);
+        Assert.True(arrow.velocity.z > 99);
         Engine.Run(30);
         Assert.Equal(target, arrow.transform.parent);
         Assert.False(arrow.GetComponent<ArrowStuck>().enabled);
@@ -91,16 +92,19 @@ public class LongbowTests : GameTest
         Assert.Equal(-2f, anim["Bow_draw"].speed);
         Engine.Run(20);
 
-        // 48 frames is 0.8 of the draw: power 4 gives the 2 kg arrow 40 m/s.
-        Assert.Equal(40, Loose(48).velocity.magnitude, 0);
+        // 48 frames is 0.8 of the draw: power 4 gives the 2 kg arrow 80 m/s.
+        Assert.Equal(80, Loose(48).velocity.magnitude, 0);
         Engine.Run(80);
 
         Device.Execute("set MinPower 0.2");
         Assert.Equal(0.2f, bow.minPower, 3);
-        Assert.Equal(12.5f, Loose(15).velocity.magnitude, 1);
+        Assert.Equal(25, Loose(15).velocity.magnitude, 1);
         Engine.Run(80);
         Device.Execute("set MaxPower 2");
-        Assert.Equal(20, Loose(70).velocity.magnitude, 0);
+        Assert.Equal(40, Loose(70).velocity.magnitude, 0);
+        Engine.Run(80);
+        Device.Execute("set PowerMultiplier 500");
+        Assert.Equal(10, Loose(70).velocity.magnitude, 0);
     }
 }
 
