@@ -164,9 +164,10 @@ public class AnimateGun : MonoBehaviour {
             if (AlreadyHaveWeapon == false)
             {
                 ActiveWeapons.Add(WeaponToAdd);
-                // A newly added weapon becomes the held one; this works because the id was just
-                // appended to the end.
+                // A newly added weapon becomes the held one, and its wheel slot the current one;
+                // this works because the id was just appended to the end.
                 CurrentWeap = ActiveWeapons[ActiveWeapons.Count - 1];
+                CurrentWheel = ActiveWeapons.Count - 1;
             }
             AddWeapon = false;
         }
@@ -720,6 +721,7 @@ public class AnimateGun : MonoBehaviour {
             }
 
             CurrentWeap = ActiveWeapons[ActiveWeapons.Count - 1];
+            CurrentWheel = ActiveWeapons.Count - 1;
         }
     }
 

@@ -91,6 +91,10 @@ public class FpsTests : GameTest
         Assert.Equal(rifleAmmo < rifle.MaxAmmo ? rifleAmmo + rifle.AmmoAdd : rifleAmmo, rifle.CurrentTotalAmmo);
         Assert.Equal(new[] { 0, 1, 2 }, view.ActiveWeapons);
         Assert.Equal(2, view.CurrentWeap);
+        // The wheel goes on from the new gun's slot.
+        Device.Execute("axis Mouse ScrollWheel -1");
+        Engine.Run(2);
+        Assert.Equal((1, 1), (view.CurrentWheel, view.CurrentWeap));
         Assert.True(drop.HpPickedUp && drop.GunPickedUp);
         Assert.All(drop.InsideContents, c => Assert.False(c.gameObject.activeSelf));
         Assert.True(drop.GetComponent<AudioSource>().isPlaying);
