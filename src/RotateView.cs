@@ -13,8 +13,9 @@ public class RotateView : MonoBehaviour {
 	// Update is called once per frame
 	float last;
 	void LateUpdate () {
-		// Re-aligns only when Head's yaw jumps by more than 160 degrees since the last correction.
-		if(Mathf.Abs(Head.eulerAngles.y-last)>160)
+		// Re-aligns only when Head's yaw has turned by more than 160 degrees since the last
+		// correction, taking the short way round 0/360.
+		if(Mathf.Abs(Mathf.DeltaAngle(last,Head.eulerAngles.y))>160)
 			CorrectView();
 	}
 	void CorrectView(){

@@ -336,6 +336,17 @@ public class AnimationDemoTests : GameTest
         Assert.True(wrinkles.willRenderCalls >= 4 && wrinkles.renderCalls == wrinkles.willRenderCalls);
         Assert.False(Device.Find("AnimSaver").GetComponent<saveanim>().Save);
     }
+
+    [Fact]
+    public void TheBodyKeepsItsYawThroughSmallTurns()
+    {
+        Engine.Run(2);
+        Transform head = Device.Find("Head").transform, body = Device.Find("Body").transform;
+        // A small turn to the left takes the head across 0 degrees.
+        Device.Execute("mouse -2 0");
+        Engine.Run(2);
+        Assert.Equal((356f, 270f), (head.eulerAngles.y, body.eulerAngles.y));
+    }
 }
 
 // J33: the showcase: orbiting camera, turntable, preview dude, render texture, video, samples.
