@@ -20,7 +20,7 @@ public class RotateView : MonoBehaviour {
 	}
 	void CorrectView(){
 		Vector3 ang = transform.eulerAngles;
-		ang.y = ang.y-Head.transform.eulerAngles.y-90;
+		ang.y = Head.transform.eulerAngles.y-90;
 		transform.eulerAngles = ang;
 		last =Head.transform.eulerAngles.y;
 	}

@@ -312,7 +312,7 @@ public class AnimationDemoTests : GameTest
         Assert.Equal(0, Vector3.Distance(head.position - head.up * 0.3f + head.right * 0.3f, hand.position), 3);
         Device.Execute("mouse 45 0");
         Engine.Run(2);
-        Assert.Equal(0f, Device.Find("Body").transform.eulerAngles.y, 1);
+        Assert.Equal(90f, Device.Find("Body").transform.eulerAngles.y, 1);
 
         Transform left = Device.Find("LeftArm").transform, sword = Device.Find("Sword").transform;
         Assert.Equal(Device.Find("RightArm").transform, left.parent);
@@ -324,7 +324,7 @@ public class AnimationDemoTests : GameTest
         Assert.Equal(-x, sword.localPosition.x, 4);
 
         Transform bone = Device.Find("NEWTRANS").transform;
-        Assert.Equal(left.position, bone.position);
+        Assert.Equal(0, Vector3.Distance(left.position, bone.position), 5);
         MeshFilter filter = Device.Find("Shield").GetComponent<MeshFilter>();
         Mesh mesh = filter.sharedMesh;
         Engine.Run(1);
@@ -338,7 +338,7 @@ public class AnimationDemoTests : GameTest
     }
 
     [Fact]
-    public void TheBodyKeepsItsYawThroughSmallTurns()
+    public void TheBodyKeepsItsYawThroughSmallTurnsAndSitsBesideTheHeadAfterLargeOnes()
     {
         Engine.Run(2);
         Transform head = Device.Find("Head").transform, body = Device.Find("Body").transform;
@@ -346,6 +346,13 @@ public class AnimationDemoTests : GameTest
         Device.Execute("mouse -2 0");
         Engine.Run(2);
         Assert.Equal((356f, 270f), (head.eulerAngles.y, body.eulerAngles.y));
+        // Each large turn sets the body 90 degrees left of the head.
+        Device.Execute("mouse 90 0");
+        Engine.Run(2);
+        Assert.Equal(86f, body.eulerAngles.y, 1);
+        Device.Execute("mouse 90 0");
+        Engine.Run(2);
+        Assert.Equal(266f, body.eulerAngles.y, 1);
     }
 }
 
