@@ -43,7 +43,7 @@ public class ImpactSound : MonoBehaviour {
 			}
 			if (pass)
 			{
-				GetComponent<AudioSource>().clip = Sounds[(int)(UnityEngine.Random.value * Sounds.Length)];
+				GetComponent<AudioSource>().clip = Sounds[UnityEngine.Random.Range(0, Sounds.Length)];
 				GetComponent<AudioSource>().Play();
 			}
 
