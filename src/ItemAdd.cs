@@ -15,9 +15,8 @@ public class ItemAdd : MonoBehaviour {
 	public void AddAmmo()
 	{
 		AnimateGun a = (AnimateGun)Gunanim.GetComponent("AnimateGun");
-		// Picks a random active weapon; Random.value can be 1, which would give an index equal to
-		// Count.
-		int index = (int)(a.ActiveWeapons.Count * UnityEngine.Random.value);
+		// Picks a random active weapon.
+		int index = UnityEngine.Random.Range(0, a.ActiveWeapons.Count);
 		index = a.ActiveWeapons[index];
 		FPSWeapon w = (FPSWeapon)a.Weapons[index].GetComponent("FPSWeapon");
 
@@ -30,7 +29,7 @@ public class ItemAdd : MonoBehaviour {
 		else
 		{
 			//Find next weapon and try that, then just do full for that weapon
-			index = (int)(a.ActiveWeapons.Count * UnityEngine.Random.value);
+			index = UnityEngine.Random.Range(0, a.ActiveWeapons.Count);
 			index = a.ActiveWeapons[index];
 			FPSWeapon w2 = (FPSWeapon)a.Weapons[index].GetComponent("FPSWeapon");
 			if (w2.CurrentTotalAmmo < w2.MaxAmmo)
@@ -40,7 +39,7 @@ public class ItemAdd : MonoBehaviour {
 			else
 			{
 				//just fill this up
-				index = (int)(a.ActiveWeapons.Count * UnityEngine.Random.value);
+				index = UnityEngine.Random.Range(0, a.ActiveWeapons.Count);
 				index = a.ActiveWeapons[index];
 				FPSWeapon w3 = (FPSWeapon)a.Weapons[index].GetComponent("FPSWeapon");
 				w3.CurrentTotalAmmo = w3.MaxAmmo;
