@@ -101,9 +101,9 @@ public class AirDropp : MonoBehaviour
 			}
 			else
 			{
-				// With no eligible weapon the gun pack is hidden.
+				// With no eligible weapon the gun pack is hidden and counts as taken.
 				InsideContents[1].gameObject.SetActive(false);
-				GunPickedUp = false;
+				GunPickedUp = true;
 			}
 		}
 
