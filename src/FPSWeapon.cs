@@ -108,8 +108,8 @@ public class FPSWeapon : MonoBehaviour
 	void Update()
 	{
 		// AnimateGun is looked up every frame; later steps use "a" whenever GunAnimator is set, so
-		// that transform must carry an AnimateGun.
-		AnimateGun a = (AnimateGun)GunAnimator.GetComponent("AnimateGun");
+		// that transform must carry an AnimateGun. Without a GunAnimator "a" stays null.
+		AnimateGun a = GunAnimator ? (AnimateGun)GunAnimator.GetComponent("AnimateGun") : null;
 		if (a)
 		{
 			if (a.Aiming == true)
@@ -445,10 +445,11 @@ public class FPSWeapon : MonoBehaviour
 							Camera ca = Cam.GetComponent<Camera>(); 
 							Ray ray = ca.ScreenPointToRay(Input.mousePosition); 
 							RaycastHit hit = new RaycastHit();
-							// When the ray misses, hit.point stays at its default, so the
-							// projectile is aimed at that point before spread is added.
-							if (Physics.Raycast(ray, out hit, 100))
+							// When the ray misses, the projectile is aimed at the ray's point
+							// 100 units out before spread is added.
+							if (!Physics.Raycast(ray, out hit, 100))
 							{
+								hit.point = ray.origin + ray.direction * 100;
 							}
 							obj.transform.LookAt(hit.point);
 
@@ -557,7 +558,7 @@ public class FPSWeapon : MonoBehaviour
 	void OnDisable()
 	{
 		SniperMode = false;
-		AnimateGun a = (AnimateGun)GunAnimator.GetComponent("AnimateGun");
+		AnimateGun a = GunAnimator ? (AnimateGun)GunAnimator.GetComponent("AnimateGun") : null;
 		if (ScopeUI)
 		{
 			ScopeUI.SetActive(false);

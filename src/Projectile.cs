@@ -56,6 +56,8 @@ public class Projectile : MonoBehaviour {
 
 	void Start()
 	{
+		// Open in the editor (not playing), the bullet is left as it is.
+		if (!Application.isPlaying) return;
 		forw = transform.forward;
 		// Speed is scaled down by 3.33 once on Start; a Speed of 500 moves about 150 units per
 		// second.
@@ -72,6 +74,7 @@ public class Projectile : MonoBehaviour {
 
 	void Update()
 	{
+		if (!Application.isPlaying) return;
 		counter ++;
 		if (!stop)
 		{
@@ -168,7 +171,8 @@ public class Projectile : MonoBehaviour {
 						pig += h.normal * .25f;
 						GameObject Bloodobj = (GameObject)Instantiate(Blood, pig, transform.rotation);
 						// Falloff by distance from the spawn point: each threshold overwrites the
-						// last, so past DamageDis3 Damage becomes 60% of its prior value.
+						// last, so past DamageDis3 Damage becomes 60% of its prior value. The
+						// target then takes that damage.
 						float dis = Vector3.Distance(StartPos, h.point);
 						float damnt = (float)Damage;
 						if (dis >= DamageDis1 )
@@ -183,6 +187,7 @@ public class Projectile : MonoBehaviour {
 						{
 							this.Damage = (int)(damnt * DamageRed3);
 						}
+						th.CurrentHealth -= this.Damage;
 
 					}
 					else

@@ -33,10 +33,12 @@ public class LongbowTests : GameTest
     public void AFullDrawSticksAnArrowInTheTargetAndEscPausesTheBow()
     {
         Transform target = Device.Find("Target").transform;
-        Rigidbody arrow = Loose(70);
-        // Full power 5 pushes the 2 kg arrow with 5000 N for one 0.02 s step.
-        Assert.Equal(50, arrow.velocity.magnitude, 0);
-        Assert.True(arrow.velocity.z > 49);
+        // At the default draw speed 0.5 the 2 s draw takes 4 s.
+        Rigidbody arrow = Loose(125);
+        // Full power 5 times the multiplier 2000 pushes the 2 kg arrow with 10000 N for one
+        // 0.02 s step.
+        Assert.Equal(100, arrow.velocity.magnitude, 0);
+        Assert.True(arrow.velocity.z > 99);
         Engine.Run(30);
         Assert.Equal(target, arrow.transform.parent);
         Assert.False(arrow.GetComponent<ArrowStuck>().enabled);
@@ -64,6 +66,20 @@ public class LongbowTests : GameTest
     }
 
     [Fact]
+    public void TheDrawLastsItsLengthOverTheDrawSpeed()
+    {
+        Animation anim = bow.longbow.GetComponent<Animation>();
+        // At the default speed 0.5 the bow still draws after 1.5 s; three eighths of the draw
+        // (power 1.9) loose nothing.
+        Device.Execute("hold Mouse0");
+        Engine.Run(45);
+        Assert.True(anim.IsPlaying("Bow_draw"));
+        Device.Execute("release Mouse0");
+        Engine.Run(2);
+        Assert.Empty(Arrows());
+    }
+
+    [Fact]
     public void PowerFollowsTheDrawAndADrawUnderTheMinimumLoosesNothing()
     {
         Device.Execute("set DrawSpeed 1");
@@ -76,16 +92,19 @@ public class LongbowTests : GameTest
         Assert.Equal(-2f, anim["Bow_draw"].speed);
         Engine.Run(20);
 
-        // 48 frames is 0.8 of the draw: power 4 gives the 2 kg arrow 40 m/s.
-        Assert.Equal(40, Loose(48).velocity.magnitude, 0);
+        // 48 frames is 0.8 of the draw: power 4 gives the 2 kg arrow 80 m/s.
+        Assert.Equal(80, Loose(48).velocity.magnitude, 0);
         Engine.Run(80);
 
         Device.Execute("set MinPower 0.2");
         Assert.Equal(0.2f, bow.minPower, 3);
-        Assert.Equal(12.5f, Loose(15).velocity.magnitude, 1);
+        Assert.Equal(25, Loose(15).velocity.magnitude, 1);
         Engine.Run(80);
         Device.Execute("set MaxPower 2");
-        Assert.Equal(20, Loose(70).velocity.magnitude, 0);
+        Assert.Equal(40, Loose(70).velocity.magnitude, 0);
+        Engine.Run(80);
+        Device.Execute("set PowerMultiplier 500");
+        Assert.Equal(10, Loose(70).velocity.magnitude, 0);
     }
 }
 
@@ -293,7 +312,7 @@ public class AnimationDemoTests : GameTest
         Assert.Equal(0, Vector3.Distance(head.position - head.up * 0.3f + head.right * 0.3f, hand.position), 3);
         Device.Execute("mouse 45 0");
         Engine.Run(2);
-        Assert.Equal(0f, Device.Find("Body").transform.eulerAngles.y, 1);
+        Assert.Equal(90f, Device.Find("Body").transform.eulerAngles.y, 1);
 
         Transform left = Device.Find("LeftArm").transform, sword = Device.Find("Sword").transform;
         Assert.Equal(Device.Find("RightArm").transform, left.parent);
@@ -305,7 +324,7 @@ public class AnimationDemoTests : GameTest
         Assert.Equal(-x, sword.localPosition.x, 4);
 
         Transform bone = Device.Find("NEWTRANS").transform;
-        Assert.Equal(left.position, bone.position);
+        Assert.Equal(0, Vector3.Distance(left.position, bone.position), 5);
         MeshFilter filter = Device.Find("Shield").GetComponent<MeshFilter>();
         Mesh mesh = filter.sharedMesh;
         Engine.Run(1);
@@ -316,6 +335,24 @@ public class AnimationDemoTests : GameTest
         var wrinkles = Device.Find("Face").GetComponent<WrinkleMapsDriver>();
         Assert.True(wrinkles.willRenderCalls >= 4 && wrinkles.renderCalls == wrinkles.willRenderCalls);
         Assert.False(Device.Find("AnimSaver").GetComponent<saveanim>().Save);
+    }
+
+    [Fact]
+    public void TheBodyKeepsItsYawThroughSmallTurnsAndSitsBesideTheHeadAfterLargeOnes()
+    {
+        Engine.Run(2);
+        Transform head = Device.Find("Head").transform, body = Device.Find("Body").transform;
+        // A small turn to the left takes the head across 0 degrees.
+        Device.Execute("mouse -2 0");
+        Engine.Run(2);
+        Assert.Equal((356f, 270f), (head.eulerAngles.y, body.eulerAngles.y));
+        // Each large turn sets the body 90 degrees left of the head.
+        Device.Execute("mouse 90 0");
+        Engine.Run(2);
+        Assert.Equal(86f, body.eulerAngles.y, 1);
+        Device.Execute("mouse 90 0");
+        Engine.Run(2);
+        Assert.Equal(266f, body.eulerAngles.y, 1);
     }
 }
 

@@ -20,7 +20,7 @@ public class FpsTests : GameTest
     static FPSWeapon Gun(AnimateGun view, int id) => view.Weapons[id].GetComponent<FPSWeapon>();
 
     // Starts a battle on the FPS map and waits until the player holds a soldier and a gun.
-    static AnimateGun StartFps()
+    static AnimateGun StartFps(System.Action beforeK = null)
     {
         Menu((1, 0, 6), (1, 1, 6));
         Device.Execute("set MapSel 1");
@@ -29,6 +29,7 @@ public class FpsTests : GameTest
         // The opening cinematic ends in FPS mode, and the free camera eases back to its own view
         // up the map (+Z), where the player starts looking.
         Engine.Run(60);
+        beforeK?.Invoke();
         Device.Execute("key K");
         Engine.Run(15);
         return GameObject.FindGameObjectWithTag("gunanim").GetComponent<AnimateGun>();
@@ -90,9 +91,27 @@ public class FpsTests : GameTest
         Assert.Equal(rifleAmmo < rifle.MaxAmmo ? rifleAmmo + rifle.AmmoAdd : rifleAmmo, rifle.CurrentTotalAmmo);
         Assert.Equal(new[] { 0, 1, 2 }, view.ActiveWeapons);
         Assert.Equal(2, view.CurrentWeap);
+        // The wheel goes on from the new gun's slot.
+        Device.Execute("axis Mouse ScrollWheel -1");
+        Engine.Run(2);
+        Assert.Equal((1, 1), (view.CurrentWheel, view.CurrentWeap));
         Assert.True(drop.HpPickedUp && drop.GunPickedUp);
         Assert.All(drop.InsideContents, c => Assert.False(c.gameObject.activeSelf));
         Assert.True(drop.GetComponent<AudioSource>().isPlaying);
+    }
+
+    [Fact]
+    public void TheBattleStartsInTheSquadsFirstSoldierWhateverTheCameraAimsAt()
+    {
+        StartFps(() =>
+        {
+            CharacterRenderer.CharacterTransform other = Squad.Units[Squad.Units.Count - 1].Trans;
+            Transform cam = Camera.main.transform;
+            cam.position = other.Position + (other.Position - Squad.Units[0].Trans.Position).normalized * 4 + Vector3.up * 1.2f;
+            cam.LookAt(new Vector3(other.Position.x, 0.5f, other.Position.z));
+        });
+        Assert.True(PlayerControl.Posses);
+        Assert.Same(Squad.Units[0].Trans, PlayerControl.Dude);
     }
 
     [Fact]
@@ -161,6 +180,27 @@ public class FpsTests : GameTest
         Assert.Equal(60, Camera.main.fieldOfView, 3);
         Assert.Equal(2, MouseLook.XSensitivity, 3);
         Assert.True(controller.EnableSprint);
+    }
+
+    [Fact]
+    public void AGunWithoutAnAnimatorFiresAndAnAimerAimsAtThePointerOverTheSky()
+    {
+        AnimateGun view = StartFps();
+        FPSWeapon pistol = Gun(view, 0);
+        pistol.GunAnimator = null;
+        Shoot(1);
+        Assert.Equal(11, pistol.CurrentClipAmmo);
+
+        // With an aimer the shot goes where the pointer is, high above the horizon.
+        pistol.Aimer = new GameObject("Aimer").AddComponent<RectTransform>();
+        Device.Execute("mousepos 900 700");
+        Engine.Run(2);
+        var flying = Object.FindObjectsOfType<Projectile>();
+        Device.Execute("key Mouse0");
+        Engine.Run(2);
+        Projectile bullet = Object.FindObjectsOfType<Projectile>().Except(flying).Single();
+        Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        Assert.InRange(Vector3.Dot(ray.direction, bullet.transform.forward), 0.9998f, 1.0001f);
     }
 
     [Fact]
