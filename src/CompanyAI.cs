@@ -954,11 +954,12 @@ public class CompanyAI : MonoBehaviour
 						}
 					}
 					bool flag5 = false;
-					// Retreating drops every soldier's target, so none of them fights while
-					// withdrawing.
+					// Retreating drops every soldier's target and ends its attack, so none of them
+					// fights while withdrawing.
 					if (this.Retreat)
 					{
 						this.Units[num23].Enemy = null;
+						this.Units[num23].Attacking = false;
 					}
 					// Fight when the company is attacking or this soldier already has a target,
 					// but never while retreating or with no enemy company.
@@ -1058,7 +1059,7 @@ public class CompanyAI : MonoBehaviour
 								{
 									this.Units[num23].HP = 0;
 								}
-								if (this.Units[num23].DoDamage && !this.Units[num23].Trans.DeathOnLand && !this.Units[num23].AttackIdle)
+								if (this.Units[num23].DoDamage && this.Units[num23].Enemy != null && !this.Units[num23].Trans.DeathOnLand && !this.Units[num23].AttackIdle)
 								{
 									// Damage lands once the attack animation has played
 									// AttackTimeDamage of its length. At 0.6 that is 60%. Looping
@@ -1210,7 +1211,10 @@ public class CompanyAI : MonoBehaviour
 																	}
 																}
 																UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.BleedNow = true;
-																this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
+																if (this.SwordHits.Length > 0)
+																{
+																	this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
+																}
 																// Splash kills other than the main target are
 																// counted here. The main target is counted below,
 																// once, using its HP from before the hit.
@@ -1330,7 +1334,7 @@ public class CompanyAI : MonoBehaviour
 									// default 0.1 gives 0.9 to 1.0 times.
 									this.Units[num23].Trans.Speed = num32 * (UnityEngine.Random.value * this.AttackRandomRange + (1f - this.AttackRandomRange));
 									this.Units[num23].Trans.Reset = true;
-									if (this.Units[num23].Enemy.HP <= 0 || this.Units[num23].Enemy.Trans.DeathOnLand)
+									if (this.Units[num23].Enemy == null || this.Units[num23].Enemy.HP <= 0 || this.Units[num23].Enemy.Trans.DeathOnLand)
 									{
 										this.Units[num23].Attacking = false;
 										this.Units[num23].Enemy = null;

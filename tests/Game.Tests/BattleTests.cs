@@ -162,4 +162,39 @@ public class BattleTests : GameTest
         Assert.NotEmpty(piles);
         Assert.All(piles, b => Assert.True(b <= UnitGrid.RoofBody + 0.001f));
     }
+
+    [Fact]
+    public void MuzzleFireArchersThatRetreatMidShotAreStillCounted()
+    {
+        Menu((1, 0, 20), (2, 1, 20));
+        CompanyAI archers = StartAndSpawn()[1];
+        archers.UseMuzzle = true;
+        Device.Execute("key K");
+        RunUntil(() => archers.Units.Any(u => u.Attacking), 1500);
+        // Fear turns them round while their shots are still flashing.
+        archers.Cowardice = 0;
+        for (int frame = 0; frame < 30; frame++)
+        {
+            Engine.Run(1);
+            Assert.Equal(archers.Units.Count, archers.UnitsLeft);
+        }
+        Assert.True(archers.Retreat);
+    }
+
+    [Fact]
+    public void SplashHitsWithoutHitSoundsLandAndTheCompanyIsStillCounted()
+    {
+        Menu((1, 0, 20), (1, 1, 20));
+        CompanyAI splash = StartAndSpawn()[0];
+        // Its blows reach all round the target, and it has no hit sounds to play.
+        splash.SplashRange = 1.5f;
+        splash.SplashDamage = splash.UnitDamage;
+        splash.SwordHits = new AudioClip[0];
+        Device.Execute("key K");
+        RunUntil(() =>
+        {
+            Assert.True(splash.UnitsLeft >= splash.Units.Count(u => u.HP > 0));
+            return splash.EnemiesKilled >= 5;
+        }, 2500);
+    }
 }

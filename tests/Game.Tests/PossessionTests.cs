@@ -178,6 +178,24 @@ public class PossessionTests : GameTest
     }
 
     [Fact]
+    public void AttackWhenStartingToWalkSwingsAtNothingAndTheCompanyStillCounts()
+    {
+        CompanyAI[] companies = StartAndAim(20, 12, out _);
+        Device.Execute("key Mouse1");
+        Engine.Run(3);
+        // A step drops the target; the attack key, held with it, swings at nothing while every
+        // soldier of the company is still counted.
+        Device.Execute("hold W");
+        Device.Execute("hold Mouse0");
+        for (int frame = 0; frame < 20; frame++)
+        {
+            Engine.Run(1);
+            Assert.Equal(companies[0].Units.Count, companies[0].UnitsLeft);
+        }
+        Assert.True(PlayerControl.PlayerAttack);
+    }
+
+    [Fact]
     public void APossessedSoldierThatFallsCountsAsThePlayersDeath()
     {
         // The player's side is outnumbered two to one and its soldier stands in the fight.
