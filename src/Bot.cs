@@ -87,9 +87,11 @@ public class Bot : MonoBehaviour {
 		}
 		if(HP.CurrentHealth>0){
 			// A count change means units joined or left the enemy list, so the local copy is
-			// rebuilt; it is not re-sorted until sortcount next reaches 50.
+			// rebuilt and the scan starts again from its first entry; it is not re-sorted until
+			// sortcount next reaches 50.
 			if (Enemys.Count!=TeamHealth.Teams[HP.MyTeam].EnemyUnits.Count) {
 				Enemys.Clear ();
+				CurrentCheck=0;
 				for (int i = 0; i != TeamHealth.Teams [HP.MyTeam].EnemyUnits.Count; i++) {
 					Enemys.Add (TeamHealth.Teams [HP.MyTeam].EnemyUnits [i]);
 				}

@@ -180,6 +180,24 @@ public class BotTests : GameTest
             if (i > 0) Assert.InRange(drops[i].frame - drops[i - 1].frame, 29, 46);
         }
     }
+
+    [Fact]
+    public void ABotStillLooksAfterAnEnemyItWasAboutToCheckChangesSides()
+    {
+        // Two blue bots stand behind red's back, where its scan passes over both in turn.
+        Place(blue, 2, -30, 180);
+        GameObject other = UnityEngine.Object.Instantiate(blue.gameObject);
+        other.transform.position = new Vector3(-2, 1, -30);
+        Engine.Run(12);
+        RunUntil(() => red.Enemys.Count == 2 && red.CurrentCheck == 0, 10);
+        // One of them changes to red's side just as red's scan moves on to the second; then blue
+        // comes into view.
+        Device.Execute("inspect BlueBot(Clone) TeamHealth.MyTeam 0");
+        Engine.Run(2);
+        Place(blue, 2, 12, 180);
+        Engine.Run(20);
+        Assert.Equal(blue.transform, red.Target);
+    }
 }
 
 // J31: rooms show their furniture and hide the garden while the walker is inside.
