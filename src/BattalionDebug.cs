@@ -11,9 +11,9 @@ public class BattalionDebug : MonoBehaviour {
 	
 	void Awake ()
 	{
-		// Awake uses LengthRatio, but Update below overwrites FrontRow with plain sqrt every
-		// frame, e.g. 100 units gives 15 then 10.
-		if(MaintainFormation)
+		// Awake and Update both size the front row as sqrt(Amount) times LengthRatio, e.g. 100
+		// units and 1.5 give 15.
+		if(MaintainFormation && Battalion !=null)
 			Battalion.FrontRow = (int)(Mathf.Sqrt(Battalion.Amount)*LengthRatio);
 	}
 	
@@ -21,13 +21,13 @@ public class BattalionDebug : MonoBehaviour {
 		if(Battalion !=null){
 			
 			if(MaintainFormation)
-				Battalion.FrontRow = (int)(Mathf.Sqrt(Battalion.Amount));
+				Battalion.FrontRow = (int)(Mathf.Sqrt(Battalion.Amount)*LengthRatio);
 			
 		Vector3 pos = Battalion.transform.position;
 
-		// Integer division happens before the float conversion, so 10 units in a front row of 3
-		// give 3 ranks, not 3.33; a FrontRow of 0 throws.
-		float BattalionSideFrontCounter = Battalion.Amount/Battalion.FrontRow;
+		// Float division, so 10 units in a front row of 3 give 3.33 ranks; a FrontRow of 0 gives
+		// no finite depth rather than a throw.
+		float BattalionSideFrontCounter = (float)Battalion.Amount/Battalion.FrontRow;
 
 		// Moves to the rear edge, half the frontage behind centre, to draw the outline's first
 		// corner.

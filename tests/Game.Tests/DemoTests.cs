@@ -390,7 +390,7 @@ public class DebugToolsTests : GameTest
         Engine.Run(20);
         Assert.True(Printed("Ground layer is " + Scenes.GroundLayer));
         Assert.Null(spawner.parent);
-        Assert.Equal(2, ai.FrontRow);
+        Assert.Equal((int)(Mathf.Sqrt(4) * 1.5f), ai.FrontRow);
         Assert.False(Device.Find("StartBanner").activeSelf);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<DisableCols>());
         Assert.Equal(UnitGrid.GetGridPosition(spawner.position), spawner.GetComponent<TestGridPos>().mygridpoint);
@@ -406,5 +406,19 @@ public class DebugToolsTests : GameTest
         Assert.Equal(spawner.forward * 25, soldier.MoveDirection);
         Assert.Contains(soldier, ThreadedMovement.Units);
         Assert.Equal(ai.Units.Count, CharacterRenderer.AllCharacters[0].CharacterRenders.Count);
+    }
+
+    [Fact]
+    public void TheOutlineKeepsTheFrontRowAtItsLengthRatioEvenForAnEmptyCompany()
+    {
+        Engine.LoadScene(Scenes.DebugTools);
+        var ai = Device.Find("Company").GetComponent<CompanyAI>();
+        Device.Execute("inspect Company BattalionDebug.LengthRatio 2");
+        Engine.Run(2);
+        Assert.Equal(4, ai.FrontRow);
+        Device.Execute("inspect Company CompanyAI.Amount 0");
+        Engine.Run(2);
+        Assert.Equal(0, ai.FrontRow);
+        Assert.DoesNotContain(Engine.Output, l => l.Contains("(in BattalionDebug.Update"));
     }
 }
