@@ -16,7 +16,7 @@ public class BoxObstacle : MonoBehaviour {
 	private float mtime2;
 
 	private float frc;
-	private int ctester=0;
+	private static int ctester=0;
 	void Start(){
 		AllGrids=new List<UnitGrid.GridPoint>();
 		FilledGrids=new List<UnitGrid.GridPoint>();
@@ -52,8 +52,8 @@ public class BoxObstacle : MonoBehaviour {
 		}
 	}
 	void FillGrid(){
-		// A new ctester value marks cells visited in this pass, so there is no need to clear
-		// SearchCounter on every cell.
+		// A new ctester value, shared by all boxes, marks cells visited in this pass, so there is
+		// no need to clear SearchCounter on every cell.
 		ctester++;
 		AllGrids.Clear();
 		mypos=transform.position;
@@ -77,9 +77,10 @@ public class BoxObstacle : MonoBehaviour {
 						if (UnitGrid.TheGrid [cgrid [g].Connections [p]].SearchCounter!=ctester) {
 							float dist=Mathf.Abs(mypos.y-(UnitGrid.TheGrid[cgrid[g].Connections[p]].GroundHeight+UnitGrid.TheGrid[cgrid[g].Connections[p]].GroundBoost));
 							UnitGrid.TheGrid[cgrid[g].Connections[p]].SearchCounter=ctester;
-							// Only neighbour cells whose ground is within 1.5×GridRange of the box
-							// height are counted as crushed.
+							// Only cells whose ground is within 1.5×GridRange of the box height are
+							// counted as crushed, and the search spreads on from them.
 							if (dist<GridRange*1.5f) {
+								next.Add(UnitGrid.TheGrid[cgrid[g].Connections[p]]);
 								if(Kill){
 									if(UnitGrid.TheGrid[cgrid[g].Connections[p]].AllUnits.Count>0){
 										for(int t=0;t<UnitGrid.TheGrid[cgrid[g].Connections[p]].AllUnits.Count;t++){
@@ -94,8 +95,8 @@ public class BoxObstacle : MonoBehaviour {
 						}
 					}
 			}
-			// next is never filled, so only the box cell's direct neighbours are checked, on the
-			// first pass only.
+			// The cells reached in this ring are searched from in the next, so GridRange rings
+			// around the box cell are checked.
 			cgrid=next;
 		}
 	}

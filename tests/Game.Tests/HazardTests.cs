@@ -120,4 +120,35 @@ public class HazardTests : GameTest
         Assert.Contains(hit, s => s.HP <= -4900);
         Assert.All(hit.Where(s => s.HP <= 0), s => Assert.True(s.HP <= -4900));
     }
+
+    [Fact]
+    public void ARockCrushesWhoStandsWithinItsRangeEvenWhenAnotherRockLandsTheSameFrame()
+    {
+        Menu((1, 0, 10), (1, 1, 10));
+        Device.Execute("set MapSel 2");
+        CompanyAI company = StartAndSpawn()[0];
+        GameObject rock = Device.Find("Avalanche").GetComponent<AvalancheSpawn>().Rock;
+        SpriteManager.Soldier[] byX = company.Units.OrderBy(u => u.Trans.Position.x).ToArray();
+        SpriteManager.Soldier west = byX[0], east = byX[byX.Length - 1];
+
+        // Two half-size rocks of range 1, as the avalanche drops them, land beside the eastmost
+        // soldier in the same frame, the first still high in the air.
+        Vector3 beside = east.Trans.Position + new Vector3(2, 0, 0);
+        beside.y = Ground(beside);
+        foreach (float height in new[] { 10f, 0.75f })
+        {
+            GameObject small = Object.Instantiate(rock, beside + Vector3.up * height, Quaternion.identity);
+            small.transform.localScale *= 0.5f;
+            small.GetComponent<BoxObstacle>().GridRange = 1;
+        }
+        Engine.Run(1);
+        Assert.True(east.HP <= -4900);
+
+        // A whole rock of range 3, resting four cells west of the westmost soldier, reaches it.
+        Vector3 far = west.Trans.Position - new Vector3(4, 0, 0);
+        far.y = Ground(far) + 1.5f;
+        Object.Instantiate(rock, far, Quaternion.identity);
+        Engine.Run(1);
+        Assert.True(west.HP <= -4900);
+    }
 }
