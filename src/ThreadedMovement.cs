@@ -1818,8 +1818,8 @@ public class ThreadedMovement : MonoBehaviour
 						gridtest2=UnitGrid.GetGridPosition(np);
 						bool doit=false;
 						// When the cell two steps ahead is crowded or damaging, try one random
-						// cell within 8 cells. It must be open and no farther from Path[2], and it
-						// is followed for 1.5 s.
+						// cell within 8 cells. It must be open, not damaging and no farther from
+						// Path[2], and it is followed for 1.5 s.
 						if(UnitGrid.TheGrid[gridtest2].AllUnits.Count>4 || UnitGrid.TheGrid[gridtest2].DamageZone>0)
 							{
 								doit=true;
@@ -1832,7 +1832,7 @@ public class ThreadedMovement : MonoBehaviour
 							gridtest=UnitGrid.GetGridPosition(np+(randr*UnitGrid.us*8));
 						if(gridtest!=Units[i].Trans.GridPoint && UnitGrid.TheGrid[gridtest].ObNear==false && 
 							UnitGrid.TheGrid[gridtest].Occupied==false && 
-							UnitGrid.TheGrid[gridtest].AllUnits.Count<=1 && UnitGrid.TheGrid[gridtest2].DamageZone<=0 && Vector2.Distance(UnitGrid.TheGrid[gridtest].Position,UnitGrid.TheGrid[Units[i].Path[2]].Position)<=Vector2.Distance(UnitGrid.TheGrid[Units[i].Trans.GridPoint].Position,UnitGrid.TheGrid[Units[i].Path[2]].Position))
+							UnitGrid.TheGrid[gridtest].AllUnits.Count<=1 && UnitGrid.TheGrid[gridtest].DamageZone<=0 && Vector2.Distance(UnitGrid.TheGrid[gridtest].Position,UnitGrid.TheGrid[Units[i].Path[2]].Position)<=Vector2.Distance(UnitGrid.TheGrid[Units[i].Trans.GridPoint].Position,UnitGrid.TheGrid[Units[i].Path[2]].Position))
 							{
 								Units[i].AvoidCrowd=gridtest;
 								Units[i].AvoidCrowdTimer=1.5f;

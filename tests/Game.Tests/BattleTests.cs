@@ -197,4 +197,19 @@ public class BattleTests : GameTest
             return splash.EnemiesKilled >= 5;
         }, 2500);
     }
+
+    [Fact]
+    public void SoldiersChargingAtABurningStripStepAsideToGroundThatDoesNotBurn()
+    {
+        Menu((1, 0, 3), (1, 1, 3));
+        CompanyAI[] companies = StartAndSpawn();
+        // A strip that burns, as lava leaves it, lies across the field in front of the first army.
+        for (int x = 144; x <= 146; x++)
+            for (int z = 150; z <= 210; z++)
+                UnitGrid.TheGrid[UnitGrid.GetGridPosition(new Vector3(x, 0, z))].DamageZone = 1;
+        Device.Execute("key K");
+        SpriteManager.Soldier aside = null;
+        RunUntil(() => (aside = companies[0].Units.FirstOrDefault(u => u.AvoidCrowd != 0)) != null, 900);
+        Assert.Equal(0, UnitGrid.TheGrid[aside.AvoidCrowd].DamageZone);
+    }
 }
