@@ -2108,8 +2108,9 @@ public class ThreadedMovement : MonoBehaviour
 					}
 						if(foundpath==true)
 								{
-									// The walk back always moves to the neighbour with the lowest
-									// TDist, and stops at the target or after MaxPathDraw steps.
+									// The walk back always moves to the neighbour (or portal
+									// partner) this search reached with the lowest TDist, and
+									// stops at the target or after MaxPathDraw steps.
 									int io=0;
 									Units[unit].Path.Clear();
 									Units[unit].Path.Add(grid);
@@ -2139,7 +2140,7 @@ public class ThreadedMovement : MonoBehaviour
 											}
 											if(UnitGrid.TheGrid[gh].port!=null)
 												{
-													if(UnitGrid.TheGrid[UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint].TDist<tg)
+													if(UnitGrid.TheGrid[UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint].SearchCounter==SCounter && UnitGrid.TheGrid[UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint].TDist<tg)
 													{
 														tg=UnitGrid.TheGrid[UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint].TDist;
 														xs=UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint;

@@ -135,6 +135,36 @@ public class UnitGridTests : GameTest
         Assert.All(UnitGrid.TheGrid, g => Assert.False(g.DoneSpread));
     }
 
+    [Fact]
+    public void APathToATargetBesideAPortalDoesNotCrossToAPortalTheSearchNeverReached()
+    {
+        ThreadedMovement movement = null;
+        Portal near = null, far = null;
+        BuildField(() =>
+        {
+            movement = new GameObject("Movement").AddComponent<ThreadedMovement>();
+            movement.Cam = new GameObject("Camera").transform;
+            near = new GameObject("PortalNear").AddComponent<Portal>();
+            far = new GameObject("PortalFar").AddComponent<Portal>();
+            (near.ConnectingPortal, far.ConnectingPortal) = (far, near);
+            near.transform.position = new Vector3(99.5f, 0, 99.5f);
+            far.transform.position = new Vector3(30.5f, 0, 30.5f);
+        });
+        Engine.Run(1);
+        SpriteManager.Soldier Soldier(float z) => new SpriteManager.Soldier
+        {
+            Trans = new CharacterRenderer.CharacterTransform { Position = new Vector3(100.5f, 0, z) },
+            Path = new List<int>(), LastClear = UnitGrid.GetGridPosition(new Vector3(100.5f, 0, z)), NeedPath = true,
+        };
+        // The target stands just past the near portal; the unit comes from 20 cells south.
+        SpriteManager.Soldier unit = Soldier(80.5f);
+        unit.Enemy = Soldier(100.5f);
+        ThreadedMovement.Units.Add(unit);
+        movement.PathFind(0);
+        Assert.NotEmpty(unit.Path);
+        Assert.DoesNotContain(far.GridPoint, unit.Path);
+    }
+
     static int CellsHolding(CharacterRenderer.CharacterTransform unit)
     {
         int cells = 0;
