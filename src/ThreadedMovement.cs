@@ -959,7 +959,8 @@ public class ThreadedMovement : MonoBehaviour
 						}
 					if(Units[i].Enemy!=null)
 					{
-							float darea=Units[i].Enemy.MyMaster.TrueWidth+Units[i].MyMaster.TrueWidth*0.5f;
+							// The placeholder enemy of a unit under direct input has no master, and no width.
+							float darea=(Units[i].Enemy.MyMaster!=null ? Units[i].Enemy.MyMaster.TrueWidth : 0)+Units[i].MyMaster.TrueWidth*0.5f;
 							Units[i].edst=Vector3.Distance(Units[i].Enemy.Trans.Position,Units[i].Trans.Position)-darea;
 							Vector3 edr=Units[i].Enemy.Trans.Position;
 							if(Units[i].GoalLocation!=zero)
