@@ -749,13 +749,15 @@ public class ThreadedMovement : MonoBehaviour
 	int nuketest;
 	public static List<CharacterRenderer.CharacterTransform> BombedDudes;
 	public  System.Random brnd;
-	Vector3 ap;
-	Vector2 emv;
-	Vector2 emv2;
-	Vector3 ggpos;
+	// Scratch of GetMoveDirection, run by loops 1 and 3, and of ApplyMove, run by loops 2 and 7
+	// at the same time: each thread keeps its own copy.
+	[ThreadStatic] static Vector3 ap;
+	[ThreadStatic] static Vector2 emv;
+	[ThreadStatic] static Vector2 emv2;
+	[ThreadStatic] static Vector3 ggpos;
 	Vector2 ups;
 	Vector2 upsd;
-	Vector3 gposs;
+	[ThreadStatic] static Vector3 gposs;
 	Vector3 gpv;
 	/// <summary>
 	/// Applies queued blast knock-back, hides corpses that are stacked too high or left hanging,
@@ -2309,7 +2311,10 @@ public class ThreadedMovement : MonoBehaviour
 		/// </summary>
 		public void OccupyPosition(int GridSpot,CharacterRenderer.CharacterTransform Trans,int GridSpread,bool DebugSpace)
 		{
-		// The shared gp list makes this and UnoccupyPosition unsafe to run from two loops at once.
+		// Loops 1 and 5 both call this and UnoccupyPosition: the lock keeps them from using the
+		// shared gp list and the DoneSpread flags at once.
+		lock(gp)
+		{
 		gp.Clear();
 		gp.Add(UnitGrid.TheGrid[GridSpot]);
 		int hf=0;
@@ -2335,10 +2340,13 @@ public class ThreadedMovement : MonoBehaviour
 			gp[i].DoneSpread=false;
 		}
 		}
+		}
 		/// <summary>
 		/// Mirrors OccupyPosition, and must be called with the same spread that was used to occupy.
 		/// </summary>
 		public void UnoccupyPosition(int GridSpot,CharacterRenderer.CharacterTransform Trans,int GridSpread)
+		{
+		lock(gp)
 		{
 		gp.Clear();
 		gp.Add(UnitGrid.TheGrid[GridSpot]);
@@ -2363,6 +2371,7 @@ public class ThreadedMovement : MonoBehaviour
 		{
 			gp[i].AllUnits.Remove(Trans);
 			gp[i].DoneSpread=false;
+		}
 		}
 		}
 		void DoBomb()
