@@ -96,7 +96,7 @@ public class ThreadedMovement : MonoBehaviour
 	float Threadtime;
 	Vector3 zero;
 	public Material mat;
-	float SCounter;
+	double SCounter;
 	public List<UnitGrid.GridPoint> gp;
 	SpriteManager.Soldier Temp;
 	float crctime;
@@ -1960,7 +1960,8 @@ public class ThreadedMovement : MonoBehaviour
 					pc++;
 					PathesSearched++;
 					// Each search uses a new SearchCounter stamp, so cells visited by earlier
-					// searches need no reset.
+					// searches need no reset. The stamp is a double: a float stops changing after
+					// some tens of millions of searches.
 					SCounter+=0.001f;
 					bool foundpath=false;
 					float dist=0;
