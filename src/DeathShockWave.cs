@@ -179,11 +179,11 @@ public class DeathShockWave : MonoBehaviour {
 			// travel accumulates Speed*deltaTime, and each whole unit advances the front one ring.
 			// Example: Speed 200 at 0.016 s gives 3 rings in that frame.
 			for (int i=0; i<Bombs.Count; i++) {
-				// Reset travel only after it has reached 1. The fractional carry below 1 is kept
-				// between frames.
+				// Once travel has reached 1, the whole rings taken last frame are taken off and the
+				// fraction is carried on.
 				if(Bombs[i].travel>=1f)
 				{
-					Bombs[i].travel=0f;
+					Bombs[i].travel-=(int)Bombs[i].travel;
 				}
 				Bombs[i].travel+=deltatime*Speed;
 
@@ -227,11 +227,11 @@ public class DeathShockWave : MonoBehaviour {
 
 						// Cells are stamped with this wave's nuketest id so that no cell is queued
 						// twice in one wave.
-						UnitGrid.TheGrid[Bombs[i].Ways[k]].nuketest=nuketest;
+						UnitGrid.TheGrid[Bombs[i].Ways[k]].nuketest=Bombs[i].nuketest;
 
 						for(int l=0;l<UnitGrid.TheGrid[Bombs[i].Ways[k]].Connections.Length;l++)
 						{
-							if(UnitGrid.TheGrid[UnitGrid.TheGrid[Bombs[i].Ways[k]].Connections[l]].nuketest!=nuketest)
+							if(UnitGrid.TheGrid[UnitGrid.TheGrid[Bombs[i].Ways[k]].Connections[l]].nuketest!=Bombs[i].nuketest)
 							{
 								wpos2.x=UnitGrid.TheGrid[UnitGrid.TheGrid[Bombs[i].Ways[k]].Connections[l]].Position.x;
 								wpos2.z=UnitGrid.TheGrid[UnitGrid.TheGrid[Bombs[i].Ways[k]].Connections[l]].Position.y;
@@ -244,7 +244,7 @@ public class DeathShockWave : MonoBehaviour {
 								if(Vector3.Distance(wpos2,Bombs[i].CenterVector)<=Bombs[i].DistanceTraveled*UnitGrid.us)
 								{
 									Bombs[i].NextWays.Add(UnitGrid.TheGrid[Bombs[i].Ways[k]].Connections[l]);
-									UnitGrid.TheGrid[UnitGrid.TheGrid[Bombs[i].Ways[k]].Connections[l]].nuketest=nuketest;
+									UnitGrid.TheGrid[UnitGrid.TheGrid[Bombs[i].Ways[k]].Connections[l]].nuketest=Bombs[i].nuketest;
 								}
 							}
 						}
@@ -278,6 +278,7 @@ public class DeathShockWave : MonoBehaviour {
 		nuketest++;
 
 		Wave NewBomb = new Wave();
+		NewBomb.nuketest = nuketest;
 		NewBomb.Center = UnitGrid.GetGridPosition(StartPosition);
 		// BCenter is static and holds the requested point, not the snapped cell centre.
 		BCenter=StartPosition;
@@ -309,6 +310,7 @@ public class DeathShockWave : MonoBehaviour {
 		public Vector3 CenterVector;
 
 		public float travel;
+		public int nuketest;	// the id this wave stamps its cells with
 	}
 
 	void OnGUI() {
