@@ -241,8 +241,7 @@ public class AutoCinematic : MonoBehaviour {
 		if (Random.value>0.76f)
 			shuffleanims=true;
 		
-		if (CrowdSounds.UnitsFighting>0)
-			attack=true;
+		attack=CrowdSounds.UnitsFighting>0;
 		
 		for (int j=0;j<ThreadedMovement.Units.Count;j++){
 			

@@ -1,7 +1,7 @@
 using UnityEngine;
 /// <summary>
 /// Counts down from a "k" key release and then clears the company's defend flag once; a second
-/// release before expiry does not reset the timer.
+/// release before expiry does not reset the timer, one after it starts a new countdown.
 /// </summary>
 public class TimedOrder : MonoBehaviour
 {
@@ -25,6 +25,7 @@ public class TimedOrder : MonoBehaviour
 			if (timer >= this.TimeToOrder)
 			{
 				Started = false;
+				timer = 0f;
 				this.ai.Defend = false;
 			}
 		}
