@@ -151,7 +151,7 @@ public class AutoCinematic : MonoBehaviour {
 				
 				if (!attack){
 				for (int i=0;i<Mathf.Min(5000,ThreadedMovement.Units.Count);i++){
-					var num=(int)(Random.value*ThreadedMovement.Units.Count);
+					var num=Random.Range(0,ThreadedMovement.Units.Count);
 					if (ThreadedMovement.Units[num].edst<closest && ThreadedMovement.Units[num].Team!=lastteamfocus){
 						closest=ThreadedMovement.Units[num].edst;
 						meet=num;
@@ -246,7 +246,7 @@ public class AutoCinematic : MonoBehaviour {
 		for (int j=0;j<ThreadedMovement.Units.Count;j++){
 			
 			if (lastbest<3){
-				var itemjnum=(int)(ThreadedMovement.Units.Count*Random.value);
+				var itemjnum=Random.Range(0,ThreadedMovement.Units.Count);
 			
 			
 			

@@ -140,7 +140,7 @@ public class Bot : MonoBehaviour {
 				if (vtimer>=VisionReactionTime) {
 					vtimer=0;
 					if(source){
-						source.clip=SawSomething[(int)(UnityEngine.Random.value*SawSomething.Length)];
+						source.clip=SawSomething[UnityEngine.Random.Range(0,SawSomething.Length)];
 						source.Play();
 					}
 				}
@@ -159,7 +159,7 @@ public class Bot : MonoBehaviour {
 				if (vtimer2>=ActionReactionTime && TargetVisible){
 					Charge=true;
 					if(source){
-						source.clip=ChargeEnemy[(int)(UnityEngine.Random.value*ChargeEnemy.Length)];
+						source.clip=ChargeEnemy[UnityEngine.Random.Range(0,ChargeEnemy.Length)];
 						source.Play();
 					}
 				}
@@ -206,7 +206,7 @@ public class Bot : MonoBehaviour {
 					if (attacktimer==0) {
 						attackrandwait=AttackSpeedWait*(0.5f+UnityEngine.Random.value*0.5f);
 
-						int ind=(int)(Attacks.Length*(UnityEngine.Random.value));
+						int ind=UnityEngine.Random.Range(0,Attacks.Length);
 						CrossFadeAnimation(AttackSpeedAnimation,0.05f,Attacks[ind]);
 					}
 					else if(attacktimer>AttackSpeedAnimation+0.06f){
@@ -249,7 +249,7 @@ public class Bot : MonoBehaviour {
 					htimer+=Time.deltaTime;
 					if(hsaytimer<=0){
 						if(source){
-							source.clip=HuntEnemy[(int)(UnityEngine.Random.value*HuntEnemy.Length)];
+							source.clip=HuntEnemy[UnityEngine.Random.Range(0,HuntEnemy.Length)];
 							source.Play();
 						}
 						hsaytimer=HuntSayTime;

@@ -1322,9 +1322,9 @@ public class CompanyAI : MonoBehaviour
 									{
 										this.LocalSounds.RequestLocalSound(this.Units[num23], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
 									}
-									// Index is in [0, Length), since Random.value lies in [0, 1].
-									// An empty AttackAnimsId would throw here.
-									int num31 = (int)(UnityEngine.Random.value * (float)this.AttackAnimsId.Length);
+									// Index is in [0, Length): Random.value can be 1, so the
+									// integer Range is used. An empty AttackAnimsId would throw here.
+									int num31 = UnityEngine.Random.Range(0, this.AttackAnimsId.Length);
 									this.Units[num23].Trans.Animation = this.AttackAnimsId[num31];
 									float num32 = this.AttackAnimationSpeed;
 									if (this.AttackAnimationSpeed < this.SlowestAttackAnim)
