@@ -954,11 +954,12 @@ public class CompanyAI : MonoBehaviour
 						}
 					}
 					bool flag5 = false;
-					// Retreating drops every soldier's target, so none of them fights while
-					// withdrawing.
+					// Retreating drops every soldier's target and ends its attack, so none of them
+					// fights while withdrawing.
 					if (this.Retreat)
 					{
 						this.Units[num23].Enemy = null;
+						this.Units[num23].Attacking = false;
 					}
 					// Fight when the company is attacking or this soldier already has a target,
 					// but never while retreating or with no enemy company.
@@ -1058,7 +1059,7 @@ public class CompanyAI : MonoBehaviour
 								{
 									this.Units[num23].HP = 0;
 								}
-								if (this.Units[num23].DoDamage && !this.Units[num23].Trans.DeathOnLand && !this.Units[num23].AttackIdle)
+								if (this.Units[num23].DoDamage && this.Units[num23].Enemy != null && !this.Units[num23].Trans.DeathOnLand && !this.Units[num23].AttackIdle)
 								{
 									// Damage lands once the attack animation has played
 									// AttackTimeDamage of its length. At 0.6 that is 60%. Looping
@@ -1210,7 +1211,10 @@ public class CompanyAI : MonoBehaviour
 																	}
 																}
 																UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.BleedNow = true;
-																this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
+																if (this.SwordHits.Length > 0)
+																{
+																	this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
+																}
 																// Splash kills other than the main target are
 																// counted here. The main target is counted below,
 																// once, using its HP from before the hit.
@@ -1258,8 +1262,9 @@ public class CompanyAI : MonoBehaviour
 													this.Units[num23].Enemy.LastDamage = this.UnitDamage;
 												}
 												// Makes the target fight back against this attacker
-												// when it is not currently attacking its own target.
-												if (!this.Ranged && this.Units[num23].Enemy.Enemy != null && (!this.Units[num23].Enemy.Enemy.Attacking || !this.Units[num23].Enemy.Enemy.Attacking))
+												// when it has no target of its own or is not
+												// attacking.
+												if (!this.Ranged && (this.Units[num23].Enemy.Enemy == null || !this.Units[num23].Enemy.Attacking))
 								                {
 													this.Units[num23].Enemy.Enemy = this.Units[num23];
 												}
@@ -1317,9 +1322,9 @@ public class CompanyAI : MonoBehaviour
 									{
 										this.LocalSounds.RequestLocalSound(this.Units[num23], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
 									}
-									// Index is in [0, Length), since Random.value lies in [0, 1].
-									// An empty AttackAnimsId would throw here.
-									int num31 = (int)(UnityEngine.Random.value * (float)this.AttackAnimsId.Length);
+									// Index is in [0, Length): Random.value can be 1, so the
+									// integer Range is used. An empty AttackAnimsId would throw here.
+									int num31 = UnityEngine.Random.Range(0, this.AttackAnimsId.Length);
 									this.Units[num23].Trans.Animation = this.AttackAnimsId[num31];
 									float num32 = this.AttackAnimationSpeed;
 									if (this.AttackAnimationSpeed < this.SlowestAttackAnim)
@@ -1330,7 +1335,7 @@ public class CompanyAI : MonoBehaviour
 									// default 0.1 gives 0.9 to 1.0 times.
 									this.Units[num23].Trans.Speed = num32 * (UnityEngine.Random.value * this.AttackRandomRange + (1f - this.AttackRandomRange));
 									this.Units[num23].Trans.Reset = true;
-									if (this.Units[num23].Enemy.HP <= 0 || this.Units[num23].Enemy.Trans.DeathOnLand)
+									if (this.Units[num23].Enemy == null || this.Units[num23].Enemy.HP <= 0 || this.Units[num23].Enemy.Trans.DeathOnLand)
 									{
 										this.Units[num23].Attacking = false;
 										this.Units[num23].Enemy = null;

@@ -96,7 +96,7 @@ public class ThreadedMovement : MonoBehaviour
 	float Threadtime;
 	Vector3 zero;
 	public Material mat;
-	float SCounter;
+	double SCounter;
 	public List<UnitGrid.GridPoint> gp;
 	SpriteManager.Soldier Temp;
 	float crctime;
@@ -749,13 +749,15 @@ public class ThreadedMovement : MonoBehaviour
 	int nuketest;
 	public static List<CharacterRenderer.CharacterTransform> BombedDudes;
 	public  System.Random brnd;
-	Vector3 ap;
-	Vector2 emv;
-	Vector2 emv2;
-	Vector3 ggpos;
+	// Scratch of GetMoveDirection, run by loops 1 and 3, and of ApplyMove, run by loops 2 and 7
+	// at the same time: each thread keeps its own copy.
+	[ThreadStatic] static Vector3 ap;
+	[ThreadStatic] static Vector2 emv;
+	[ThreadStatic] static Vector2 emv2;
+	[ThreadStatic] static Vector3 ggpos;
 	Vector2 ups;
 	Vector2 upsd;
-	Vector3 gposs;
+	[ThreadStatic] static Vector3 gposs;
 	Vector3 gpv;
 	/// <summary>
 	/// Applies queued blast knock-back, hides corpses that are stacked too high or left hanging,
@@ -959,7 +961,8 @@ public class ThreadedMovement : MonoBehaviour
 						}
 					if(Units[i].Enemy!=null)
 					{
-							float darea=Units[i].Enemy.MyMaster.TrueWidth+Units[i].MyMaster.TrueWidth*0.5f;
+							// The placeholder enemy of a unit under direct input has no master, and no width.
+							float darea=(Units[i].Enemy.MyMaster!=null ? Units[i].Enemy.MyMaster.TrueWidth : 0)+Units[i].MyMaster.TrueWidth*0.5f;
 							Units[i].edst=Vector3.Distance(Units[i].Enemy.Trans.Position,Units[i].Trans.Position)-darea;
 							Vector3 edr=Units[i].Enemy.Trans.Position;
 							if(Units[i].GoalLocation!=zero)
@@ -1818,8 +1821,8 @@ public class ThreadedMovement : MonoBehaviour
 						gridtest2=UnitGrid.GetGridPosition(np);
 						bool doit=false;
 						// When the cell two steps ahead is crowded or damaging, try one random
-						// cell within 8 cells. It must be open and no farther from Path[2], and it
-						// is followed for 1.5 s.
+						// cell within 8 cells. It must be open, not damaging and no farther from
+						// Path[2], and it is followed for 1.5 s.
 						if(UnitGrid.TheGrid[gridtest2].AllUnits.Count>4 || UnitGrid.TheGrid[gridtest2].DamageZone>0)
 							{
 								doit=true;
@@ -1832,7 +1835,7 @@ public class ThreadedMovement : MonoBehaviour
 							gridtest=UnitGrid.GetGridPosition(np+(randr*UnitGrid.us*8));
 						if(gridtest!=Units[i].Trans.GridPoint && UnitGrid.TheGrid[gridtest].ObNear==false && 
 							UnitGrid.TheGrid[gridtest].Occupied==false && 
-							UnitGrid.TheGrid[gridtest].AllUnits.Count<=1 && UnitGrid.TheGrid[gridtest2].DamageZone<=0 && Vector2.Distance(UnitGrid.TheGrid[gridtest].Position,UnitGrid.TheGrid[Units[i].Path[2]].Position)<=Vector2.Distance(UnitGrid.TheGrid[Units[i].Trans.GridPoint].Position,UnitGrid.TheGrid[Units[i].Path[2]].Position))
+							UnitGrid.TheGrid[gridtest].AllUnits.Count<=1 && UnitGrid.TheGrid[gridtest].DamageZone<=0 && Vector2.Distance(UnitGrid.TheGrid[gridtest].Position,UnitGrid.TheGrid[Units[i].Path[2]].Position)<=Vector2.Distance(UnitGrid.TheGrid[Units[i].Trans.GridPoint].Position,UnitGrid.TheGrid[Units[i].Path[2]].Position))
 							{
 								Units[i].AvoidCrowd=gridtest;
 								Units[i].AvoidCrowdTimer=1.5f;
@@ -1957,7 +1960,8 @@ public class ThreadedMovement : MonoBehaviour
 					pc++;
 					PathesSearched++;
 					// Each search uses a new SearchCounter stamp, so cells visited by earlier
-					// searches need no reset.
+					// searches need no reset. The stamp is a double: a float stops changing after
+					// some tens of millions of searches.
 					SCounter+=0.001f;
 					bool foundpath=false;
 					float dist=0;
@@ -2108,8 +2112,9 @@ public class ThreadedMovement : MonoBehaviour
 					}
 						if(foundpath==true)
 								{
-									// The walk back always moves to the neighbour with the lowest
-									// TDist, and stops at the target or after MaxPathDraw steps.
+									// The walk back always moves to the neighbour (or portal
+									// partner) this search reached with the lowest TDist, and
+									// stops at the target or after MaxPathDraw steps.
 									int io=0;
 									Units[unit].Path.Clear();
 									Units[unit].Path.Add(grid);
@@ -2139,7 +2144,7 @@ public class ThreadedMovement : MonoBehaviour
 											}
 											if(UnitGrid.TheGrid[gh].port!=null)
 												{
-													if(UnitGrid.TheGrid[UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint].TDist<tg)
+													if(UnitGrid.TheGrid[UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint].SearchCounter==SCounter && UnitGrid.TheGrid[UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint].TDist<tg)
 													{
 														tg=UnitGrid.TheGrid[UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint].TDist;
 														xs=UnitGrid.TheGrid[gh].port.ConnectingPortal.GridPoint;
@@ -2307,7 +2312,10 @@ public class ThreadedMovement : MonoBehaviour
 		/// </summary>
 		public void OccupyPosition(int GridSpot,CharacterRenderer.CharacterTransform Trans,int GridSpread,bool DebugSpace)
 		{
-		// The shared gp list makes this and UnoccupyPosition unsafe to run from two loops at once.
+		// Loops 1 and 5 both call this and UnoccupyPosition: the lock keeps them from using the
+		// shared gp list and the DoneSpread flags at once.
+		lock(gp)
+		{
 		gp.Clear();
 		gp.Add(UnitGrid.TheGrid[GridSpot]);
 		int hf=0;
@@ -2333,10 +2341,13 @@ public class ThreadedMovement : MonoBehaviour
 			gp[i].DoneSpread=false;
 		}
 		}
+		}
 		/// <summary>
 		/// Mirrors OccupyPosition, and must be called with the same spread that was used to occupy.
 		/// </summary>
 		public void UnoccupyPosition(int GridSpot,CharacterRenderer.CharacterTransform Trans,int GridSpread)
+		{
+		lock(gp)
 		{
 		gp.Clear();
 		gp.Add(UnitGrid.TheGrid[GridSpot]);
@@ -2361,6 +2372,7 @@ public class ThreadedMovement : MonoBehaviour
 		{
 			gp[i].AllUnits.Remove(Trans);
 			gp[i].DoneSpread=false;
+		}
 		}
 		}
 		void DoBomb()

@@ -175,4 +175,54 @@ public class BattleTests : GameTest
         RunUntil(() => arrows.AllProjectiles.Count > 0, 1000);
         RunUntil(() => archers.EnemiesKilled >= 1, 1500);
     }
+
+    [Fact]
+    public void MuzzleFireArchersThatRetreatMidShotAreStillCounted()
+    {
+        Menu((1, 0, 20), (2, 1, 20));
+        CompanyAI archers = StartAndSpawn()[1];
+        archers.UseMuzzle = true;
+        Device.Execute("key K");
+        RunUntil(() => archers.Units.Any(u => u.Attacking), 1500);
+        // Fear turns them round while their shots are still flashing.
+        archers.Cowardice = 0;
+        for (int frame = 0; frame < 30; frame++)
+        {
+            Engine.Run(1);
+            Assert.Equal(archers.Units.Count, archers.UnitsLeft);
+        }
+        Assert.True(archers.Retreat);
+    }
+
+    [Fact]
+    public void SplashHitsWithoutHitSoundsLandAndTheCompanyIsStillCounted()
+    {
+        Menu((1, 0, 20), (1, 1, 20));
+        CompanyAI splash = StartAndSpawn()[0];
+        // Its blows reach all round the target, and it has no hit sounds to play.
+        splash.SplashRange = 1.5f;
+        splash.SplashDamage = splash.UnitDamage;
+        splash.SwordHits = new AudioClip[0];
+        Device.Execute("key K");
+        RunUntil(() =>
+        {
+            Assert.True(splash.UnitsLeft >= splash.Units.Count(u => u.HP > 0));
+            return splash.EnemiesKilled >= 5;
+        }, 2500);
+    }
+
+    [Fact]
+    public void SoldiersChargingAtABurningStripStepAsideToGroundThatDoesNotBurn()
+    {
+        Menu((1, 0, 3), (1, 1, 3));
+        CompanyAI[] companies = StartAndSpawn();
+        // A strip that burns, as lava leaves it, lies across the field in front of the first army.
+        for (int x = 144; x <= 146; x++)
+            for (int z = 150; z <= 210; z++)
+                UnitGrid.TheGrid[UnitGrid.GetGridPosition(new Vector3(x, 0, z))].DamageZone = 1;
+        Device.Execute("key K");
+        SpriteManager.Soldier aside = null;
+        RunUntil(() => (aside = companies[0].Units.FirstOrDefault(u => u.AvoidCrowd != 0)) != null, 900);
+        Assert.Equal(0, UnitGrid.TheGrid[aside.AvoidCrowd].DamageZone);
+    }
 }

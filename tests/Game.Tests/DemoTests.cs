@@ -199,6 +199,24 @@ public class BotTests : GameTest
             if (i > 0) Assert.InRange(drops[i].frame - drops[i - 1].frame, 29, 46);
         }
     }
+
+    [Fact]
+    public void ABotStillLooksAfterAnEnemyItWasAboutToCheckChangesSides()
+    {
+        // Two blue bots stand behind red's back, where its scan passes over both in turn.
+        Place(blue, 2, -30, 180);
+        GameObject other = UnityEngine.Object.Instantiate(blue.gameObject);
+        other.transform.position = new Vector3(-2, 1, -30);
+        Engine.Run(12);
+        RunUntil(() => red.Enemys.Count == 2 && red.CurrentCheck == 0, 10);
+        // One of them changes to red's side just as red's scan moves on to the second; then blue
+        // comes into view.
+        Device.Execute("inspect BlueBot(Clone) TeamHealth.MyTeam 0");
+        Engine.Run(2);
+        Place(blue, 2, 12, 180);
+        Engine.Run(20);
+        Assert.Equal(blue.transform, red.Target);
+    }
 }
 
 // J31: rooms show their furniture and hide the garden while the walker is inside.
@@ -409,7 +427,7 @@ public class DebugToolsTests : GameTest
         Engine.Run(20);
         Assert.True(Printed("Ground layer is " + Scenes.GroundLayer));
         Assert.Null(spawner.parent);
-        Assert.Equal(2, ai.FrontRow);
+        Assert.Equal((int)(Mathf.Sqrt(4) * 1.5f), ai.FrontRow);
         Assert.False(Device.Find("StartBanner").activeSelf);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<DisableCols>());
         Assert.Equal(UnitGrid.GetGridPosition(spawner.position), spawner.GetComponent<TestGridPos>().mygridpoint);
@@ -425,5 +443,19 @@ public class DebugToolsTests : GameTest
         Assert.Equal(spawner.forward * 25, soldier.MoveDirection);
         Assert.Contains(soldier, ThreadedMovement.Units);
         Assert.Equal(ai.Units.Count, CharacterRenderer.AllCharacters[0].CharacterRenders.Count);
+    }
+
+    [Fact]
+    public void TheOutlineKeepsTheFrontRowAtItsLengthRatioEvenForAnEmptyCompany()
+    {
+        Engine.LoadScene(Scenes.DebugTools);
+        var ai = Device.Find("Company").GetComponent<CompanyAI>();
+        Device.Execute("inspect Company BattalionDebug.LengthRatio 2");
+        Engine.Run(2);
+        Assert.Equal(4, ai.FrontRow);
+        Device.Execute("inspect Company CompanyAI.Amount 0");
+        Engine.Run(2);
+        Assert.Equal(0, ai.FrontRow);
+        Assert.DoesNotContain(Engine.Output, l => l.Contains("(in BattalionDebug.Update"));
     }
 }
