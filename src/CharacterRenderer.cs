@@ -214,6 +214,8 @@ public class CharacterRenderer : MonoBehaviour
 	/// list count at its Start, so entries must never be removed while renderers are alive.
 	/// </summary>
 	public static List<CharacterClass> AllCharacters;
+	// The renderers awake in the scene; the last one destroyed clears the shared list.
+	public static int AwakeRenderers;
 	static bool threaddone;
 	float deltatime;
 	Quaternion myrot;
@@ -224,6 +226,7 @@ public class CharacterRenderer : MonoBehaviour
 
 	void Awake()
 	{
+		AwakeRenderers++;
 		// The spawned object is not kept; it lives independently of this component.
 		if (Extras)
 		{
@@ -1194,8 +1197,8 @@ public class CharacterRenderer : MonoBehaviour
 				}
 				else
 				{
-					// frm is overwritten in place here, not reallocated, so consecutive frames of
-					// a skinned entry share one mesh unless a branch above created a new one.
+					// Each frame of a skinned entry is baked into a mesh of its own.
+					frm = new Mesh();
 					TheDude.CharacterMeshLOD[i].CharacterMeshs[j].CMesh.BakeMesh(frm);
 				}
 
@@ -1241,13 +1244,16 @@ public class CharacterRenderer : MonoBehaviour
 	float camy;
 
 	/// <summary>
-	/// Clears the shared list and flag so the next scene rebuilds it, and destroys every baked
-	/// mesh. Any other renderer still running after this will fail on the null list.
+	/// The last renderer destroyed clears the shared list and flag so the next scene rebuilds it;
+	/// each destroys every baked mesh of its own.
 	/// </summary>
 	void OnDestroy()
 	{
-		AllCharacters = null;
-		MadeList = false;
+		if (--AwakeRenderers == 0)
+		{
+			AllCharacters = null;
+			MadeList = false;
+		}
 		for (int i = 0; i < TheDude.Animations.Length; i++)
 		{
 			if (TheDude.Animations[i].LOD != null)

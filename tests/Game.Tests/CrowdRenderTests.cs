@@ -33,6 +33,27 @@ public class CrowdRenderTests : GameTest
         Assert.Equal(ThreadedMovement.Units.Count, Soldiers().Length);
     }
 
+    // Each baked frame is a mesh of its own; a renderer destroyed leaves the others and the
+    // companies working from the shared list.
+    [Fact]
+    public void EachFrameIsItsOwnMeshAndTheOtherRenderersOutliveADestroyedOne()
+    {
+        Menu((1, 0, 10), (2, 1, 10));
+        StartAndSpawn();
+        CharacterRenderer[] renderers = Object.FindObjectsOfType<CharacterRenderer>();
+        foreach (CharacterRenderer r in renderers)
+            Assert.All(r.TheDude.Animations, a => Assert.All(a.LOD, l => Assert.Equal(l.Meshes.Count, l.Meshes.Select(m => m.Mesh[0]).Distinct().Count())));
+
+        Object.Destroy(renderers[0]);
+        Device.Execute("key K");
+        Engine.Run(3);
+        var kept = CharacterRenderer.AllCharacters.Single(c => c.CharacterName == renderers[1].TheDude.CharacterName).CharacterRenders;
+        float played = kept.Sum(s => s.PlayTime);
+        Engine.Run(5);
+        Assert.NotEqual(played, kept.Sum(s => s.PlayTime));
+        Assert.DoesNotContain(Engine.Output, l => l.Contains("Exception") && (l.Contains("CharacterRenderer") || l.Contains("CompanyAI")));
+    }
+
     [Fact]
     public void EachSoldierTakesTheLodOfItsDistanceFromTheCamera()
     {

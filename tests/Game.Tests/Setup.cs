@@ -24,6 +24,7 @@ public abstract class GameTest
         InGameMenu.Ready = InGameMenu.BattleStarted = InGameMenu.Cinimatic = CompanyAI.BattleOver = CompanyAI.ChuckError = false;
         CharacterRenderer.AllCharacters = null;
         CharacterRenderer.MadeList = false;
+        CharacterRenderer.AwakeRenderers = 0;
         Languages.SelectedLanguage = GraphicsSettings.TerrainQuality = GraphicsSettings.PostQuality = 0;
         GraphicsSettings.ShadowQual = 4;
         GraphicsSettings.animationResolution = GraphicsSettings.CharacterLOD = 1;
