@@ -159,10 +159,10 @@ public class PolyReduce : MonoBehaviour {
 		GameObject newobj = Instantiate(gameObject, transform.position + Vector3.right,transform.rotation) as GameObject;
 		newobj.GetComponent<PolyReduce>().enabled = false;
 
-		// These arrays are sized by TotalVerts, not by the source vertex count.
-		Vector3[] cvvert = new Vector3[TotalVerts] ;
-		Vector3[] cvnorm = new Vector3[TotalVerts] ;
-		Vector2[] cvuv = new Vector2[TotalVerts] ;
+		// These arrays are sized by the source vertex count, so the kept ids index them.
+		Vector3[] cvvert = new Vector3[vertsinfo.Count] ;
+		Vector3[] cvnorm = new Vector3[vertsinfo.Count] ;
+		Vector2[] cvuv = new Vector2[vertsinfo.Count] ;
 
 		// Three indices for every triangle that was kept.
 		tris = new int[(trisinfo.Count - DeletedTris) * 3];
@@ -173,9 +173,8 @@ public class PolyReduce : MonoBehaviour {
 				cvvert[vcur]= vertsinfo[i].Pos;
 				cvnorm[vcur] = vertsinfo[i].normal;
 				cvuv[vcur] = vertsinfo[i].uv;
-				// vcur stops at length - 2, so once it reaches that slot every later vertex
-				// overwrites it.
-				if(vcur < (cvvert.Length - 2))
+				// vcur stops at the last slot, which the last vertex fills.
+				if(vcur < (cvvert.Length - 1))
 					{
 					vcur ++;
 					}
@@ -199,7 +198,7 @@ public class PolyReduce : MonoBehaviour {
 		Mesh newmesh = new Mesh();
 
 		// The full source vertices are used, so the kept ids stay in range; the normals and uvs
-		// come from arrays of TotalVerts length.
+		// are copied one per source vertex.
 		newmesh.vertices = vertices;
 		newmesh.normals = cvnorm;
 		newmesh.uv = cvuv;

@@ -138,6 +138,21 @@ public class MeshReductionTests : GameTest
         Assert.Equal(2, Object.FindObjectsOfType<MeshFilter>().Count(f => f.name.StartsWith("Reduced")));
     }
 
+    // Every vertex keeps its uv in the copy, whatever TotalVerts says (0 unless set).
+    [Theory]
+    [InlineData(0)]
+    [InlineData(50)]
+    [InlineData(121)]
+    public void PolyReduceCopiesEveryVertexsUvWhateverTotalVerts(int totalVerts)
+    {
+        Engine.LoadScene(Scenes.MeshTools);
+        Device.Find("Reduced").GetComponent<PolyReduce>().TotalVerts = totalVerts;
+        Engine.Frame();
+        Mesh copy = MeshOf("Reduced(Clone)");
+        Assert.Equal(MeshOf("Reduced").uv, copy.uv);
+        Assert.InRange(copy.triangles.Length / 3, 70, 130);
+    }
+
     // The triangle budget: each triangle is kept with the chance Quality.
     [Theory]
     [InlineData(1f, 200, 200)]
