@@ -46,8 +46,11 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 			}
 			
 			// textures
+			// A renderer without a texture takes a white one, so there is one atlas rect per mesh.
 			if(smr.material.mainTexture != null) {
 				textures.Add(smr.GetComponent<Renderer>().material.mainTexture as Texture2D);
+			} else {
+				textures.Add(Texture2D.whiteTexture);
 			}
 			// combine
 			CombineInstance inst = new CombineInstance();
@@ -55,7 +58,7 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 			// Stores each mesh's vertex count, which the UV loop uses to find where each mesh's
 			// vertices begin.
 			submeshVertexOffsets[i] = inst.mesh.vertexCount;
-			inst.transform = smr.transform.localToWorldMatrix;
+			inst.transform = transform.worldToLocalMatrix * smr.transform.localToWorldMatrix;
 			ci.Add(inst);
 			
 			// destroy
@@ -65,8 +68,8 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 		List<Matrix4x4> bindPoses = new List<Matrix4x4>();
 		for(int i = 0; i < bones.Count; i++) {
 			// Bind poses are taken from the current bone pose, so the combined mesh binds to the
-			// pose at start.
-			bindPoses.Add(bones[i].worldToLocalMatrix * transform.worldToLocalMatrix);
+			// pose at start; the mesh is in this object's space.
+			bindPoses.Add(bones[i].worldToLocalMatrix * transform.localToWorldMatrix);
 		}
 		
 		
@@ -75,7 +78,7 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 		r.sharedMesh.CombineMeshes(ci.ToArray(), true, true);
 		
 		Texture2D skinnedMeshAtlas = new Texture2D(128, 128);	
-		// Atlas rects come back in textures order; the UV loop indexes them by mesh order.
+		// Atlas rects come back in textures order, which is mesh order, as the UV loop reads them.
 		Rect[] uvs = skinnedMeshAtlas.PackTextures(textures.ToArray(), 0); // <--- This generates the atlas
 		
 		Vector2[] meshUVs = r.sharedMesh.uv;

@@ -340,6 +340,22 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) => Resize(width, height);
 
+        static Texture2D white;
+
+        // Unity's built-in 4 x 4 white texture, one for the whole run.
+        public static Texture2D whiteTexture
+        {
+            get
+            {
+                if (white == null)
+                {
+                    white = new Texture2D(4, 4) { name = "UnityWhite" };
+                    for (int i = 0; i < white.pixels.Length; i++) white.pixels[i] = Color.white;
+                }
+                return white;
+            }
+        }
+
         // A Texture2D's size changes only through PackTextures here.
         public override int width { get => base.width; set => throw new NotSupportedException("Texture2D.width can not be set."); }
         public override int height { get => base.height; set => throw new NotSupportedException("Texture2D.height can not be set."); }

@@ -109,6 +109,29 @@ public class MeshCombiningTests : GameTest
         Assert.All(uv.Skip(4), t => Assert.InRange(t.x, 0.5f, 1));
         Assert.Equal(new Vector2(1, 0.5f), uv[12]);
     }
+
+    // The rig stands at z 10: each vertex, posed by its bone through its bind pose, is where its
+    // piece stood. A piece without a texture takes a white rect of its own in the atlas.
+    [Fact]
+    public void SkinnedPiecesKeepTheirPoseAwayFromTheOriginAndAnUntexturedPieceItsOwnRect()
+    {
+        Engine.LoadScene(Scenes.MeshTools);
+        Device.Find("Arm").GetComponent<SkinnedMeshRenderer>().sharedMaterial.mainTexture = null;
+        Engine.Frame();
+        var skin = Device.Find("Rig").GetComponent<SkinnedMeshRenderer>();
+        Mesh mesh = skin.sharedMesh;
+        Vector3[] v = mesh.vertices;
+        int[] bone = mesh.boneWeights.Select(w => w.boneIndex0).ToArray();
+        Matrix4x4[] poses = mesh.bindposes;
+        Vector3[] posed = v.Select((p, k) => skin.bones[bone[k]].localToWorldMatrix.MultiplyPoint3x4(poses[bone[k]].MultiplyPoint3x4(p))).ToArray();
+        Assert.Contains(posed, p => Vector3.Distance(p, new Vector3(-1.5f, 1, 9.5f)) < 1e-3f);
+        Assert.Contains(posed, p => Vector3.Distance(p, new Vector3(1.5f, 0, 10.5f)) < 1e-3f);
+        Assert.All(posed.Take(4), p => Assert.InRange(p.z, 9.49f, 10.51f));
+        float edge = 4f / skin.sharedMaterial.mainTexture.width;
+        Vector2[] uv = mesh.uv;
+        Assert.All(uv.Take(4), t => Assert.InRange(t.x, 0, edge));
+        Assert.All(uv.Skip(4), t => Assert.InRange(t.x, edge, 1));
+    }
 }
 
 // J27: the reduction and LOD tools, and the runtime reducer's demo.
