@@ -12,13 +12,15 @@ public class CombineUnitMeshes : MonoBehaviour {
     private MeshFilter[] meshs;
 	private bool once;
 	private CombineInstance[] com;
+	private Mesh merged;
 	public Matrix4x4[] obs;
 	// Use this for initialization
 	void Start () {
 		if (!Combined) {
             Combined = transform;
         }
-        meshs = GetComponentsInChildren<MeshFilter>();
+        // Combined's own filter holds the result, so it is no source.
+        meshs = System.Array.FindAll(GetComponentsInChildren<MeshFilter>(), m => m.transform != Combined);
         for (int i=0;i<meshs.Length;i++) {
             meshs[i].gameObject.SetActive(false);
         }
@@ -41,11 +43,13 @@ public class CombineUnitMeshes : MonoBehaviour {
             CombineOnce = false;
             for (int i = 0; i < meshs.Length; i++) {
                 // Matrices are refreshed before each rebuild so moved children land at their
-                // current world pose.
-                com[i].transform = meshs[i].transform.localToWorldMatrix;
+                // current world pose, in Combined's space as its transform is applied on top.
+                com[i].transform = Combined.worldToLocalMatrix * meshs[i].transform.localToWorldMatrix;
             }
-            // A fresh mesh is assigned before combining so the previous merge is not appended to.
-            Combined.GetComponent<MeshFilter>().mesh = new Mesh();
+            // A fresh mesh is assigned before combining so the previous merge is not appended to;
+            // the merge it replaces is destroyed.
+            if (merged) Destroy(merged);
+            Combined.GetComponent<MeshFilter>().mesh = merged = new Mesh();
             Combined.GetComponent<MeshFilter>().mesh.CombineMeshes(com);
         }
 	}

@@ -76,14 +76,31 @@ public class MeshCombiningTests : GameTest
         Mesh mesh = MeshOf("UnitMesh");
         Assert.Equal(9 + 4, mesh.vertexCount);
         Assert.Equal(8 + 2, mesh.triangles.Length / 3);
-        Assert.Contains(new Vector3(1, 1, 5.5f), mesh.vertices);
+        // In the space of UnitMesh, which stands at z 5.
+        Assert.Contains(new Vector3(1, 1, 0.5f), mesh.vertices);
 
         shield.transform.position += Vector3.right;
         Engine.Frame();
         Assert.Same(mesh, MeshOf("UnitMesh"));
         unit.CombineOnce = true;
         Engine.Frame();
-        Assert.Contains(new Vector3(2, 1, 5.5f), MeshOf("UnitMesh").vertices);
+        Assert.Contains(new Vector3(2, 1, 0.5f), MeshOf("UnitMesh").vertices);
+        Assert.True(mesh == null);
+    }
+
+    // Left unassigned, Combined is the unit itself: its own filter takes the merge and stays on.
+    [Fact]
+    public void AUnitWithoutCombinedMergesIntoItsOwnFilter()
+    {
+        Engine.LoadScene(Scenes.MeshTools);
+        GameObject unit = Device.Find("Unit");
+        MeshFilter own = unit.AddComponent<MeshFilter>();
+        unit.AddComponent<MeshRenderer>();
+        unit.GetComponent<CombineUnitMeshes>().Combined = null;
+        Engine.Frame();
+        Assert.True(unit.activeSelf);
+        Assert.Equal(9 + 4, own.sharedMesh.vertexCount);
+        Assert.Contains(new Vector3(1, 1, 0.5f), own.sharedMesh.vertices);
     }
 
     [Fact]
