@@ -89,9 +89,8 @@ public class LodGen : MonoBehaviour {
 	void DeleteTris(int id)
 	{
 
-		// The integer division has already rounded down, so for an id of 7 the removal starts at
-		// entry 2.
-		int id3 = Mathf.RoundToInt(id / 3);
+		// Triangle id starts at entry id * 3, so for an id of 7 the removal starts at entry 21.
+		int id3 = Mathf.RoundToInt(id * 3);
 		// Each removal shifts the later entries down, so removing at the same position three times
 		// takes three consecutive indices.
 		tris.RemoveAt(id3);

@@ -225,6 +225,19 @@ public class MeshReductionTests : GameTest
     }
 
     [Fact]
+    public void LodGenCutsWholeTheTrianglePickedByCurrentTri()
+    {
+        Engine.LoadScene(Scenes.MeshTools);
+        var lod = Device.Find("Lod").GetComponent<LodGen>();
+        Engine.Frame();
+        int[] before = MeshOf("Lod(Clone)").triangles;
+        lod.CurrentTri = 4;
+        lod.DeleteTri = true;
+        Engine.Frame();
+        Assert.Equal(before.Take(12).Concat(before.Skip(15)), MeshOf("Lod(Clone)").triangles);
+    }
+
+    [Fact]
     public void FlipnormMirrorsTheUCoordinatesAndLeavesTheNormals()
     {
         Engine.LoadScene(Scenes.MeshTools);
