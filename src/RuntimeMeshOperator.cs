@@ -15,8 +15,7 @@ public class RuntimeMeshOperator : MonoBehaviour
         // Threads are recreated on every call, using rmrThread as the worker count.
         ThreadManager.ResetInstance();
         ThreadManager.GetInstance(rmrThread).StartAll();
-        // Tag and layer selection are additive; an object matching both is added twice and built
-        // twice.
+        // Tag and layer selection are additive; an object matching both is added once.
         if (processObjectsByTag && rmrTag != null)
         {
             obejctsToBeReduced.AddRange(GameObject.FindGameObjectsWithTag(rmrTag));
@@ -29,7 +28,7 @@ public class RuntimeMeshOperator : MonoBehaviour
             for (int i = 0, count = objs.Length; i < count; ++i)
             {
                 GameObject go = objs[i];
-                if (go.layer == rmrLayer)
+                if (go.layer == rmrLayer && !obejctsToBeReduced.Contains(go))
                 {
                     obejctsToBeReduced.Add(go);
                 }
@@ -60,9 +59,8 @@ public class RuntimeMeshOperator : MonoBehaviour
             {
                 continue;
             }
-            // The vertex count is read from sharedMesh, so a MeshFilter without a mesh throws
-            // here.
-            if (smesh.sharedMesh.vertexCount == 0)
+            // A MeshFilter without a mesh has no vertices either.
+            if (smesh.sharedMesh == null || smesh.sharedMesh.vertexCount == 0)
             {
                 Debug.LogWarning("Since object does not have vertices it will not be reduced. Skipping gameobject with name " + obejctsToBeReduced[i].name);
                 continue;

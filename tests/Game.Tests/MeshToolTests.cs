@@ -272,4 +272,16 @@ public class MeshReductionTests : GameTest
         RuntimeMeshOperatorController.instance.Operate();
         Assert.True(Printed("Warning: Runtime Mesh Reducer warning: no objects found to be combined."));
     }
+
+    // The cat is picked by its tag and by its layer, and reduced once.
+    [Fact]
+    public void AnObjectPickedByTagAndLayerIsReducedOnce()
+    {
+        Engine.LoadScene(Scenes.MeshOperatorDemo);
+        Engine.Frame();
+        RuntimeMeshOperatorController.instance.processObjectsByLayer = true;
+        Device.Execute("gui Operate Mesh!");
+        Engine.Frame();
+        Assert.Single(Device.Find("catlast(Clone)").GetComponentsInChildren<MeshAdapter>());
+    }
 }
