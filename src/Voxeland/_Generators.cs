@@ -290,8 +290,9 @@ public class GlenGenerator : BaseGenerator
 		for (int i=0; i<scatterResult.Length; i++)
 		{
 			// The lowest glen gets factor 0 and maxRadius. With heights 20 to 60, a glen at 30
-			// gets factor 0.25 and radius 30*0.25 + 80*0.75 = 67.5.
-			float factor = (scatterResult[i].y - minHeight) / (maxHeight - minHeight);
+			// gets factor 0.25 and radius 30*0.25 + 80*0.75 = 67.5. Glens all at one height are
+			// all the lowest.
+			float factor = maxHeight > minHeight ? (scatterResult[i].y - minHeight) / (maxHeight - minHeight) : 0;
 			float radius = minRadius * factor + maxRadius * (1-factor);
 
 

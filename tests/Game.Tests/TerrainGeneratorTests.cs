@@ -37,6 +37,18 @@ public class TerrainGeneratorTests : GameTest
                 Assert.Equal(smooth[x, z], next[x, z]);
     }
 
+    // On flat ground every glen is the lowest: the ground stays flat and takes the glens' soil.
+    [Fact]
+    public void GlensOnFlatGroundLayTheirSoilAndLeaveItFlat()
+    {
+        var heights = new Matrix2<float>(64, 64);
+        heights.Reset(10);
+        new GlenGenerator { glenNum = 2, minRadius = 6, maxRadius = 10, depth = 5 }.Generate(heights, out Matrix2<float> bedrock, out Matrix2<float> additional, 4);
+        Assert.All(heights.array, h => Assert.Equal(10, h, 3));
+        Assert.All(bedrock.array, b => Assert.InRange(b, 5, 10));
+        Assert.True(Mathf.Max(additional.array) > 1);
+    }
+
     [Fact]
     public void GlensFlattenHollowsWhoseSoilLiesOnTheBedrockInTheData()
     {
