@@ -112,13 +112,13 @@ public class OcclusionMapGen : MonoBehaviour {
 			
 			
 			// At the end of a row the last cell is marked outside too, then the walk steps forward
-			// one cell and returns to the right edge.
+			// one cell and returns the row's length to the right edge.
 			if(lcounter>=length){
 				Outside.Add(NewCube);
 				
 				Colors[u]=Color.white;
 				NewCube+=transform.forward*CubeSize;
-				NewCube+=transform.right*CubeSize*Width;
+				NewCube+=transform.right*CubeSize*length;
 				lcounter=0;
 			}
 		}
@@ -163,7 +163,9 @@ public class OcclusionMapGen : MonoBehaviour {
 		
 		Map.Apply();
 		
-		PlaneOb.GetComponent<Renderer>().material.mainTexture=Map;
+		if(PlaneOb!=null){
+			PlaneOb.GetComponent<Renderer>().material.mainTexture=Map;
+		}
 	}
 	
 	void OnDrawGizmos(){

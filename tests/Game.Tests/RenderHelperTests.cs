@@ -131,4 +131,21 @@ public class RenderHelperTests : GameTest
         Engine.Frame();
         Assert.NotSame(made, lights.RendTex);
     }
+
+    // Rows of length cells, each a cell ahead of the last, however wide; without a plane the
+    // bake is kept all the same.
+    [Fact]
+    public void TheOcclusionGridStepsRowByRowAndBakesWithoutAPlane()
+    {
+        Engine.LoadScene(Scenes.LightBaking);
+        var baker = On<OcclusionMapGen>("Occlusion");
+        baker.length = 8;
+        baker.PlaneOb = null;
+        baker.GenerateMap = true;
+        Engine.Frame();
+        Assert.False(baker.GenerateMap);
+        Assert.Equal((8, 16), (baker.Map.width, baker.Map.height));
+        for (int u = 8; u < baker.Grid.Length; u++)
+            Assert.Equal(0, Vector3.Distance(baker.Grid[u - 8] + Vector3.forward * 0.25f, baker.Grid[u]), 4);
+    }
 }
