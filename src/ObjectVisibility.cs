@@ -17,7 +17,7 @@ public class ObjectVisibility : MonoBehaviour {
 
 	void Awake(){
 		// AddedLights is never set here, so each instance rescans the tagged lights. A tagged
-		// object without a Light adds null.
+		// object without a Light is skipped.
 		if(!AddedLights)
 		{
 			lights=new List<Light>();
@@ -30,7 +30,7 @@ public class ObjectVisibility : MonoBehaviour {
 			foreach (GameObject child in objs2)
 			{
 				Light obj = child.GetComponent<Light>();
-				lights.Add(obj);
+				if(obj!=null) lights.Add(obj);
 			}
 		}
 	}

@@ -108,6 +108,17 @@ public class BotTests : GameTest
         bot.transform.eulerAngles = new Vector3(0, yaw, 0);
     }
 
+    // A light-tagged object without a Light is no light: the lamp still lights a newcomer.
+    [Fact]
+    public void ALightTaggedObjectWithoutALightIsLeftOut()
+    {
+        new GameObject("Torch").tag = "light";
+        var scout = new GameObject("Scout").AddComponent<ObjectVisibility>();
+        Engine.Run(2);
+        Assert.InRange(scout.Visibility, 0.5f, 1f);
+        Assert.DoesNotContain(Engine.Output, l => l.Contains("ObjectVisibility"));
+    }
+
     [Fact]
     public void TwoTeamsChargeAndFightUntilTheWeakerBotDies()
     {
