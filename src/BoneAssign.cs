@@ -10,6 +10,7 @@ public class BoneAssign : MonoBehaviour {
 	public MeshFilter target;
 	public Transform ModelTarg;
 	private GameObject newtrans;
+	private Mesh lastMesh;
 	public Vector3[] Vpossave;
 
 	public Animation anim;
@@ -43,7 +44,7 @@ public class BoneAssign : MonoBehaviour {
 		
 		Vector3 MoveBy = newtrans.transform.localPosition - transform.localPosition;
 		
-		// A new mesh is created every frame, and the previous one is not destroyed.
+		// A new mesh is created every frame; the previous one is destroyed once replaced.
 		Mesh cur = Instantiate(rend.sharedMesh) as Mesh;
 		Vector3[] V3s = cur.vertices;
 		
@@ -51,14 +52,14 @@ public class BoneAssign : MonoBehaviour {
 			{
 				Vector3 wsp = ModelTarg.TransformPoint (Vpossave[i]);
 				Vector3 wsp2 = transform.TransformPoint (Vpossave[i]);
-				// The offset is taken in world space but added to local coordinates, so it fits
-				// only when this object has no rotation or scale.
-				V3s[i] = Vpossave[i] + (wsp - wsp2);
+				// The offset is taken in world space and turned into local coordinates.
+				V3s[i] = Vpossave[i] + transform.InverseTransformVector(wsp - wsp2);
 			}
 		
 		cur.vertices = V3s;
 				cur.RecalculateBounds();
-		rend.sharedMesh = cur;
+		if (lastMesh) Destroy(lastMesh);
+		rend.sharedMesh = lastMesh = cur;
 		}
 	}
 }

@@ -107,6 +107,8 @@ namespace UnityEngine
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
 
+        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(position + v);
+
         public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;

@@ -290,6 +290,20 @@ public class AnimationDemoTests : GameTest
         Assert.Equal("Run", animator.GetCurrentAnimatorClipInfo(0)[0].clip.name);
     }
 
+    // The body carrying the shield is turned; the shield's mesh is drawn at the left arm's pose,
+    // and the mesh it replaces is destroyed.
+    [Fact]
+    public void TheShieldFollowsTheArmOnATurnedBody()
+    {
+        Engine.Run(2);
+        Transform shield = Device.Find("Shield").transform, arm = Device.Find("LeftArm").transform;
+        Assert.Equal(270f, shield.eulerAngles.y, 1);
+        Mesh mesh = shield.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal(0, Vector3.Distance(arm.TransformPoint(new Vector3(-0.3f, -0.3f, 0)), shield.TransformPoint(mesh.vertices[0])), 3);
+        Engine.Frame();
+        Assert.True(mesh == null);
+    }
+
     [Fact]
     public void TheRigHelpersFollowTheViewerAndTheMirrorKey()
     {
