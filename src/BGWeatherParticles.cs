@@ -122,13 +122,14 @@ public class BGWeatherParticles : MonoBehaviour {
 	}
 	
 	int actualamount;
+	Mesh combinedMesh;
 	
 	void GenerateParticleMesh(){
 		if (GenerateMesh.Length>0){
 			var combine=new List<CombineInstance>();
 			for (int i=0;i<GenerateMesh.Length;i++){
 				CombineInstance combine1 = new CombineInstance();
-				Mesh theMesh= new Mesh();
+				Mesh theMesh;
 				theMesh = GenerateMesh[i].GetComponent<MeshFilter>().mesh;
 				combine1.mesh=theMesh;
 				var temp = GenerateMesh[i].transform.parent;
@@ -149,7 +150,9 @@ public class BGWeatherParticles : MonoBehaviour {
 				GenerateMesh[i].transform.parent = temp;
 			}
 			var combined=combine.ToArray();
-			Mesh=new Mesh();
+			// The mesh combined last frame is destroyed once it is replaced.
+			if (combinedMesh) Destroy(combinedMesh);
+			Mesh=combinedMesh=new Mesh();
 			Mesh.CombineMeshes(combined,true);
 		}
 	}

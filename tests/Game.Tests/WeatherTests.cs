@@ -100,6 +100,18 @@ public class WeatherTests : GameTest
         Near(weather.Weathers[1].DaySkyTop, weather.DayNight.SkyDayTop);
     }
 
+    // The drop model is combined anew each frame; the mesh it replaces is destroyed.
+    [Fact]
+    public void TheRainsDropMeshIsCombinedEachFrameAndTheOldOneDestroyed()
+    {
+        BGWeatherParticles rain = Map().RainPart;
+        Engine.Frame();
+        Mesh drop = rain.Mesh;
+        Engine.Frame();
+        Assert.True(drop == null);
+        Assert.Equal(8, rain.Mesh.vertexCount);
+    }
+
     [Fact]
     public void ARainyHourRainsWithinTheHourThenDriesAndTheNextDayIsPlannedOnce()
     {
