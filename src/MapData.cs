@@ -97,8 +97,10 @@ public class MapData : MonoBehaviour {
                 CameraMap.transform.GetComponent<Transform>().position = mp;
 
                 // Both sides use the render texture's width, so the image is square; ReadPixels
-                // copies from whatever RenderTexture.active is.
+                // copies from whatever RenderTexture.active is, once the camera has rendered from
+                // where it now stands.
                 Texture2D MapPic = new Texture2D(CameraMap.targetTexture.width, CameraMap.targetTexture.width);
+                CameraMap.Render();
 
                 RenderTexture.active = CameraMap.targetTexture;
                 MapPic.ReadPixels(new Rect(0, 0, CameraMap.targetTexture.width, CameraMap.targetTexture.height), 0, 0);

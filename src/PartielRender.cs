@@ -134,13 +134,13 @@ public class PartielRender : MonoBehaviour {
 						ParticleTransforms[i].Position.y=UnitGrid.TheGrid[Gr].GroundHeight+UnitGrid.TheGrid[Gr].GroundBoost*0.25f;
 					}
 					if (Mathf.Abs(ParticleTransforms[i].Norm.x)>0.5f || Mathf.Abs(ParticleTransforms[i].Norm.z)>0.5f) {
-							ParticleTransforms.RemoveAt(i);
+							// The next decal shifts into index i, so the loop visits it next.
+							ParticleTransforms.RemoveAt(i--);
+							continue;
 					}
-					// The steep-normal removal above may have shifted the list, so index i is
-					// checked again before the Stay test.
 					if (i<ParticleTransforms.Count) {
 						if (!ParticleTransforms[i].Stay) {
-							ParticleTransforms.RemoveAt(i);
+							ParticleTransforms.RemoveAt(i--);
 						}
 					}
 				}

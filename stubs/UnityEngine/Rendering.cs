@@ -511,6 +511,9 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
 
+        // Nothing is drawn here: the target texture keeps what it holds.
+        public void Render() { }
+
         public void SetReplacementShader(Shader shader, string replacementTag)
         {
             replacementShader = shader;
