@@ -127,6 +127,17 @@ public class BotTests : GameTest
         bot.transform.eulerAngles = new Vector3(0, yaw, 0);
     }
 
+    // A light-tagged object without a Light is no light: the lamp still lights a newcomer.
+    [Fact]
+    public void ALightTaggedObjectWithoutALightIsLeftOut()
+    {
+        new GameObject("Torch").tag = "light";
+        var scout = new GameObject("Scout").AddComponent<ObjectVisibility>();
+        Engine.Run(2);
+        Assert.InRange(scout.Visibility, 0.5f, 1f);
+        Assert.DoesNotContain(Engine.Output, l => l.Contains("ObjectVisibility"));
+    }
+
     [Fact]
     public void TwoTeamsChargeAndFightUntilTheWeakerBotDies()
     {
@@ -314,6 +325,20 @@ public class AnimationDemoTests : GameTest
         Engine.Run(1);
         Assert.True(Printed("Animation is: Run"));
         Assert.Equal("Run", animator.GetCurrentAnimatorClipInfo(0)[0].clip.name);
+    }
+
+    // The body carrying the shield is turned; the shield's mesh is drawn at the left arm's pose,
+    // and the mesh it replaces is destroyed.
+    [Fact]
+    public void TheShieldFollowsTheArmOnATurnedBody()
+    {
+        Engine.Run(2);
+        Transform shield = Device.Find("Shield").transform, arm = Device.Find("LeftArm").transform;
+        Assert.Equal(270f, shield.eulerAngles.y, 1);
+        Mesh mesh = shield.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal(0, Vector3.Distance(arm.TransformPoint(new Vector3(-0.3f, -0.3f, 0)), shield.TransformPoint(mesh.vertices[0])), 3);
+        Engine.Frame();
+        Assert.True(mesh == null);
     }
 
     [Fact]

@@ -76,14 +76,31 @@ public class MeshCombiningTests : GameTest
         Mesh mesh = MeshOf("UnitMesh");
         Assert.Equal(9 + 4, mesh.vertexCount);
         Assert.Equal(8 + 2, mesh.triangles.Length / 3);
-        Assert.Contains(new Vector3(1, 1, 5.5f), mesh.vertices);
+        // In the space of UnitMesh, which stands at z 5.
+        Assert.Contains(new Vector3(1, 1, 0.5f), mesh.vertices);
 
         shield.transform.position += Vector3.right;
         Engine.Frame();
         Assert.Same(mesh, MeshOf("UnitMesh"));
         unit.CombineOnce = true;
         Engine.Frame();
-        Assert.Contains(new Vector3(2, 1, 5.5f), MeshOf("UnitMesh").vertices);
+        Assert.Contains(new Vector3(2, 1, 0.5f), MeshOf("UnitMesh").vertices);
+        Assert.True(mesh == null);
+    }
+
+    // Left unassigned, Combined is the unit itself: its own filter takes the merge and stays on.
+    [Fact]
+    public void AUnitWithoutCombinedMergesIntoItsOwnFilter()
+    {
+        Engine.LoadScene(Scenes.MeshTools);
+        GameObject unit = Device.Find("Unit");
+        MeshFilter own = unit.AddComponent<MeshFilter>();
+        unit.AddComponent<MeshRenderer>();
+        unit.GetComponent<CombineUnitMeshes>().Combined = null;
+        Engine.Frame();
+        Assert.True(unit.activeSelf);
+        Assert.Equal(9 + 4, own.sharedMesh.vertexCount);
+        Assert.Contains(new Vector3(1, 1, 0.5f), own.sharedMesh.vertices);
     }
 
     [Fact]
@@ -108,6 +125,29 @@ public class MeshCombiningTests : GameTest
         Assert.All(uv.Take(4), t => Assert.InRange(t.x, 0, 0.5f));
         Assert.All(uv.Skip(4), t => Assert.InRange(t.x, 0.5f, 1));
         Assert.Equal(new Vector2(1, 0.5f), uv[12]);
+    }
+
+    // The rig stands at z 10: each vertex, posed by its bone through its bind pose, is where its
+    // piece stood. A piece without a texture takes a white rect of its own in the atlas.
+    [Fact]
+    public void SkinnedPiecesKeepTheirPoseAwayFromTheOriginAndAnUntexturedPieceItsOwnRect()
+    {
+        Engine.LoadScene(Scenes.MeshTools);
+        Device.Find("Arm").GetComponent<SkinnedMeshRenderer>().sharedMaterial.mainTexture = null;
+        Engine.Frame();
+        var skin = Device.Find("Rig").GetComponent<SkinnedMeshRenderer>();
+        Mesh mesh = skin.sharedMesh;
+        Vector3[] v = mesh.vertices;
+        int[] bone = mesh.boneWeights.Select(w => w.boneIndex0).ToArray();
+        Matrix4x4[] poses = mesh.bindposes;
+        Vector3[] posed = v.Select((p, k) => skin.bones[bone[k]].localToWorldMatrix.MultiplyPoint3x4(poses[bone[k]].MultiplyPoint3x4(p))).ToArray();
+        Assert.Contains(posed, p => Vector3.Distance(p, new Vector3(-1.5f, 1, 9.5f)) < 1e-3f);
+        Assert.Contains(posed, p => Vector3.Distance(p, new Vector3(1.5f, 0, 10.5f)) < 1e-3f);
+        Assert.All(posed.Take(4), p => Assert.InRange(p.z, 9.49f, 10.51f));
+        float edge = 4f / skin.sharedMaterial.mainTexture.width;
+        Vector2[] uv = mesh.uv;
+        Assert.All(uv.Take(4), t => Assert.InRange(t.x, 0, edge));
+        Assert.All(uv.Skip(4), t => Assert.InRange(t.x, edge, 1));
     }
 }
 
@@ -136,6 +176,21 @@ public class MeshReductionTests : GameTest
         Assert.Equal(kept.Length, at);
         Engine.Run(3);
         Assert.Equal(2, Object.FindObjectsOfType<MeshFilter>().Count(f => f.name.StartsWith("Reduced")));
+    }
+
+    // Every vertex keeps its uv in the copy, whatever TotalVerts says (0 unless set).
+    [Theory]
+    [InlineData(0)]
+    [InlineData(50)]
+    [InlineData(121)]
+    public void PolyReduceCopiesEveryVertexsUvWhateverTotalVerts(int totalVerts)
+    {
+        Engine.LoadScene(Scenes.MeshTools);
+        Device.Find("Reduced").GetComponent<PolyReduce>().TotalVerts = totalVerts;
+        Engine.Frame();
+        Mesh copy = MeshOf("Reduced(Clone)");
+        Assert.Equal(MeshOf("Reduced").uv, copy.uv);
+        Assert.InRange(copy.triangles.Length / 3, 70, 130);
     }
 
     // The triangle budget: each triangle is kept with the chance Quality.
@@ -167,6 +222,19 @@ public class MeshReductionTests : GameTest
         Assert.False(lod.DeleteTri);
         Assert.Equal(before.Skip(6), MeshOf("Lod(Clone)").triangles);
         Assert.Equal(8, MeshOf("Lod").triangles.Length / 3);
+    }
+
+    [Fact]
+    public void LodGenCutsWholeTheTrianglePickedByCurrentTri()
+    {
+        Engine.LoadScene(Scenes.MeshTools);
+        var lod = Device.Find("Lod").GetComponent<LodGen>();
+        Engine.Frame();
+        int[] before = MeshOf("Lod(Clone)").triangles;
+        lod.CurrentTri = 4;
+        lod.DeleteTri = true;
+        Engine.Frame();
+        Assert.Equal(before.Take(12).Concat(before.Skip(15)), MeshOf("Lod(Clone)").triangles);
     }
 
     [Fact]
@@ -203,5 +271,17 @@ public class MeshReductionTests : GameTest
         RuntimeMeshOperatorController.instance.processObjectsByTag = false;
         RuntimeMeshOperatorController.instance.Operate();
         Assert.True(Printed("Warning: Runtime Mesh Reducer warning: no objects found to be combined."));
+    }
+
+    // The cat is picked by its tag and by its layer, and reduced once.
+    [Fact]
+    public void AnObjectPickedByTagAndLayerIsReducedOnce()
+    {
+        Engine.LoadScene(Scenes.MeshOperatorDemo);
+        Engine.Frame();
+        RuntimeMeshOperatorController.instance.processObjectsByLayer = true;
+        Device.Execute("gui Operate Mesh!");
+        Engine.Frame();
+        Assert.Single(Device.Find("catlast(Clone)").GetComponentsInChildren<MeshAdapter>());
     }
 }
