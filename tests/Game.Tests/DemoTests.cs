@@ -372,8 +372,7 @@ public class AnimationDemoTests : GameTest
         Mesh mesh = filter.sharedMesh;
         Engine.Run(1);
         Assert.NotSame(mesh, filter.sharedMesh);
-        Vector3 shift = left.position - Device.Find("Shield").transform.position;
-        Assert.Equal(0, Vector3.Distance(new Vector3(-0.3f, -0.3f, 0) + shift, mesh.vertices[0]), 3);
+        Assert.Equal(0, Vector3.Distance(left.TransformPoint(new Vector3(-0.3f, -0.3f, 0)), Device.Find("Shield").transform.TransformPoint(filter.sharedMesh.vertices[0])), 3);
         Assert.Equal(0.05f, Device.Find("Hips").transform.localPosition.y, 3);
         var wrinkles = Device.Find("Face").GetComponent<WrinkleMapsDriver>();
         Assert.True(wrinkles.willRenderCalls >= 4 && wrinkles.renderCalls == wrinkles.willRenderCalls);
