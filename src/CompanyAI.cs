@@ -1262,9 +1262,9 @@ public class CompanyAI : MonoBehaviour
 													this.Units[num23].Enemy.LastDamage = this.UnitDamage;
 												}
 												// Makes the target fight back against this attacker
-												// when it has no target of its own or is not
-												// attacking.
-												if (!this.Ranged && (this.Units[num23].Enemy.Enemy == null || !this.Units[num23].Enemy.Attacking))
+												// when it has no target of its own or that target
+												// is not attacking.
+												if (!this.Ranged && (this.Units[num23].Enemy.Enemy == null || !this.Units[num23].Enemy.Enemy.Attacking))
 								                {
 													this.Units[num23].Enemy.Enemy = this.Units[num23];
 												}
