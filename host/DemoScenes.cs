@@ -1,4 +1,4 @@
-// The demo and sample scenes (S6), built in code: only the objects and references their scripts
+// The demo and sample scenes, built in code: only the objects and references their scripts
 // look up. Art is a blank placeholder.
 using System.Reflection;
 using UnityEngine;
@@ -52,7 +52,7 @@ public static partial class Scenes
         Device.Wire(slider, () => m.Invoke(target, null));
     }
 
-    // J29: a first-person archer with a longbow, a target bale 20 m ahead, a pause panel and the
+    // A first-person archer with a longbow, a target bale 20 m ahead, a pause panel and the
     // bow's setting sliders.
     static void BuildLongbow()
     {
@@ -108,7 +108,7 @@ public static partial class Scenes
         Device.Watch(bale);
     }
 
-    // J30: two bot teams in a lit yard with a wall; a blocker by the blue gate follows the red bot.
+    // Two bot teams in a lit yard with a wall; a blocker by the blue gate follows the red bot.
     static void BuildBots()
     {
         Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(80, 1, 80));
@@ -157,7 +157,7 @@ public static partial class Scenes
         return go;
     }
 
-    // J31: a walker (the project's first-person controller, keys from the saved bindings, the gun
+    // A walker (the project's first-person controller, keys from the saved bindings, the gun
     // holstered) in front of a house with two joined rooms, a hall and a kitchen.
     static void BuildInterior()
     {
@@ -204,7 +204,7 @@ public static partial class Scenes
         return oc;
     }
 
-    // J32: a soldier driven by the event buttons, a clip tester, and a rig whose helpers follow a
+    // A soldier driven by the event buttons, a clip tester, and a rig whose helpers follow a
     // viewer that the mouse turns.
     static void BuildAnimationDemo()
     {
@@ -275,7 +275,7 @@ public static partial class Scenes
         Object("AnimSaver", Vector3.zero).AddComponent<saveanim>().Save = true;
     }
 
-    // J33: a unit preview stage: an orbiting showcase camera, a turntable, a preview dude shown
+    // A unit preview stage: an orbiting showcase camera, a turntable, a preview dude shown
     // with key 5, its render into a texture, a video screen (key 6), and the MeshBaker sample
     // notes and movers (key 7).
     static void BuildShowcase()
@@ -311,7 +311,7 @@ public static partial class Scenes
         Device.Watch(view);
     }
 
-    // J34: a field with one small company (its grid, movement, projectiles, blood, sounds and
+    // A field with one small company (its grid, movement, projectiles, blood, sounds and
     // character renderer), a spawner that adds soldiers to it (Space), and the debug helpers.
     static void BuildDebugTools()
     {

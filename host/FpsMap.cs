@@ -1,4 +1,4 @@
-// S4, the first-person map "Invasion": the battle map, a squad placed in the scene whose first
+// The first-person map "Invasion": the battle map, a squad placed in the scene whose first
 // soldier the player takes over when the battle starts, the weapon view tagged "gunanim" with a
 // semi-automatic pistol, an automatic rifle and a shotgun the air drop hands out, the player's
 // rig on the soldier's camera pivot (first-person controller, sprint and key mapping, pickups),

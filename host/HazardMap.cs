@@ -1,4 +1,4 @@
-// J12, the battle map "VolcanoPass": DesertCity's battle map with its hazards. A volcano slope in
+// The battle map "VolcanoPass": DesertCity's battle map with its hazards. A volcano slope in
 // the north pours lava that flows down and burns the ground it covers; a cliff in the south drops
 // avalanches of rocks; a portal pair links the west and the east of the field.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// J14 in the editor (not playing): the ambient-occlusion baker over a small yard with a wall, and
+// In the editor (not playing): the ambient-occlusion baker over a small yard with a wall, and
 // the light-space camera that hands its texture and frame to the shaders.
 using UnityEngine;
 using StandIn;

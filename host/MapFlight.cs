@@ -1,4 +1,4 @@
-// J05-J08 on the battle maps: the free fly camera and the cinematic camera on the main camera,
+// Flight on the battle maps: the free fly camera and the cinematic camera on the main camera,
 // and the in-game menu's Exit To Menu label.
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// J11 on the battle maps: the god-power library and selector, the wind beam on the camera and the
+// On the battle maps: the god-power library and selector, the wind beam on the camera and the
 // nuke with its dust, sky flash, explosion and sounds. Only the objects and references the
 // scripts look up.
 using UnityEngine;

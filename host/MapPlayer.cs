@@ -1,4 +1,4 @@
-// J09's part of the battle maps: the HUD of PlayerControl (the order prompt, the damage, kill and
+// Possession on the battle maps: the HUD of PlayerControl (the order prompt, the damage, kill and
 // death notes, the counters, the possessed soldier's health bar), the crowd's answer to an order,
 // the range marks shown while the order menu is open, and the flycam it hands the camera back to.
 using UnityEngine;

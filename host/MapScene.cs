@@ -1,4 +1,4 @@
-// S3, the battle map "DesertCity": a ground with a few buildings under the battle grid, the
+// The battle map "DesertCity": a ground with a few buildings under the battle grid, the
 // crowd simulation, the tagged managers the companies look up (battle, sounds, blood,
 // projectiles), the camera and the battle HUD. Only the objects and references the scripts look up.
 using UnityEngine;
@@ -24,7 +24,7 @@ public static partial class Scenes
         public RenderGIPlane GI;
     }
 
-    // The parts of the battle maps that belong to other jobs, each in its own file.
+    // The other parts of the battle maps, each in its own file.
     static partial void AddFlight(MapParts map);
     static partial void AddPlayer(MapParts map);
     static partial void AddGodPowers(MapParts map);

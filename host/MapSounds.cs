@@ -1,4 +1,4 @@
-// S3's sound and graphics parts (J15, J17, J20): GraphicsSettings with the map's terrain, the crowd
+// The battle map's sound and graphics parts: GraphicsSettings with the map's terrain, the crowd
 // emitter with its seven looping sources, the limiter on the listener; and a small sound demo in
 // which a volley of bullets spawns impact-sound prefabs at a wall, beside two ambience loops that K
 // and C switch. Only the objects and references the scripts look up.
@@ -50,7 +50,7 @@ public static partial class Scenes
         return Assets.AudioClip(name, seconds, samples, rate);
     }
 
-    // J20's impact sounds: a volley of six bullets and a seventh, later one in flight at a wall,
+    // Impact sounds: a volley of six bullets and a seventh, later one in flight at a wall,
     // each spawning an impact-sound prefab where it hits; two ambience loops under EnableKey.
     static void BuildSoundDemo()
     {

@@ -1,4 +1,4 @@
-// J13 and J14 on the battle map: the day's clock and sky (DayNightCycle, RenderGIPlane), the
+// Weather and light on the battle map: the day's clock and sky (DayNightCycle, RenderGIPlane), the
 // weather planner with the menu's weathers in the menu's order, the rain that follows the camera,
 // and the render helpers (sun shadows and GI, the water's depth and light, a sphere occluder, a
 // flipbook fire). Only the objects and references the scripts look up.
@@ -54,7 +54,7 @@ public static partial class Scenes
             Weather("Rain", "Rain", new Color(0.3f, 0.33f, 0.38f), new Color(0.45f, 0.47f, 0.5f), 12000, 1, 1),
         };
 
-        // J14: the sun's shadow and GI camera, pointed by the sun.
+        // The sun's shadow and GI camera, pointed by the sun.
         GameObject shadows = Object("SunShadows", sun.transform.position);
         Camera shadowCam = shadows.AddComponent<Camera>();
         shadowCam.orthographic = true;

@@ -1,4 +1,4 @@
-// J22's part of the main menu (S2): Importing with what it looks up — the unit library, one
+// The mod import part of the main menu: Importing with what it looks up — the unit library, one
 // animation set per CharacterSetup.DefAnim value, where imported characters wait, the loading and
 // error UI, the voice sets and the workshop popup — and the build's "Character Mods" folder.
 using System;

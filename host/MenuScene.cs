@@ -1,4 +1,4 @@
-// S2, the main menu: the battle setup with its army slots and map list, the unit library its
+// The main menu: the battle setup with its army slots and map list, the unit library its
 // armies come from (prefabs, configured as their inspector values would be), and the custom
 // unit editor. Only the objects and references the scripts look up.
 using System.Collections.Generic;
@@ -205,7 +205,7 @@ public static partial class Scenes
         menu.LoadMenus = new[] { loading };
         menu.NotEnough = Label("NotEnough", "", false, canvas);
         var music = Engine.Prefab("MusicPlayer").AddComponent<MusicPlayer>();
-        // J19: the battle's songs, minutes long, with samples the listener mixes.
+        // The battle's songs, minutes long, with samples the listener mixes.
         music.Songs = new[] { Tone("Song0", 150, 0.4f), Tone("Song1", 120, 0.4f), Tone("Song2", 180, 0.4f) };
         menu.MusicPlayer = music.gameObject;
 
@@ -214,7 +214,7 @@ public static partial class Scenes
         AddSettings(menu, canvas);
     }
 
-    // The menu's parts and extra maps that belong to other jobs, each in its own file.
+    // The menu's other parts and extra maps, each in its own file.
     static partial void AddImporting(BattleMenu menu, TheBattleMaker units, Transform canvas);
     static partial void AddSettings(BattleMenu menu, Transform canvas);
     static partial void AddFpsMap(List<MapData> maps);
@@ -231,7 +231,7 @@ public static partial class Scenes
         return map;
     }
 
-    // J21's editor: preview models, the stat fields and the projectiles the maps carry.
+    // The custom unit editor: preview models, the stat fields and the projectiles the maps carry.
     static void BuildUnitEditor(BattleMenu menu, TheBattleMaker units, Transform canvas)
     {
         var editor = Object("UnitCustomize", Vector3.zero).AddComponent<UnitCustomize>();

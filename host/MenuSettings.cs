@@ -1,4 +1,4 @@
-// S2's settings panel (J15-J18): the graphics dropdowns and the body-pile toggle, the key-binding
+// The main menu's settings panel: the graphics dropdowns and the body-pile toggle, the key-binding
 // widgets, the volume and mouse sliders with the menu's music and listener limiter, and the
 // translated texts with the language list. Only the objects and references the scripts look up.
 using UnityEngine;
@@ -21,7 +21,7 @@ public static partial class Scenes
         Transform panel = Object("SettingsPanel", Vector3.zero, canvas).transform;
         Translated("SettingsTitle", panel, "Settings", "设置");
 
-        // J15: each quality dropdown saves on change; Overall copies its value to the five.
+        // Each quality dropdown saves on change; Overall copies its value to the five.
         var settings = Object("Settings", Vector3.zero, panel).AddComponent<Settings>();
         settings.Overall = Quality("Overall", panel, "Overall Quality", "整体质量");
         settings.TerrainQ = Quality("TerrainQ", panel, "Terrain Quality", "地形质量");
@@ -36,7 +36,7 @@ public static partial class Scenes
         Translated("BodyPilesLabel", settings.BodyPiles.transform, "Infinite Body Piles", "无限尸体堆积");
         Device.Wire(settings.BodyPiles, settings.ToggleBodyPiles);
 
-        // J16: a widget per binding; its button calls SetControl, the next key pressed is saved.
+        // A widget per binding; its button calls SetControl, the next key pressed is saved.
         for (int i = 0; i < Bindings.Length; i++)
         {
             var key = Object("Key" + Bindings[i], Vector3.zero, panel).AddComponent<CustomControl>();
@@ -45,7 +45,7 @@ public static partial class Scenes
             key.KeyLabel = Label(Bindings[i] + "Key", "", true, key.transform);
         }
 
-        // J17: the menu's music and the limiter on its listener follow the volume sliders.
+        // The menu's music and the limiter on its listener follow the volume sliders.
         var music = Looping(Object("MenuMusic", Vector3.zero), Tone("MenuTheme", 90, 0.5f));
         var limiter = Device.Find("MENUCAM1n3").AddComponent<AudioLimit>();
         limiter.music = music;
@@ -66,7 +66,7 @@ public static partial class Scenes
         Device.Wire(mouse.Mslider, mouse.SetMouse);
         Device.Wire(mouse.Mslider2, mouse.SetMouseSmooth);
 
-        // J18: the language list; every Languages above translates its own text or dropdown.
+        // The language list; every Languages above translates its own text or dropdown.
         var languages = Object("Languages", Vector3.zero, panel).AddComponent<Languages>();
         languages.LanguageList = Dropdown("LanguageList", panel, "English", "中文");
         Translated("LanguageLabel", languages.LanguageList.transform, "Language", "语言");

@@ -20,7 +20,7 @@ public static partial class Scenes
         RegisterHazardMap();
     }
 
-    // The demo and sample scenes (S6), the mesh-tool scenes and the other battle maps, each in
+    // The demo and sample scenes, the mesh-tool scenes and the other battle maps, each in
     // its own file.
     static partial void RegisterDemoScenes();
     static partial void RegisterToolScenes();
@@ -105,7 +105,7 @@ public static partial class Scenes
         return clips;
     }
 
-    // S1: the title rises out of the water, the theme starts, the screen fades and MainMenu loads.
+    // The title rises out of the water, the theme starts, the screen fades and MainMenu loads.
     static void BuildIntro()
     {
         Camera cam = MainCamera(new Vector3(0, 4, -15));

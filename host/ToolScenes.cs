@@ -1,4 +1,4 @@
-// The small scenes of the tools and samples (S6): blood decals, the mesh tools, the runtime mesh
+// The small scenes of the tools and samples: blood decals, the mesh tools, the runtime mesh
 // reducer's demo, map authoring in the editor and the terrain generators. Art is a blank
 // placeholder: flat sheets of quads.
 using System.IO;
@@ -58,7 +58,7 @@ public static partial class Scenes
         return go;
     }
 
-    // J25: a blood burst switched on after ten frames bakes its frames far below; a decal
+    // A blood burst switched on after ten frames bakes its frames far below; a decal
     // dropped above the ground settles on it.
     static void BuildBloodDemo()
     {
@@ -86,7 +86,7 @@ public static partial class Scenes
         MeshPiece("Decal", new Vector3(2, 3, 1), SheetMesh("Splat", 1, true), blood).AddComponent<FloorDecal>().Lays = 1;
     }
 
-    // J26 and J27: three pieces of two materials for Combine; a unit rebuilt into UnitMesh; a rig
+    // Three pieces of two materials for Combine; a unit rebuilt into UnitMesh; a rig
     // of two skinned pieces; a sheet to reduce, one to cut triangles from, one to mirror.
     static void BuildMeshTools()
     {
@@ -131,7 +131,7 @@ public static partial class Scenes
         smr.sharedMaterial.mainTexture = new Texture2D(64, 64) { name = name };
     }
 
-    // J27: the runtime reducer's demo: its button reduces the cat tagged "RuntimeMeshOperator".
+    // The runtime reducer's demo: its button reduces the cat tagged "RuntimeMeshOperator".
     static void BuildMeshOperatorDemo()
     {
         GameObject reducer = Object("MeshReducer", Vector3.zero);
@@ -140,7 +140,7 @@ public static partial class Scenes
         Object("Demo", Vector3.zero).AddComponent<RuntimeMeshOperatorDemoAging>();
     }
 
-    // J23: a map scene open in the editor (not playing): a 100-cell grid, the map camera with its
+    // A map scene open in the editor (not playing): a 100-cell grid, the map camera with its
     // render texture, and the map's prefab. The project's maps folder is there, as in the editor.
     static void BuildMapAuthoring()
     {
@@ -158,7 +158,7 @@ public static partial class Scenes
     }
 }
 
-// J28: the voxel terrain tool's part, which is not here: the generators as its inspector holds
+// The voxel terrain tool's part, which is not here: the generators as its inspector holds
 // them, run in order on a height map that each writes into the voxel data with its block type.
 public class TerrainTool : MonoBehaviour
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J02 to J04: a battle set up in the main menu, handed over to the map, spawned and fought.
+// A battle set up in the main menu, handed over to the map, spawned and fought.
 public class BattleTests : GameTest
 {
     static SlowTime Referee() => GameObject.FindGameObjectWithTag("battle").GetComponent<SlowTime>();

@@ -3,7 +3,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J25: a blood burst bakes its frames, hits replay them as decals, a decal settles on the floor.
+// A blood burst bakes its frames, hits replay them as decals, a decal settles on the floor.
 public class BloodTests : GameTest
 {
     static PartielRender BakedBurst()

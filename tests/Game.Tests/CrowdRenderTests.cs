@@ -3,7 +3,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J24: each character's animations are baked into meshes per frame and per LOD before the battle
+// Each character's animations are baked into meshes per frame and per LOD before the battle
 // can start, then every soldier is drawn from them with its own LOD, play time and crossfades.
 public class CrowdRenderTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J21: the custom unit editor in the main menu, its saved units, the battle menu's "Custom"
+// The custom unit editor in the main menu, its saved units, the battle menu's "Custom"
 // category and the stats a battle applies.
 public class CustomUnitTests : GameTest
 {

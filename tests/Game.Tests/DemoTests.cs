@@ -4,7 +4,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J29: the longbow demo: draw, loose, stick, pause, and the sliders that tune the bow.
+// The longbow demo: draw, loose, stick, pause, and the sliders that tune the bow.
 public class LongbowTests : GameTest
 {
     readonly LongbowShoot bow;
@@ -108,7 +108,7 @@ public class LongbowTests : GameTest
     }
 }
 
-// J30: physics bots in teams that see what the lights show.
+// Physics bots in teams that see what the lights show.
 public class BotTests : GameTest
 {
     readonly Bot red, blue;
@@ -230,7 +230,7 @@ public class BotTests : GameTest
     }
 }
 
-// J31: rooms show their furniture and hide the garden while the walker is inside.
+// Rooms show their furniture and hide the garden while the walker is inside.
 public class InteriorTests : GameTest
 {
     readonly OCRoom hall, kitchen;
@@ -293,7 +293,7 @@ public class InteriorTests : GameTest
     }
 }
 
-// J32: the event buttons drive the animator; the clip tester and the rig helpers.
+// The event buttons drive the animator; the clip tester and the rig helpers.
 public class AnimationDemoTests : GameTest
 {
     public AnimationDemoTests() => Engine.LoadScene(Scenes.AnimationDemo);
@@ -398,7 +398,7 @@ public class AnimationDemoTests : GameTest
     }
 }
 
-// J33: the showcase: orbiting camera, turntable, preview dude, render texture, video, samples.
+// The showcase: orbiting camera, turntable, preview dude, render texture, video, samples.
 public class ShowcaseTests : GameTest
 {
     [Fact]
@@ -439,7 +439,7 @@ public class ShowcaseTests : GameTest
     }
 }
 
-// J34: the debug spawner adds soldiers to a company; the debug helpers.
+// The debug spawner adds soldiers to a company; the debug helpers.
 public class DebugToolsTests : GameTest
 {
     [Fact]

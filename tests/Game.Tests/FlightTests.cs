@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J05 to J08 on the battle map: the free fly camera, the in-game menu and the way back to the
+// On the battle map: the free fly camera, the in-game menu and the way back to the
 // main menu, slow motion and the cinematic camera.
 public class FlightTests : GameTest
 {

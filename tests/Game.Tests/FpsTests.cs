@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.Characters.FirstPerson;
 using Xunit;
 
-// J10: the FPS map from the menu: the player starts in a soldier with guns, shoots, reloads,
+// The FPS map from the menu: the player starts in a soldier with guns, shoots, reloads,
 // switches and aims, picks up ammo and walks to an air drop.
 public class FpsTests : GameTest
 {

@@ -4,7 +4,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J11: god powers on the battle map. Key n selects power n-1 among the unlocked ones; N uses it:
+// God powers on the battle map. Key n selects power n-1 among the unlocked ones; N uses it:
 // the wind lifts the soldiers in its beam, the nuke's wave kills what it reaches.
 public class GodPowerTests : GameTest
 {

@@ -4,7 +4,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J12: the hazards of the map "VolcanoPass" start by themselves: lava flows down the volcano,
+// The hazards of the map "VolcanoPass" start by themselves: lava flows down the volcano,
 // burns the cells it covers and cools; an avalanche drops rocks that crush; a portal pair carries
 // units across.
 public class HazardTests : GameTest

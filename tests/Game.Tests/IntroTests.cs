@@ -2,7 +2,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J01: the intro splash, then the request for the main menu.
+// The intro splash, then the request for the main menu.
 public class IntroTests : GameTest
 {
     [Fact]

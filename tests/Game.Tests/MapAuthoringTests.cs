@@ -4,7 +4,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J23: in the editor, the map's ticks frame the grid with the map camera and export its image.
+// In the editor, the map's ticks frame the grid with the map camera and export its image.
 public class MapAuthoringTests : GameTest
 {
     [Fact]

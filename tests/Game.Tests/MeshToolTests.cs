@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static MeshCombiningTests;
 
-// J26: the mesh combiners, as the MeshTools scene holds them.
+// The mesh combiners, as the MeshTools scene holds them.
 public class MeshCombiningTests : GameTest
 {
     internal static Mesh MeshOf(string name) => Device.Find(name).GetComponent<MeshFilter>().sharedMesh;
@@ -151,7 +151,7 @@ public class MeshCombiningTests : GameTest
     }
 }
 
-// J27: the reduction and LOD tools, and the runtime reducer's demo.
+// The reduction and LOD tools, and the runtime reducer's demo.
 public class MeshReductionTests : GameTest
 {
     [Fact]

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J22: character mods from StreamingAssets/Character Mods and the workshop folders join the
+// Character mods from StreamingAssets/Character Mods and the workshop folders join the
 // battle menu, and a battle with one applies the mod's stats.
 public class ModTests : GameTest
 {

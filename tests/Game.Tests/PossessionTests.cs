@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J09: aim at a soldier, possess it, move, fight, rally and order followers, release.
+// Aim at a soldier, possess it, move, fight, rally and order followers, release.
 public class PossessionTests : GameTest
 {
     static PlayerControl Player => Device.Find("PlayerControl").GetComponent<PlayerControl>();

@@ -3,7 +3,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J14: the render helpers hand the shaders their globals, keywords and textures, and schedule
+// The render helpers hand the shaders their globals, keywords and textures, and schedule
 // their cameras; in the editor the occlusion baker and the light camera.
 public class RenderHelperTests : GameTest
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J15 to J18: the menu's settings panel (graphics, key bindings, volume and mouse, language) and
+// The menu's settings panel (graphics, key bindings, volume and mouse, language) and
 // what the battle makes of them.
 public class SettingsTests : GameTest
 {

@@ -4,7 +4,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J19 and J20: the battle's music, the crowd mixer, the listener's limiter and the impact sounds.
+// The battle's music, the crowd mixer, the listener's limiter and the impact sounds.
 public class SoundTests : GameTest
 {
     static AudioSource Source(string name) => Device.Find(name).GetComponent<AudioSource>();

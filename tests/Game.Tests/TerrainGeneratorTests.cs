@@ -2,7 +2,7 @@ using UnityEngine;
 using Voxeland;
 using Xunit;
 
-// J28: the Voxeland generators fill a small height map, and the result goes into the voxel data.
+// The Voxeland generators fill a small height map, and the result goes into the voxel data.
 public class TerrainGeneratorTests : GameTest
 {
     static Matrix2<float> Noise(int offsetX, float ruffle = 1)

@@ -5,7 +5,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J13: the menu's weather and hour reach the battle map; the day's plan, the sky, the rain and
+// The menu's weather and hour reach the battle map; the day's plan, the sky, the rain and
 // the wet ground follow the weather of the hour.
 public class WeatherTests : GameTest
 {
