@@ -20,9 +20,7 @@ public class BoneAssign : MonoBehaviour {
 
 		// Vertex positions are saved once from a copy, so each frame starts again from the
 		// original pose and offsets do not add up.
-		Mesh cur2 = Instantiate(rend.sharedMesh) as Mesh;
-
-		Vpossave = cur2.vertices;
+		Vpossave = Instantiate(rend.sharedMesh).vertices;
 
 		newtrans = new GameObject("NEWTRANS");
 		newtrans.transform.position = transform.position;
@@ -45,7 +43,7 @@ public class BoneAssign : MonoBehaviour {
 		Vector3 MoveBy = newtrans.transform.localPosition - transform.localPosition;
 		
 		// A new mesh is created every frame; the previous one is destroyed once replaced.
-		Mesh cur = Instantiate(rend.sharedMesh) as Mesh;
+		Mesh cur = Instantiate(rend.sharedMesh);
 		Vector3[] V3s = cur.vertices;
 		
 		for(int i = 0; i < V3s.Length; i++)

@@ -8,7 +8,7 @@ public class SpawnDudeView : MonoBehaviour {
 	void OnEnable(){
 		// A fresh copy spawns on each enable. The copy stays in place and does not follow this
 		// object.
-		Spawned = (GameObject)Instantiate (DudeToSpawn,transform.position,transform.rotation);
+		Spawned = Instantiate (DudeToSpawn,transform.position,transform.rotation);
 	}
 
 	void OnDisable(){
