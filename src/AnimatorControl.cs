@@ -143,13 +143,11 @@ public class AnimatorControl : MonoBehaviour
     {
         // Targets are halved: ChangeSpeed(1) eases curSpeed toward 0.5, and within 0.001 of it the
         // value snaps exactly.
-        bool isMove = (Mathf.Abs(disSpeed / 2 - curSpeed) > 0.001f) ? true : false;
-        return isMove;
+        return Mathf.Abs(disSpeed / 2 - curSpeed) > 0.001f;
     }
     private bool IsRotate()
     {
-        bool isRotate = (Mathf.Abs(curDirection - disDirection / 2) > 0.001f) ? true : false;
-        return isRotate;
+        return Mathf.Abs(curDirection - disDirection / 2) > 0.001f;
     }
     private void ChangeSpeed()
     {
