@@ -269,18 +269,18 @@ public class Bot : MonoBehaviour {
 	/// </summary>
 	bool VisibilityCheck(Transform Targ){ 
 		Bot thebot=(Bot)Targ.GetComponent("Bot");
-		Vector3 Eye2=Targ.position;
+		Vector3 targetEye=Targ.position;
 		if (thebot && thebot.Eye) {
-			Eye2=thebot.Eye.position;
+			targetEye=thebot.Eye.position;
 		}
 		bool dovis=false;
 		TeamHealth hp=(TeamHealth)Targ.GetComponent("TeamHealth");
 		if (hp.CurrentHealth>0) {
-			Vector3 E1=transform.position;
+			Vector3 ownEye=transform.position;
 			if (Eye) {
-				E1=Eye.position;
+				ownEye=Eye.position;
 			}
-			float dist = Vector3.Distance (E1, Eye2);
+			float dist = Vector3.Distance (ownEye, targetEye);
 			float vr=CalmVisionRange;
 			vr=VisionRange;
 
@@ -291,8 +291,8 @@ public class Bot : MonoBehaviour {
 			RaycastHit hit = new RaycastHit();
 			// The line runs from the target's eye to this bot's eye; any hit on VisionLayers
 			// blocks sight.
-			Physics.Linecast(Eye2, E1, out hit,VisionLayers);
-			Vector3 dir = Eye2 - E1; 
+			Physics.Linecast(targetEye, ownEye, out hit,VisionLayers);
+			Vector3 dir = targetEye - ownEye; 
 			dir=dir.normalized;
 			float dt=Vector3.Dot(dir,transform.forward);
 			if(Charge){//to kill what I have just harmed

@@ -22,12 +22,12 @@ public class ObjectVisibility : MonoBehaviour {
 		{
 			lights=new List<Light>();
 			
-			GameObject [] objs2;
+			GameObject [] lightObjects;
 			
-			objs2 = GameObject.FindGameObjectsWithTag ("light");
+			lightObjects = GameObject.FindGameObjectsWithTag ("light");
 			
 			
-			foreach (GameObject child in objs2)
+			foreach (GameObject child in lightObjects)
 			{
 				Light obj = child.GetComponent<Light>();
 				if(obj!=null) lights.Add(obj);
@@ -64,12 +64,12 @@ public class ObjectVisibility : MonoBehaviour {
 
 			if(lights[i].type == LightType.Directional)
 			{
-				Vector3 pos2=pos;
+				Vector3 farPoint=pos;
 				// A directional light is tested against a point 9999 units back along its
 				// direction.
-				pos2=pos-lights[i].transform.forward*9999;
+				farPoint=pos-lights[i].transform.forward*9999;
 
-				if(IsShaded(pos,pos2)==true) intensity=0;
+				if(IsShaded(pos,farPoint)==true) intensity=0;
 			}
 			else
 			{
