@@ -19,16 +19,16 @@ public class PlanePosTest : MonoBehaviour {
 			
 			// These dot products give the target's offset along this object's forward, right and
 			// up axes.
-			float dist2=Vector3.Dot(testob.transform.position-transform.position,transform.forward);
-			float dist3=Vector3.Dot(testob.transform.position-transform.position,transform.right);
-			float dist4=Vector3.Dot(testob.transform.position-transform.position,transform.up);
+			float forwardDist=Vector3.Dot(testob.transform.position-transform.position,transform.forward);
+			float rightDist=Vector3.Dot(testob.transform.position-transform.position,transform.right);
+			float upDist=Vector3.Dot(testob.transform.position-transform.position,transform.up);
 			
-			Debug.DrawRay(testob.transform.position,-transform.forward*dist2);
+			Debug.DrawRay(testob.transform.position,-transform.forward*forwardDist);
 			
 			
 			// The right and up offsets are turned into 0 to 1 map coordinates over a square of
 			// side size, with the centre at 0.5.
-			Vector2 osMap=new Vector2((dist3/size)+0.5f,(dist4/size)+0.5f);
+			Vector2 osMap=new Vector2((rightDist/size)+0.5f,(upDist/size)+0.5f);
 			
 		}
 		
