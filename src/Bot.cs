@@ -41,7 +41,7 @@ public class Bot : MonoBehaviour {
 
 	private float htimer;
 	private float vtimer;
-	private float vtimer2;
+	private float actiontimer;
 	public LayerMask VisionLayers;
 	private bool TargetVisible;
 	public Transform Target;
@@ -135,7 +135,7 @@ public class Bot : MonoBehaviour {
 			// Target is set in the same step that makes TargetVisible true, so this branch only
 			// runs when Target has been cleared some other way.
 			if(TargetVisible && !Target){
-				vtimer2=0;
+				actiontimer=0;
 				vtimer+=Time.deltaTime;
 				if (vtimer>=VisionReactionTime) {
 					vtimer=0;
@@ -155,16 +155,16 @@ public class Bot : MonoBehaviour {
 			// The bot only charges after ActionReactionTime seconds with a visible target; losing
 			// sight past that delay restarts the wait.
 			if(Target && !Charge && !Attack){
-				vtimer2+=Time.deltaTime;
-				if (vtimer2>=ActionReactionTime && TargetVisible){
+				actiontimer+=Time.deltaTime;
+				if (actiontimer>=ActionReactionTime && TargetVisible){
 					Charge=true;
 					if(source){
 						source.clip=ChargeEnemy[UnityEngine.Random.Range(0,ChargeEnemy.Length)];
 						source.Play();
 					}
 				}
-				if (vtimer2>ActionReactionTime && !TargetVisible){
-					vtimer2=0;
+				if (actiontimer>ActionReactionTime && !TargetVisible){
+					actiontimer=0;
 				}
 			}
 			if (!Target) {
