@@ -22,9 +22,9 @@ public class BoneOffset : MonoBehaviour
         {
             transform.localPosition = loc;
         }
-        var loc2 = transform.localPosition;
-        loc2 += Offset;
-        transform.localPosition = loc2;
+        var shifted = transform.localPosition;
+        shifted += Offset;
+        transform.localPosition = shifted;
     }
 
     /// <summary>
@@ -37,8 +37,8 @@ public class BoneOffset : MonoBehaviour
         {
             transform.localPosition = loc;
         }
-        var loc2 = transform.localPosition;
-        loc2 += Offset;
-        transform.localPosition = loc2;
+        var shifted = transform.localPosition;
+        shifted += Offset;
+        transform.localPosition = shifted;
     }
 }

@@ -10,12 +10,12 @@ public class FreezRotation : MonoBehaviour {
 	Quaternion locrot;
 	Vector3 pos;
 	public bool FreezePositionOnly;
-	Vector3 poss;
+	Vector3 startLocalPos;
 
 	// Use this for initialization
 	void Start () {
 		// Local position and rotation are captured once as the rest pose.
-		poss=transform.localPosition;
+		startLocalPos=transform.localPosition;
 		locrot = transform.localRotation;
 	}
 	
@@ -24,18 +24,18 @@ public class FreezRotation : MonoBehaviour {
 
 		// Only x and z are pinned, so the animation can still move the object vertically.
 		if(FreezePositionOnly){
-			Vector3 vv=poss;
-			vv.y=transform.localPosition.y;
-			transform.localPosition=vv;
+			Vector3 pinned=startLocalPos;
+			pinned.y=transform.localPosition.y;
+			transform.localPosition=pinned;
 		}
 	}
 
 	void LateUpdate(){
 
 		if(FreezePositionOnly){
-			Vector3 vv=poss;
-			vv.y=transform.localPosition.y;
-			transform.localPosition=vv;
+			Vector3 pinned=startLocalPos;
+			pinned.y=transform.localPosition.y;
+			transform.localPosition=pinned;
 		}
 
 		if(!FreezePositionOnly){
@@ -68,14 +68,14 @@ public class FreezRotation : MonoBehaviour {
 		
 			if(freeze)
 			{
-				Vector3 vvv=transform.eulerAngles;
+				Vector3 euler=transform.eulerAngles;
 			
 				if(pos==new Vector3(0,0,0)) pos=transform.position;
 			
 				// While frozen, only yaw is kept. Pitch and roll are cleared in world space.
-				vvv.z=0;
-				vvv.x=0;
-				transform.eulerAngles=vvv;
+				euler.z=0;
+				euler.x=0;
+				transform.eulerAngles=euler;
 			
 			
 			}		else{
