@@ -706,23 +706,23 @@ public class Importing : MonoBehaviour {
     {
         // Every light except the one named THESUN1r5 is destroyed, along with its whole
         // GameObject.
-        Light[] tt = FindObjectsOfType(typeof(Light)) as Light[];
-        foreach (Light t in tt)
+        Light[] lights = FindObjectsOfType(typeof(Light)) as Light[];
+        foreach (Light light in lights)
         {
-            if (t.gameObject.name != "THESUN1r5")
+            if (light.gameObject.name != "THESUN1r5")
             {
-                Destroy(t.gameObject);
+                Destroy(light.gameObject);
             }
         }
-        Camera[] pp = FindObjectsOfType(typeof(Camera)) as Camera[];
+        Camera[] cameras = FindObjectsOfType(typeof(Camera)) as Camera[];
 
-        foreach (Camera p in pp)
+        foreach (Camera camera in cameras)
         {
             // Only the cameras named MENUCAM1n3 and GICAM are kept. Any other camera's GameObject,
             // and whatever sits on it, is destroyed.
-            if (p.gameObject.name != "MENUCAM1n3" && p.gameObject.name != "GICAM")
+            if (camera.gameObject.name != "MENUCAM1n3" && camera.gameObject.name != "GICAM")
             {
-                Destroy(p.gameObject);
+                Destroy(camera.gameObject);
             }
         }
     }
