@@ -599,19 +599,19 @@ public class Importing : MonoBehaviour {
         Render.TheDude.CharacterMeshLOD[uniqueLODs].CharacterMeshs[0].RenderAllMaterials = true;
         for (int j = 0; j < ActiveSkinpositions.Count; j++)
         {
-            int tempp = ActiveSkinpositions[j];
-            GameObject MeshToAdd = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].Skinned.gameObject;
-            if (CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.LowResMeshRecommended)
+            int meshIndex = ActiveSkinpositions[j];
+            GameObject MeshToAdd = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].Skinned.gameObject;
+            if (CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.LowResMeshRecommended)
             {
                 // The low-res mesh takes the full mesh's local scale so both LODs appear at the
                 // same size.
-                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.LowResMeshRecommended.transform.localScale = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].Skinned.transform.localScale;
-                MeshToAdd = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.LowResMeshRecommended.gameObject;
+                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.LowResMeshRecommended.transform.localScale = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].Skinned.transform.localScale;
+                MeshToAdd = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.LowResMeshRecommended.gameObject;
             }
 
-            if (CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.UseDistanceLodColor)
+            if (CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.UseDistanceLodColor)
             {
-                if (!CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.LowResMeshRecommended)
+                if (!CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.LowResMeshRecommended)
                 {
                     // With no low-res mesh, the distant LOD would share the full-detail renderer.
                     // A duplicate under the same parent and scale is made so the colour change
@@ -631,13 +631,13 @@ public class Importing : MonoBehaviour {
                 // Each colour channel is capped at 0.9. Alpha does not hold opacity; it carries
                 // the Metallic value for the shader. The clamped colour is written back into the
                 // mod's settings, so a second pass gives the same result.
-                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.AverageColor.r = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.AverageColor.r);
-                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.AverageColor.g = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.AverageColor.g);
-                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.AverageColor.b = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.AverageColor.b);
-                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.AverageColor.a = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.Metallic;
+                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.AverageColor.r = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.AverageColor.r);
+                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.AverageColor.g = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.AverageColor.g);
+                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.AverageColor.b = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.AverageColor.b);
+                CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.AverageColor.a = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.Metallic;
                 for (int k = 0; k < m.vertices.Length; k++)
                 {
-                    col[k] = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[tempp].DistanceLod.AverageColor;
+                    col[k] = CharacterSetup.AllImportedDudes[i].Meshes.SkinnedMeshes[meshIndex].DistanceLod.AverageColor;
                 }
                 m.colors = col;
                 m.RecalculateTangents();
@@ -648,37 +648,37 @@ public class Importing : MonoBehaviour {
 
         for (int j = 0; j < ActiveSolidpositions.Count; j++)
         {
-            int tempp = ActiveSolidpositions[j];
-            GameObject MeshToAdd = CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].Solid.gameObject;
-            if (CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.LowResMeshRecommended)
+            int meshIndex = ActiveSolidpositions[j];
+            GameObject MeshToAdd = CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.gameObject;
+            if (CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.LowResMeshRecommended)
             {
-                MeshToAdd = CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.LowResMeshRecommended.gameObject;
+                MeshToAdd = CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.LowResMeshRecommended.gameObject;
             }
 
-            if (CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.UseDistanceLodColor)
+            if (CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.UseDistanceLodColor)
             {
                 Mesh m = Instantiate(MeshToAdd.GetComponent<MeshFilter>().mesh);
 
                 // Here the mesh copy is made before the object is duplicated. Both paths end with
                 // the new mesh on the distant object only.
-                if (!CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.LowResMeshRecommended)
+                if (!CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.LowResMeshRecommended)
                 {
                     Transform Parent = MeshToAdd.transform.parent;
                     Vector3 scales = MeshToAdd.transform.localScale;
-                    MeshToAdd = Instantiate(CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].Solid.gameObject, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].Solid.transform.position, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].Solid.transform.rotation) as GameObject;
+                    MeshToAdd = Instantiate(CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.gameObject, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.transform.position, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.transform.rotation) as GameObject;
                     MeshToAdd.transform.parent = Parent;
                     MeshToAdd.transform.localScale = scales;
                 }
                 Debug.Log("Color applied");
 
                 Color[] col = new Color[m.vertices.Length];
-                CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.AverageColor.r = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.AverageColor.r);
-                CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.AverageColor.g = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.AverageColor.g);
-                CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.AverageColor.b = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.AverageColor.b);
-                CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.AverageColor.a = CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.Metallic;
+                CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.AverageColor.r = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.AverageColor.r);
+                CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.AverageColor.g = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.AverageColor.g);
+                CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.AverageColor.b = Mathf.Min(0.9f, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.AverageColor.b);
+                CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.AverageColor.a = CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.Metallic;
                 for (int k = 0; k < col.Length; k++)
                 {
-                    col[k] = CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[tempp].DistanceLod.AverageColor;
+                    col[k] = CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].DistanceLod.AverageColor;
                 }
                 m.colors = col;
                 m.RecalculateTangents();
