@@ -618,7 +618,7 @@ public class Importing : MonoBehaviour {
                     // only affects the distant copy.
                     Transform Parents = MeshToAdd.transform.parent;
                     Vector3 scales = MeshToAdd.transform.localScale;
-                    MeshToAdd = Instantiate(MeshToAdd, MeshToAdd.transform.position, MeshToAdd.transform.rotation) as GameObject;
+                    MeshToAdd = Instantiate(MeshToAdd, MeshToAdd.transform.position, MeshToAdd.transform.rotation);
                     MeshToAdd.transform.parent = Parents;
                     MeshToAdd.transform.localScale = scales;
                 }
@@ -665,7 +665,7 @@ public class Importing : MonoBehaviour {
                 {
                     Transform Parent = MeshToAdd.transform.parent;
                     Vector3 scales = MeshToAdd.transform.localScale;
-                    MeshToAdd = Instantiate(CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.gameObject, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.transform.position, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.transform.rotation) as GameObject;
+                    MeshToAdd = Instantiate(CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.gameObject, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.transform.position, CharacterSetup.AllImportedDudes[i].Meshes.SolidMeshes[meshIndex].Solid.transform.rotation);
                     MeshToAdd.transform.parent = Parent;
                     MeshToAdd.transform.localScale = scales;
                 }
@@ -761,7 +761,7 @@ public class Importing : MonoBehaviour {
                 // Only folders not on the disabled list are scanned for bundles.
                 if (!skipping)
                 {
-                    ModFolders.Add(new DirectoryInfo(allfiles[j].ToString()));
+                    ModFolders.Add(new DirectoryInfo(allfiles[j]));
                 }
             }
         }
