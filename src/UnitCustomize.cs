@@ -291,26 +291,26 @@ public class UnitCustomize : MonoBehaviour
 		}
 		if (UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Accuracy < 0f)
 		{
-			CompanyAI comp2 = (CompanyAI)this.bm.UnitLibrary[UnitCustomize.CustomUnits[this.CustomViewList.value - 1].LibraryId].ArmyPrefab.GetComponent("CompanyAI");
-			this.AccuracyIn.text = string.Empty + (1f - comp2.Accuracy) * 100f;
-			UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Accuracy = comp2.Accuracy;
+			CompanyAI comp = (CompanyAI)this.bm.UnitLibrary[UnitCustomize.CustomUnits[this.CustomViewList.value - 1].LibraryId].ArmyPrefab.GetComponent("CompanyAI");
+			this.AccuracyIn.text = string.Empty + (1f - comp.Accuracy) * 100f;
+			UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Accuracy = comp.Accuracy;
 		}
 		this.BlockChance.text = string.Empty + (UnitCustomize.CustomUnits[this.CustomViewList.value - 1].BlockChance * 100f);
 		this.AccuracyIn.text = string.Empty + (1f - UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Accuracy) * 100f;
 		this.AttackRange.text = string.Empty + UnitCustomize.CustomUnits[this.CustomViewList.value - 1].AttackRange;
-		bool ai = false;
+		bool hasProjectile = false;
 		// Units whose Projectile is null or empty are melee units.
 		if (UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Projectile != null && UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Projectile != string.Empty)
 		{
-			ai = true;
+			hasProjectile = true;
 		}
-		if (!ai)
+		if (!hasProjectile)
 		{
 			UnityEngine.Debug.Log("no saved ranged");
 			this.IsRanged.isOn = false;
 			this.IsMelee.isOn = true;
 		}
-		if (ai)
+		if (hasProjectile)
 		{
 			UnityEngine.Debug.Log(UnitCustomize.CustomUnits[this.CustomViewList.value - 1].Projectile);
 			if (UnitCustomize.CustomUnits[this.CustomViewList.value - 1].ProjId >= 0)
@@ -343,9 +343,8 @@ public class UnitCustomize : MonoBehaviour
 			{
 				this.LoadUnit();
 			}
-			int units = UnitCustomize.CustomUnits.Count;
 			// Only when the last unit is gone does the menu library also need rebuilding.
-			if (units == 0)
+			if (UnitCustomize.CustomUnits.Count == 0)
 			{
 				this.BattleMen.AddCustomSection();
 				this.BattleMen.RefreshCustomUnits();
@@ -462,16 +461,16 @@ public class UnitCustomize : MonoBehaviour
 					}
 					if (pi.Length > n && pi.Length > 1)
 					{
-						int pi2 = int.Parse(pi[n]);
-						if (pi2 >= 0)
+						int projId = int.Parse(pi[n]);
+						if (projId >= 0)
 						{
-							UnityEngine.Debug.Log("Projectile " + pi2);
-							cu.ProjId = pi2;
+							UnityEngine.Debug.Log("Projectile " + projId);
+							cu.ProjId = projId;
 							// A saved projectile id must still be a valid index into
 							// ProjectileList, or loading throws.
-							cu.Projectile = this.ProjectileList[pi2].ProjectileTag;
+							cu.Projectile = this.ProjectileList[projId].ProjectileTag;
 							cu.Ranged = true;
-							cu.gunfire = this.ProjectileList[pi2].gunfire;
+							cu.gunfire = this.ProjectileList[projId].gunfire;
 						}
 						else
 						{
