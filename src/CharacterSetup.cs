@@ -9,8 +9,8 @@ public class CharacterSetup : MonoBehaviour
     /// </summary>
     public static bool imported;
 
-    bool lastm;
-    bool lastr;
+    bool lastMelee;
+    bool lastRanged;
 
     public string UnitCategory = "Medieval";
     public string UnitName = "New Soldier";
@@ -202,8 +202,8 @@ public class CharacterSetup : MonoBehaviour
         AllImportedDudes.Add(this);
 
         // Stores the current Melee and Ranged flags so later changes can be compared against them.
-        lastm = UnitStats.Melee;
-        lastr = UnitStats.Ranged;
+        lastMelee = UnitStats.Melee;
+        lastRanged = UnitStats.Ranged;
     }
 
 
