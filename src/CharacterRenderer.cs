@@ -230,7 +230,7 @@ public class CharacterRenderer : MonoBehaviour
 		// The spawned object is not kept; it lives independently of this component.
 		if (Extras)
 		{
-			GameObject hmm = (GameObject)Instantiate(Extras, transform.position, transform.rotation);
+			Instantiate(Extras, transform.position, transform.rotation);
 		}
 		// Skips the step in Update that hides the source meshes after a few frames.
 		if (KeepMeshesActive)
@@ -511,7 +511,7 @@ public class CharacterRenderer : MonoBehaviour
 				float dnm = 1f + (3 / (float)TheDude.Animations[an].FrameRate);
 				fr *= dnm;
 
-				float tt = ((float)fr / (float)frames) * (float)TheDude.Animations[an].TheAnimation.length;
+				float tt = (fr / (float)frames) * TheDude.Animations[an].TheAnimation.length;
 				if (TheDude.CharacterAnimator)
 				{
 					TheDude.CharacterAnimator[TheDude.Animations[an].TheAnimation.name].time = tt;
@@ -527,20 +527,20 @@ public class CharacterRenderer : MonoBehaviour
 					{
 						TheDude.CharacterAnimatorMec.SetLayerWeight(1, fadef);
 						TheDude.CharacterAnimatorMec.SetLayerWeight(0, 1f - fadef);
-						TheDude.CharacterAnimatorMec.Play(TheDude.Animations[an].TheAnimation.name, 1, tt / (float)TheDude.Animations[an].TheAnimation.length);
+						TheDude.CharacterAnimatorMec.Play(TheDude.Animations[an].TheAnimation.name, 1, tt / TheDude.Animations[an].TheAnimation.length);
 						TheDude.CharacterAnimatorMec.speed = .01f;
 
 					}
 					else
 					{
-						TheDude.CharacterAnimatorMec.Play(TheDude.Animations[an].TheAnimation.name, 0, tt / (float)TheDude.Animations[an].TheAnimation.length);
+						TheDude.CharacterAnimatorMec.Play(TheDude.Animations[an].TheAnimation.name, 0, tt / TheDude.Animations[an].TheAnimation.length);
 						TheDude.CharacterAnimatorMec.speed = .01f;
 
 					}
 				}
 				if (TheDude.CharacterAnimatorMec2)
 				{
-					tt = ((float)fr / (float)frames) * (float)TheDude.Animations[an].TheAnimation2.length;
+					tt = (fr / (float)frames) * TheDude.Animations[an].TheAnimation2.length;
 
 					TheDude.CharacterAnimatorMec2.speed = .01f;
 
@@ -548,20 +548,20 @@ public class CharacterRenderer : MonoBehaviour
 					{
 						TheDude.CharacterAnimatorMec2.SetLayerWeight(1, fadef);
 						TheDude.CharacterAnimatorMec2.SetLayerWeight(0, 1f - fadef);
-						TheDude.CharacterAnimatorMec2.Play(TheDude.Animations[an].TheAnimation2.name, 1, tt / (float)TheDude.Animations[an].TheAnimation2.length);
+						TheDude.CharacterAnimatorMec2.Play(TheDude.Animations[an].TheAnimation2.name, 1, tt / TheDude.Animations[an].TheAnimation2.length);
 						TheDude.CharacterAnimatorMec2.speed = .01f;
 
 					}
 					else
 					{
-						TheDude.CharacterAnimatorMec2.Play(TheDude.Animations[an].TheAnimation2.name, 0, tt / (float)TheDude.Animations[an].TheAnimation2.length);
+						TheDude.CharacterAnimatorMec2.Play(TheDude.Animations[an].TheAnimation2.name, 0, tt / TheDude.Animations[an].TheAnimation2.length);
 						TheDude.CharacterAnimatorMec2.speed = .01f;
 
 					}
 				}
 				if (TheDude.CharacterAnimator2)
 				{
-					tt = ((float)fr / (float)frames) * (float)TheDude.Animations[an].TheAnimation2.length;
+					tt = (fr / (float)frames) * TheDude.Animations[an].TheAnimation2.length;
 					TheDude.CharacterAnimator2[TheDude.Animations[an].TheAnimation2.name].time = tt;
 				}
 
@@ -573,7 +573,7 @@ public class CharacterRenderer : MonoBehaviour
 			{
 				// Records how many frames were baked; RenderAll and RenderMesh use this as the
 				// playable length.
-				TheDude.Animations[an].TotalFrames = (int)tf;
+				TheDude.Animations[an].TotalFrames = tf;
 				if (an >= TheDude.Animations.Length - 1)
 				{
 					renderall = false;
@@ -707,8 +707,8 @@ public class CharacterRenderer : MonoBehaviour
 							{
 								// Volume falls linearly to zero at 220 units, e.g. 55 units gives
 								// 0.75.
-								float kkk = 1 - (Mathf.Min(1, b.CharacterRenders[C].PlayerDistance / 220f));
-								CrowdSounds.AverageVolume += kkk;
+								float volume = 1 - (Mathf.Min(1, b.CharacterRenders[C].PlayerDistance / 220f));
+								CrowdSounds.AverageVolume += volume;
 								CrowdSounds.UnitsInRange++;
 								CrowdSounds.AveragePosition = CrowdSounds.AveragePosition + (b.CharacterRenders[C].Position * weight);
 							}
@@ -900,24 +900,24 @@ public class CharacterRenderer : MonoBehaviour
 							if (TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights.Length == 0)
 							{
 								TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights = new Material[4];
-								for (int lol = 0; lol < TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights.Length; lol++)
+								for (int slot = 0; slot < TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights.Length; slot++)
 								{
-									TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[lol] = new Material(mat);
-									if (lol == 0)
+									TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[slot] = new Material(mat);
+									if (slot == 0)
 									{
-										TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[lol].SetColor("select", rd);
+										TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[slot].SetColor("select", rd);
 									}
-									if (lol == 1)
+									if (slot == 1)
 									{
-										TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[lol].SetColor("select", grn);
+										TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[slot].SetColor("select", grn);
 									}
-									if (lol == 2)
+									if (slot == 2)
 									{
-										TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[lol].SetColor("select", yell);
+										TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[slot].SetColor("select", yell);
 									}
-									if (lol == 3)
+									if (slot == 3)
 									{
-										TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[lol].SetColor("select", wht);
+										TheDude.CharacterMeshLOD[lod].CharacterMeshs[i].Highlights[slot].SetColor("select", wht);
 									}
 
 								}
@@ -993,22 +993,19 @@ public class CharacterRenderer : MonoBehaviour
 
 	float GetLastFrame(int Anim, float Speed)
 	{
-		float ret = TheDude.Animations[Anim].TotalFrames;
-		return ret;
+		return TheDude.Animations[Anim].TotalFrames;
 	}
 
 	float GetMaxAnimationFrame(int Anim, float Speed, float CurrentTime, bool loop)
 	{
-		float ret = TheDude.Animations[Anim].TotalFrames;
-		return ret;
+		return TheDude.Animations[Anim].TotalFrames;
 	}
 
 	float GetAnimationFrame(int Anim, float Speed, float CurrentTime, bool loop, float max)
 	{
 		if (CurrentTime < max)
 		{
-			float add = TheDude.Animations[Anim].FrameRate * deltatime * Speed;
-			CurrentTime += add;
+			CurrentTime += TheDude.Animations[Anim].FrameRate * deltatime * Speed;
 		}
 		else
 		{
