@@ -72,20 +72,20 @@ public class PartielRender : MonoBehaviour {
 
 			for (int i=0;i<Amount;i++) {
 				AllParticles.Add(new MYParticle());
-				GameObject visualPrefab = Instantiate(Particle, pos,rot) as GameObject;
-				visualPrefab.transform.parent=transform;
-				AllParticles[i].ParticleTransform=visualPrefab.transform;
+				GameObject particleObject = Instantiate(Particle, pos,rot);
+				particleObject.transform.parent=transform;
+				AllParticles[i].ParticleTransform=particleObject.transform;
 				Vector3 ran;
 				// Random direction inside a cube, normalized and biased by DirectionForce.
 				Vector3 dir=new Vector3(-1+Random.value*2,-1+Random.value*2,-1+Random.value*2);
 				ran=dir.normalized+DirectionForce;
-				Vector3 rrr=ran;
+				Vector3 facing=ran;
 				// LockZ flattens only the facing rotation; the travel direction keeps its vertical
 				// part.
-				if (LockZ) {rrr.y=0;}
+				if (LockZ) {facing.y=0;}
 				// Speed falls between StartingForce and twice StartingForce.
 				AllParticles[i].myspeed=StartingForce*(1+Random.value);
-				visualPrefab.transform.rotation=Quaternion.LookRotation(rrr);
+				particleObject.transform.rotation=Quaternion.LookRotation(facing);
 				AllParticles[i].Direction=ran;
 			}
 		} else {
@@ -102,14 +102,13 @@ public class PartielRender : MonoBehaviour {
 		cpos=Cam.position;
 		tdelt=Time.deltaTime;
 		if (SpawnTest) {
-			Vector3 pppp=transform.position;
-			pppp.z+=(-1+Random.value*2);
-			pppp.x+=(-1+Random.value*2);
-			SpawnParticle(pppp,false,0,new Vector3(0,0,0),transform.rotation);
+			Vector3 spawnPos=transform.position;
+			spawnPos.z+=(-1+Random.value*2);
+			spawnPos.x+=(-1+Random.value*2);
+			SpawnParticle(spawnPos,false,0,new Vector3(0,0,0),transform.rotation);
 			SpawnTest=false;
 		}
 		if (ParticleTransforms.Count>0) {
-			Quaternion rr=transform.rotation;
 			for (int i=0;i<ParticleTransforms.Count;i++) {
 				bool exist=false;
 				if (ParticleTransforms[i].PlayTime<AnimTime) {
@@ -193,14 +192,14 @@ public class PartielRender : MonoBehaviour {
 				// captured.
 				if (ftimer==0) {
 					CombineInstance com=new CombineInstance();
-					Mesh mee=new Mesh();
-					mee=AllParticles[i].ParticleTransform.GetComponent<MeshFilter>().mesh;
-					com.mesh=mee;
+					Mesh particleMesh=new Mesh();
+					particleMesh=AllParticles[i].ParticleTransform.GetComponent<MeshFilter>().mesh;
+					com.mesh=particleMesh;
 					
 					
 					
 					Vector3 posCh=AllParticles[i].ParticleTransform.localPosition;
-					Vector3 scalg=AllParticles[i].ParticleTransform.lossyScale;
+					Vector3 scale=AllParticles[i].ParticleTransform.lossyScale;
 					
 					// Local position is scaled by the emitter scale but not rotated or offset, so
 					// frames are baked relative to the emitter origin.
@@ -208,7 +207,7 @@ public class PartielRender : MonoBehaviour {
 					posCh.y*=transform.lossyScale.y;
 					posCh.z*=transform.lossyScale.z;
 					
-					Matrix4x4 mats=Matrix4x4.TRS(posCh, AllParticles[i].ParticleTransform.rotation, scalg);
+					Matrix4x4 mats=Matrix4x4.TRS(posCh, AllParticles[i].ParticleTransform.rotation, scale);
 					
 					com.transform=mats;
 					combi.Add(com);
