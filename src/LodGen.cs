@@ -31,7 +31,7 @@ public class LodGen : MonoBehaviour {
 
 		if(!Copy)
 		{
-		Copy = Instantiate(gameObject, transform.position + Vector3.right,transform.rotation) as GameObject;
+		Copy = Instantiate(gameObject, transform.position + Vector3.right,transform.rotation);
 		// The copy carries this script too; disabling it stops the copy from making a copy of its
 		// own.
 		Copy.GetComponent<LodGen>().enabled = false;

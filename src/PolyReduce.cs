@@ -63,7 +63,7 @@ public class PolyReduce : MonoBehaviour {
 
 	public void RemovePolys(Mesh mesh, float quality)
 	{
-		Mesh cvmesh = Instantiate(mesh) as Mesh;
+		Instantiate(mesh);
 		vertices = mesh.vertices;
 		uv = mesh.uv;
 		normals = mesh.normals;
@@ -156,7 +156,7 @@ public class PolyReduce : MonoBehaviour {
 
 		// The copy carries this script too; disabling it stops the copy from reducing itself
 		// again.
-		GameObject newobj = Instantiate(gameObject, transform.position + Vector3.right,transform.rotation) as GameObject;
+		GameObject newobj = Instantiate(gameObject, transform.position + Vector3.right,transform.rotation);
 		newobj.GetComponent<PolyReduce>().enabled = false;
 
 		// These arrays are sized by the source vertex count, so the kept ids index them.

@@ -23,7 +23,7 @@ public class RuntimeMeshOperator : MonoBehaviour
         if (processObjectsByLayer)
         {
             // Scans every active object in the scene, so the cost grows with scene size.
-            GameObject[] objs = GameObject.FindObjectsOfType<GameObject>() as GameObject[];
+            GameObject[] objs = GameObject.FindObjectsOfType<GameObject>();
 
             for (int i = 0, count = objs.Length; i < count; ++i)
             {
