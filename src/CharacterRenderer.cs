@@ -1171,7 +1171,7 @@ public class CharacterRenderer : MonoBehaviour
 						nm = new Mesh();
 						nm = TheDude.CharacterMeshLOD[i].CharacterMeshs[j].CombineSolids[k].GetComponent<MeshFilter>().sharedMesh;
 						comm.mesh = nm;
-						Transform pp = TheDude.CharacterMeshLOD[i].CharacterMeshs[j].CombineSolids[k].transform.parent;
+						Transform originalParent = TheDude.CharacterMeshLOD[i].CharacterMeshs[j].CombineSolids[k].transform.parent;
 						// The solid is parented to this object for a moment so its localPosition
 						// is measured from this object; the original parent is restored after the
 						// matrix is built.
@@ -1185,7 +1185,7 @@ public class CharacterRenderer : MonoBehaviour
 						Matrix4x4 m = Matrix4x4.TRS(newpos, newrot, newscale);
 						comm.transform = m;
 						combine.Add(comm);
-						TheDude.CharacterMeshLOD[i].CharacterMeshs[j].CombineSolids[k].transform.parent = pp;
+						TheDude.CharacterMeshLOD[i].CharacterMeshs[j].CombineSolids[k].transform.parent = originalParent;
 					}
 					CombineInstance[] ptr = combine.ToArray();
 					frm = new Mesh();
