@@ -24,7 +24,6 @@ public class CombineUnitMeshes : MonoBehaviour {
         for (int i=0;i<meshs.Length;i++) {
             meshs[i].gameObject.SetActive(false);
         }
-        Transform[] trans = GetComponentsInChildren<Transform>();
 
 		com=new CombineInstance[meshs.Length];
 		obs=new Matrix4x4[meshs.Length];
