@@ -439,7 +439,7 @@ public class FPSWeapon : MonoBehaviour
 					Quaternion q = Cam.transform.rotation; 
 					if (Shotgun == false)
 					{
-						GameObject obj = (GameObject)Instantiate(Projectile, pos, q);
+						GameObject obj = Instantiate(Projectile, pos, q);
 						if (Aimer)
 						{
 							Camera ca = Cam.GetComponent<Camera>(); 
@@ -460,7 +460,7 @@ public class FPSWeapon : MonoBehaviour
 					{
 						for (int d = 0; d < ShotGunPellets; d++)
 						{
-							GameObject obj = (GameObject)Instantiate(Projectile, pos, q);
+							GameObject obj = Instantiate(Projectile, pos, q);
 							obj.transform.Rotate(SprayShotGun());
 						}
 					}

@@ -383,7 +383,7 @@ public class PlayerControl : MonoBehaviour {
 			lastp = Posses;
 			if (Posses) {
 				// ry is computed but never read.
-				int ry = (int)((float)(ThreadedMovement.Units.Count*UnityEngine.Random.value));
+				int ry = (int)(ThreadedMovement.Units.Count*UnityEngine.Random.value);
 				if (SelectedDude.HitDude != null) {
 					Dude = SelectedDude.HitDude;
 					Projectile.Dude = SelectedDude.HitDude;

@@ -128,7 +128,7 @@ public class Projectile : MonoBehaviour {
 					{
 						SelectedDude.HitDude.Sold.MyMaster.ApplyFlyForce(SelectedDude.HitDude.Sold, force, HitForce / 4f);
 					}
-					GameObject Bloodobj = (GameObject)Instantiate(Blood, SelectedDude.HitPoint, transform.rotation);
+					GameObject Bloodobj = Instantiate(Blood, SelectedDude.HitPoint, transform.rotation);
 					Destroy(this.gameObject);
 					if (SelectedDude.HitDude.Sold.HP <= 0)
 					{
@@ -152,7 +152,7 @@ public class Projectile : MonoBehaviour {
 					force.y += .4f;
 					SelectedDude.HitDude.Sold.MyMaster.ApplyFlyForce(SelectedDude.HitDude.Sold, force, HitForce / 4f);
 					
-					GameObject Bloodobj = (GameObject)Instantiate(Blood, SelectedDude.HitPoint, transform.rotation);
+					GameObject Bloodobj = Instantiate(Blood, SelectedDude.HitPoint, transform.rotation);
 
 					if (SelectedDude.HitDude.Sold.HP <= 0)
 					{
@@ -169,7 +169,7 @@ public class Projectile : MonoBehaviour {
 					{
 						Vector3 pig = h.point;
 						pig += h.normal * .25f;
-						GameObject Bloodobj = (GameObject)Instantiate(Blood, pig, transform.rotation);
+						GameObject Bloodobj = Instantiate(Blood, pig, transform.rotation);
 						// Falloff by distance from the spawn point: each threshold overwrites the
 						// last, so past DamageDis3 Damage becomes 60% of its prior value. The
 						// target then takes that damage.
@@ -196,12 +196,12 @@ public class Projectile : MonoBehaviour {
 						if (Impact)
 						{
 							Vector3 pos = h.point + h.normal * .1f;
-							GameObject Iobj = (GameObject)Instantiate(Impact, pos, transform.rotation);
+							GameObject Iobj = Instantiate(Impact, pos, transform.rotation);
 						}
 						//Decal
 						if (BulletDecal)
 						{
-							GameObject obj = (GameObject)Instantiate(BulletDecal, h.point, transform.rotation);
+							GameObject obj = Instantiate(BulletDecal, h.point, transform.rotation);
 							// The decal sits 0.02 off the surface, faces along the normal, and is
 							// parented to the hit object so it moves with it.
 							Vector3 pos = h.point += h.normal * .02f;
