@@ -80,13 +80,13 @@ public class Projectile : MonoBehaviour {
 		{
 		//Move Manually
 		//Raycast
-		Vector3 meem = forw;
-		meem.y += curgrav;
+		Vector3 velocity = forw;
+		velocity.y += curgrav;
 			if (!Melee)
 			{
 				
 				Last = transform.position;
-				transform.position += meem * Time.deltaTime;
+				transform.position += velocity * Time.deltaTime;
 				// Drag is applied per second: with Drag 0.4 the velocity loses about 40% of its
 				// value over one second.
 				forw *= (1f - Drag * Time.deltaTime);
@@ -99,13 +99,13 @@ public class Projectile : MonoBehaviour {
 			Vector3 start = transform.position;
 			// Ray length is one second of travel converted into grid units, then scaled by the
 			// frame time.
-			float length = Vector3.Distance(start, start + meem) * (1f / UnitGrid.us);
+			float length = Vector3.Distance(start, start + velocity) * (1f / UnitGrid.us);
 			if (!Melee)
 			{
-				start -= meem * Time.deltaTime;
-				UnityEngine.Physics.Raycast(start, meem, out h, length * Time.deltaTime, Layers);
+				start -= velocity * Time.deltaTime;
+				UnityEngine.Physics.Raycast(start, velocity, out h, length * Time.deltaTime, Layers);
 				int range = (int)(length * Time.deltaTime * 4);
-				start = transform.position - meem * Time.deltaTime * 4;
+				start = transform.position - velocity * Time.deltaTime * 4;
 				SelectedDude = MassProjectile.RayCast(start, transform.forward, range, Dude, true);
 				if (SelectedDude != null && SelectedDude.HitDude != null && SelectedDude.HitDude.Sold != null)
 				{
@@ -139,7 +139,7 @@ public class Projectile : MonoBehaviour {
 			}
 			else
 			{
-				Physics.Raycast(start, meem, out h, MeleeRange, Layers);
+				Physics.Raycast(start, velocity, out h, MeleeRange, Layers);
 				SelectedDude = MassProjectile.RayCast(start, transform.forward, (int)(MeleeRange * 2), Dude, true);
 				if (SelectedDude != null && SelectedDude.HitDude != null && SelectedDude.HitDude.Sold != null)
 				{
@@ -167,9 +167,9 @@ public class Projectile : MonoBehaviour {
 					TeamHealth th = (TeamHealth)h.transform.GetComponent("TeamHealth");
 					if (th)
 					{
-						Vector3 pig = h.point;
-						pig += h.normal * .25f;
-						GameObject Bloodobj = Instantiate(Blood, pig, transform.rotation);
+						Vector3 bloodPos = h.point;
+						bloodPos += h.normal * .25f;
+						GameObject Bloodobj = Instantiate(Blood, bloodPos, transform.rotation);
 						// Falloff by distance from the spawn point: each threshold overwrites the
 						// last, so past DamageDis3 Damage becomes 60% of its prior value. The
 						// target then takes that damage.
