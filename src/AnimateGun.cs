@@ -581,11 +581,11 @@ public class AnimateGun : MonoBehaviour {
     void Sway()
     {
 
-        Vector3 totalffset = new Vector3(xoff, yoff, zoff);
+        Vector3 totalOffset = new Vector3(xoff, yoff, zoff);
 
         if(IsSprinting == false)
         {
-            Weapons[CurrentWeap].localRotation = Quaternion.Lerp(Weapons[CurrentWeap].localRotation, Quaternion.Euler(totalffset), Time.deltaTime * 4f);
+            Weapons[CurrentWeap].localRotation = Quaternion.Lerp(Weapons[CurrentWeap].localRotation, Quaternion.Euler(totalOffset), Time.deltaTime * 4f);
         }
         else
         {
@@ -664,8 +664,7 @@ public class AnimateGun : MonoBehaviour {
     /// </summary>
     void playnow()
     {
-        AudioClip Play = FootSteps[UnityEngine.Random.Range(0, FootSteps.Length)];
-        FootAudio.GetComponent<AudioSource>().clip = Play;
+        FootAudio.GetComponent<AudioSource>().clip = FootSteps[UnityEngine.Random.Range(0, FootSteps.Length)];
         FootAudio.GetComponent<AudioSource>().Play();
         
     }
