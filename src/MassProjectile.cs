@@ -58,8 +58,7 @@ public class MassProjectile : MonoBehaviour
                 pos.x = pos.x * transform.lossyScale.x;
                 pos.y = pos.y * transform.lossyScale.y;
                 pos.z = pos.z * transform.lossyScale.z;
-                Matrix4x4 m = Matrix4x4.TRS(pos, rotat, scale);
-                ci.transform = m;
+                ci.transform = Matrix4x4.TRS(pos, rotat, scale);
                 combine.Add(ci);
                 GenerateMesh[i].transform.parent = p;
             }
@@ -75,8 +74,7 @@ public class MassProjectile : MonoBehaviour
         ThreadFinished = true;
         mhit = new RayHit();
         AllProjectiles = new List<MyProjectile>();
-        GameObject sou = GameObject.FindGameObjectWithTag("unitsounds");
-        LocalSounds = (UnitSoundManage)sou.GetComponent("UnitSoundManage");
+        LocalSounds = (UnitSoundManage)GameObject.FindGameObjectWithTag("unitsounds").GetComponent("UnitSoundManage");
     }
     /// <summary>
     /// State for one projectile. Once CalculateDir has been cleared, GoalPosition holds a direction
@@ -336,11 +334,11 @@ public class MassProjectile : MonoBehaviour
                     // is then paired with y set to the launch-angle value from
                     // CalculateCompensation, and the result is perturbed and normalized by
                     // ApplyAccuracy.
-                    Vector3 pew = CalculateCompensation(AllProjectiles[o].RealPosition, AllProjectiles[o].GoalPosition, AllProjectiles[o].TargMove);
-                    AllProjectiles[o].GoalPosition.x = pew.x;
-                    AllProjectiles[o].GoalPosition.z = pew.z;
+                    Vector3 aim = CalculateCompensation(AllProjectiles[o].RealPosition, AllProjectiles[o].GoalPosition, AllProjectiles[o].TargMove);
+                    AllProjectiles[o].GoalPosition.x = aim.x;
+                    AllProjectiles[o].GoalPosition.z = aim.z;
                     AllProjectiles[o].GoalPosition = (AllProjectiles[o].GoalPosition - AllProjectiles[o].RealPosition).normalized;
-                    AllProjectiles[o].GoalPosition.y = pew.y;
+                    AllProjectiles[o].GoalPosition.y = aim.y;
                     AllProjectiles[o].GoalPosition = ApplyAccuracy(AllProjectiles[o].RealPosition, AllProjectiles[o].GoalPosition, AllProjectiles[o].accuracy);
                     AllProjectiles[o].CalculateDir = false;
                     if (RandomSpin)
@@ -389,13 +387,11 @@ public class MassProjectile : MonoBehaviour
                             AllProjectiles[o].EurAngle.z = 0;
                         }
            
-                        Quaternion goalrot = Quaternion.Euler(AllProjectiles[o].EurAngle);
-                        AllProjectiles[o].myrot = goalrot;
+                        AllProjectiles[o].myrot = Quaternion.Euler(AllProjectiles[o].EurAngle);
                     }
                     else
                     {
-                        Quaternion goalrot = Quaternion.LookRotation(AllProjectiles[o].GoalPosition);
-                        AllProjectiles[o].myrot = goalrot;
+                        AllProjectiles[o].myrot = Quaternion.LookRotation(AllProjectiles[o].GoalPosition);
                     }
               
                         geo = UnitGrid.GetGridPosition(AllProjectiles[o].RealPosition);
