@@ -367,10 +367,10 @@ public class FPSWeapon : MonoBehaviour
 				    	// Clip refills to at most ClipAmmo, limited by what is held: clip 5,
 				    	// reserve 10, size 40 gives 15 in the clip and a reserve of 10 - 35,
 				    	// clamped to 0 below.
-				    	int value = Mathf.Min(ClipAmmo, CurrentClipAmmo + CurrentTotalAmmo); 
+				    	int refilledClip = Mathf.Min(ClipAmmo, CurrentClipAmmo + CurrentTotalAmmo); 
 
 				    	CurrentTotalAmmo -= (ClipAmmo - CurrentClipAmmo);     
-				    	CurrentClipAmmo = value;     
+				    	CurrentClipAmmo = refilledClip;     
 
 				    	CurrentTotalAmmo = Mathf.Max(0, CurrentTotalAmmo);
 						scounter = .26f;	

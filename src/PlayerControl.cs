@@ -339,7 +339,7 @@ public class PlayerControl : MonoBehaviour {
 		// chosen before it.
 		Vector3 plr = Cam.position;
 		plr -= Cam.right * 0.1f;
-		MassProjectile.RayHit temps = SelectedDude;
+		MassProjectile.RayHit previousSelected = SelectedDude;
 		if (!InGameMenu.Cinimatic && InGameMenu.BattleStarted && !AutoCinematic.AutoActive && lastp == Posses) {
 			if (Dude != null){
 				SelectedDude = MassProjectile.RayCast (plr, Cam.forward, 200, Dude, true);
@@ -353,7 +353,7 @@ public class PlayerControl : MonoBehaviour {
 			if (SelectedDude.HitDude == null) {
 				nulltimer += Time.deltaTime;
 				if (nulltimer < 0.25f) {
-					SelectedDude = temps;
+					SelectedDude = previousSelected;
 				} else {
 					nulltimer = 0;
 				}
@@ -363,8 +363,7 @@ public class PlayerControl : MonoBehaviour {
 		}
 		if (SelectedDude != null && SelectedDude.HitDude != null) {
 			SelectedDude.HitDude.Sold.PlayerSelected = true;
-			Vector3 orr = SelectedDude.HitPoint;
-			PlayerLook = orr;
+			PlayerLook = SelectedDude.HitPoint;
 		}
 		//trigger crowd response
 		if (playsound) {
