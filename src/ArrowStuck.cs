@@ -65,8 +65,7 @@ public class ArrowStuck : MonoBehaviour {
 
 			// Only the last contact point is kept as the final position.
 			foreach (ContactPoint contact in collision.contacts) {
-				Vector3 hitPos = contact.point;
-				transform.position = hitPos;
+				transform.position = contact.point;
 			}
 
 			transform.parent = collision.transform;

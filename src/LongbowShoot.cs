@@ -131,8 +131,7 @@ public class LongbowShoot : MonoBehaviour {
 				// Turn arrow toward screen center point
 				if (Physics.Raycast(base.GetComponent<CharacterStats>().mainCam.transform.position, base.GetComponent<CharacterStats>().mainCam.transform.forward, out hit, Mathf.Infinity, layerMask)) {
 					
-					Vector3 dir = hit.point;
-					instArrow.transform.LookAt(dir);
+					instArrow.transform.LookAt(hit.point);
 					
 				}
 				
