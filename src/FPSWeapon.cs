@@ -367,10 +367,10 @@ public class FPSWeapon : MonoBehaviour
 				    	// Clip refills to at most ClipAmmo, limited by what is held: clip 5,
 				    	// reserve 10, size 40 gives 15 in the clip and a reserve of 10 - 35,
 				    	// clamped to 0 below.
-				    	int value = Mathf.Min(ClipAmmo, CurrentClipAmmo + CurrentTotalAmmo); 
+				    	int refilledClip = Mathf.Min(ClipAmmo, CurrentClipAmmo + CurrentTotalAmmo); 
 
 				    	CurrentTotalAmmo -= (ClipAmmo - CurrentClipAmmo);     
-				    	CurrentClipAmmo = value;     
+				    	CurrentClipAmmo = refilledClip;     
 
 				    	CurrentTotalAmmo = Mathf.Max(0, CurrentTotalAmmo);
 						scounter = .26f;	
@@ -439,7 +439,7 @@ public class FPSWeapon : MonoBehaviour
 					Quaternion q = Cam.transform.rotation; 
 					if (Shotgun == false)
 					{
-						GameObject obj = (GameObject)Instantiate(Projectile, pos, q);
+						GameObject obj = Instantiate(Projectile, pos, q);
 						if (Aimer)
 						{
 							Camera ca = Cam.GetComponent<Camera>(); 
@@ -460,7 +460,7 @@ public class FPSWeapon : MonoBehaviour
 					{
 						for (int d = 0; d < ShotGunPellets; d++)
 						{
-							GameObject obj = (GameObject)Instantiate(Projectile, pos, q);
+							GameObject obj = Instantiate(Projectile, pos, q);
 							obj.transform.Rotate(SprayShotGun());
 						}
 					}

@@ -80,13 +80,13 @@ public class Projectile : MonoBehaviour {
 		{
 		//Move Manually
 		//Raycast
-		Vector3 meem = forw;
-		meem.y += curgrav;
+		Vector3 velocity = forw;
+		velocity.y += curgrav;
 			if (!Melee)
 			{
 				
 				Last = transform.position;
-				transform.position += meem * Time.deltaTime;
+				transform.position += velocity * Time.deltaTime;
 				// Drag is applied per second: with Drag 0.4 the velocity loses about 40% of its
 				// value over one second.
 				forw *= (1f - Drag * Time.deltaTime);
@@ -99,13 +99,13 @@ public class Projectile : MonoBehaviour {
 			Vector3 start = transform.position;
 			// Ray length is one second of travel converted into grid units, then scaled by the
 			// frame time.
-			float length = Vector3.Distance(start, start + meem) * (1f / UnitGrid.us);
+			float length = Vector3.Distance(start, start + velocity) * (1f / UnitGrid.us);
 			if (!Melee)
 			{
-				start -= meem * Time.deltaTime;
-				UnityEngine.Physics.Raycast(start, meem, out h, length * Time.deltaTime, Layers);
+				start -= velocity * Time.deltaTime;
+				UnityEngine.Physics.Raycast(start, velocity, out h, length * Time.deltaTime, Layers);
 				int range = (int)(length * Time.deltaTime * 4);
-				start = transform.position - meem * Time.deltaTime * 4;
+				start = transform.position - velocity * Time.deltaTime * 4;
 				SelectedDude = MassProjectile.RayCast(start, transform.forward, range, Dude, true);
 				if (SelectedDude != null && SelectedDude.HitDude != null && SelectedDude.HitDude.Sold != null)
 				{
@@ -128,7 +128,7 @@ public class Projectile : MonoBehaviour {
 					{
 						SelectedDude.HitDude.Sold.MyMaster.ApplyFlyForce(SelectedDude.HitDude.Sold, force, HitForce / 4f);
 					}
-					GameObject Bloodobj = (GameObject)Instantiate(Blood, SelectedDude.HitPoint, transform.rotation);
+					GameObject Bloodobj = Instantiate(Blood, SelectedDude.HitPoint, transform.rotation);
 					Destroy(this.gameObject);
 					if (SelectedDude.HitDude.Sold.HP <= 0)
 					{
@@ -139,7 +139,7 @@ public class Projectile : MonoBehaviour {
 			}
 			else
 			{
-				Physics.Raycast(start, meem, out h, MeleeRange, Layers);
+				Physics.Raycast(start, velocity, out h, MeleeRange, Layers);
 				SelectedDude = MassProjectile.RayCast(start, transform.forward, (int)(MeleeRange * 2), Dude, true);
 				if (SelectedDude != null && SelectedDude.HitDude != null && SelectedDude.HitDude.Sold != null)
 				{
@@ -152,7 +152,7 @@ public class Projectile : MonoBehaviour {
 					force.y += .4f;
 					SelectedDude.HitDude.Sold.MyMaster.ApplyFlyForce(SelectedDude.HitDude.Sold, force, HitForce / 4f);
 					
-					GameObject Bloodobj = (GameObject)Instantiate(Blood, SelectedDude.HitPoint, transform.rotation);
+					GameObject Bloodobj = Instantiate(Blood, SelectedDude.HitPoint, transform.rotation);
 
 					if (SelectedDude.HitDude.Sold.HP <= 0)
 					{
@@ -167,9 +167,9 @@ public class Projectile : MonoBehaviour {
 					TeamHealth th = (TeamHealth)h.transform.GetComponent("TeamHealth");
 					if (th)
 					{
-						Vector3 pig = h.point;
-						pig += h.normal * .25f;
-						GameObject Bloodobj = (GameObject)Instantiate(Blood, pig, transform.rotation);
+						Vector3 bloodPos = h.point;
+						bloodPos += h.normal * .25f;
+						GameObject Bloodobj = Instantiate(Blood, bloodPos, transform.rotation);
 						// Falloff by distance from the spawn point: each threshold overwrites the
 						// last, so past DamageDis3 Damage becomes 60% of its prior value. The
 						// target then takes that damage.
@@ -196,12 +196,12 @@ public class Projectile : MonoBehaviour {
 						if (Impact)
 						{
 							Vector3 pos = h.point + h.normal * .1f;
-							GameObject Iobj = (GameObject)Instantiate(Impact, pos, transform.rotation);
+							GameObject Iobj = Instantiate(Impact, pos, transform.rotation);
 						}
 						//Decal
 						if (BulletDecal)
 						{
-							GameObject obj = (GameObject)Instantiate(BulletDecal, h.point, transform.rotation);
+							GameObject obj = Instantiate(BulletDecal, h.point, transform.rotation);
 							// The decal sits 0.02 off the surface, faces along the normal, and is
 							// parented to the hit object so it moves with it.
 							Vector3 pos = h.point += h.normal * .02f;
