@@ -232,14 +232,14 @@ public class CompanyAI : MonoBehaviour
 		this.Proj = (MassProjectile)GameObject.FindGameObjectWithTag(this.ProjectileTag).GetComponent("MassProjectile");
 		// Run speed is capped at 22 whatever the inspector value.
 		this.UnitMoveSpeed = Mathf.Min(22f, this.UnitMoveSpeed);
-		GameObject gameObject = GameObject.FindGameObjectWithTag(this.BloodTag);
-		this.BloodParticle = (PartielRender)gameObject.GetComponent("PartielRender");
+		GameObject tagged = GameObject.FindGameObjectWithTag(this.BloodTag);
+		this.BloodParticle = (PartielRender)tagged.GetComponent("PartielRender");
 		if (this.NoBlood)
 		{
 			this.BloodParticle = null;
 		}
-		gameObject = GameObject.FindGameObjectWithTag(this.BloodExplodeTag);
-		this.BloodExplodeParticle = (PartielRender)gameObject.GetComponent("PartielRender");
+		tagged = GameObject.FindGameObjectWithTag(this.BloodExplodeTag);
+		this.BloodExplodeParticle = (PartielRender)tagged.GetComponent("PartielRender");
 		this.IdleTime = 0f;
 		if (this.AttackAnimationSpeed < this.SlowestAttackAnim)
 		{
@@ -252,8 +252,8 @@ public class CompanyAI : MonoBehaviour
 		this.hit = default(RaycastHit);
 		this.MoveThreadDone = true;
 		this.DeadMove = new List<SpriteManager.Soldier>();
-		gameObject = GameObject.FindGameObjectWithTag("unitsounds");
-		this.LocalSounds = (UnitSoundManage)gameObject.GetComponent("UnitSoundManage");
+		tagged = GameObject.FindGameObjectWithTag("unitsounds");
+		this.LocalSounds = (UnitSoundManage)tagged.GetComponent("UnitSoundManage");
 		this.notfound = true;
 		if (CharacterRenderer.AllCharacters != null)
 		{
@@ -270,17 +270,17 @@ public class CompanyAI : MonoBehaviour
 		// keeps polling (notfound) until it registers itself.
 		if (this.notfound && this.CharacterPrefab)
 		{
-			bool flag = false;
+			bool alreadyInstantiated = false;
 			for (int j = 0; j < CompanyAI.Instantiated.Count; j++)
 			{
 				if (this.CharacterName == CompanyAI.Instantiated[j])
 				{
-					flag = true;
+					alreadyInstantiated = true;
 				}
 			}
-			if (!flag)
+			if (!alreadyInstantiated)
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.CharacterPrefab, this.zero, this.CharacterPrefab.transform.rotation);
+				UnityEngine.Object.Instantiate<GameObject>(this.CharacterPrefab, this.zero, this.CharacterPrefab.transform.rotation);
 				CompanyAI.Instantiated.Add(this.CharacterName);
 			}
 		}
@@ -321,7 +321,7 @@ public class CompanyAI : MonoBehaviour
 
 	private void Update()
 	{
-		Vector3 zero = new Vector3(0f, 0f, 0f);
+		Vector3 push = new Vector3(0f, 0f, 0f);
 		if (this.NoCombat)
 		{
 			CrowdSounds.UnitsTotal += this.Units.Count;
@@ -471,12 +471,12 @@ public class CompanyAI : MonoBehaviour
 			{
 				this.EnemyCompanyPosition = this.EnemyCompany.transform.position;
 				this.EnemyCompanyDirection = Vector3.Normalize(this.EnemyCompany.transform.position - base.transform.position);
-				float num = Vector3.Distance(base.transform.position, this.EnemyCompany.transform.position);
-				if (num < this.CompanyAttackRange && this.Defend)
+				float enemyDistance = Vector3.Distance(base.transform.position, this.EnemyCompany.transform.position);
+				if (enemyDistance < this.CompanyAttackRange && this.Defend)
 				{
 					this.Defend = false;
 				}
-				if (num > this.CompanyAttackRange)
+				if (enemyDistance > this.CompanyAttackRange)
 				{
 					if (!this.Defend)
 					{
@@ -549,32 +549,32 @@ public class CompanyAI : MonoBehaviour
 				// Ramps from 0 to 1 over 10 seconds of scaled time after movement restarts.
 				this.timesincestart += this.delttime * 0.1f;
 				this.timesincestart = Mathf.Min(1f, this.timesincestart);
-				float d = this.SquadWalkSpeed;
+				float speed = this.SquadWalkSpeed;
 				if (this.RunForward)
 				{
-					d = this.UnitMoveSpeed;
+					speed = this.UnitMoveSpeed;
 				}
 				// With no target, the company walks toward a point 10 units to its right.
-				Vector3 b = base.transform.position + base.transform.right * 10f;
+				Vector3 target = base.transform.position + base.transform.right * 10f;
 				if (this.AttackCompany)
 				{
-					b = this.EnemyCompany.transform.position;
+					target = this.EnemyCompany.transform.position;
 				}
 				if (this.Retreat)
 				{
 					if (this.MyAllie)
 					{
-						b = this.MyAllie.position;
+						target = this.MyAllie.position;
 					}
 					else if (this.AttackCompany)
 					{
-						Vector3 lhs = this.EnemyCompany.transform.position - base.transform.position;
+						Vector3 toEnemy = this.EnemyCompany.transform.position - base.transform.position;
 						// Retreat target lies 100 times the enemy offset away on the opposite
 						// side, far enough that MoveTowards never reaches it.
-						b = base.transform.position - lhs * 100f;
+						target = base.transform.position - toEnemy * 100f;
 					}
 				}
-				base.transform.position = Vector3.MoveTowards(base.transform.position, b, d * Time.deltaTime * this.TimeMult);
+				base.transform.position = Vector3.MoveTowards(base.transform.position, target, speed * Time.deltaTime * this.TimeMult);
 			}
 			if (!this.MoveForward && !this.RunForward)
 			{
@@ -626,13 +626,13 @@ public class CompanyAI : MonoBehaviour
 		}
 		if (!this.DisableAI && InGameMenu.Ready && CharacterRenderer.AllCharacters[this.characterslot].IsComplete)
 		{
-			int num8 = this.IdleAnimId;
+			int idleAnim = this.IdleAnimId;
 			for (int num9 = 0; num9 < this.DeadMove.Count; num9++)
 			{
 				// Bodies in DeadMove slide toward DeadPosition at UnitMoveSpeed while playing the
 				// death animation. Within 0.001 they release their grid cells and leave the list.
-				float num10 = Vector3.Distance(this.DeadMove[num9].Trans.Position, this.DeadMove[num9].DeadPosition);
-				if (num10 > 0.001f)
+				float restDistance = Vector3.Distance(this.DeadMove[num9].Trans.Position, this.DeadMove[num9].DeadPosition);
+				if (restDistance > 0.001f)
 				{
 					if (this.DeadMove[num9].Trans.Animation != this.DeathAnimId)
 					{
@@ -658,14 +658,14 @@ public class CompanyAI : MonoBehaviour
 				{
 					this.Units[num11].HP = this.UnitHealth;
 				}
-				bool flag = false;
+				bool alive = false;
 				// A unit with no HP that is flying or airborne is still treated as alive, so death
 				// is handled only after it lands.
 				if (this.Units[num11].HP > 0 || this.Units[num11].Flying || !this.Units[num11].Trans.Grounded)
 				{
-					flag = true;
+					alive = true;
 				}
-				if (this.Units[num11].HP <= 0 && !flag)
+				if (this.Units[num11].HP <= 0 && !alive)
 				{
 					this.Units[num11].Trans.AttackingPlayer = false;
 					if (this.Units[num11].PlayDeath)
@@ -713,61 +713,60 @@ public class CompanyAI : MonoBehaviour
 						// one. It lands at a random offset of up to 1 inside that cell.
 						if (UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost > this.DeadBodyBoost)
 						{
-							int num12 = -1;
-							float num13 = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundHeight;
-							for (int num14 = 0; num14 < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections.Length; num14++)
+							int lowestCell = -1;
+							float lowestTop = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundHeight;
+							for (int c = 0; c < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections.Length; c++)
 							{
-								UnitGrid.GridPoint gridPoint = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[num14]];
-								if (!gridPoint.Occupied)
+								UnitGrid.GridPoint neighbour = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[c]];
+								if (!neighbour.Occupied)
 								{
-									float num15 = gridPoint.GroundBoost + gridPoint.GroundHeight;
-									if (num15 < num13 && gridPoint.GroundBoost < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost / 1.3f)
+									float top = neighbour.GroundBoost + neighbour.GroundHeight;
+									if (top < lowestTop && neighbour.GroundBoost < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost / 1.3f)
 									{
-										num13 = num15;
-										num12 = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[num14];
+										lowestTop = top;
+										lowestCell = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[c];
 									}
 								}
 							}
-							if (num12 != -1)
+							if (lowestCell != -1)
 							{
-								UnitGrid.GridPoint gridPoint2 = UnitGrid.TheGrid[num12];
-								this.Units[num11].Trans.Position = new Vector3(gridPoint2.Position.x + UnityEngine.Random.value, gridPoint2.GroundHeight + gridPoint2.GroundBoost, gridPoint2.Position.y + UnityEngine.Random.value);
-								this.Units[num11].Trans.GridPoint = num12;
+								UnitGrid.GridPoint lowest = UnitGrid.TheGrid[lowestCell];
+								this.Units[num11].Trans.Position = new Vector3(lowest.Position.x + UnityEngine.Random.value, lowest.GroundHeight + lowest.GroundBoost, lowest.Position.y + UnityEngine.Random.value);
+								this.Units[num11].Trans.GridPoint = lowestCell;
 							}
 						}
 						// A second, stricter pass for tall piles above two bodies: the neighbour's
 						// pile must be under a quarter of the current one.
 						if (UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost > this.DeadBodyBoost * 2f)
 						{
-							int num16 = -1;
-							float num17 = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundHeight;
-							for (int num18 = 0; num18 < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections.Length; num18++)
+							int lowestCell = -1;
+							float lowestTop = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundHeight;
+							for (int c = 0; c < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections.Length; c++)
 							{
-								UnitGrid.GridPoint gridPoint3 = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[num18]];
-								if (!gridPoint3.Occupied)
+								UnitGrid.GridPoint neighbour = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[c]];
+								if (!neighbour.Occupied)
 								{
-									float num19 = gridPoint3.GroundBoost + gridPoint3.GroundHeight;
-									if (num19 < num17 && gridPoint3.GroundBoost < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost / 4f)
+									float top = neighbour.GroundBoost + neighbour.GroundHeight;
+									if (top < lowestTop && neighbour.GroundBoost < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost / 4f)
 									{
-										num17 = num19;
-										num16 = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[num18];
+										lowestTop = top;
+										lowestCell = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[c];
 									}
 								}
 							}
-							if (num16 != -1)
+							if (lowestCell != -1)
 							{
-								UnitGrid.GridPoint gridPoint4 = UnitGrid.TheGrid[num16];
-								this.Units[num11].Trans.Position = new Vector3(gridPoint4.Position.x + UnityEngine.Random.value, gridPoint4.GroundHeight + gridPoint4.GroundBoost, gridPoint4.Position.y + UnityEngine.Random.value);
-								this.Units[num11].Trans.GridPoint = num16;
+								UnitGrid.GridPoint lowest = UnitGrid.TheGrid[lowestCell];
+								this.Units[num11].Trans.Position = new Vector3(lowest.Position.x + UnityEngine.Random.value, lowest.GroundHeight + lowest.GroundBoost, lowest.Position.y + UnityEngine.Random.value);
+								this.Units[num11].Trans.GridPoint = lowestCell;
 							}
 						}
-						float num20 = this.DeadBodyBoost;
 						// Piles grow by DeadBodyBoost per body up to UnitGrid.RoofBody unless
 						// InfinitePiles is set. Past the cap the body is marked Groundmaxed
 						// instead.
 						if (UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost < UnitGrid.RoofBody || ThreadedMovement.InfinitePiles)
 						{
-							UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost += num20;
+							UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost += this.DeadBodyBoost;
 						}
 						else
 						{
@@ -797,15 +796,15 @@ public class CompanyAI : MonoBehaviour
 							this.Units[num11].Enemies.Remove(this.Units[num11].Trans);
 						}
 						UnitGrid.UnoccupyPosition(this.Units[num11].Trans.GridPoint, this.Units[num11].Trans, this.GridSpaces);
-						Vector3 position2 = this.Units[num11].Trans.Position;
-						position2.y = 999f;
+						Vector3 rayPos = this.Units[num11].Trans.Position;
+						rayPos.y = 999f;
 						if (flag2)
 						{
-							this.Units[num11].Trans.Position = new Vector3(this.Units[num11].Trans.Position.x, this.GetGroundHeight2(position2, this.Units[num11].Trans.GridPoint, num11) - this.DeadBodyBoost, this.Units[num11].Trans.Position.z);
+							this.Units[num11].Trans.Position = new Vector3(this.Units[num11].Trans.Position.x, this.GetGroundHeight2(rayPos, this.Units[num11].Trans.GridPoint, num11) - this.DeadBodyBoost, this.Units[num11].Trans.Position.z);
 						}
 						else
 						{
-							this.Units[num11].Trans.Position = new Vector3(this.Units[num11].Trans.Position.x, this.GetGroundHeight2(position2, this.Units[num11].Trans.GridPoint, num11), this.Units[num11].Trans.Position.z);
+							this.Units[num11].Trans.Position = new Vector3(this.Units[num11].Trans.Position.x, this.GetGroundHeight2(rayPos, this.Units[num11].Trans.GridPoint, num11), this.Units[num11].Trans.Position.z);
 						}
 						// If snapping to ground changed the position, the snapped spot becomes
 						// DeadPosition and the body is put back where it fell. DeadMove then
@@ -829,12 +828,12 @@ public class CompanyAI : MonoBehaviour
 			this.UnitsLeft = 0;
 			for (int num23 = 0; num23 < this.Units.Count; num23++)
 			{
-				bool flag3 = false;
+				bool alive = false;
 				if (this.Units[num23].HP > 0 || this.Units[num23].Flying || !this.Units[num23].Trans.Grounded)
 				{
-					flag3 = true;
+					alive = true;
 				}
-				if (flag3 && !this.NoCombat)
+				if (alive && !this.NoCombat)
 				{
 					this.UnitsLeft++;
 					if (this.Units[num23].BleedNow)
@@ -852,7 +851,7 @@ public class CompanyAI : MonoBehaviour
 						this.Units[num23].Trans.ApplyOffset = true;
 						if (this.Cheer)
 						{
-							this.Units[num23].Trans.Animation = num8;
+							this.Units[num23].Trans.Animation = idleAnim;
 						}
 					}
 					if (this.Units[num23].DeathSound)
@@ -870,7 +869,7 @@ public class CompanyAI : MonoBehaviour
 					if (this.Units[num23].AttackIdle)
 					{
 						this.Units[num23].ATTimer += this.delttime;
-						bool flag4 = true;
+						bool mayResume = true;
 						// Player-controlled units skip the idle wait. They swing again only while
 						// PlayerControl.PlayerAttack is held.
 						if (this.Units[num23].InputMove)
@@ -878,10 +877,10 @@ public class CompanyAI : MonoBehaviour
 							this.Units[num23].ATTimer = this.Units[num23].IdleTime;
 							if (this.Units[num23].ATTimer >= this.Units[num23].IdleTime)
 							{
-								flag4 = PlayerControl.PlayerAttack;
+								mayResume = PlayerControl.PlayerAttack;
 							}
 						}
-						if (this.Units[num23].ATTimer >= this.Units[num23].IdleTime && flag4)
+						if (this.Units[num23].ATTimer >= this.Units[num23].IdleTime && mayResume)
 						{
 							this.Units[num23].ATTimer = 0f;
 							this.Units[num23].AttackIdle = false;
@@ -912,21 +911,21 @@ public class CompanyAI : MonoBehaviour
 									// spawns per flash window rather than every frame.
 									if (!this.Units[num23].Trans.EnableDisabled)
 									{
-										Vector3 position3 = this.Units[num23].Trans.Position;
-										position3.y += this.ProjectileStartHeight;
-										Vector3 position4 = this.Units[num23].Enemy.Trans.Position;
-										position4.y += this.Units[num23].Enemy.MyMaster.CharacterHeight;
+										Vector3 shotFrom = this.Units[num23].Trans.Position;
+										shotFrom.y += this.ProjectileStartHeight;
+										Vector3 shotAt = this.Units[num23].Enemy.Trans.Position;
+										shotAt.y += this.Units[num23].Enemy.MyMaster.CharacterHeight;
 										if (this.Units[num23].InputMove)
 										{
-											position4 = PlayerControl.PlayerLook;
+											shotAt = PlayerControl.PlayerLook;
 										}
 										if (this.Units[num23].InputMove)
 										{
-											this.Proj.SpawnProjectile(position3, position4, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy * 0.5f, this.Units[num23].Enemy.MoveDirection);
+											this.Proj.SpawnProjectile(shotFrom, shotAt, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy * 0.5f, this.Units[num23].Enemy.MoveDirection);
 										}
 										else
 										{
-											this.Proj.SpawnProjectile(position3, position4, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy, this.Units[num23].Enemy.MoveDirection);
+											this.Proj.SpawnProjectile(shotFrom, shotAt, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy, this.Units[num23].Enemy.MoveDirection);
 										}
 										this.Units[num23].FlashCounter++;
 									}
@@ -953,7 +952,7 @@ public class CompanyAI : MonoBehaviour
 							this.Units[num23].Trans.EnableDisabled = false;
 						}
 					}
-					bool flag5 = false;
+					bool fighting = false;
 					// Retreating drops every soldier's target and ends its attack, so none of them
 					// fights while withdrawing.
 					if (this.Retreat)
@@ -965,15 +964,15 @@ public class CompanyAI : MonoBehaviour
 					// but never while retreating or with no enemy company.
 					if (!this.Retreat && ((this.AttackNow && this.EnemyCompany) || this.Units[num23].Enemy != null))
 					{
-						flag5 = true;
+						fighting = true;
 					}
 					if (!this.EnemyCompany)
 					{
-						flag5 = false;
+						fighting = false;
 					}
 					// Charging shouts repeat every CheerTime while advancing without contact.
 					// Timers start random in AddAll so soldiers do not shout in unison.
-					if (!flag5 && !this.Defend && this.AttackCompany)
+					if (!fighting && !this.Defend && this.AttackCompany)
 					{
 						this.Units[num23].CheerTimer += this.delttime;
 						if (this.Units[num23].CheerTimer >= this.CheerTime)
@@ -985,7 +984,7 @@ public class CompanyAI : MonoBehaviour
 							}
 						}
 					}
-					if (flag5 || this.Cheer)
+					if (fighting || this.Cheer)
 					{
 						this.Units[num23].DialogTimer += this.delttime;
 						if (this.Units[num23].InputMove && PlayerControl.PlayerOrdered && this.Rally.Length > 0)
@@ -1002,7 +1001,7 @@ public class CompanyAI : MonoBehaviour
 							}
 						}
 					}
-					if (flag5 || this.Units[num23].InputMove)
+					if (fighting || this.Units[num23].InputMove)
 					{
 						// Drops targets that are dead or have died on landing before any range or
 						// damage checks use them.
@@ -1013,33 +1012,33 @@ public class CompanyAI : MonoBehaviour
 						}
 						if (this.Units[num23].Enemy != null || this.Units[num23].InputMove)
 						{
-							bool flag7 = false;
+							bool ramming = false;
 							// Ramming: a melee unit moving faster than RamSpeedMin and more than
 							// 1.5 times heavier than its target keeps running through it instead
 							// of stopping to swing.
 							if (this.Units[num23].Enemy != null && this.Units[num23].CurrentSpeed > this.RamSpeedMin && this.CharacterWeight > this.Units[num23].Enemy.MyMaster.CharacterWeight * 1.5f && !this.Ranged)
 							{
-								flag7 = true;
+								ramming = true;
 							}
-							bool flag8 = false;
+							bool goingToLocation = false;
 							if (this.Units[num23].GotoLocation && !this.Units[num23].ForceAttack)
 							{
-								flag8 = true;
+								goingToLocation = true;
 							}
-							bool flag9 = false;
+							bool inReach = false;
 							if (this.Units[num23].InputMove && PlayerControl.PlayerAttack)
 							{
-								flag9 = true;
+								inReach = true;
 								this.Units[num23].EnemyVisible = true;
 							}
 							else if ((double)this.Units[num23].edst < (double)this.UnitAttackRange)
 							{
-								flag9 = true;
+								inReach = true;
 							}
 							// Keep moving toward the target while out of range, ramming, sent to a
 							// location, unable to see the enemy, or airborne. Moves are not
 							// changed during a one-shot animation.
-							if (!flag9 || flag7 || flag8 || !this.Units[num23].EnemyVisible || this.Units[num23].Flying || !this.Units[num23].Trans.Grounded)
+							if (!inReach || ramming || goingToLocation || !this.Units[num23].EnemyVisible || this.Units[num23].Flying || !this.Units[num23].Trans.Grounded)
 							{
 								if (!this.Units[num23].Trans.PlayOnce)
 								{
@@ -1064,8 +1063,8 @@ public class CompanyAI : MonoBehaviour
 									// Damage lands once the attack animation has played
 									// AttackTimeDamage of its length. At 0.6 that is 60%. Looping
 									// animations apply it at once.
-									float num24 = this.Units[num23].Trans.PlayTime / this.Units[num23].Trans.MaxPlay;
-									if (num24 >= this.AttackTimeDamage || !this.Units[num23].Trans.PlayOnce)
+									float played = this.Units[num23].Trans.PlayTime / this.Units[num23].Trans.MaxPlay;
+									if (played >= this.AttackTimeDamage || !this.Units[num23].Trans.PlayOnce)
 									{
 										this.Units[num23].DoDamage = false;
 										this.Units[num23].MuzzleTimer = 0f;
@@ -1087,15 +1086,15 @@ public class CompanyAI : MonoBehaviour
 										{
 											if (!this.UseMuzzle)
 											{
-												Vector3 position5 = this.Units[num23].Trans.Position;
-												position5.y += this.ProjectileStartHeight;
-												Vector3 position6 = this.Units[num23].Enemy.Trans.Position;
-												position6.y += this.Units[num23].Enemy.MyMaster.CharacterHeight;
+												Vector3 shotFrom = this.Units[num23].Trans.Position;
+												shotFrom.y += this.ProjectileStartHeight;
+												Vector3 shotAt = this.Units[num23].Enemy.Trans.Position;
+												shotAt.y += this.Units[num23].Enemy.MyMaster.CharacterHeight;
 												if (this.Units[num23].InputMove)
 												{
-													position6 = PlayerControl.PlayerLook;
+													shotAt = PlayerControl.PlayerLook;
 												}
-												this.Proj.SpawnProjectile(position5, position6, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy, this.Units[num23].Enemy.MoveDirection);
+												this.Proj.SpawnProjectile(shotFrom, shotAt, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy, this.Units[num23].Enemy.MoveDirection);
 												if (!this.UseMuzzle && this.FireSound.Length > 0)
 												{
 													this.LocalSounds.RequestLocalSound(this.Units[num23], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
@@ -1105,29 +1104,29 @@ public class CompanyAI : MonoBehaviour
 										else
 										{
 											int hp = this.Units[num23].Enemy.HP;
-											bool flag10 = false;
+											bool blocked = false;
 											if (this.Units[num23].Enemy.MyMaster.BlockChance > 0f && this.Units[num23].Enemy.AttackIdle)
 											{
-												float num25 = UnityEngine.Random.value;
+												float roll = UnityEngine.Random.value;
 												// Block roll succeeds when the random value exceeds
 												// 1 - BlockChance. BlockChance 0.25 means a value
 												// above 0.75. A player block always passes. Blocks
 												// are rolled only while the defender is idle between
 												// swings.
-												if (num25 > 1f - this.Units[num23].Enemy.MyMaster.BlockChance || this.Units[num23].Enemy.PlayerBlock)
+												if (roll > 1f - this.Units[num23].Enemy.MyMaster.BlockChance || this.Units[num23].Enemy.PlayerBlock)
 												{
-													Vector3 lhs = this.Units[num23].Trans.Position - this.Units[num23].Enemy.Trans.Position;
-													Vector3 normalized = lhs.normalized;
+													Vector3 toAttacker = this.Units[num23].Trans.Position - this.Units[num23].Enemy.Trans.Position;
+													Vector3 attackerDir = toAttacker.normalized;
 													// A positive dot means the attacker stands in front
 													// of the defender, so only front-facing defenders
 													// play the block animation.
-													float num26 = Vector3.Dot(normalized, this.Units[num23].Enemy.Trans.Rotation * Vector3.forward);
-													flag10 = true;
-													if (num26 > 0f && this.Units[num23].Enemy.PlayerBlock)
+													float facing = Vector3.Dot(attackerDir, this.Units[num23].Enemy.Trans.Rotation * Vector3.forward);
+													blocked = true;
+													if (facing > 0f && this.Units[num23].Enemy.PlayerBlock)
 													{
 														Debug.Log("player blocked");
 													}
-													if (num26 > 0f && !this.Units[num23].Enemy.Trans.PlayOnce && this.Units[num23].Enemy.AttackIdle)
+													if (facing > 0f && !this.Units[num23].Enemy.Trans.PlayOnce && this.Units[num23].Enemy.AttackIdle)
 													{
 														this.Units[num23].Enemy.Block = true;
 													}
@@ -1135,7 +1134,7 @@ public class CompanyAI : MonoBehaviour
 											}
 											if ((double)this.Units[num23].edst < (double)this.UnitAttackRange)
 											{
-												if (!flag10)
+												if (!blocked)
 												{
 													this.Units[num23].Enemy.HP -= this.UnitDamage;
 													// Knockback only when HitForce exceeds the target's
@@ -1143,11 +1142,11 @@ public class CompanyAI : MonoBehaviour
 													// upward.
 													if (this.HitForce > this.Units[num23].Enemy.MyMaster.CharacterWeight)
 													{
-														Vector3 lhs2 = this.Units[num23].Enemy.Trans.Position - this.Units[num23].Trans.Position;
-														zero = lhs2.normalized;
-														zero.y = 0f;
-														zero.y += 0.4f;
-														this.ApplyFlyForce(this.Units[num23].Enemy, zero, this.HitForce);
+														Vector3 away = this.Units[num23].Enemy.Trans.Position - this.Units[num23].Trans.Position;
+														push = away.normalized;
+														push.y = 0f;
+														push.y += 0.4f;
+														this.ApplyFlyForce(this.Units[num23].Enemy, push, this.HitForce);
 													}
 													if (this.Units[num23].InputMove)
 													{
@@ -1173,21 +1172,21 @@ public class CompanyAI : MonoBehaviour
 													{
 														if (UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.Team != this.Team && UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP > 0)
 														{
-															float num28 = Vector3.Distance(UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Position, this.Units[num23].Trans.Position);
-															if (num28 < this.SplashRange)
+															float splashDistance = Vector3.Distance(UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Position, this.Units[num23].Trans.Position);
+															if (splashDistance < this.SplashRange)
 															{
-																float num29 = UnityEngine.Random.value;
-																Vector3 rhs = this.Units[num23].Trans.Position - UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Position;
-																Vector3 normalized2 = rhs.normalized;
-																float num30 = Vector3.Dot(normalized2, UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.RotationDirection);
+																float roll = UnityEngine.Random.value;
+																Vector3 toAttacker = this.Units[num23].Trans.Position - UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Position;
+																Vector3 attackerDir = toAttacker.normalized;
+																float facing = Vector3.Dot(attackerDir, UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.RotationDirection);
 																bool playerBlock = false;
-																if (num30 > 0f && num29 > UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.BlockChance)
+																if (facing > 0f && roll > UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.BlockChance)
 																{
 																	if (this.Units[num23].Enemy.PlayerBlock)
 																	{
 																		playerBlock = true;
 																	}
-																	if (num30 > 0f && !this.Units[num23].Enemy.Trans.PlayOnce && this.Units[num23].Enemy.AttackIdle)
+																	if (facing > 0f && !this.Units[num23].Enemy.Trans.PlayOnce && this.Units[num23].Enemy.AttackIdle)
 																	{
 																		this.Units[num23].Enemy.Block = true;
 																	}
@@ -1195,11 +1194,11 @@ public class CompanyAI : MonoBehaviour
 																UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP -= this.SplashDamage;
 																if (this.HitForce > UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.CharacterWeight)
 																{
-																	Vector3 lhs3 = UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.Trans.Position - this.Units[num23].Trans.Position;
-																	zero = lhs3.normalized;
-																	zero.y = 0f;
-																	zero.y += 0.4f;
-																	this.ApplyFlyForce(UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold, zero, this.HitForce);
+																	Vector3 away = UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.Trans.Position - this.Units[num23].Trans.Position;
+																	push = away.normalized;
+																	push.y = 0f;
+																	push.y += 0.4f;
+																	this.ApplyFlyForce(UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold, push, this.HitForce);
 																}
 																if (this.Units[num23].InputMove)
 																{
@@ -1244,18 +1243,18 @@ public class CompanyAI : MonoBehaviour
 												this.Units[num23].Trans.Position.y = this.Units[num23].GroundHeight;
 												if (this.Units[num23].Trans.PlayerDistance < this.LocalSoundRange)
 												{
-													if (this.SwordHits.Length > 0 && !flag10)
+													if (this.SwordHits.Length > 0 && !blocked)
 													{
 														this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
 													}
-													if (this.SwordBlocks.Length > 0 && flag10)
+													if (this.SwordBlocks.Length > 0 && blocked)
 													{
 														this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordBlocks[(int)(UnityEngine.Random.value * (float)(this.SwordBlocks.Length - 1))], this.SwordPitchVar, this.BlockVolume, false, 1f);
 													}
 												}
 												if ((double)this.Units[num23].edst < (double)this.UnitAttackRange)
 												{
-													if (!flag10)
+													if (!blocked)
 													{
 														this.Units[num23].Enemy.BleedNow = true;
 													}
@@ -1303,18 +1302,18 @@ public class CompanyAI : MonoBehaviour
 										this.Units[num23].Trans.Speed = this.IdleAnimationSpeed;
 									}
 								}
-								bool flag11 = true;
+								bool mayAttack = true;
 								if (this.Units[num23].InputMove)
 								{
-									flag11 = PlayerControl.PlayerAttack;
-									if (!this.Units[num23].Trans.PlayOnce && !this.Units[num23].AttackIdle && !flag11)
+									mayAttack = PlayerControl.PlayerAttack;
+									if (!this.Units[num23].Trans.PlayOnce && !this.Units[num23].AttackIdle && !mayAttack)
 									{
 										this.Units[num23].AttackIdle = true;
 									}
 								}
 								// A new swing starts only when no one-shot animation is playing
 								// and the idle wait is over.
-								if (!this.Units[num23].Trans.PlayOnce && !this.Units[num23].AttackIdle && flag11)
+								if (!this.Units[num23].Trans.PlayOnce && !this.Units[num23].AttackIdle && mayAttack)
 								{
 									this.Units[num23].Trans.PlayOnce = true;
 									this.Units[num23].Trans.Loop = false;
@@ -1324,16 +1323,16 @@ public class CompanyAI : MonoBehaviour
 									}
 									// Index is in [0, Length): Random.value can be 1, so the
 									// integer Range is used. An empty AttackAnimsId would throw here.
-									int num31 = UnityEngine.Random.Range(0, this.AttackAnimsId.Length);
-									this.Units[num23].Trans.Animation = this.AttackAnimsId[num31];
-									float num32 = this.AttackAnimationSpeed;
+									int attack = UnityEngine.Random.Range(0, this.AttackAnimsId.Length);
+									this.Units[num23].Trans.Animation = this.AttackAnimsId[attack];
+									float attackSpeed = this.AttackAnimationSpeed;
 									if (this.AttackAnimationSpeed < this.SlowestAttackAnim)
 									{
-										num32 = this.SlowestAttackAnim;
+										attackSpeed = this.SlowestAttackAnim;
 									}
 									// Speed multiplier lies in [1 - AttackRandomRange, 1]. The
 									// default 0.1 gives 0.9 to 1.0 times.
-									this.Units[num23].Trans.Speed = num32 * (UnityEngine.Random.value * this.AttackRandomRange + (1f - this.AttackRandomRange));
+									this.Units[num23].Trans.Speed = attackSpeed * (UnityEngine.Random.value * this.AttackRandomRange + (1f - this.AttackRandomRange));
 									this.Units[num23].Trans.Reset = true;
 									if (this.Units[num23].Enemy == null || this.Units[num23].Enemy.HP <= 0 || this.Units[num23].Enemy.Trans.DeathOnLand)
 									{
@@ -1342,9 +1341,9 @@ public class CompanyAI : MonoBehaviour
 									}
 									else
 									{
-										Vector3 position7 = this.Units[num23].Trans.Position;
-										position7.y = this.Units[num23].GroundHeight;
-										this.Units[num23].Trans.Position = position7;
+										Vector3 grounded = this.Units[num23].Trans.Position;
+										grounded.y = this.Units[num23].GroundHeight;
+										this.Units[num23].Trans.Position = grounded;
 										// The first waypoint is dropped when a swing starts, so
 										// movement does not resume toward a stale point.
 										if (this.Units[num23].WayPoints.Count > 0)
@@ -1359,16 +1358,16 @@ public class CompanyAI : MonoBehaviour
 								}
 								if (this.Units[num23].enemydr != this.zero)
 								{
-									Quaternion b = Quaternion.LookRotation(this.Units[num23].enemydr);
+									Quaternion turnTo = Quaternion.LookRotation(this.Units[num23].enemydr);
 									if (this.Units[num23].InputMove && this.Ranged)
 									{
-										Vector3 position8 = PlayerControl.PlayerLook;
-										position8.y = this.Units[num23].Trans.Position.y;
-										b = Quaternion.LookRotation((position8 - this.Units[num23].Trans.Position).normalized);
+										Vector3 lookPoint = PlayerControl.PlayerLook;
+										lookPoint.y = this.Units[num23].Trans.Position.y;
+										turnTo = Quaternion.LookRotation((lookPoint - this.Units[num23].Trans.Position).normalized);
 									}
 									// Turns toward the target at MaxTurn times the capped step per
 									// frame.
-									this.Units[num23].Trans.Rotation = Quaternion.Lerp(this.Units[num23].Trans.Rotation, b, this.MaxTurn * this.limitmove);
+									this.Units[num23].Trans.Rotation = Quaternion.Lerp(this.Units[num23].Trans.Rotation, turnTo, this.MaxTurn * this.limitmove);
 								}
 							}
 						}
