@@ -1031,7 +1031,7 @@ public class CompanyAI : MonoBehaviour
 								inReach = true;
 								this.Units[num23].EnemyVisible = true;
 							}
-							else if ((double)this.Units[num23].edst < (double)this.UnitAttackRange)
+							else if (this.Units[num23].edst < this.UnitAttackRange)
 							{
 								inReach = true;
 							}
@@ -1132,7 +1132,7 @@ public class CompanyAI : MonoBehaviour
 													}
 												}
 											}
-											if ((double)this.Units[num23].edst < (double)this.UnitAttackRange)
+											if (this.Units[num23].edst < this.UnitAttackRange)
 											{
 												if (!blocked)
 												{
@@ -1252,7 +1252,7 @@ public class CompanyAI : MonoBehaviour
 														this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordBlocks[(int)(UnityEngine.Random.value * (float)(this.SwordBlocks.Length - 1))], this.SwordPitchVar, this.BlockVolume, false, 1f);
 													}
 												}
-												if ((double)this.Units[num23].edst < (double)this.UnitAttackRange)
+												if (this.Units[num23].edst < this.UnitAttackRange)
 												{
 													if (!blocked)
 													{
