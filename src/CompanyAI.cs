@@ -1436,23 +1436,23 @@ public class CompanyAI : MonoBehaviour
 	/// </summary>
 	private void AddAll()
 	{
-		int num = 0;
-		int num2 = 0;
+		int slot = 0;
+		int rank = 0;
 		for (int i = 0; i < this.Amount; i++)
 		{
-			Vector3 position = this.Ranks[num].position;
+			Vector3 position = this.Ranks[slot].position;
 			if (this.ScatterMap)
 			{
 				position = UnitGrid.GridCenter;
-				float num3 = UnitGrid.gs * 0.75f;
+				float spread = UnitGrid.gs * 0.75f;
 				// ScatterMap places soldiers randomly over 75% of the grid, shifted 20 cells from
 				// the grid centre along x and z.
-				position.x += UnitGrid.us * (num3 * UnityEngine.Random.value) + UnitGrid.us * 20f;
-				position.z += UnitGrid.us * (num3 * UnityEngine.Random.value) + UnitGrid.us * 20f;
+				position.x += UnitGrid.us * (spread * UnityEngine.Random.value) + UnitGrid.us * 20f;
+				position.z += UnitGrid.us * (spread * UnityEngine.Random.value) + UnitGrid.us * 20f;
 			}
-			Quaternion rotation = this.Ranks[num].rotation;
+			Quaternion rotation = this.Ranks[slot].rotation;
 			// Each further rank is set back by SpacingRanks along the rank marker's right axis.
-			position -= this.Ranks[num].right * this.SpacingRanks * (float)num2;
+			position -= this.Ranks[slot].right * this.SpacingRanks * (float)rank;
 			// Height comes from a downward ray against GroundCollision, starting at the rank
 			// marker 500 units above the centre. If the ray misses, hit keeps the previous result.
 			Physics.Raycast(position, Vector3.down, out this.hit, 2000f, this.GroundCollision);
@@ -1466,9 +1466,9 @@ public class CompanyAI : MonoBehaviour
 				soldier.GoalReached = true;
 				soldier.SpinDirection = new Vector3(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
 				soldier.Spin.y = UnityEngine.Random.value * 360f;
-				soldier.Rank = num2;
+				soldier.Rank = rank;
 				soldier.FireSound = true;
-				soldier.RankFront = num;
+				soldier.RankFront = slot;
 				soldier.MyMaster = (CompanyAI)base.GetComponent("CompanyAI");
 				soldier.Trans = new CharacterRenderer.CharacterTransform();
 				soldier.Trans.Position = position;
@@ -1511,8 +1511,8 @@ public class CompanyAI : MonoBehaviour
 				else
 				{
 					// Team colours: SetRandom 2 with ColorsPerTeam 3 picks a material from 6 to 8.
-					float num4 = (float)this.SetRandom * (float)this.ColorsPerTeam;
-					soldier.Trans.SelectedMaterial = (int)UnityEngine.Random.Range(num4, num4 + (float)this.ColorsPerTeam);
+					float firstMaterial = (float)this.SetRandom * (float)this.ColorsPerTeam;
+					soldier.Trans.SelectedMaterial = (int)UnityEngine.Random.Range(firstMaterial, firstMaterial + (float)this.ColorsPerTeam);
 				}
 				this.rcount++;
 				this.acount++;
@@ -1528,12 +1528,12 @@ public class CompanyAI : MonoBehaviour
 				{
 					// Scattered soldiers stand 1.25 times farther back per rank, plus up to one
 					// Spacing of random depth and sideways offset.
-					soldier.FrontRowDistance.x = this.Spacing * (float)num2 * 1.25f + UnityEngine.Random.value * this.Spacing;
+					soldier.FrontRowDistance.x = this.Spacing * (float)rank * 1.25f + UnityEngine.Random.value * this.Spacing;
 					soldier.FrontRowDistance.y = UnityEngine.Random.value * this.Spacing;
 				}
 				else
 				{
-					soldier.FrontRowDistance.x = this.Spacing * (float)num2;
+					soldier.FrontRowDistance.x = this.Spacing * (float)rank;
 					soldier.FrontRowDistance.y = 0f;
 				}
 				this.Units.Add(soldier);
@@ -1541,14 +1541,14 @@ public class CompanyAI : MonoBehaviour
 			}
 			// Slot index wraps after FrontRow. With FrontRow 20, soldier 45 lands in rank 2, slot
 			// 5.
-			if (num >= this.FrontRow - 1)
+			if (slot >= this.FrontRow - 1)
 			{
-				num = 0;
-				num2++;
+				slot = 0;
+				rank++;
 			}
 			else
 			{
-				num++;
+				slot++;
 			}
 		}
 	}
@@ -1561,35 +1561,35 @@ public class CompanyAI : MonoBehaviour
 	/// </summary>
 	private void AddRank()
 	{
-		Vector3 lhs = base.transform.forward;
+		Vector3 forward = base.transform.forward;
 		Quaternion rotation = base.transform.rotation;
 		for (int i = 0; i < this.Ranks.Count; i++)
 		{
 			UnityEngine.Object.Destroy(this.Ranks[i].gameObject);
 		}
 		this.Ranks.Clear();
-		Vector3 vector = this.middle;
-		vector.y += 500f;
-		float num = this.Spacing / 2f;
+		Vector3 slotPos = this.middle;
+		slotPos.y += 500f;
+		float step = this.Spacing / 2f;
 		if (this.Scatter)
 		{
-			num = (this.Spacing + this.Spacing) / 3f;
+			step = (this.Spacing + this.Spacing) / 3f;
 		}
-		vector -= lhs * ((float)this.FrontRow * num);
-		float num2 = 0f;
+		slotPos -= forward * ((float)this.FrontRow * step);
+		float gap = 0f;
 		for (int j = 0; j < this.FrontRow; j++)
 		{
 			if (this.Scatter)
 			{
-				num2 = this.Spacing * UnityEngine.Random.value;
+				gap = this.Spacing * UnityEngine.Random.value;
 			}
-			GameObject gameObject = new GameObject();
-			this.Ranks.Add(gameObject.transform);
-			this.RankPosition.Add(gameObject.transform.position);
-			gameObject.transform.position = vector;
-			gameObject.transform.rotation = rotation;
-			gameObject.transform.parent = base.transform;
-			vector += lhs * (this.Spacing + num2);
+			GameObject marker = new GameObject();
+			this.Ranks.Add(marker.transform);
+			this.RankPosition.Add(marker.transform.position);
+			marker.transform.position = slotPos;
+			marker.transform.rotation = rotation;
+			marker.transform.parent = base.transform;
+			slotPos += forward * (this.Spacing + gap);
 		}
 	}
 
@@ -1600,30 +1600,30 @@ public class CompanyAI : MonoBehaviour
 	private void ReArrange()
 	{
 		this.AddRank();
-		int num = 0;
-		int num2 = 0;
+		int slot = 0;
+		int rank = 0;
 		for (int i = 0; i < this.Units.Count; i++)
 		{
-			this.Units[i].Rank = num2;
-			this.Units[i].RankFront = num;
+			this.Units[i].Rank = rank;
+			this.Units[i].RankFront = slot;
 			if (this.Scatter)
 			{
-				this.Units[i].FrontRowDistance.x = this.Spacing * (float)num2 * 1.25f + UnityEngine.Random.value * this.Spacing;
+				this.Units[i].FrontRowDistance.x = this.Spacing * (float)rank * 1.25f + UnityEngine.Random.value * this.Spacing;
 				this.Units[i].FrontRowDistance.y = UnityEngine.Random.value * this.Spacing;
 			}
 			else
 			{
-				this.Units[i].FrontRowDistance.x = this.Spacing * (float)num2;
+				this.Units[i].FrontRowDistance.x = this.Spacing * (float)rank;
 				this.Units[i].FrontRowDistance.y = 0f;
 			}
-			if (num >= this.FrontRow - 1)
+			if (slot >= this.FrontRow - 1)
 			{
-				num = 0;
-				num2++;
+				slot = 0;
+				rank++;
 			}
 			else
 			{
-				num++;
+				slot++;
 			}
 		}
 		this.DrawPaths();
@@ -1682,25 +1682,25 @@ public class CompanyAI : MonoBehaviour
 	/// </summary>
 	private float GetGroundHeight2(Vector3 RayPos, int GridPoint, int unit)
 	{
-		float num = UnitGrid.TheGrid[GridPoint].GroundHeight;
+		float height = UnitGrid.TheGrid[GridPoint].GroundHeight;
 		if (GridPoint != 0)
 		{
 			this.Units[unit].BodyBoost = UnitGrid.TheGrid[GridPoint].GroundBoost;
 			for (int i = 0; i < 8; i++)
 			{
-				float num2 = Vector3.Distance(this.Units[unit].Trans.Position, new Vector3(UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].Position.x, this.Units[unit].Trans.Position.y, UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].Position.y)) / UnitGrid.us;
-				num2 = Mathf.Min(1f, num2);
-				num2 = 1f - num2;
-				this.Units[unit].BodyBoost = Mathf.Lerp(this.Units[unit].BodyBoost, UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].GroundBoost, num2);
-				if (Mathf.Abs(UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].GroundHeight - num) < 2f)
+				float weight = Vector3.Distance(this.Units[unit].Trans.Position, new Vector3(UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].Position.x, this.Units[unit].Trans.Position.y, UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].Position.y)) / UnitGrid.us;
+				weight = Mathf.Min(1f, weight);
+				weight = 1f - weight;
+				this.Units[unit].BodyBoost = Mathf.Lerp(this.Units[unit].BodyBoost, UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].GroundBoost, weight);
+				if (Mathf.Abs(UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].GroundHeight - height) < 2f)
 				{
-					num = Mathf.Lerp(num, UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].GroundHeight, num2);
+					height = Mathf.Lerp(height, UnitGrid.TheGrid[UnitGrid.TheGrid[GridPoint].Connections[i]].GroundHeight, weight);
 				}
 			}
-			num += this.Units[unit].BodyBoost;
+			height += this.Units[unit].BodyBoost;
 			this.Units[unit].Trans.GroundNorm = UnitGrid.TheGrid[GridPoint].GroundNorm;
 		}
-		return num;
+		return height;
 	}
 
 	/// <summary>
@@ -1709,8 +1709,6 @@ public class CompanyAI : MonoBehaviour
 	/// </summary>
 	public void SpawnIndividual(Vector3 Position, Quaternion Rotation, Vector3 Force)
 	{
-		Vector3 vector = Position;
-		Quaternion rotation = Rotation;
 		SpriteManager.Soldier soldier = new SpriteManager.Soldier();
 		soldier.GoalReached = true;
 		soldier.FireSound = true;
@@ -1718,8 +1716,8 @@ public class CompanyAI : MonoBehaviour
 		soldier.Spin.y = UnityEngine.Random.value * 360f;
 		soldier.MyMaster = (CompanyAI)base.GetComponent("CompanyAI");
 		soldier.Trans = new CharacterRenderer.CharacterTransform();
-		soldier.Trans.Position = vector;
-		soldier.Trans.Rotation = rotation;
+		soldier.Trans.Position = Position;
+		soldier.Trans.Rotation = Rotation;
 		soldier.Surrounded = true;
 		soldier.Trans.Speed = this.IdleAnimationSpeed;
 		soldier.Trans.OffSet = UnityEngine.Random.value * 0.9f;
@@ -1731,7 +1729,7 @@ public class CompanyAI : MonoBehaviour
 		soldier.Trans.RenderCharacter = true;
 		soldier.CheckGround = this.rcount;
 		soldier.CheckAvoid = this.acount;
-		soldier.GroundHeight = vector.y;
+		soldier.GroundHeight = Position.y;
 		soldier.Enemies = new List<CharacterRenderer.CharacterTransform>();
 		soldier.Trans.OffSet = UnityEngine.Random.value;
 		soldier.Team = this.Team;
@@ -1756,8 +1754,8 @@ public class CompanyAI : MonoBehaviour
 		}
 		else
 		{
-			float num = (float)this.SetRandom * (float)this.ColorsPerTeam;
-			soldier.Trans.SelectedMaterial = (int)UnityEngine.Random.Range(num, num + (float)this.ColorsPerTeam);
+			float firstMaterial = (float)this.SetRandom * (float)this.ColorsPerTeam;
+			soldier.Trans.SelectedMaterial = (int)UnityEngine.Random.Range(firstMaterial, firstMaterial + (float)this.ColorsPerTeam);
 		}
 		soldier.Trans.GridPoint = UnitGrid.GetGridPosition(Position);
 		soldier.LastClear = soldier.Trans.GridPoint;
@@ -1792,27 +1790,27 @@ public class CompanyAI : MonoBehaviour
 			}
 			else
 			{
-				float num = UnitGrid.gs / 2f;
+				float half = UnitGrid.gs / 2f;
 				Vector3 gridCenter = UnitGrid.GridCenter;
-				gridCenter.x += num;
-				gridCenter.z += num;
+				gridCenter.x += half;
+				gridCenter.z += half;
 				// Half the grid extent in world units, minus an 80-unit margin.
-				float num2 = UnitGrid.gs * UnitGrid.us / 2f - 80f;
-				float num3 = pos.x - gridCenter.x;
-				if (num3 > num2)
+				float limit = UnitGrid.gs * UnitGrid.us / 2f - 80f;
+				float fromCentre = pos.x - gridCenter.x;
+				if (fromCentre > limit)
 				{
 					result = false;
 				}
-				if (num3 < -num2)
+				if (fromCentre < -limit)
 				{
 					result = false;
 				}
-				num3 = pos.z - gridCenter.z;
-				if (num3 > num2)
+				fromCentre = pos.z - gridCenter.z;
+				if (fromCentre > limit)
 				{
 					result = false;
 				}
-				if (num3 < -num2)
+				if (fromCentre < -limit)
 				{
 					result = false;
 				}
@@ -1829,8 +1827,8 @@ public class CompanyAI : MonoBehaviour
 	{
 		if (hitForce >= unit.MyMaster.CharacterWeight && !unit.MyMaster.NoFly)
 		{
-			float f = Mathf.Max(unit.MyMaster.CharacterWeight, 100f);
-			unit.hforce = hitForce / f;
+			float weight = Mathf.Max(unit.MyMaster.CharacterWeight, 100f);
+			unit.hforce = hitForce / weight;
 			float magnitude = (unit.MoveDirection + push * unit.hforce).magnitude;
 			push *= unit.hforce;
 			unit.Flying = true;
