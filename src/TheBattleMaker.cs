@@ -32,10 +32,10 @@ public class TheBattleMaker : MonoBehaviour {
 		}
 		// Armies must not be empty. The camera starts 6 units above the ground of the first army's
 		// grid cell.
-		Vector3 V3 = Armies [0].Position;
-		int gridpos = UnitGrid.GetGridPosition (V3);
-		V3.y += UnitGrid.TheGrid [gridpos].GroundHeight + 6;
-		Cam.position = V3;
+		Vector3 camPos = Armies [0].Position;
+		int gridpos = UnitGrid.GetGridPosition (camPos);
+		camPos.y += UnitGrid.TheGrid [gridpos].GroundHeight + 6;
+		Cam.position = camPos;
 
 		GameObject g = GameObject.FindGameObjectWithTag("battle");
 	// The scene needs an object tagged "battle" that carries a SlowTime component.
@@ -46,50 +46,49 @@ public class TheBattleMaker : MonoBehaviour {
 		stime.Teams = new List<SlowTime.TeamCounter>();
 
 		for (int i = 0; i < Armies.Count; i++) {
-			Vector3 V3B = Armies[i].Position;
 		
-		GameObject g2 =  (GameObject)Instantiate (UnitLibrary[Armies[i].Unit].ArmyPrefab, V3B, transform.rotation);
+		GameObject armyObject =  Instantiate (UnitLibrary[Armies[i].Unit].ArmyPrefab, Armies[i].Position, transform.rotation);
 			// The rotation is applied negated.
-			g2.transform.eulerAngles = -Armies[i].Rotation;
-		CompanyAI ai = (CompanyAI)g2.GetComponent("CompanyAI");
+			armyObject.transform.eulerAngles = -Armies[i].Rotation;
+		CompanyAI ai = (CompanyAI)armyObject.GetComponent("CompanyAI");
 
 			if (Armies [i].Modded) {
 				// Voices 0 means silent. Any other value picks Importing.soundRef at index Voices
 				// − 1.
-				int rand = (int)Armies [i].Modded.soundSettings.Voices;
-				if (rand==0) {
+				int voices = (int)Armies [i].Modded.soundSettings.Voices;
+				if (voices==0) {
 					ai.ChargingSounds =new AudioClip[0];
 					ai.DeathSounds = new AudioClip[0];
 					ai.InBattle = new AudioClip[0];
 				} else {
-					rand -= 1;
-					ai.ChargingSounds = Importing.soundRef[rand].ChargingSounds;
-					ai.DeathSounds = Importing.soundRef[rand].DeathSounds;
-					ai.InBattle = Importing.soundRef[rand].InBattle;
+					voices -= 1;
+					ai.ChargingSounds = Importing.soundRef[voices].ChargingSounds;
+					ai.DeathSounds = Importing.soundRef[voices].DeathSounds;
+					ai.InBattle = Importing.soundRef[voices].InBattle;
 				}
 				if (Armies [i].Modded.UnitStats.Ranged) {
 					ai.Ranged = true;
-					int rand2 = (int)Armies [i].Modded.UnitStats.RangedSettings.RangedProjectile;
+					int projectile = (int)Armies [i].Modded.UnitStats.RangedSettings.RangedProjectile;
 
 					// The projectile choice does not map to projectileList index one-to-one:
 					// choice 1 uses index 2, and choice 2 uses index 1.
-					if (rand2 == 0) {
+					if (projectile == 0) {
 						ai.FireSound = UnitCustomize.projectileList [0].gunfire;
 						ai.ProjectileTag = "Arrows";
 					}
-					if (rand2 == 1) {
+					if (projectile == 1) {
 						ai.FireSound = UnitCustomize.projectileList [2].gunfire;
 						ai.ProjectileTag = "rocks";
 					}
-					if (rand2 == 2) {
+					if (projectile == 2) {
 						ai.FireSound = UnitCustomize.projectileList [1].gunfire;
 						ai.ProjectileTag = "bullet";
 					}
-					if (rand2 == 3) {
+					if (projectile == 3) {
 						ai.FireSound = UnitCustomize.projectileList [3].gunfire;
 						ai.ProjectileTag = "lasersmall";
 					}
-					if (rand2 == 4) {
+					if (projectile == 4) {
 						ai.FireSound = UnitCustomize.projectileList [4].gunfire;
 						ai.ProjectileTag = "laser";
 					}
@@ -204,11 +203,11 @@ public class TheBattleMaker : MonoBehaviour {
 
 			ai.Amount =   Armies [i].Amount;
 
-			g2.transform.position = Armies [i].Position - (g2.transform.right * ((Mathf.Sqrt (Armies [i].Amount) * ai.Spacing) / 4));
+			armyObject.transform.position = Armies [i].Position - (armyObject.transform.right * ((Mathf.Sqrt (Armies [i].Amount) * ai.Spacing) / 4));
 			// This overrides the offset set on the previous line, so the army is placed exactly at
 			// Position.
-			g2.transform.position = Armies [i].Position;
-			BattalionDebug BatDebug = (BattalionDebug)g2.GetComponent("BattalionDebug");
+			armyObject.transform.position = Armies [i].Position;
+			BattalionDebug BatDebug = (BattalionDebug)armyObject.GetComponent("BattalionDebug");
 			// The front row is sqrt(Amount) scaled by FrontRat. With 100 units and 1.5, that gives
 			// 15.
 			ai.FrontRow = (int)(Mathf.Sqrt (Armies [i].Amount) * Armies [i].FrontRat);
@@ -277,18 +276,18 @@ public class TheBattleMaker : MonoBehaviour {
 		ai.enabled = true;
 
 
-			int chk = -1;
+			int teamIndex = -1;
 		// Armies with the same team id share one counter. Its name comes from the first army seen
 		// for that team.
 		for (int c = 0; c < stime.Teams.Count; c++) {
 
 				if (stime.Teams [c].TeamId == ai.Team) {
-					chk = c;
+					teamIndex = c;
 				}
 		}
 
-		if (chk != -1) {
-			stime.Teams [chk].AI.Add (ai);
+		if (teamIndex != -1) {
+			stime.Teams [teamIndex].AI.Add (ai);
 		} else{
 			SlowTime.TeamCounter UnitCounter = new SlowTime.TeamCounter();
 				UnitCounter.TeamId = ai.Team;
