@@ -194,7 +194,7 @@ public class BattleMenu : MonoBehaviour
         }
         else
         {
-            nttimer = 3.4f*1;
+            nttimer = 3.4f;
             NotEnough.text = "Battle Requires At Least 2 Competing Teams.";
         }
 
@@ -215,23 +215,23 @@ public class BattleMenu : MonoBehaviour
 
                         // Modded slots keep 4 as their library id. Their actual rig comes from
                         // item.Modded below.
-                        var idd = 4;
+                        var unitId = 4;
 
                         if (PlayerBattle[i].Custom)
                         {
                             Debug.Log("unit is custom");
-                            idd = UnitCustomize.CustomUnits[PlayerBattle[i].unit.value].LibraryId;
+                            unitId = UnitCustomize.CustomUnits[PlayerBattle[i].unit.value].LibraryId;
                         }
 
                         if (!PlayerBattle[i].Modded)
                         {
                             if (PlayerBattle[i].Custom)
                             {
-                                idd = UnitCustomize.CustomUnits[PlayerBattle[i].unit.value].LibraryId;
+                                unitId = UnitCustomize.CustomUnits[PlayerBattle[i].unit.value].LibraryId;
                             }
                             else
                             {
-                                idd =
+                                unitId =
                                     BattleLibrary.CategoryLibrary[PlayerBattle[i].category.value - 1].Units[
                                         PlayerBattle[i].unit.value];
                             }
@@ -240,9 +240,9 @@ public class BattleMenu : MonoBehaviour
                         // TeamColor stays -1 if this unit id appears only once among active slots.
                         // Otherwise it is the number of earlier slots using the same id. For
                         // example, three slots of one unit get colours 0, 1 and 2.
-                        var ColorT = -1;
+                        var teamColor = -1;
 
-                        var amo = 0;
+                        var sameUnitSlots = 0;
 
                         for (int L = 0; L < PlayerBattle.Length; L++)
                         {
@@ -250,51 +250,51 @@ public class BattleMenu : MonoBehaviour
                             {
                                 if (int.Parse(PlayerBattle[L].amount.text) > 0)
                                 {
-                                    var idd2 = 4;
+                                    var otherUnitId = 4;
 
                                     if (PlayerBattle[L].Custom)
                                     {
-                                        idd2 = UnitCustomize.CustomUnits[PlayerBattle[L].unit.value].LibraryId;
+                                        otherUnitId = UnitCustomize.CustomUnits[PlayerBattle[L].unit.value].LibraryId;
                                     }
                                     else if (!PlayerBattle[L].Modded)
                                     {
-                                        idd2 =
+                                        otherUnitId =
                                             BattleLibrary.CategoryLibrary[PlayerBattle[L].category.value - 1].Units[
                                                 PlayerBattle[L].unit.value];
                                     }
 
-                                    if (idd == idd2)
+                                    if (unitId == otherUnitId)
                                     {
-                                        amo++;
+                                        sameUnitSlots++;
 
                                         if (L < i)
                                         {
-                                            if (ColorT == -1)
+                                            if (teamColor == -1)
                                             {
-                                                ColorT = 0;
+                                                teamColor = 0;
                                             }
-                                            ColorT++;
+                                            teamColor++;
                                         }
                                     }
                                 }
                             }
                         }
-                        if (amo > 1)
+                        if (sameUnitSlots > 1)
                         {
-                            if (ColorT == -1)
+                            if (teamColor == -1)
                             {
-                                ColorT = 0;
+                                teamColor = 0;
                             }
                         }
 
-                        item.TeamColor = ColorT;
+                        item.TeamColor = teamColor;
 
-                        Debug.Log("Unit chosen: " + idd);
+                        Debug.Log("Unit chosen: " + unitId);
 
 
                         item.Team = PlayerBattle[i].team.value;
 
-                        item.Unit = idd;
+                        item.Unit = unitId;
                         item.Amount = int.Parse(PlayerBattle[i].amount.text);
 
                         item.FrontRat = float.Parse(PlayerBattle[i].rank.text);
@@ -337,20 +337,20 @@ public class BattleMenu : MonoBehaviour
                             }
                         }
 
-                        DragArmy Drago = (DragArmy) PlayerBattle[i].Army.GetComponent("DragArmy");
+                        DragArmy marker = (DragArmy) PlayerBattle[i].Army.GetComponent("DragArmy");
 
                         // MapCord is a normalised map coordinate scaled by MapWidth around the map
                         // centre. For example, a MapCord.x of 0.25 on a 400-wide map shifts x by
                         // 100.
                         var add = MapDat.CenterPos;
 
-                        add.x += Drago.MapCord.x*MapDat.MapWidth;
-                        add.z += Drago.MapCord.y*MapDat.MapWidth;
+                        add.x += marker.MapCord.x*MapDat.MapWidth;
+                        add.z += marker.MapCord.y*MapDat.MapWidth;
 
 
                         item.Position = add;
                         item.Rotation = new Vector3(0, 0, 0);
-                        item.Rotation.y = Drago.Facing;
+                        item.Rotation.y = marker.Facing;
 
                         bl.Add(item);
                     }
@@ -391,7 +391,7 @@ public class BattleMenu : MonoBehaviour
 
             Debug.Log("Level Loaded, finding battle");
             var bObj =
-                (GameObject) Instantiate(BattleLibrary.gameObject, new Vector3(0, 0, 0), transform.rotation);
+                Instantiate(BattleLibrary.gameObject, new Vector3(0, 0, 0), transform.rotation);
 
             var MapCenter = MapDat.CenterPos;
             MapCenter.y += 20;
@@ -411,7 +411,7 @@ public class BattleMenu : MonoBehaviour
 
 
             var musicSource =
-                (GameObject) Instantiate(MusicPlayer, new Vector3(0, 0, 0), transform.rotation);
+                Instantiate(MusicPlayer, new Vector3(0, 0, 0), transform.rotation);
 
 
             // The menu's job ends once the battle maker holds the armies. The static ModdedUnits
@@ -436,15 +436,15 @@ public class BattleMenu : MonoBehaviour
                 PlayerBattle[i].unit.options.Clear();
 
                 PlayerBattle[i].unit.options = new List<Dropdown.OptionData>();
-                var newcat = new Dropdown.OptionData();
+                var noneOption = new Dropdown.OptionData();
 
                 if (PlayerBattle[i].category.value == 0)
                 {
-                    newcat.text = "None";
+                    noneOption.text = "None";
                     PlayerBattle[i].Army.rectTransform.localPosition = PlayerBattle[i].StartingPos;
                     PlayerBattle[i].team.value = PlayerBattle[i].StartingTeam;
                     PlayerBattle[i].rank.text = "" + 1.5f;
-                    PlayerBattle[i].unit.options.Add(newcat);
+                    PlayerBattle[i].unit.options.Add(noneOption);
                     PlayerBattle[i].Army.gameObject.SetActive(false);
                     PlayerBattle[i].amount.text = "" + 0;
                 }
@@ -498,7 +498,7 @@ public class BattleMenu : MonoBehaviour
 
                     for (int o = 0; o < count; o++)
                     {
-                        var newcat2 = new Dropdown.OptionData();
+                        var unitOption = new Dropdown.OptionData();
 
                         var UnitName = string.Empty;
 
@@ -515,8 +515,8 @@ public class BattleMenu : MonoBehaviour
 
                         PlayerBattle[i].unit.captionText.text = UnitName;
 
-                        newcat2.text = UnitName;
-                        PlayerBattle[i].unit.options.Add(newcat2);
+                        unitOption.text = UnitName;
+                        PlayerBattle[i].unit.options.Add(unitOption);
                         // The value is moved to each added option in turn. The final reset to 0
                         // below decides the selection.
                         PlayerBattle[i].unit.value = o;
@@ -529,21 +529,21 @@ public class BattleMenu : MonoBehaviour
                             Debug.Log("Modded unit added to " + ModdedUnits[m].Category);
 
 
-                            var newcat2 = new Dropdown.OptionData();
+                            var unitOption = new Dropdown.OptionData();
 
-                            newcat2.text = ModdedUnits[m].Name;
+                            unitOption.text = ModdedUnits[m].Name;
 
                             // The first modded entry replaces option 0 instead of appending. This
                             // depends on m == 0, not on how many entries were added.
                             if (m == 0)
                             {
-                                PlayerBattle[i].unit.options[0] = newcat2;
+                                PlayerBattle[i].unit.options[0] = unitOption;
                                 PlayerBattle[i].unit.RefreshShownValue();
                                 PlayerBattle[i].category.RefreshShownValue();
                             }
                             else
                             {
-                                PlayerBattle[i].unit.options.Add(newcat2);
+                                PlayerBattle[i].unit.options.Add(unitOption);
                             }
                         }
                     }
@@ -564,7 +564,7 @@ public class BattleMenu : MonoBehaviour
         {
             if (PlayerBattle[i].category.value > 0)
             {
-                DragArmy Drago = (DragArmy) PlayerBattle[i].Army.GetComponent("DragArmy");
+                DragArmy marker = (DragArmy) PlayerBattle[i].Army.GetComponent("DragArmy");
 
                 // Converts world size to map-image scale, where half a map width is 1.
                 var size = 1f/MapDat.MapWidth/2;
@@ -598,26 +598,26 @@ public class BattleMenu : MonoBehaviour
                     unit = 0;
                 }
 
-                var Draco = new CompanyAI();
+                var prefabAI = new CompanyAI();
 
                 if (PlayerBattle[i].Custom)
                 {
-                    Draco =
+                    prefabAI =
                         (CompanyAI)
                             BattleLibrary.UnitLibrary[UnitCustomize.CustomUnits[unit].LibraryId].ArmyPrefab.GetComponent
                                 ("CompanyAI");
                 }
                 else
                 {
-                    Draco =
+                    prefabAI =
                         (CompanyAI)
                             BattleLibrary.UnitLibrary[
                                 BattleLibrary.CategoryLibrary[category - 1].Units[unit]].ArmyPrefab.GetComponent(
                                     "CompanyAI");
                 }
 
-                float width = amount*Draco.Spacing;
-                float height = amount*Draco.SpacingRanks;
+                float width = amount*prefabAI.Spacing;
+                float height = amount*prefabAI.SpacingRanks;
 
                 var x = (size*width) + size*2;
                 var y = (size*height) + size*2;
@@ -625,9 +625,9 @@ public class BattleMenu : MonoBehaviour
                 var Ranks = float.Parse(PlayerBattle[i].rank.text);
 
                 // The ranks value trades depth for width: a higher rank value widens x and shrinks
-                // y. Drago.scale is the minimum marker size.
-                PlayerBattle[i].Army.transform.localScale = new Vector3(Mathf.Max(Drago.scale, y)/Ranks,
-                    Mathf.Max(Drago.scale, x)*Ranks, 1);
+                // y. marker.scale is the minimum marker size.
+                PlayerBattle[i].Army.transform.localScale = new Vector3(Mathf.Max(marker.scale, y)/Ranks,
+                    Mathf.Max(marker.scale, x)*Ranks, 1);
             }
         }
     }
