@@ -787,17 +787,17 @@ public class ThreadedMovement : MonoBehaviour
 				// the air and hidden.
 				if(Units[i].GroundHeight<TrueGroundHeight-0.1f)
 				{
-					bool meh=false;
+					bool nearNeighbour=false;
 					for(int j=0; j<8; j++)
 						{
 
 				float tgg=UnitGrid.TheGrid[UnitGrid.TheGrid[Units[i].Trans.GridPoint].Connections[j]].GroundBoost+UnitGrid.TheGrid[UnitGrid.TheGrid[Units[i].Trans.GridPoint].Connections[j]].GroundHeight;
 				if(Units[i].GroundHeight>tgg-0.45f)
 					{
-					meh=true;
+					nearNeighbour=true;
 					}
 						}
-					if(meh==false)
+					if(nearNeighbour==false)
 						{
 						groundornot=false;
 						}
@@ -1295,7 +1295,7 @@ public class ThreadedMovement : MonoBehaviour
 					for(int j=0; j<gpl; j++)
 					{
 						UnitGrid.GridPoint bub=UnitGrid.TheGrid[SGrid.NearObstacles[j]];
-						bool blargh=true;
+						bool blocking=true;
 						// Cliff-avoiding AI units also treat lower cells within 1.1 cells of drop
 						// as walls. Cells higher than the unit always block.
 						if(Units[unit].MyMaster.AvoidCliffs==false || Units[unit].InputMove==true ||  Units[unit].Trans.Grounded==false)
@@ -1306,7 +1306,7 @@ public class ThreadedMovement : MonoBehaviour
 							}
 							else
 							{
-								blargh=false;
+								blocking=false;
 							}
 							}
 						else
@@ -1318,14 +1318,14 @@ public class ThreadedMovement : MonoBehaviour
 								}
 								else
 								{
-									blargh=false;
+									blocking=false;
 								}
 								if(bub.GroundHeight>Units[unit].GroundHeight)
 								{
-								blargh=true;
+								blocking=true;
 								}
 							}
-						if(blargh==true)
+						if(blocking==true)
 						{
 						Ggj.x=bub.Position.x;
 						Ggj.y=0;
@@ -2212,13 +2212,13 @@ public class ThreadedMovement : MonoBehaviour
 	}
 	void CheckGridPoint(int unit)
 	{
-				int asd=Units[unit].ThreadedGrid;
-				asd=UnitGrid.GetGridPosition(Units[unit].Trans.Position);
-				if(Units[unit].Trans.GridPoint!=asd)
+				int cell=Units[unit].ThreadedGrid;
+				cell=UnitGrid.GetGridPosition(Units[unit].Trans.Position);
+				if(Units[unit].Trans.GridPoint!=cell)
 				{
 				// A step up of more than 2 into a new cell is refused, and the unit is put back on
 				// its old cell.
-				if(UnitGrid.TheGrid[asd].GroundHeight>UnitGrid.TheGrid[Units[unit].Trans.GridPoint].GroundHeight+2 && Units[unit].Trans.GridPoint!=0 && Units[unit].Trans.DeathOnLand==false)
+				if(UnitGrid.TheGrid[cell].GroundHeight>UnitGrid.TheGrid[Units[unit].Trans.GridPoint].GroundHeight+2 && Units[unit].Trans.GridPoint!=0 && Units[unit].Trans.DeathOnLand==false)
 				{
 					Units[unit].Trans.Position.x=UnitGrid.TheGrid[Units[unit].Trans.GridPoint].Position.x;
 					Units[unit].Trans.Position.y=UnitGrid.TheGrid[Units[unit].Trans.GridPoint].GroundHeight+UnitGrid.TheGrid[Units[unit].Trans.GridPoint].GroundBoost;
@@ -2232,17 +2232,17 @@ public class ThreadedMovement : MonoBehaviour
 					UnoccupyPosition(Units[unit].Trans.GridPoint,Units[unit].Trans,Units[unit].MyMaster.GridSpaces);
 					}
 				
-						OccupyPosition(asd,Units[unit].Trans,Units[unit].MyMaster.GridSpaces,Units[unit].MyMaster.ShowGSpace);
+						OccupyPosition(cell,Units[unit].Trans,Units[unit].MyMaster.GridSpaces,Units[unit].MyMaster.ShowGSpace);
 				
-					if(UnitGrid.TheGrid[asd].Occupied==false)
+					if(UnitGrid.TheGrid[cell].Occupied==false)
 						{
-						Units[unit].LastClear=asd;
+						Units[unit].LastClear=cell;
 						}
 					Units[unit].Trans.LastGridPoint=Units[unit].Trans.GridPoint;
-					Units[unit].Trans.GridPoint=asd;
+					Units[unit].Trans.GridPoint=cell;
 					// Entering a new cell requests a fresh path. A unit without a path copies one
 					// from a teammate in the same cell whose goal is within 10.
-					if(Units[unit].Surrounded==false || UnitGrid.TheGrid[asd].ObNear==true)
+					if(Units[unit].Surrounded==false || UnitGrid.TheGrid[cell].ObNear==true)
 					{
 					Units[unit].NeedPath=true;
 					
@@ -2377,7 +2377,7 @@ public class ThreadedMovement : MonoBehaviour
 		}
 		void DoBomb()
 		{
-		Vector3 WTFHIT=zero;
+		Vector3 push=zero;
 		if(BombedDudes.Count>0)
 		{
 		for(int i=0; i<BombedDudes.Count; i++)
@@ -2388,9 +2388,9 @@ public class ThreadedMovement : MonoBehaviour
 				{
 				// Knock-back points away from the blast centre, tilted upward by 0.6, with random
 				// force from 1000 to 2399.
-				WTFHIT=(BombedDudes[i].Position-DeathShockWave.BCenter).normalized;
-				WTFHIT.y+=0.6f;
-				BombedDudes[i].Sold.MyMaster.ApplyFlyForce(BombedDudes[i].Sold,WTFHIT,1000+brnd.Next(0,1400));
+				push=(BombedDudes[i].Position-DeathShockWave.BCenter).normalized;
+				push.y+=0.6f;
+				BombedDudes[i].Sold.MyMaster.ApplyFlyForce(BombedDudes[i].Sold,push,1000+brnd.Next(0,1400));
 				BombedDudes[i].Sold.BleedNow=true;
 				}
 				}
