@@ -18,7 +18,7 @@ public class ColliderSpawn : MonoBehaviour {
 		if (Colliders.Count < UnitCue.Count) {
 			int diff=UnitCue.Count-Colliders.Count;
 			for(int i=0;i<diff;i++){
-				GameObject obj=(GameObject)Instantiate(ColSpawn,pos,rot);
+				GameObject obj=Instantiate(ColSpawn,pos,rot);
 				UnitIndividual ind=(UnitIndividual)obj.GetComponent("UnitIndividual");
 				Colliders.Add (ind);
 			}

@@ -16,10 +16,10 @@ public class ZoomUI : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		float pScale = Scale;
-		float updatemode = Input.GetAxis("Mouse ScrollWheel");
+		float scroll = Input.GetAxis("Mouse ScrollWheel");
 		// A zoom step that would pass 20 is dropped whole rather than clamped.
-		if(Scale + (updatemode*Scale*0.5f) < 20f){
-			Scale += updatemode*Scale*0.5f;
+		if(Scale + (scroll*Scale*0.5f) < 20f){
+			Scale += scroll*Scale*0.5f;
 			Scale = Mathf.Max(1.1f,Scale);
 			Scale = Mathf.Min(20f,Scale);
 			mytrans.localScale = new Vector3(Scale, Scale, Scale);
@@ -37,7 +37,7 @@ public class ZoomUI : MonoBehaviour {
 			Piv = new Vector2(x,y);
 			// At the minimum scale the panel is not shifted, so zooming out does not drift it.
 			if(Scale > 1.1f){
-				mytrans.position -= new Vector3(Piv.x*updatemode*cw * cs,Piv.y*updatemode*cw * cs,0f);
+				mytrans.position -= new Vector3(Piv.x*scroll*cw * cs,Piv.y*scroll*cw * cs,0f);
 			}
 		}
 	}
