@@ -494,15 +494,15 @@ public class CompanyAI : MonoBehaviour
 					// from the previous target, so each target lists only current attackers.
 					if (this.EnemyCompany != this.LastEnemy && !this.NoCombat)
 					{
-						CompanyAI companyAI2 = (CompanyAI)base.GetComponent("CompanyAI");
-						if (!companyAI2.NoCombat)
+						CompanyAI thisCompany = (CompanyAI)base.GetComponent("CompanyAI");
+						if (!thisCompany.NoCombat)
 						{
 							if (this.LastEnemy != null)
 							{
-								this.LastEnemy.CurrentEnemies.Remove(companyAI2);
+								this.LastEnemy.CurrentEnemies.Remove(thisCompany);
 							}
 							this.LastEnemy = this.EnemyCompany;
-							this.EnemyCompany.CurrentEnemies.Add(companyAI2);
+							this.EnemyCompany.CurrentEnemies.Add(thisCompany);
 						}
 					}
 					// Retreat when OutNumer reaches Cowardice, for example OutNumer 3 with the
