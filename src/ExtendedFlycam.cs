@@ -123,8 +123,8 @@ public class ExtendedFlycam : MonoBehaviour
 			float dts = (p.x - center.x);
 			// Half the grid extent in world units, less CamRestrict, is the allowed distance from
 			// center on X and Z.
-			float array = (UnitGrid.gs * (1.0f / UnitGrid.us)) / 2;
-			float gc = array - (CamRestrict);
+			float halfExtent = (UnitGrid.gs * (1.0f / UnitGrid.us)) / 2;
+			float gc = halfExtent - (CamRestrict);
 
 			if (dts > gc)
 			{
@@ -173,8 +173,7 @@ public class ExtendedFlycam : MonoBehaviour
 		Point.y = 2000;
 		Physics.Raycast(Point, Vector3.down,out hit, 99999f, GroundCollision);
 		// With no hit this gives the default hit point, so the floor is taken as 0.
-		float h = hit.point.y;
-		return h;
+		return hit.point.y;
 	}
 
 	void OnGUI()
