@@ -45,7 +45,7 @@ public class AutoCinematic : MonoBehaviour {
 		
 		// -1 means no unit has been picked as the closest one yet, so FindFocus skips that
 		// override.
-		meet=-1;
+		closestUnit=-1;
 		
 		lastteamfocus=-1;
 		ms=(MousetimeC)GetComponent("MousetimeC");
@@ -145,16 +145,16 @@ public class AutoCinematic : MonoBehaviour {
 			else nulltimer=0;
 			
 			// When a shot ends, up to 5000 random units are sampled for the smallest edst not on
-			// the last focused team; meet keeps that unit's index.
+			// the last focused team; closestUnit keeps that unit's index.
 			if (timer<=0){
 				var closest=2000f;
 				
 				if (!attack){
 				for (int i=0;i<Mathf.Min(5000,ThreadedMovement.Units.Count);i++){
-					var num=Random.Range(0,ThreadedMovement.Units.Count);
-					if (ThreadedMovement.Units[num].edst<closest && ThreadedMovement.Units[num].Team!=lastteamfocus){
-						closest=ThreadedMovement.Units[num].edst;
-						meet=num;
+					var unitIndex=Random.Range(0,ThreadedMovement.Units.Count);
+					if (ThreadedMovement.Units[unitIndex].edst<closest && ThreadedMovement.Units[unitIndex].Team!=lastteamfocus){
+						closest=ThreadedMovement.Units[unitIndex].edst;
+						closestUnit=unitIndex;
 					}
 				}
 				}
@@ -176,7 +176,7 @@ public class AutoCinematic : MonoBehaviour {
 		}
 	}
 	
-	int meet;
+	int closestUnit;
 	
 	/// <summary>
 	/// Places the camera at a random offset from the focus, scaled by speed, start height and
@@ -246,7 +246,7 @@ public class AutoCinematic : MonoBehaviour {
 		for (int j=0;j<ThreadedMovement.Units.Count;j++){
 			
 			if (lastbest<3){
-				var itemjnum=Random.Range(0,ThreadedMovement.Units.Count);
+				var unitIndex=Random.Range(0,ThreadedMovement.Units.Count);
 			
 			
 			
@@ -254,43 +254,43 @@ public class AutoCinematic : MonoBehaviour {
 			
 			// A ranged unit loses a point if the previous focus was also ranged, which varies the
 			// shots.
-			if (ThreadedMovement.Units[itemjnum].MyMaster.Ranged && lastranged==ThreadedMovement.Units[itemjnum].MyMaster.Ranged){
+			if (ThreadedMovement.Units[unitIndex].MyMaster.Ranged && lastranged==ThreadedMovement.Units[unitIndex].MyMaster.Ranged){
 				DudeRelevance=-1;
 			}
 			
-			if (ThreadedMovement.Units[itemjnum].HP>0){
+			if (ThreadedMovement.Units[unitIndex].HP>0){
 				DudeRelevance++;
 				
 				if (attack){
 					if (!shuffleanims){
-					if (ThreadedMovement.Units[itemjnum].Attacking){
+					if (ThreadedMovement.Units[unitIndex].Attacking){
 						
 						DudeRelevance++;
 					}
 					}
 					else{
-						if (ThreadedMovement.Units[itemjnum].Trans.Animation==ThreadedMovement.Units[itemjnum].MyMaster.RunAnimId){
+						if (ThreadedMovement.Units[unitIndex].Trans.Animation==ThreadedMovement.Units[unitIndex].MyMaster.RunAnimId){
 							DudeRelevance++;
 						}
 					}
 				}
-				else if (!ThreadedMovement.Units[itemjnum].Surrounded){
+				else if (!ThreadedMovement.Units[unitIndex].Surrounded){
 					DudeRelevance++;
 				}
 				
-				if (ThreadedMovement.Units[itemjnum].Team!=lastteamfocus){
+				if (ThreadedMovement.Units[unitIndex].Team!=lastteamfocus){
 					DudeRelevance++;
 				}
 				
 				if (DudeRelevance>lastbest){
 					lastbest=DudeRelevance;
-				CharacterFocus=ThreadedMovement.Units[itemjnum].Trans;
+				CharacterFocus=ThreadedMovement.Units[unitIndex].Trans;
 				
 				localfocus=true;
 				LocationFocus=CharacterFocus.Position;
 				
-				if (ThreadedMovement.Units[itemjnum].Enemy!=null && ThreadedMovement.Units[itemjnum].Attacking){
-						EnemyFocus=ThreadedMovement.Units[itemjnum].Enemy.Trans;
+				if (ThreadedMovement.Units[unitIndex].Enemy!=null && ThreadedMovement.Units[unitIndex].Attacking){
+						EnemyFocus=ThreadedMovement.Units[unitIndex].Enemy.Trans;
 					}
 				
 					LocationFocus.y+=CharacterFocus.Sold.MyMaster.CharacterHeight;
@@ -303,8 +303,8 @@ public class AutoCinematic : MonoBehaviour {
 		}
 		
 		// When no one is fighting, the closest unit found in Update replaces the scored pick.
-		if (!attack && meet>=0){
-			CharacterFocus=ThreadedMovement.Units[meet].Trans;
+		if (!attack && closestUnit>=0){
+			CharacterFocus=ThreadedMovement.Units[closestUnit].Trans;
 			LocationFocus=CharacterFocus.Position;
 			LocationFocus.y+=CharacterFocus.Sold.MyMaster.CharacterHeight;
 			DudeHeight=CharacterFocus.Sold.MyMaster.CharacterHeight;
@@ -367,23 +367,23 @@ public class AutoCinematic : MonoBehaviour {
 	/// speeds up to 10. Enemy focus is only given to shots starting below 9.
 	/// </summary>
 	void GenerateShot(){
-		CamShot itemx=new CamShot();
-		itemx.Direction=new Vector3(-1+Random.value*2,0,-1+Random.value*2);
+		CamShot shot=new CamShot();
+		shot.Direction=new Vector3(-1+Random.value*2,0,-1+Random.value*2);
 		if (Random.value>0.5f){
-			itemx.Direction.y=-0.5f+Random.value*1.5f;
+			shot.Direction.y=-0.5f+Random.value*1.5f;
 		}
 		if (Random.value>0)
-			itemx.TargetFocus=true;
-		itemx.ShotTime=3+Random.value*6;
+			shot.TargetFocus=true;
+		shot.ShotTime=3+Random.value*6;
 		if (Random.value>0.4f){
-			itemx.GroundHeightStart=Random.value*20;
+			shot.GroundHeightStart=Random.value*20;
 		}
 		if (Random.value>0.4f){
-			itemx.Speed=Random.value*(4+itemx.GroundHeightStart*0.6f);
+			shot.Speed=Random.value*(4+shot.GroundHeightStart*0.6f);
 		}
-		if (Random.value>0.5f && itemx.GroundHeightStart<9){
-			itemx.EnemyFocus=true;
+		if (Random.value>0.5f && shot.GroundHeightStart<9){
+			shot.EnemyFocus=true;
 		}
-		Shots.Add(itemx);
+		Shots.Add(shot);
 	}
 }
