@@ -165,17 +165,17 @@ public class LavaFlow : MonoBehaviour {
 
             hnorm = hit.normal;
 
-            GameObject lav = Instantiate(LavaBranch, LavRef.position, LavRef.rotation) as GameObject;
+            GameObject lav = Instantiate(LavaBranch, LavRef.position, LavRef.rotation);
 
-            LavaSettle ll = (LavaSettle)lav.transform.GetComponent("LavaSettle");
+            LavaSettle settle = (LavaSettle)lav.transform.GetComponent("LavaSettle");
 
             float rh = gravmlt + 0.1f;
 
-            ll.groundnorm = hit.normal;
+            settle.groundnorm = hit.normal;
 
-            ll.DestroyTime = TrailerLife;
+            settle.DestroyTime = TrailerLife;
 
-            ll.ScaleSpeed = 0.6f;
+            settle.ScaleSpeed = 0.6f;
 
             lastpos = transform.position;
 

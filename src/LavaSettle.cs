@@ -46,11 +46,11 @@ public class LavaSettle : MonoBehaviour {
         // normal, then keeps sinking slowly.
         if (transform.localScale.z < sc*5)
         {
-            Vector3 sc = transform.localScale;
+            Vector3 scale = transform.localScale;
 
-            sc.z += ScaleSpeed * Time.deltaTime;
+            scale.z += ScaleSpeed * Time.deltaTime;
 
-            transform.localScale = sc;
+            transform.localScale = scale;
 
             transform.position -= (groundnorm * 0.04f * ScaleSpeed) * Time.deltaTime;
 
@@ -75,11 +75,11 @@ public class LavaSettle : MonoBehaviour {
                 NewMat();
             }
 
-            float vol = Mathf.Max(0,1 - (dtimer / 15));
+            float glow = Mathf.Max(0,1 - (dtimer / 15));
 
-            if(vol > 0)
+            if(glow > 0)
             {
-                mat.SetFloat("emis", vol * 1.7f);
+                mat.SetFloat("emis", glow * 1.7f);
             }
             else if(transform.GetComponent<Renderer>().sharedMaterial != solid)
             {
