@@ -52,7 +52,7 @@ public class AvalancheSpawn : MonoBehaviour {
 				var pos=transform.position;
 				pos.x+=RockOffset.x*Random.value;
 				pos.z+=RockOffset.z*Random.value;
-				var go=(GameObject)Instantiate(Rock,pos,transform.rotation);
+				var go=Instantiate(Rock,pos,transform.rotation);
 				var rnd=(Random.value*0.5f)+0.5f;
 				go.transform.localScale=new Vector3(go.transform.localScale.x*rnd,go.transform.localScale.y*rnd,go.transform.localScale.z*rnd);
 				var cmp=go.transform.GetComponent<BoxObstacle>();

@@ -145,8 +145,8 @@ public class CrowdSounds : MonoBehaviour {
 		float dist=Vector3.Distance(transform.position,averagePosition);
 		
 		// The volume term saturates at 1 once the summed volume reaches 2500, so 1250 gives 0.5.
-		float vdist=Mathf.Min(1, (float)averageVolume/2500);
-		float vcdist=Mathf.Min(1, (float)averageVolume/1000);
+		float vdist=Mathf.Min(1, averageVolume/2500);
+		float vcdist=Mathf.Min(1, averageVolume/1000);
 		Vector3 desposition=averagePosition;
 		desposition=Vector3.Lerp(desposition,Cam.position,vdist);
 		desposition=averagePosition;

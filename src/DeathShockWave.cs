@@ -287,7 +287,7 @@ public class DeathShockWave : MonoBehaviour {
 		if(ExplosionPrefab!=null)
 		{
 			GameObject ssp;
-			ssp = (GameObject)Instantiate(ExplosionPrefab,NewBomb.CenterVector,transform.rotation);
+			ssp = Instantiate(ExplosionPrefab,NewBomb.CenterVector,transform.rotation);
 		}
 
 		NewBomb.MaxDistance = MaxDistance;

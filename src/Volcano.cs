@@ -17,7 +17,7 @@ public class Volcano : MonoBehaviour {
 			// Random.value can return exactly 1, so the index is capped at the last spawn point;
 			// an empty SpawnPoints array fails here.
 			int spawnid = Mathf.Min((int)(Random.value * SpawnPoints.Length), SpawnPoints.Length - 1);
-			GameObject obj = Instantiate(Lava, SpawnPoints[spawnid].position, SpawnPoints[spawnid].rotation) as GameObject;
+			GameObject obj = Instantiate(Lava, SpawnPoints[spawnid].position, SpawnPoints[spawnid].rotation);
 			// stimer starts at zero, so the first lava drops on the first frame, then every
 			// SpawnTime seconds.
 			stimer = SpawnTime;
