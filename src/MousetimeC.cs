@@ -61,9 +61,9 @@ public class MousetimeC : MonoBehaviour {
 	public float rotationY = 0F;
 
 	/// <summary>
-	/// The dis.
+	/// Whether the parent look script is disabled.
 	/// </summary>
-	private bool dis;
+	private bool parentDisabled;
 	
 	/// <summary>
 	/// Sensitivity and smoothing come from saved player settings; the inspector values are
@@ -100,17 +100,17 @@ public class MousetimeC : MonoBehaviour {
 	void LateUpdate ()
 		{
 
-		// The child stops turning while its parent look script is disabled. With no parent, dis
+		// The child stops turning while its parent look script is disabled. With no parent, parentDisabled
 		// stays false.
 		if (Parent)
 						if (Parent.enabled) {
-								dis = false;
+								parentDisabled = false;
 						} else {
-								dis = true;
+								parentDisabled = true;
 						}
 		
 
-		if (!dis) {
+		if (!parentDisabled) {
 			if (axes == RotationAxes.MouseX)
 			{
 			rotationX += Input.GetAxis("Mouse X") * sensitivityX;

@@ -182,7 +182,7 @@ public class WeatherGenerator : MonoBehaviour
 
         if (GiveMeWeather)
         {
-            IntializeW();
+            InitializeWeather();
             GiveMeWeather = false;
 
         }
@@ -278,11 +278,11 @@ public class WeatherGenerator : MonoBehaviour
         CurrentWeatherCol = Weathers[CurrentWeather];
         // Colours are snapped rather than blended so a freshly generated day starts in its weather
         // at once.
-        IntializeW();
+        InitializeWeather();
     }
 
 
-    void IntializeW()
+    void InitializeWeather()
     {
 
 
