@@ -92,8 +92,7 @@ public class AudioLimit : MonoBehaviour {
 			value = Mathf.Max (value, vol);
 		}
 
-		float ret = value;
-		return ret;
+		return value;
 	}
 
 
@@ -121,12 +120,9 @@ public class AudioLimit : MonoBehaviour {
 		}
 
 
-		float result;
 		Output1 = Mathf.Max (Output1, Output2);
 
-		result = Output1;
-
-		return result;
+		return Output1;
 	}
 
 }

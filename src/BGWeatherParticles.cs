@@ -129,9 +129,7 @@ public class BGWeatherParticles : MonoBehaviour {
 			var combine=new List<CombineInstance>();
 			for (int i=0;i<GenerateMesh.Length;i++){
 				CombineInstance combine1 = new CombineInstance();
-				Mesh theMesh;
-				theMesh = GenerateMesh[i].GetComponent<MeshFilter>().mesh;
-				combine1.mesh=theMesh;
+				combine1.mesh=GenerateMesh[i].GetComponent<MeshFilter>().mesh;
 				var temp = GenerateMesh[i].transform.parent;
 				// Each renderer is moved to its grandparent while its local position and rotation
 				// are read, and is then put back under its own parent.
@@ -144,8 +142,7 @@ public class BGWeatherParticles : MonoBehaviour {
 				pos.x*=transform.lossyScale.x;
 				pos.y*=transform.lossyScale.y;
 				pos.z*=transform.lossyScale.z;
-				Matrix4x4 m=Matrix4x4.TRS(pos,rot,scl);
-				combine1.transform=m;
+				combine1.transform=Matrix4x4.TRS(pos,rot,scl);
 				combine.Add(combine1);
 				GenerateMesh[i].transform.parent = temp;
 			}
