@@ -38,7 +38,7 @@ public class AutoCinematic : MonoBehaviour {
 	
 	void Start () {
 
-		if (Languages.SelectedLanguage==1){
+		if (Languages.SelectedLanguage==(int)LanguageSelect.Chinese){
 			PressAny.gameObject.GetComponent<UnityEngine.UI.Text>().text="按任意键开始游戏";
 		}
 		

@@ -52,11 +52,11 @@ public class InGameMenu : MonoBehaviour {
 
         t2.fontSize = (int)((float)t2.fontSize * 0.65f);
 
-        if(Languages.SelectedLanguage == 0)
+        if(Languages.SelectedLanguage == (int)LanguageSelect.English)
         {
             t2.text = "Loading Units, Please Wait..";
         }
-        if (Languages.SelectedLanguage == 1)
+        if (Languages.SelectedLanguage == (int)LanguageSelect.Chinese)
         {
             t2.text = "下载人物..";
         }
@@ -76,22 +76,22 @@ public class InGameMenu : MonoBehaviour {
 
         if (Cinimatic)
         {
-            if (Languages.SelectedLanguage == 0)
+            if (Languages.SelectedLanguage == (int)LanguageSelect.English)
             {
                 CiniText.text = "Cinematic Mode On";
             }
-            if (Languages.SelectedLanguage == 1)
+            if (Languages.SelectedLanguage == (int)LanguageSelect.Chinese)
             {
                 CiniText.text = "电影模式开启";
             }
         }
         else
         {
-            if (Languages.SelectedLanguage == 0)
+            if (Languages.SelectedLanguage == (int)LanguageSelect.English)
             {
                 CiniText.text = "Cinematic Mode Off";
             }
-            if (Languages.SelectedLanguage == 1)
+            if (Languages.SelectedLanguage == (int)LanguageSelect.Chinese)
             {
                 CiniText.text = "关闭剧场模式";
             }
@@ -132,7 +132,7 @@ public class InGameMenu : MonoBehaviour {
 
                         PressK.GetComponent<Text>().text = "Press " + CustomControl.StartBattle + " To Start Battle";
 
-                        if (Languages.SelectedLanguage == 1)
+                        if (Languages.SelectedLanguage == (int)LanguageSelect.Chinese)
                         {
                             PressK.GetComponent<Text>().text = "按 " + CustomControl.StartBattle + " 发起战役";
 

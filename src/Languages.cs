@@ -92,7 +92,7 @@ public class Languages : MonoBehaviour {
         {
             mytext.text = AllLanguages[SelectedLanguage];
         }
-        else if(mytext && SelectedLanguage == 1)
+        else if(mytext && SelectedLanguage == (int)LanguageSelect.Chinese)
         {
 
             if (mytext.text == "Exit To Menu")

@@ -115,7 +115,7 @@ public class SlowTime : MonoBehaviour {
 			if (!Victorious.gameObject.activeInHierarchy) {
 				Victorious.gameObject.SetActive (true);
 				Victorious.text = Teams [lastteam].TeamName + " Is Victorious!";
-				if(Languages.SelectedLanguage == 1){
+				if(Languages.SelectedLanguage == (int)LanguageSelect.Chinese){
 					Victorious.text = Teams [lastteam].TeamName + " 获胜";
 				}
 						CompanyAI.BattleOver = true;
@@ -154,11 +154,11 @@ public class SlowTime : MonoBehaviour {
 				}
 
 				if (!InGameMenu.Cinimatic) {
-					if (Languages.SelectedLanguage == 0) {
+					if (Languages.SelectedLanguage == (int)LanguageSelect.English) {
 						GUI.Label (new Rect (0, ypos, 700, 40), Teams [i].TeamName + ": Remaining: " + Teams [i].UnitsLeft + ".  Enemies Killed: " + kills);
 					}
 
-					if (Languages.SelectedLanguage == 1) {
+					if (Languages.SelectedLanguage == (int)LanguageSelect.Chinese) {
 						GUI.Label (new Rect (0, ypos, 700, 40), Teams [i].TeamName + ": 剩余: " + Teams [i].UnitsLeft + ".  歼灭敌军: " + kills);
 					}
 				}
