@@ -56,10 +56,9 @@ public class AvalancheSpawn : MonoBehaviour {
 				var rnd=(Random.value*0.5f)+0.5f;
 				go.transform.localScale=new Vector3(go.transform.localScale.x*rnd,go.transform.localScale.y*rnd,go.transform.localScale.z*rnd);
 				var cmp=go.transform.GetComponent<BoxObstacle>();
-				var g=cmp.GridRange*rnd;
 				
 				// The obstacle's grid range shrinks with the rock's scale but never drops below 1.
-				cmp.GridRange=Mathf.Max(1,(int)g);
+				cmp.GridRange=Mathf.Max(1,(int)(cmp.GridRange*rnd));
 				
 				atimer2=0.7f;
 				amountspawned++;
