@@ -130,7 +130,7 @@ public class BGWeatherParticles : MonoBehaviour {
 			for (int i=0;i<GenerateMesh.Length;i++){
 				CombineInstance combine1 = new CombineInstance();
 				combine1.mesh=GenerateMesh[i].GetComponent<MeshFilter>().mesh;
-				var temp = GenerateMesh[i].transform.parent;
+				var parent = GenerateMesh[i].transform.parent;
 				// Each renderer is moved to its grandparent while its local position and rotation
 				// are read, and is then put back under its own parent.
 				GenerateMesh[i].transform.parent = GenerateMesh[i].transform.parent.parent;
@@ -144,7 +144,7 @@ public class BGWeatherParticles : MonoBehaviour {
 				pos.z*=transform.lossyScale.z;
 				combine1.transform=Matrix4x4.TRS(pos,rot,scl);
 				combine.Add(combine1);
-				GenerateMesh[i].transform.parent = temp;
+				GenerateMesh[i].transform.parent = parent;
 			}
 			var combined=combine.ToArray();
 			// The mesh combined last frame is destroyed once it is replaced.

@@ -26,13 +26,13 @@ public class ImpactSound : MonoBehaviour {
 		if (tryplay)
 		{
 			tryplay = false;
-			GameObject[] colliders = GameObject.FindGameObjectsWithTag("impact");
+			GameObject[] impacts = GameObject.FindGameObjectsWithTag("impact");
 			bool pass = false;
-			for (int i = 0; i < colliders.Length;i++)
+			for (int i = 0; i < impacts.Length;i++)
 			{
 				// With limiting on, a sound plays only if this object is among the first four
 				// tagged "impact" found.
-				if (!pass && colliders[i].transform == transform && i < 4)
+				if (!pass && impacts[i].transform == transform && i < 4)
 				{
 					pass = true;
 				}

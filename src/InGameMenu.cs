@@ -48,17 +48,17 @@ public class InGameMenu : MonoBehaviour {
 
         Text t = (Text)PressK.GetComponent("Text");
 
-        Text t2 = (Text)LoadingUnits.GetComponent("Text");
+        Text loadingText = (Text)LoadingUnits.GetComponent("Text");
 
-        t2.fontSize = (int)((float)t2.fontSize * 0.65f);
+        loadingText.fontSize = (int)((float)loadingText.fontSize * 0.65f);
 
         if(Languages.SelectedLanguage == (int)LanguageSelect.English)
         {
-            t2.text = "Loading Units, Please Wait..";
+            loadingText.text = "Loading Units, Please Wait..";
         }
         if (Languages.SelectedLanguage == (int)LanguageSelect.Chinese)
         {
-            t2.text = "下载人物..";
+            loadingText.text = "下载人物..";
         }
 
 

@@ -25,7 +25,7 @@ public class KillUnitCollision : MonoBehaviour {
 		Grids=new List<int>();
 		NextGrids=new List<int>();
 		NextGrids2=new List<int>();
-		AllTime=new List<int>();
+		MarkedCells=new List<int>();
 	}
 
 	private float etimer;
@@ -59,7 +59,7 @@ public class KillUnitCollision : MonoBehaviour {
 			if(UnitGrid.TheGrid[grid].DamageZone<=0)
 			{
 				UnitGrid.TheGrid[grid].DamageZone=1000;
-				AllTime.Add (grid);
+				MarkedCells.Add (grid);
 				
 				Grids.Add(grid);
 				NextGrids.Add(grid);
@@ -86,9 +86,9 @@ public class KillUnitCollision : MonoBehaviour {
                             {	
 								UnitGrid.TheGrid[UnitGrid.TheGrid[NextGrids2[k]].Connections[i]].DamageZone=1000;
 								
-								// AllTime collects every cell ever marked and is never trimmed, so
+								// MarkedCells collects every cell ever marked and is never trimmed, so
 								// Expired can clear the full trail.
-								AllTime.Add (UnitGrid.TheGrid[NextGrids2[k]].Connections[i]);
+								MarkedCells.Add (UnitGrid.TheGrid[NextGrids2[k]].Connections[i]);
 								
 								NextGrids.Add(UnitGrid.TheGrid[NextGrids2[k]].Connections[i]);
 								Grids.Add (UnitGrid.TheGrid[NextGrids2[k]].Connections[i]);
@@ -117,7 +117,7 @@ public class KillUnitCollision : MonoBehaviour {
 
 	private int times;
 
-	private List<int> AllTime;
+	private List<int> MarkedCells;
 
 	private void Expired(){
 
@@ -127,9 +127,9 @@ public class KillUnitCollision : MonoBehaviour {
 		{
 			UnitGrid.TheGrid[grid].DamageZone=0;
 			
-			for(int i=0;i<AllTime.Count;i++)
+			for(int i=0;i<MarkedCells.Count;i++)
 			{
-				UnitGrid.TheGrid[AllTime[i]].DamageZone=0;
+				UnitGrid.TheGrid[MarkedCells[i]].DamageZone=0;
 			}
 		}
 

@@ -38,11 +38,11 @@ public class MusicPlayer : MonoBehaviour {
 
         LastSong = -1;
 
-        GameObject gs = new GameObject("music");
-        GameObject gs2 = new GameObject("music2");
+        GameObject musicObject = new GameObject("music");
+        GameObject music2Object = new GameObject("music2");
 
-        source = gs.AddComponent<AudioSource>();
-        source2 = gs2.AddComponent<AudioSource>();
+        source = musicObject.AddComponent<AudioSource>();
+        source2 = music2Object.AddComponent<AudioSource>();
 
     }
 	
