@@ -95,27 +95,27 @@ public class BGWeatherParticles : MonoBehaviour {
 	    if (sptimer>SpawnRate){
 	    sptimer=0;
 	    
-	    var c=1;
+	    var count=1;
 	    if (SpawnRate==0){
-	        c=ExpectedAmount;
+	        count=ExpectedAmount;
 	    }
 	    else{
-	    c+=(int)(delt/SpawnRate);
+	    count+=(int)(delt/SpawnRate);
 	    }
 	   
 	   
-	   c=Mathf.Min(c,ExpectedAmount);
-	        for (int i=0;i<c;i++){
-				var o=new WeatherPart();
-				o.Position=mypos;
-				o.Position.x+=SpawnOffset.x;
-				o.Position.y+=SpawnOffset.y;
-				o.Position.z+=SpawnOffset.z;
-				o.Position.x+=(SpawnRadius.x*Random.value-SpawnRadius.x*0.5f);
-				o.Position.y+=(SpawnRadius.y*Random.value-SpawnRadius.y*0.5f);
-				o.Position.z+=(SpawnRadius.z*Random.value-SpawnRadius.z*0.5f);
-				o.Rotation=camrot;
-				Parts.Add(o);
+	   count=Mathf.Min(count,ExpectedAmount);
+	        for (int i=0;i<count;i++){
+				var part=new WeatherPart();
+				part.Position=mypos;
+				part.Position.x+=SpawnOffset.x;
+				part.Position.y+=SpawnOffset.y;
+				part.Position.z+=SpawnOffset.z;
+				part.Position.x+=(SpawnRadius.x*Random.value-SpawnRadius.x*0.5f);
+				part.Position.y+=(SpawnRadius.y*Random.value-SpawnRadius.y*0.5f);
+				part.Position.z+=(SpawnRadius.z*Random.value-SpawnRadius.z*0.5f);
+				part.Rotation=camrot;
+				Parts.Add(part);
 			}
 		}
 		}

@@ -45,7 +45,7 @@ public class WindAbility : MonoBehaviour {
 				// about 20 times a second.
 				timer = 0.05f;
 				Vector3 Start = transform.position;
-				Vector3 LL = Start;
+				Vector3 rayStart = Start;
 				Vector3 Up = transform.up;
 				Vector3 Right = transform.right;
 				Vector3 Forward = transform.forward;
@@ -58,16 +58,16 @@ public class WindAbility : MonoBehaviour {
 				// rays land in its cell.
 				Solds.Clear();
 				for(int i = 0; i < 40; i++){
-					LL = Start;
-					LL -= Right * (Width/2f);
-					LL -= Up * (Width/2f); //Places it to the norm
-					LL += Right * (Width * Random.value);
-					LL += Up * (Width * Random.value);
+					rayStart = Start;
+					rayStart -= Right * (Width/2f);
+					rayStart -= Up * (Width/2f); //Places it to the norm
+					rayStart += Right * (Width * Random.value);
+					rayStart += Up * (Width * Random.value);
 					RaycastHit Hit = new RaycastHit();
 					// A ray that hits nothing leaves Hit.transform null, so a random point along
 					// the beam is used instead.
-					Physics.Raycast(LL,Forward,out Hit,Current,Ground);
-					Vector3 FinalPos = LL + (Forward * (Current * Random.value));
+					Physics.Raycast(rayStart,Forward,out Hit,Current,Ground);
+					Vector3 FinalPos = rayStart + (Forward * (Current * Random.value));
 					if(Hit.transform){
 						FinalPos = Hit.point;
 					}
