@@ -95,27 +95,27 @@ public class BGWeatherParticles : MonoBehaviour {
 	    if (sptimer>SpawnRate){
 	    sptimer=0;
 	    
-	    var c=1;
+	    var count=1;
 	    if (SpawnRate==0){
-	        c=ExpectedAmount;
+	        count=ExpectedAmount;
 	    }
 	    else{
-	    c+=(int)(delt/SpawnRate);
+	    count+=(int)(delt/SpawnRate);
 	    }
 	   
 	   
-	   c=Mathf.Min(c,ExpectedAmount);
-	        for (int i=0;i<c;i++){
-				var o=new WeatherPart();
-				o.Position=mypos;
-				o.Position.x+=SpawnOffset.x;
-				o.Position.y+=SpawnOffset.y;
-				o.Position.z+=SpawnOffset.z;
-				o.Position.x+=(SpawnRadius.x*Random.value-SpawnRadius.x*0.5f);
-				o.Position.y+=(SpawnRadius.y*Random.value-SpawnRadius.y*0.5f);
-				o.Position.z+=(SpawnRadius.z*Random.value-SpawnRadius.z*0.5f);
-				o.Rotation=camrot;
-				Parts.Add(o);
+	   count=Mathf.Min(count,ExpectedAmount);
+	        for (int i=0;i<count;i++){
+				var part=new WeatherPart();
+				part.Position=mypos;
+				part.Position.x+=SpawnOffset.x;
+				part.Position.y+=SpawnOffset.y;
+				part.Position.z+=SpawnOffset.z;
+				part.Position.x+=(SpawnRadius.x*Random.value-SpawnRadius.x*0.5f);
+				part.Position.y+=(SpawnRadius.y*Random.value-SpawnRadius.y*0.5f);
+				part.Position.z+=(SpawnRadius.z*Random.value-SpawnRadius.z*0.5f);
+				part.Rotation=camrot;
+				Parts.Add(part);
 			}
 		}
 		}
@@ -129,10 +129,8 @@ public class BGWeatherParticles : MonoBehaviour {
 			var combine=new List<CombineInstance>();
 			for (int i=0;i<GenerateMesh.Length;i++){
 				CombineInstance combine1 = new CombineInstance();
-				Mesh theMesh;
-				theMesh = GenerateMesh[i].GetComponent<MeshFilter>().mesh;
-				combine1.mesh=theMesh;
-				var temp = GenerateMesh[i].transform.parent;
+				combine1.mesh=GenerateMesh[i].GetComponent<MeshFilter>().mesh;
+				var parent = GenerateMesh[i].transform.parent;
 				// Each renderer is moved to its grandparent while its local position and rotation
 				// are read, and is then put back under its own parent.
 				GenerateMesh[i].transform.parent = GenerateMesh[i].transform.parent.parent;
@@ -144,10 +142,9 @@ public class BGWeatherParticles : MonoBehaviour {
 				pos.x*=transform.lossyScale.x;
 				pos.y*=transform.lossyScale.y;
 				pos.z*=transform.lossyScale.z;
-				Matrix4x4 m=Matrix4x4.TRS(pos,rot,scl);
-				combine1.transform=m;
+				combine1.transform=Matrix4x4.TRS(pos,rot,scl);
 				combine.Add(combine1);
-				GenerateMesh[i].transform.parent = temp;
+				GenerateMesh[i].transform.parent = parent;
 			}
 			var combined=combine.ToArray();
 			// The mesh combined last frame is destroyed once it is replaced.
