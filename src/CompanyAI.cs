@@ -613,278 +613,278 @@ public class CompanyAI : MonoBehaviour
 		}
 		if (this.AddCharacter)
 		{
-			for (int num7 = 0; num7 < this.Units.Count; num7++)
+			for (int unit = 0; unit < this.Units.Count; unit++)
 			{
 				// Hands every soldier's transform to the shared renderer once, on the first frame
 				// after Start.
-				CharacterRenderer.AllCharacters[this.characterslot].CharacterRenders.Add(this.Units[num7].Trans);
-				this.Units[num7].Trans.Animation = this.IdleAnimId;
-				this.Units[num7].Trans.Speed = this.IdleAnimationSpeed;
-				this.Units[num7].PlayDeath = true;
+				CharacterRenderer.AllCharacters[this.characterslot].CharacterRenders.Add(this.Units[unit].Trans);
+				this.Units[unit].Trans.Animation = this.IdleAnimId;
+				this.Units[unit].Trans.Speed = this.IdleAnimationSpeed;
+				this.Units[unit].PlayDeath = true;
 			}
 			this.AddCharacter = false;
 		}
 		if (!this.DisableAI && InGameMenu.Ready && CharacterRenderer.AllCharacters[this.characterslot].IsComplete)
 		{
 			int idleAnim = this.IdleAnimId;
-			for (int num9 = 0; num9 < this.DeadMove.Count; num9++)
+			for (int body = 0; body < this.DeadMove.Count; body++)
 			{
 				// Bodies in DeadMove slide toward DeadPosition at UnitMoveSpeed while playing the
 				// death animation. Within 0.001 they release their grid cells and leave the list.
-				float restDistance = Vector3.Distance(this.DeadMove[num9].Trans.Position, this.DeadMove[num9].DeadPosition);
+				float restDistance = Vector3.Distance(this.DeadMove[body].Trans.Position, this.DeadMove[body].DeadPosition);
 				if (restDistance > 0.001f)
 				{
-					if (this.DeadMove[num9].Trans.Animation != this.DeathAnimId)
+					if (this.DeadMove[body].Trans.Animation != this.DeathAnimId)
 					{
-						this.DeadMove[num9].Trans.Animation = this.DeathAnimId;
-						this.DeadMove[num9].Trans.Loop = false;
-						this.DeadMove[num9].Trans.Reset = true;
-						this.DeadMove[num9].Trans.PlayOnce = true;
-						this.DeadMove[num9].Trans.Speed = this.DeathAnimationSpeed;
-						this.DeadMove[num9].PlayDeath = false;
+						this.DeadMove[body].Trans.Animation = this.DeathAnimId;
+						this.DeadMove[body].Trans.Loop = false;
+						this.DeadMove[body].Trans.Reset = true;
+						this.DeadMove[body].Trans.PlayOnce = true;
+						this.DeadMove[body].Trans.Speed = this.DeathAnimationSpeed;
+						this.DeadMove[body].PlayDeath = false;
 					}
-					this.DeadMove[num9].Trans.Position = Vector3.MoveTowards(this.DeadMove[num9].Trans.Position, this.DeadMove[num9].DeadPosition, this.UnitMoveSpeed * this.delttime);
+					this.DeadMove[body].Trans.Position = Vector3.MoveTowards(this.DeadMove[body].Trans.Position, this.DeadMove[body].DeadPosition, this.UnitMoveSpeed * this.delttime);
 				}
 				else
 				{
-					UnitGrid.UnoccupyPosition(this.DeadMove[num9].Trans.GridPoint, this.DeadMove[num9].Trans, this.GridSpaces);
-					this.DeadMove.RemoveAt(num9);
+					UnitGrid.UnoccupyPosition(this.DeadMove[body].Trans.GridPoint, this.DeadMove[body].Trans, this.GridSpaces);
+					this.DeadMove.RemoveAt(body);
 				}
 			}
-			for (int num11 = 0; num11 < this.Units.Count; num11++)
+			for (int unit = 0; unit < this.Units.Count; unit++)
 			{
 				// IsChuck units are refilled to full health and never reach the death branch.
-				if (this.IsChuck && this.Units[num11].HP <= 0)
+				if (this.IsChuck && this.Units[unit].HP <= 0)
 				{
-					this.Units[num11].HP = this.UnitHealth;
+					this.Units[unit].HP = this.UnitHealth;
 				}
 				bool alive = false;
 				// A unit with no HP that is flying or airborne is still treated as alive, so death
 				// is handled only after it lands.
-				if (this.Units[num11].HP > 0 || this.Units[num11].Flying || !this.Units[num11].Trans.Grounded)
+				if (this.Units[unit].HP > 0 || this.Units[unit].Flying || !this.Units[unit].Trans.Grounded)
 				{
 					alive = true;
 				}
-				if (this.Units[num11].HP <= 0 && !alive)
+				if (this.Units[unit].HP <= 0 && !alive)
 				{
-					this.Units[num11].Trans.AttackingPlayer = false;
-					if (this.Units[num11].PlayDeath)
+					this.Units[unit].Trans.AttackingPlayer = false;
+					if (this.Units[unit].PlayDeath)
 					{
-						if (this.Units[num11].InputMove)
+						if (this.Units[unit].InputMove)
 						{
 							PlayerControl.PlayerDeath++;
 						}
 						if (this.DisableRendererOnDeath)
 						{
-							this.Units[num11].Trans.RenderCharacter = false;
+							this.Units[unit].Trans.RenderCharacter = false;
 						}
-						this.Units[num11].Trans.EnableDisabled = false;
-						PlayerControl.AiToCommand.Remove(this.Units[num11].Trans);
-						Vector3 position = this.Units[num11].Trans.Position;
-						this.Units[num11].DeadPosition = this.Units[num11].Trans.Position;
+						this.Units[unit].Trans.EnableDisabled = false;
+						PlayerControl.AiToCommand.Remove(this.Units[unit].Trans);
+						Vector3 position = this.Units[unit].Trans.Position;
+						this.Units[unit].DeadPosition = this.Units[unit].Trans.Position;
 						// Frees the cells first so the pile search below can look at the
 						// neighbours without this unit blocking its own cell.
-						UnitGrid.UnoccupyPosition(this.Units[num11].Trans.GridPoint, this.Units[num11].Trans, this.GridSpaces);
+						UnitGrid.UnoccupyPosition(this.Units[unit].Trans.GridPoint, this.Units[unit].Trans, this.GridSpaces);
 						// Explosive blood when the unit died on landing, when the last hit
 						// exceeded half of UnitHealth (above 50 for 100 HP), or when the renderer
 						// is hidden on death.
-						if (this.Units[num11].Trans.DeathOnLand || this.Units[num11].LastDamage > (float)this.UnitHealth / 2f || this.DisableRendererOnDeath)
+						if (this.Units[unit].Trans.DeathOnLand || this.Units[unit].LastDamage > (float)this.UnitHealth / 2f || this.DisableRendererOnDeath)
 						{
 							if (this.BloodExplodeParticle)
 							{
 								if (this.SplatSound)
 								{
-									this.LocalSounds.RequestLocalSound(this.Units[num11], this.SplatSound, this.SwordPitchVar, 1f, true, this.VoicePitchStart);
+									this.LocalSounds.RequestLocalSound(this.Units[unit], this.SplatSound, this.SwordPitchVar, 1f, true, this.VoicePitchStart);
 								}
-								this.BloodExplodeParticle.SpawnParticle(new Vector3(this.Units[num11].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[num11].GroundHeight, this.Units[num11].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[num11].Trans.PlayerDistance, this.Units[num11].Trans.GroundNorm, this.Units[num11].Trans.Rotation);
+								this.BloodExplodeParticle.SpawnParticle(new Vector3(this.Units[unit].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[unit].GroundHeight, this.Units[unit].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[unit].Trans.PlayerDistance, this.Units[unit].Trans.GroundNorm, this.Units[unit].Trans.Rotation);
 							}
 							else if (this.BloodParticle)
 							{
-								this.BloodParticle.SpawnParticle(new Vector3(this.Units[num11].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[num11].GroundHeight, this.Units[num11].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[num11].Trans.PlayerDistance, this.Units[num11].Trans.GroundNorm, this.Units[num11].Trans.Rotation);
+								this.BloodParticle.SpawnParticle(new Vector3(this.Units[unit].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[unit].GroundHeight, this.Units[unit].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[unit].Trans.PlayerDistance, this.Units[unit].Trans.GroundNorm, this.Units[unit].Trans.Rotation);
 							}
 						}
 						else if (this.BloodParticle)
 						{
-							this.BloodParticle.SpawnParticle(new Vector3(this.Units[num11].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[num11].GroundHeight, this.Units[num11].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[num11].Trans.PlayerDistance, this.Units[num11].Trans.GroundNorm, this.Units[num11].Trans.Rotation);
+							this.BloodParticle.SpawnParticle(new Vector3(this.Units[unit].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[unit].GroundHeight, this.Units[unit].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[unit].Trans.PlayerDistance, this.Units[unit].Trans.GroundNorm, this.Units[unit].Trans.Rotation);
 						}
-						bool flag2 = false;
+						bool sinkIntoPile = false;
 						// Body piling: when the cell's pile is higher than one body, the corpse
 						// moves to the lowest free neighbour whose pile is under 1/1.3 of this
 						// one. It lands at a random offset of up to 1 inside that cell.
-						if (UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost > this.DeadBodyBoost)
+						if (UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundBoost > this.DeadBodyBoost)
 						{
 							int lowestCell = -1;
-							float lowestTop = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundHeight;
-							for (int c = 0; c < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections.Length; c++)
+							float lowestTop = UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundHeight;
+							for (int c = 0; c < UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].Connections.Length; c++)
 							{
-								UnitGrid.GridPoint neighbour = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[c]];
+								UnitGrid.GridPoint neighbour = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].Connections[c]];
 								if (!neighbour.Occupied)
 								{
 									float top = neighbour.GroundBoost + neighbour.GroundHeight;
-									if (top < lowestTop && neighbour.GroundBoost < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost / 1.3f)
+									if (top < lowestTop && neighbour.GroundBoost < UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundBoost / 1.3f)
 									{
 										lowestTop = top;
-										lowestCell = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[c];
+										lowestCell = UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].Connections[c];
 									}
 								}
 							}
 							if (lowestCell != -1)
 							{
 								UnitGrid.GridPoint lowest = UnitGrid.TheGrid[lowestCell];
-								this.Units[num11].Trans.Position = new Vector3(lowest.Position.x + UnityEngine.Random.value, lowest.GroundHeight + lowest.GroundBoost, lowest.Position.y + UnityEngine.Random.value);
-								this.Units[num11].Trans.GridPoint = lowestCell;
+								this.Units[unit].Trans.Position = new Vector3(lowest.Position.x + UnityEngine.Random.value, lowest.GroundHeight + lowest.GroundBoost, lowest.Position.y + UnityEngine.Random.value);
+								this.Units[unit].Trans.GridPoint = lowestCell;
 							}
 						}
 						// A second, stricter pass for tall piles above two bodies: the neighbour's
 						// pile must be under a quarter of the current one.
-						if (UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost > this.DeadBodyBoost * 2f)
+						if (UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundBoost > this.DeadBodyBoost * 2f)
 						{
 							int lowestCell = -1;
-							float lowestTop = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundHeight;
-							for (int c = 0; c < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections.Length; c++)
+							float lowestTop = UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundBoost + UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundHeight;
+							for (int c = 0; c < UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].Connections.Length; c++)
 							{
-								UnitGrid.GridPoint neighbour = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[c]];
+								UnitGrid.GridPoint neighbour = UnitGrid.TheGrid[UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].Connections[c]];
 								if (!neighbour.Occupied)
 								{
 									float top = neighbour.GroundBoost + neighbour.GroundHeight;
-									if (top < lowestTop && neighbour.GroundBoost < UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost / 4f)
+									if (top < lowestTop && neighbour.GroundBoost < UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundBoost / 4f)
 									{
 										lowestTop = top;
-										lowestCell = UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].Connections[c];
+										lowestCell = UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].Connections[c];
 									}
 								}
 							}
 							if (lowestCell != -1)
 							{
 								UnitGrid.GridPoint lowest = UnitGrid.TheGrid[lowestCell];
-								this.Units[num11].Trans.Position = new Vector3(lowest.Position.x + UnityEngine.Random.value, lowest.GroundHeight + lowest.GroundBoost, lowest.Position.y + UnityEngine.Random.value);
-								this.Units[num11].Trans.GridPoint = lowestCell;
+								this.Units[unit].Trans.Position = new Vector3(lowest.Position.x + UnityEngine.Random.value, lowest.GroundHeight + lowest.GroundBoost, lowest.Position.y + UnityEngine.Random.value);
+								this.Units[unit].Trans.GridPoint = lowestCell;
 							}
 						}
 						// Piles grow by DeadBodyBoost per body up to UnitGrid.RoofBody unless
 						// InfinitePiles is set. Past the cap the body is marked Groundmaxed
 						// instead.
-						if (UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost < UnitGrid.RoofBody || ThreadedMovement.InfinitePiles)
+						if (UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundBoost < UnitGrid.RoofBody || ThreadedMovement.InfinitePiles)
 						{
-							UnitGrid.TheGrid[this.Units[num11].Trans.GridPoint].GroundBoost += this.DeadBodyBoost;
+							UnitGrid.TheGrid[this.Units[unit].Trans.GridPoint].GroundBoost += this.DeadBodyBoost;
 						}
 						else
 						{
-							this.Units[num11].Trans.Groundmaxed = true;
+							this.Units[unit].Trans.Groundmaxed = true;
 						}
-						if (this.DeathSounds.Length > 0 && this.Units[num11].Trans.PlayerDistance < this.LocalSoundRange)
+						if (this.DeathSounds.Length > 0 && this.Units[unit].Trans.PlayerDistance < this.LocalSoundRange)
 						{
-							if (this.Units[num11].Trans.DeathOnLand && this.SplatSound)
+							if (this.Units[unit].Trans.DeathOnLand && this.SplatSound)
 							{
-								this.LocalSounds.RequestLocalSound(this.Units[num11], this.SplatSound, this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
+								this.LocalSounds.RequestLocalSound(this.Units[unit], this.SplatSound, this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
 							}
-							this.LocalSounds.RequestLocalSound(this.Units[num11], this.DeathSounds[(int)((this.DeathSounds.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
+							this.LocalSounds.RequestLocalSound(this.Units[unit], this.DeathSounds[(int)((this.DeathSounds.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
 						}
 						if (this.RemoveZombieCount)
 						{
 							InvasionGame.ZombiesRemaining--;
 							InvasionGame.TotalZombiesKilled++;
 						}
-						this.Units[num11].Trans.Animation = this.DeathAnimId;
-						this.Units[num11].Trans.Loop = false;
-						this.Units[num11].Trans.Reset = true;
-						this.Units[num11].Trans.PlayOnce = true;
-						this.Units[num11].Trans.Speed = this.DeathAnimationSpeed;
-						this.Units[num11].PlayDeath = false;
-						if (this.Units[num11].Enemy != null && !this.NoCombat)
+						this.Units[unit].Trans.Animation = this.DeathAnimId;
+						this.Units[unit].Trans.Loop = false;
+						this.Units[unit].Trans.Reset = true;
+						this.Units[unit].Trans.PlayOnce = true;
+						this.Units[unit].Trans.Speed = this.DeathAnimationSpeed;
+						this.Units[unit].PlayDeath = false;
+						if (this.Units[unit].Enemy != null && !this.NoCombat)
 						{
-							this.Units[num11].Enemies.Remove(this.Units[num11].Trans);
+							this.Units[unit].Enemies.Remove(this.Units[unit].Trans);
 						}
-						UnitGrid.UnoccupyPosition(this.Units[num11].Trans.GridPoint, this.Units[num11].Trans, this.GridSpaces);
-						Vector3 rayPos = this.Units[num11].Trans.Position;
+						UnitGrid.UnoccupyPosition(this.Units[unit].Trans.GridPoint, this.Units[unit].Trans, this.GridSpaces);
+						Vector3 rayPos = this.Units[unit].Trans.Position;
 						rayPos.y = 999f;
-						if (flag2)
+						if (sinkIntoPile)
 						{
-							this.Units[num11].Trans.Position = new Vector3(this.Units[num11].Trans.Position.x, this.GetGroundHeight2(rayPos, this.Units[num11].Trans.GridPoint, num11) - this.DeadBodyBoost, this.Units[num11].Trans.Position.z);
+							this.Units[unit].Trans.Position = new Vector3(this.Units[unit].Trans.Position.x, this.GetGroundHeight2(rayPos, this.Units[unit].Trans.GridPoint, unit) - this.DeadBodyBoost, this.Units[unit].Trans.Position.z);
 						}
 						else
 						{
-							this.Units[num11].Trans.Position = new Vector3(this.Units[num11].Trans.Position.x, this.GetGroundHeight2(rayPos, this.Units[num11].Trans.GridPoint, num11), this.Units[num11].Trans.Position.z);
+							this.Units[unit].Trans.Position = new Vector3(this.Units[unit].Trans.Position.x, this.GetGroundHeight2(rayPos, this.Units[unit].Trans.GridPoint, unit), this.Units[unit].Trans.Position.z);
 						}
 						// If snapping to ground changed the position, the snapped spot becomes
 						// DeadPosition and the body is put back where it fell. DeadMove then
 						// slides it there over the following frames.
-						if (position != this.Units[num11].Trans.Position)
+						if (position != this.Units[unit].Trans.Position)
 						{
 							if (!this.NoCombat)
 							{
-								this.Units[num11].DeadPosition = this.Units[num11].Trans.Position;
+								this.Units[unit].DeadPosition = this.Units[unit].Trans.Position;
 							}
-							this.DeadMove.Add(this.Units[num11]);
-							this.Units[num11].Trans.Position = position;
+							this.DeadMove.Add(this.Units[unit]);
+							this.Units[unit].Trans.Position = position;
 						}
 						// The dead soldier leaves Units here but keeps its renderer entry, so the
 						// corpse stays visible.
-						this.Units.RemoveAt(num11);
+						this.Units.RemoveAt(unit);
 					}
 				}
 			}
 			// Recounted from scratch each frame. Units still falling or flying count as alive.
 			this.UnitsLeft = 0;
-			for (int num23 = 0; num23 < this.Units.Count; num23++)
+			for (int unit = 0; unit < this.Units.Count; unit++)
 			{
 				bool alive = false;
-				if (this.Units[num23].HP > 0 || this.Units[num23].Flying || !this.Units[num23].Trans.Grounded)
+				if (this.Units[unit].HP > 0 || this.Units[unit].Flying || !this.Units[unit].Trans.Grounded)
 				{
 					alive = true;
 				}
 				if (alive && !this.NoCombat)
 				{
 					this.UnitsLeft++;
-					if (this.Units[num23].BleedNow)
+					if (this.Units[unit].BleedNow)
 					{
-						this.Units[num23].BleedNow = false;
+						this.Units[unit].BleedNow = false;
 						if (this.BloodParticle)
 						{
-							this.BloodParticle.SpawnParticle(new Vector3(this.Units[num23].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[num23].GroundHeight, this.Units[num23].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[num23].Trans.PlayerDistance, this.Units[num23].Trans.GroundNorm, this.Units[num23].Trans.Rotation);
+							this.BloodParticle.SpawnParticle(new Vector3(this.Units[unit].Trans.Position.x + (-0.1f + UnityEngine.Random.value * 0.2f), this.Units[unit].GroundHeight, this.Units[unit].Trans.Position.z + (-0.1f + UnityEngine.Random.value * 0.2f)), true, this.Units[unit].Trans.PlayerDistance, this.Units[unit].Trans.GroundNorm, this.Units[unit].Trans.Rotation);
 						}
 					}
 					// offset is true only for the frame after a walk/run switch or after Start, so
 					// animation offsets are reapplied once.
 					if (this.offset)
 					{
-						this.Units[num23].Trans.ApplyOffset = true;
+						this.Units[unit].Trans.ApplyOffset = true;
 						if (this.Cheer)
 						{
-							this.Units[num23].Trans.Animation = idleAnim;
+							this.Units[unit].Trans.Animation = idleAnim;
 						}
 					}
-					if (this.Units[num23].DeathSound)
+					if (this.Units[unit].DeathSound)
 					{
-						this.Units[num23].DeathSound = false;
-						if (this.DeathSounds.Length > 0 && this.Units[num23].Trans.PlayerDistance < this.LocalSoundRange)
+						this.Units[unit].DeathSound = false;
+						if (this.DeathSounds.Length > 0 && this.Units[unit].Trans.PlayerDistance < this.LocalSoundRange)
 						{
-							if (this.Units[num23].Trans.DeathOnLand && this.SplatSound)
+							if (this.Units[unit].Trans.DeathOnLand && this.SplatSound)
 							{
-								this.LocalSounds.RequestLocalSound(this.Units[num23], this.SplatSound, this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
+								this.LocalSounds.RequestLocalSound(this.Units[unit], this.SplatSound, this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
 							}
-							this.LocalSounds.RequestLocalSound(this.Units[num23], this.DeathSounds[(int)((this.DeathSounds.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
+							this.LocalSounds.RequestLocalSound(this.Units[unit], this.DeathSounds[(int)((this.DeathSounds.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, false, this.VoicePitchStart);
 						}
 					}
-					if (this.Units[num23].AttackIdle)
+					if (this.Units[unit].AttackIdle)
 					{
-						this.Units[num23].ATTimer += this.delttime;
+						this.Units[unit].ATTimer += this.delttime;
 						bool mayResume = true;
 						// Player-controlled units skip the idle wait. They swing again only while
 						// PlayerControl.PlayerAttack is held.
-						if (this.Units[num23].InputMove)
+						if (this.Units[unit].InputMove)
 						{
-							this.Units[num23].ATTimer = this.Units[num23].IdleTime;
-							if (this.Units[num23].ATTimer >= this.Units[num23].IdleTime)
+							this.Units[unit].ATTimer = this.Units[unit].IdleTime;
+							if (this.Units[unit].ATTimer >= this.Units[unit].IdleTime)
 							{
 								mayResume = PlayerControl.PlayerAttack;
 							}
 						}
-						if (this.Units[num23].ATTimer >= this.Units[num23].IdleTime && mayResume)
+						if (this.Units[unit].ATTimer >= this.Units[unit].IdleTime && mayResume)
 						{
-							this.Units[num23].ATTimer = 0f;
-							this.Units[num23].AttackIdle = false;
-							this.Units[num23].Block = false;
+							this.Units[unit].ATTimer = 0f;
+							this.Units[unit].AttackIdle = false;
+							this.Units[unit].Block = false;
 						}
 					}
 					// Muzzle mode fires during the flash window of each FireRate cycle until
@@ -892,64 +892,64 @@ public class CompanyAI : MonoBehaviour
 					// 0.05 s flash every 0.2 s.
 					if (this.UseMuzzle)
 					{
-						if (this.Units[num23].Attacking)
+						if (this.Units[unit].Attacking)
 						{
-							if (this.Units[num23].FlashCounter < this.FlashesPerShot)
+							if (this.Units[unit].FlashCounter < this.FlashesPerShot)
 							{
 								// The fire sound plays once per shot, on the first flash.
-								if (this.Units[num23].FlashCounter == 0 && this.Units[num23].FireSound)
+								if (this.Units[unit].FlashCounter == 0 && this.Units[unit].FireSound)
 								{
-									this.Units[num23].FireSound = false;
+									this.Units[unit].FireSound = false;
 									if (this.FireSound.Length > 0)
 									{
-										this.LocalSounds.RequestLocalSound(this.Units[num23], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
+										this.LocalSounds.RequestLocalSound(this.Units[unit], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
 									}
 								}
-								if (this.Units[num23].MuzzleTimer < this.FlashTime)
+								if (this.Units[unit].MuzzleTimer < this.FlashTime)
 								{
 									// EnableDisabled marks the flash as shown, so one projectile
 									// spawns per flash window rather than every frame.
-									if (!this.Units[num23].Trans.EnableDisabled)
+									if (!this.Units[unit].Trans.EnableDisabled)
 									{
-										Vector3 shotFrom = this.Units[num23].Trans.Position;
+										Vector3 shotFrom = this.Units[unit].Trans.Position;
 										shotFrom.y += this.ProjectileStartHeight;
-										Vector3 shotAt = this.Units[num23].Enemy.Trans.Position;
-										shotAt.y += this.Units[num23].Enemy.MyMaster.CharacterHeight;
-										if (this.Units[num23].InputMove)
+										Vector3 shotAt = this.Units[unit].Enemy.Trans.Position;
+										shotAt.y += this.Units[unit].Enemy.MyMaster.CharacterHeight;
+										if (this.Units[unit].InputMove)
 										{
 											shotAt = PlayerControl.PlayerLook;
 										}
-										if (this.Units[num23].InputMove)
+										if (this.Units[unit].InputMove)
 										{
-											this.Proj.SpawnProjectile(shotFrom, shotAt, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy * 0.5f, this.Units[num23].Enemy.MoveDirection);
+											this.Proj.SpawnProjectile(shotFrom, shotAt, this.Units[unit].Enemy.Trans, this.UnitDamage, this.Units[unit].MyMaster, this.Units[unit].Trans, this.Accuracy * 0.5f, this.Units[unit].Enemy.MoveDirection);
 										}
 										else
 										{
-											this.Proj.SpawnProjectile(shotFrom, shotAt, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy, this.Units[num23].Enemy.MoveDirection);
+											this.Proj.SpawnProjectile(shotFrom, shotAt, this.Units[unit].Enemy.Trans, this.UnitDamage, this.Units[unit].MyMaster, this.Units[unit].Trans, this.Accuracy, this.Units[unit].Enemy.MoveDirection);
 										}
-										this.Units[num23].FlashCounter++;
+										this.Units[unit].FlashCounter++;
 									}
-									this.Units[num23].Trans.EnableDisabled = true;
+									this.Units[unit].Trans.EnableDisabled = true;
 								}
-								if (this.Units[num23].MuzzleTimer >= this.FlashTime)
+								if (this.Units[unit].MuzzleTimer >= this.FlashTime)
 								{
-									this.Units[num23].Trans.EnableDisabled = false;
+									this.Units[unit].Trans.EnableDisabled = false;
 								}
-								if (this.Units[num23].MuzzleTimer >= this.FireRate)
+								if (this.Units[unit].MuzzleTimer >= this.FireRate)
 								{
-									this.Units[num23].MuzzleTimer = 0f;
+									this.Units[unit].MuzzleTimer = 0f;
 								}
 							}
 							else
 							{
-								this.Units[num23].Trans.EnableDisabled = false;
+								this.Units[unit].Trans.EnableDisabled = false;
 							}
-							this.Units[num23].MuzzleTimer += this.delttime;
+							this.Units[unit].MuzzleTimer += this.delttime;
 						}
 						else
 						{
-							this.Units[num23].MuzzleTimer = 0f;
-							this.Units[num23].Trans.EnableDisabled = false;
+							this.Units[unit].MuzzleTimer = 0f;
+							this.Units[unit].Trans.EnableDisabled = false;
 						}
 					}
 					bool fighting = false;
@@ -957,12 +957,12 @@ public class CompanyAI : MonoBehaviour
 					// fights while withdrawing.
 					if (this.Retreat)
 					{
-						this.Units[num23].Enemy = null;
-						this.Units[num23].Attacking = false;
+						this.Units[unit].Enemy = null;
+						this.Units[unit].Attacking = false;
 					}
 					// Fight when the company is attacking or this soldier already has a target,
 					// but never while retreating or with no enemy company.
-					if (!this.Retreat && ((this.AttackNow && this.EnemyCompany) || this.Units[num23].Enemy != null))
+					if (!this.Retreat && ((this.AttackNow && this.EnemyCompany) || this.Units[unit].Enemy != null))
 					{
 						fighting = true;
 					}
@@ -974,138 +974,138 @@ public class CompanyAI : MonoBehaviour
 					// Timers start random in AddAll so soldiers do not shout in unison.
 					if (!fighting && !this.Defend && this.AttackCompany)
 					{
-						this.Units[num23].CheerTimer += this.delttime;
-						if (this.Units[num23].CheerTimer >= this.CheerTime)
+						this.Units[unit].CheerTimer += this.delttime;
+						if (this.Units[unit].CheerTimer >= this.CheerTime)
 						{
-							this.Units[num23].CheerTimer = 0f;
-							if (this.ChargingSounds.Length > 0 && this.Units[num23].Trans.PlayerDistance < this.LocalSoundRange)
+							this.Units[unit].CheerTimer = 0f;
+							if (this.ChargingSounds.Length > 0 && this.Units[unit].Trans.PlayerDistance < this.LocalSoundRange)
 							{
-								this.LocalSounds.RequestLocalSound(this.Units[num23], this.ChargingSounds[(int)((this.ChargingSounds.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, true, this.VoicePitchStart);
+								this.LocalSounds.RequestLocalSound(this.Units[unit], this.ChargingSounds[(int)((this.ChargingSounds.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, true, this.VoicePitchStart);
 							}
 						}
 					}
 					if (fighting || this.Cheer)
 					{
-						this.Units[num23].DialogTimer += this.delttime;
-						if (this.Units[num23].InputMove && PlayerControl.PlayerOrdered && this.Rally.Length > 0)
+						this.Units[unit].DialogTimer += this.delttime;
+						if (this.Units[unit].InputMove && PlayerControl.PlayerOrdered && this.Rally.Length > 0)
 						{
 							PlayerControl.PlayerOrdered = false;
-							this.LocalSounds.RequestLocalSound(this.Units[num23], this.Rally[(int)((this.Rally.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, true, this.VoicePitchStart);
+							this.LocalSounds.RequestLocalSound(this.Units[unit], this.Rally[(int)((this.Rally.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, true, this.VoicePitchStart);
 						}
-						if (this.Units[num23].DialogTimer >= this.DialogTime)
+						if (this.Units[unit].DialogTimer >= this.DialogTime)
 						{
-							this.Units[num23].DialogTimer = 0f;
-							if (this.InBattle.Length > 0 && this.Units[num23].Trans.PlayerDistance < this.LocalSoundRange)
+							this.Units[unit].DialogTimer = 0f;
+							if (this.InBattle.Length > 0 && this.Units[unit].Trans.PlayerDistance < this.LocalSoundRange)
 							{
-								this.LocalSounds.RequestLocalSound(this.Units[num23], this.InBattle[(int)((this.InBattle.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, true, this.VoicePitchStart);
+								this.LocalSounds.RequestLocalSound(this.Units[unit], this.InBattle[(int)((this.InBattle.Length - 1) * UnityEngine.Random.value)], this.BattlePitchVar, this.BattleVolume, true, this.VoicePitchStart);
 							}
 						}
 					}
-					if (fighting || this.Units[num23].InputMove)
+					if (fighting || this.Units[unit].InputMove)
 					{
 						// Drops targets that are dead or have died on landing before any range or
 						// damage checks use them.
-						if (this.Units[num23].Enemy != null && (this.Units[num23].Enemy.HP <= 0 || this.Units[num23].Enemy.Trans.DeathOnLand))
+						if (this.Units[unit].Enemy != null && (this.Units[unit].Enemy.HP <= 0 || this.Units[unit].Enemy.Trans.DeathOnLand))
 						{
-							this.Units[num23].Enemy = null;
-							this.Units[num23].Attacking = false;
+							this.Units[unit].Enemy = null;
+							this.Units[unit].Attacking = false;
 						}
-						if (this.Units[num23].Enemy != null || this.Units[num23].InputMove)
+						if (this.Units[unit].Enemy != null || this.Units[unit].InputMove)
 						{
 							bool ramming = false;
 							// Ramming: a melee unit moving faster than RamSpeedMin and more than
 							// 1.5 times heavier than its target keeps running through it instead
 							// of stopping to swing.
-							if (this.Units[num23].Enemy != null && this.Units[num23].CurrentSpeed > this.RamSpeedMin && this.CharacterWeight > this.Units[num23].Enemy.MyMaster.CharacterWeight * 1.5f && !this.Ranged)
+							if (this.Units[unit].Enemy != null && this.Units[unit].CurrentSpeed > this.RamSpeedMin && this.CharacterWeight > this.Units[unit].Enemy.MyMaster.CharacterWeight * 1.5f && !this.Ranged)
 							{
 								ramming = true;
 							}
 							bool goingToLocation = false;
-							if (this.Units[num23].GotoLocation && !this.Units[num23].ForceAttack)
+							if (this.Units[unit].GotoLocation && !this.Units[unit].ForceAttack)
 							{
 								goingToLocation = true;
 							}
 							bool inReach = false;
-							if (this.Units[num23].InputMove && PlayerControl.PlayerAttack)
+							if (this.Units[unit].InputMove && PlayerControl.PlayerAttack)
 							{
 								inReach = true;
-								this.Units[num23].EnemyVisible = true;
+								this.Units[unit].EnemyVisible = true;
 							}
-							else if (this.Units[num23].edst < this.UnitAttackRange)
+							else if (this.Units[unit].edst < this.UnitAttackRange)
 							{
 								inReach = true;
 							}
 							// Keep moving toward the target while out of range, ramming, sent to a
 							// location, unable to see the enemy, or airborne. Moves are not
 							// changed during a one-shot animation.
-							if (!inReach || ramming || goingToLocation || !this.Units[num23].EnemyVisible || this.Units[num23].Flying || !this.Units[num23].Trans.Grounded)
+							if (!inReach || ramming || goingToLocation || !this.Units[unit].EnemyVisible || this.Units[unit].Flying || !this.Units[unit].Trans.Grounded)
 							{
-								if (!this.Units[num23].Trans.PlayOnce)
+								if (!this.Units[unit].Trans.PlayOnce)
 								{
-									this.Units[num23].Trans.Loop = true;
-									this.GetTargetPos(num23, this.Units[num23].enemydr);
-									this.Units[num23].Moving = true;
+									this.Units[unit].Trans.Loop = true;
+									this.GetTargetPos(unit, this.Units[unit].enemydr);
+									this.Units[unit].Moving = true;
 								}
 							}
 							else
 							{
-								if (this.Units[num23].InputDirection == this.zero)
+								if (this.Units[unit].InputDirection == this.zero)
 								{
-									this.Units[num23].Moving = false;
+									this.Units[unit].Moving = false;
 								}
 								this.UnitsFighting++;
-								if (this.Units[num23].Trans.DeathOnLand)
+								if (this.Units[unit].Trans.DeathOnLand)
 								{
-									this.Units[num23].HP = 0;
+									this.Units[unit].HP = 0;
 								}
-								if (this.Units[num23].DoDamage && this.Units[num23].Enemy != null && !this.Units[num23].Trans.DeathOnLand && !this.Units[num23].AttackIdle)
+								if (this.Units[unit].DoDamage && this.Units[unit].Enemy != null && !this.Units[unit].Trans.DeathOnLand && !this.Units[unit].AttackIdle)
 								{
 									// Damage lands once the attack animation has played
 									// AttackTimeDamage of its length. At 0.6 that is 60%. Looping
 									// animations apply it at once.
-									float played = this.Units[num23].Trans.PlayTime / this.Units[num23].Trans.MaxPlay;
-									if (played >= this.AttackTimeDamage || !this.Units[num23].Trans.PlayOnce)
+									float played = this.Units[unit].Trans.PlayTime / this.Units[unit].Trans.MaxPlay;
+									if (played >= this.AttackTimeDamage || !this.Units[unit].Trans.PlayOnce)
 									{
-										this.Units[num23].DoDamage = false;
-										this.Units[num23].MuzzleTimer = 0f;
-										this.Units[num23].Trans.EnableDisabled = false;
-										this.Units[num23].AttackIdle = true;
+										this.Units[unit].DoDamage = false;
+										this.Units[unit].MuzzleTimer = 0f;
+										this.Units[unit].Trans.EnableDisabled = false;
+										this.Units[unit].AttackIdle = true;
 										// Random idle between 50% and 100% of IdleTime, so
 										// soldiers fall out of step.
-										this.Units[num23].IdleTime = this.IdleTime * 0.5f * UnityEngine.Random.value + this.IdleTime * 0.5f;
+										this.Units[unit].IdleTime = this.IdleTime * 0.5f * UnityEngine.Random.value + this.IdleTime * 0.5f;
 										if (!this.NoCombat)
 										{
 											// Remove then Add moves this attacker to the end of
 											// the target's Enemies list without duplicating it.
-											this.Units[num23].Enemy.Enemies.Remove(this.Units[num23].Trans);
-											this.Units[num23].Enemy.Enemies.Add(this.Units[num23].Trans);
+											this.Units[unit].Enemy.Enemies.Remove(this.Units[unit].Trans);
+											this.Units[unit].Enemy.Enemies.Add(this.Units[unit].Trans);
 										}
-										this.Units[num23].GroundHeight = this.GetGroundHeight2(this.zero, this.Units[num23].Trans.GridPoint, num23);
-										this.Units[num23].Trans.Position.y = this.Units[num23].GroundHeight;
+										this.Units[unit].GroundHeight = this.GetGroundHeight2(this.zero, this.Units[unit].Trans.GridPoint, unit);
+										this.Units[unit].Trans.Position.y = this.Units[unit].GroundHeight;
 										if (this.Ranged)
 										{
 											if (!this.UseMuzzle)
 											{
-												Vector3 shotFrom = this.Units[num23].Trans.Position;
+												Vector3 shotFrom = this.Units[unit].Trans.Position;
 												shotFrom.y += this.ProjectileStartHeight;
-												Vector3 shotAt = this.Units[num23].Enemy.Trans.Position;
-												shotAt.y += this.Units[num23].Enemy.MyMaster.CharacterHeight;
-												if (this.Units[num23].InputMove)
+												Vector3 shotAt = this.Units[unit].Enemy.Trans.Position;
+												shotAt.y += this.Units[unit].Enemy.MyMaster.CharacterHeight;
+												if (this.Units[unit].InputMove)
 												{
 													shotAt = PlayerControl.PlayerLook;
 												}
-												this.Proj.SpawnProjectile(shotFrom, shotAt, this.Units[num23].Enemy.Trans, this.UnitDamage, this.Units[num23].MyMaster, this.Units[num23].Trans, this.Accuracy, this.Units[num23].Enemy.MoveDirection);
+												this.Proj.SpawnProjectile(shotFrom, shotAt, this.Units[unit].Enemy.Trans, this.UnitDamage, this.Units[unit].MyMaster, this.Units[unit].Trans, this.Accuracy, this.Units[unit].Enemy.MoveDirection);
 												if (!this.UseMuzzle && this.FireSound.Length > 0)
 												{
-													this.LocalSounds.RequestLocalSound(this.Units[num23], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
+													this.LocalSounds.RequestLocalSound(this.Units[unit], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
 												}
 											}
 										}
 										else
 										{
-											int hp = this.Units[num23].Enemy.HP;
+											int hp = this.Units[unit].Enemy.HP;
 											bool blocked = false;
-											if (this.Units[num23].Enemy.MyMaster.BlockChance > 0f && this.Units[num23].Enemy.AttackIdle)
+											if (this.Units[unit].Enemy.MyMaster.BlockChance > 0f && this.Units[unit].Enemy.AttackIdle)
 											{
 												float roll = UnityEngine.Random.value;
 												// Block roll succeeds when the random value exceeds
@@ -1113,51 +1113,51 @@ public class CompanyAI : MonoBehaviour
 												// above 0.75. A player block always passes. Blocks
 												// are rolled only while the defender is idle between
 												// swings.
-												if (roll > 1f - this.Units[num23].Enemy.MyMaster.BlockChance || this.Units[num23].Enemy.PlayerBlock)
+												if (roll > 1f - this.Units[unit].Enemy.MyMaster.BlockChance || this.Units[unit].Enemy.PlayerBlock)
 												{
-													Vector3 toAttacker = this.Units[num23].Trans.Position - this.Units[num23].Enemy.Trans.Position;
+													Vector3 toAttacker = this.Units[unit].Trans.Position - this.Units[unit].Enemy.Trans.Position;
 													Vector3 attackerDir = toAttacker.normalized;
 													// A positive dot means the attacker stands in front
 													// of the defender, so only front-facing defenders
 													// play the block animation.
-													float facing = Vector3.Dot(attackerDir, this.Units[num23].Enemy.Trans.Rotation * Vector3.forward);
+													float facing = Vector3.Dot(attackerDir, this.Units[unit].Enemy.Trans.Rotation * Vector3.forward);
 													blocked = true;
-													if (facing > 0f && this.Units[num23].Enemy.PlayerBlock)
+													if (facing > 0f && this.Units[unit].Enemy.PlayerBlock)
 													{
 														Debug.Log("player blocked");
 													}
-													if (facing > 0f && !this.Units[num23].Enemy.Trans.PlayOnce && this.Units[num23].Enemy.AttackIdle)
+													if (facing > 0f && !this.Units[unit].Enemy.Trans.PlayOnce && this.Units[unit].Enemy.AttackIdle)
 													{
-														this.Units[num23].Enemy.Block = true;
+														this.Units[unit].Enemy.Block = true;
 													}
 												}
 											}
-											if (this.Units[num23].edst < this.UnitAttackRange)
+											if (this.Units[unit].edst < this.UnitAttackRange)
 											{
 												if (!blocked)
 												{
-													this.Units[num23].Enemy.HP -= this.UnitDamage;
+													this.Units[unit].Enemy.HP -= this.UnitDamage;
 													// Knockback only when HitForce exceeds the target's
 													// weight. The push is horizontal with 0.4 added
 													// upward.
-													if (this.HitForce > this.Units[num23].Enemy.MyMaster.CharacterWeight)
+													if (this.HitForce > this.Units[unit].Enemy.MyMaster.CharacterWeight)
 													{
-														Vector3 away = this.Units[num23].Enemy.Trans.Position - this.Units[num23].Trans.Position;
+														Vector3 away = this.Units[unit].Enemy.Trans.Position - this.Units[unit].Trans.Position;
 														push = away.normalized;
 														push.y = 0f;
 														push.y += 0.4f;
-														this.ApplyFlyForce(this.Units[num23].Enemy, push, this.HitForce);
+														this.ApplyFlyForce(this.Units[unit].Enemy, push, this.HitForce);
 													}
-													if (this.Units[num23].InputMove)
+													if (this.Units[unit].InputMove)
 													{
 														PlayerControl.PlayerDamage += this.UnitDamage;
-														if (this.Units[num23].Enemy.HP <= 0)
+														if (this.Units[unit].Enemy.HP <= 0)
 														{
 															PlayerControl.PlayerKill++;
-															PlayerControl.KillName = this.Units[num23].Enemy.MyMaster.DisplayedName;
+															PlayerControl.KillName = this.Units[unit].Enemy.MyMaster.DisplayedName;
 														}
 													}
-													if (this.IsChuck && this.Units[num23].Enemy.MyMaster.IsChuck)
+													if (this.IsChuck && this.Units[unit].Enemy.MyMaster.IsChuck)
 													{
 														CompanyAI.ChuckError = true;
 													}
@@ -1168,56 +1168,56 @@ public class CompanyAI : MonoBehaviour
 													// the target's grid cell only, within SplashRange of
 													// the attacker. It deals its damage even when the
 													// block roll succeeds.
-													for (int num27 = 0; num27 < UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits.Count; num27++)
+													for (int other = 0; other < UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits.Count; other++)
 													{
-														if (UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.Team != this.Team && UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP > 0)
+														if (UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.Team != this.Team && UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.HP > 0)
 														{
-															float splashDistance = Vector3.Distance(UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Position, this.Units[num23].Trans.Position);
+															float splashDistance = Vector3.Distance(UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Position, this.Units[unit].Trans.Position);
 															if (splashDistance < this.SplashRange)
 															{
 																float roll = UnityEngine.Random.value;
-																Vector3 toAttacker = this.Units[num23].Trans.Position - UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Position;
+																Vector3 toAttacker = this.Units[unit].Trans.Position - UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Position;
 																Vector3 attackerDir = toAttacker.normalized;
-																float facing = Vector3.Dot(attackerDir, UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.RotationDirection);
+																float facing = Vector3.Dot(attackerDir, UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.RotationDirection);
 																bool playerBlock = false;
-																if (facing > 0f && roll > UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.BlockChance)
+																if (facing > 0f && roll > UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.MyMaster.BlockChance)
 																{
-																	if (this.Units[num23].Enemy.PlayerBlock)
+																	if (this.Units[unit].Enemy.PlayerBlock)
 																	{
 																		playerBlock = true;
 																	}
-																	if (facing > 0f && !this.Units[num23].Enemy.Trans.PlayOnce && this.Units[num23].Enemy.AttackIdle)
+																	if (facing > 0f && !this.Units[unit].Enemy.Trans.PlayOnce && this.Units[unit].Enemy.AttackIdle)
 																	{
-																		this.Units[num23].Enemy.Block = true;
+																		this.Units[unit].Enemy.Block = true;
 																	}
 																}
-																UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP -= this.SplashDamage;
-																if (this.HitForce > UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.CharacterWeight)
+																UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.HP -= this.SplashDamage;
+																if (this.HitForce > UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.MyMaster.CharacterWeight)
 																{
-																	Vector3 away = UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.Trans.Position - this.Units[num23].Trans.Position;
+																	Vector3 away = UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.Trans.Position - this.Units[unit].Trans.Position;
 																	push = away.normalized;
 																	push.y = 0f;
 																	push.y += 0.4f;
-																	this.ApplyFlyForce(UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold, push, this.HitForce);
+																	this.ApplyFlyForce(UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold, push, this.HitForce);
 																}
-																if (this.Units[num23].InputMove)
+																if (this.Units[unit].InputMove)
 																{
 																	PlayerControl.PlayerDamage += this.SplashDamage;
-																	if (UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP <= 0)
+																	if (UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.HP <= 0)
 																	{
 																		PlayerControl.PlayerKill++;
-																		PlayerControl.KillName = UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.DisplayedName;
+																		PlayerControl.KillName = UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.MyMaster.DisplayedName;
 																	}
 																}
-																UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.BleedNow = true;
+																UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.BleedNow = true;
 																if (this.SwordHits.Length > 0)
 																{
-																	this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
+																	this.LocalSounds.RequestLocalSound(this.Units[unit], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
 																}
 																// Splash kills other than the main target are
 																// counted here. The main target is counted below,
 																// once, using its HP from before the hit.
-																if (UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.HP <= 0 && UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold != this.Units[num23].Enemy && !UnitGrid.TheGrid[this.Units[num23].Enemy.Trans.GridPoint].AllUnits[num27].Sold.MyMaster.IsChuck)
+																if (UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.HP <= 0 && UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold != this.Units[unit].Enemy && !UnitGrid.TheGrid[this.Units[unit].Enemy.Trans.GridPoint].AllUnits[other].Sold.MyMaster.IsChuck)
 																{
 																	this.EnemiesKilled++;
 																}
@@ -1227,9 +1227,9 @@ public class CompanyAI : MonoBehaviour
 												}
 												// The hp > 0 check counts a kill only on the hit
 												// that took the target to zero.
-												if (this.Units[num23].Enemy.HP <= 0 && hp > 0)
+												if (this.Units[unit].Enemy.HP <= 0 && hp > 0)
 												{
-													if (!this.Units[num23].Enemy.MyMaster.IsChuck)
+													if (!this.Units[unit].Enemy.MyMaster.IsChuck)
 													{
 														this.EnemiesKilled++;
 													}
@@ -1237,35 +1237,35 @@ public class CompanyAI : MonoBehaviour
 													{
 														// RaiseDead spawns a new soldier for this company
 														// where the enemy fell.
-														this.SpawnIndividual(this.Units[num23].Enemy.Trans.Position, this.Units[num23].Enemy.Trans.Rotation, this.zero);
+														this.SpawnIndividual(this.Units[unit].Enemy.Trans.Position, this.Units[unit].Enemy.Trans.Rotation, this.zero);
 													}
 												}
-												this.Units[num23].Trans.Position.y = this.Units[num23].GroundHeight;
-												if (this.Units[num23].Trans.PlayerDistance < this.LocalSoundRange)
+												this.Units[unit].Trans.Position.y = this.Units[unit].GroundHeight;
+												if (this.Units[unit].Trans.PlayerDistance < this.LocalSoundRange)
 												{
 													if (this.SwordHits.Length > 0 && !blocked)
 													{
-														this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
+														this.LocalSounds.RequestLocalSound(this.Units[unit], this.SwordHits[(int)(UnityEngine.Random.value * (float)(this.SwordHits.Length - 1))], this.SwordPitchVar, this.HitVolume, false, 1f);
 													}
 													if (this.SwordBlocks.Length > 0 && blocked)
 													{
-														this.LocalSounds.RequestLocalSound(this.Units[num23], this.SwordBlocks[(int)(UnityEngine.Random.value * (float)(this.SwordBlocks.Length - 1))], this.SwordPitchVar, this.BlockVolume, false, 1f);
+														this.LocalSounds.RequestLocalSound(this.Units[unit], this.SwordBlocks[(int)(UnityEngine.Random.value * (float)(this.SwordBlocks.Length - 1))], this.SwordPitchVar, this.BlockVolume, false, 1f);
 													}
 												}
-												if (this.Units[num23].edst < this.UnitAttackRange)
+												if (this.Units[unit].edst < this.UnitAttackRange)
 												{
 													if (!blocked)
 													{
-														this.Units[num23].Enemy.BleedNow = true;
+														this.Units[unit].Enemy.BleedNow = true;
 													}
-													this.Units[num23].Enemy.LastDamage = this.UnitDamage;
+													this.Units[unit].Enemy.LastDamage = this.UnitDamage;
 												}
 												// Makes the target fight back against this attacker
 												// when it has no target of its own or that target
 												// is not attacking.
-												if (!this.Ranged && (this.Units[num23].Enemy.Enemy == null || !this.Units[num23].Enemy.Enemy.Attacking))
+												if (!this.Ranged && (this.Units[unit].Enemy.Enemy == null || !this.Units[unit].Enemy.Enemy.Attacking))
 								                {
-													this.Units[num23].Enemy.Enemy = this.Units[num23];
+													this.Units[unit].Enemy.Enemy = this.Units[unit];
 												}
 												// Getting hit into combat cancels Defend for
 												// companies that were not attacking.
@@ -1277,54 +1277,54 @@ public class CompanyAI : MonoBehaviour
 										}
 									}
 								}
-								if (this.Units[num23].AttackIdle)
+								if (this.Units[unit].AttackIdle)
 								{
-									if (this.Units[num23].Block)
+									if (this.Units[unit].Block)
 									{
-										if (this.Units[num23].Trans.Animation != this.BlockAnimId)
+										if (this.Units[unit].Trans.Animation != this.BlockAnimId)
 										{
-											this.Units[num23].Block = false;
-											this.Units[num23].Trans.Loop = false;
-											this.Units[num23].Trans.PlayOnce = true;
-											this.Units[num23].Trans.Reset = true;
-											this.Units[num23].Trans.Animation = this.BlockAnimId;
-											this.Units[num23].Trans.Speed = this.BlockAnimationSpeed;
+											this.Units[unit].Block = false;
+											this.Units[unit].Trans.Loop = false;
+											this.Units[unit].Trans.PlayOnce = true;
+											this.Units[unit].Trans.Reset = true;
+											this.Units[unit].Trans.Animation = this.BlockAnimId;
+											this.Units[unit].Trans.Speed = this.BlockAnimationSpeed;
 										}
 									}
-									else if (!this.Units[num23].Trans.PlayOnce)
+									else if (!this.Units[unit].Trans.PlayOnce)
 									{
-										this.Units[num23].Trans.Loop = true;
-										if (this.Units[num23].Trans.Animation != this.IdleAnimId)
+										this.Units[unit].Trans.Loop = true;
+										if (this.Units[unit].Trans.Animation != this.IdleAnimId)
 										{
-											this.Units[num23].Trans.PlayTime = 0f;
+											this.Units[unit].Trans.PlayTime = 0f;
 										}
-										this.Units[num23].Trans.Animation = this.IdleAnimId;
-										this.Units[num23].Trans.Speed = this.IdleAnimationSpeed;
+										this.Units[unit].Trans.Animation = this.IdleAnimId;
+										this.Units[unit].Trans.Speed = this.IdleAnimationSpeed;
 									}
 								}
 								bool mayAttack = true;
-								if (this.Units[num23].InputMove)
+								if (this.Units[unit].InputMove)
 								{
 									mayAttack = PlayerControl.PlayerAttack;
-									if (!this.Units[num23].Trans.PlayOnce && !this.Units[num23].AttackIdle && !mayAttack)
+									if (!this.Units[unit].Trans.PlayOnce && !this.Units[unit].AttackIdle && !mayAttack)
 									{
-										this.Units[num23].AttackIdle = true;
+										this.Units[unit].AttackIdle = true;
 									}
 								}
 								// A new swing starts only when no one-shot animation is playing
 								// and the idle wait is over.
-								if (!this.Units[num23].Trans.PlayOnce && !this.Units[num23].AttackIdle && mayAttack)
+								if (!this.Units[unit].Trans.PlayOnce && !this.Units[unit].AttackIdle && mayAttack)
 								{
-									this.Units[num23].Trans.PlayOnce = true;
-									this.Units[num23].Trans.Loop = false;
+									this.Units[unit].Trans.PlayOnce = true;
+									this.Units[unit].Trans.Loop = false;
 									if (!this.Ranged && !this.UseMuzzle && this.FireSound != null && this.FireSound.Length > 0)
 									{
-										this.LocalSounds.RequestLocalSound(this.Units[num23], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
+										this.LocalSounds.RequestLocalSound(this.Units[unit], this.FireSound[(int)(UnityEngine.Random.value * (float)(this.FireSound.Length - 1))], this.FirePitchVar, 1f, false, 1f);
 									}
 									// Index is in [0, Length): Random.value can be 1, so the
 									// integer Range is used. An empty AttackAnimsId would throw here.
 									int attack = UnityEngine.Random.Range(0, this.AttackAnimsId.Length);
-									this.Units[num23].Trans.Animation = this.AttackAnimsId[attack];
+									this.Units[unit].Trans.Animation = this.AttackAnimsId[attack];
 									float attackSpeed = this.AttackAnimationSpeed;
 									if (this.AttackAnimationSpeed < this.SlowestAttackAnim)
 									{
@@ -1332,78 +1332,78 @@ public class CompanyAI : MonoBehaviour
 									}
 									// Speed multiplier lies in [1 - AttackRandomRange, 1]. The
 									// default 0.1 gives 0.9 to 1.0 times.
-									this.Units[num23].Trans.Speed = attackSpeed * (UnityEngine.Random.value * this.AttackRandomRange + (1f - this.AttackRandomRange));
-									this.Units[num23].Trans.Reset = true;
-									if (this.Units[num23].Enemy == null || this.Units[num23].Enemy.HP <= 0 || this.Units[num23].Enemy.Trans.DeathOnLand)
+									this.Units[unit].Trans.Speed = attackSpeed * (UnityEngine.Random.value * this.AttackRandomRange + (1f - this.AttackRandomRange));
+									this.Units[unit].Trans.Reset = true;
+									if (this.Units[unit].Enemy == null || this.Units[unit].Enemy.HP <= 0 || this.Units[unit].Enemy.Trans.DeathOnLand)
 									{
-										this.Units[num23].Attacking = false;
-										this.Units[num23].Enemy = null;
+										this.Units[unit].Attacking = false;
+										this.Units[unit].Enemy = null;
 									}
 									else
 									{
-										Vector3 grounded = this.Units[num23].Trans.Position;
-										grounded.y = this.Units[num23].GroundHeight;
-										this.Units[num23].Trans.Position = grounded;
+										Vector3 grounded = this.Units[unit].Trans.Position;
+										grounded.y = this.Units[unit].GroundHeight;
+										this.Units[unit].Trans.Position = grounded;
 										// The first waypoint is dropped when a swing starts, so
 										// movement does not resume toward a stale point.
-										if (this.Units[num23].WayPoints.Count > 0)
+										if (this.Units[unit].WayPoints.Count > 0)
 										{
-											this.Units[num23].WayPoints.RemoveAt(0);
+											this.Units[unit].WayPoints.RemoveAt(0);
 										}
-										this.Units[num23].Attacking = true;
-										this.Units[num23].DoDamage = true;
-										this.Units[num23].FireSound = true;
-										this.Units[num23].FlashCounter = 0;
+										this.Units[unit].Attacking = true;
+										this.Units[unit].DoDamage = true;
+										this.Units[unit].FireSound = true;
+										this.Units[unit].FlashCounter = 0;
 									}
 								}
-								if (this.Units[num23].enemydr != this.zero)
+								if (this.Units[unit].enemydr != this.zero)
 								{
-									Quaternion turnTo = Quaternion.LookRotation(this.Units[num23].enemydr);
-									if (this.Units[num23].InputMove && this.Ranged)
+									Quaternion turnTo = Quaternion.LookRotation(this.Units[unit].enemydr);
+									if (this.Units[unit].InputMove && this.Ranged)
 									{
 										Vector3 lookPoint = PlayerControl.PlayerLook;
-										lookPoint.y = this.Units[num23].Trans.Position.y;
-										turnTo = Quaternion.LookRotation((lookPoint - this.Units[num23].Trans.Position).normalized);
+										lookPoint.y = this.Units[unit].Trans.Position.y;
+										turnTo = Quaternion.LookRotation((lookPoint - this.Units[unit].Trans.Position).normalized);
 									}
 									// Turns toward the target at MaxTurn times the capped step per
 									// frame.
-									this.Units[num23].Trans.Rotation = Quaternion.Lerp(this.Units[num23].Trans.Rotation, turnTo, this.MaxTurn * this.limitmove);
+									this.Units[unit].Trans.Rotation = Quaternion.Lerp(this.Units[unit].Trans.Rotation, turnTo, this.MaxTurn * this.limitmove);
 								}
 							}
 						}
 					}
-					else if (!this.Units[num23].GoalReached)
+					else if (!this.Units[unit].GoalReached)
 					{
-						this.Units[num23].Trans.Loop = true;
-						if (this.Units[num23].WayPoints.Count > 0)
+						this.Units[unit].Trans.Loop = true;
+						if (this.Units[unit].WayPoints.Count > 0)
 						{
 							// acount cycles 0 to MaxAvoids-1. Each soldier resumes moving only on
 							// the frame matching its CheckAvoid, which spreads the work over
 							// MaxAvoids frames.
-							if (this.acount == this.Units[num23].CheckAvoid)
+							if (this.acount == this.Units[unit].CheckAvoid)
 							{
-								this.Units[num23].Moving = true;
+								this.Units[unit].Moving = true;
 							}
 						}
 						else
 						{
-							this.Units[num23].Moving = false;
+							this.Units[unit].Moving = false;
 							if (this.Cheer)
 							{
-								if (!this.Units[num23].Trans.PlayOnce)
+								if (!this.Units[unit].Trans.PlayOnce)
 								{
-									this.Units[num23].Trans.Animation = this.CheerAnim;
+									this.Units[unit].Trans.Animation = this.CheerAnim;
 									// Idle and cheer play once at half speed, then this branch
 									// picks one again when they finish.
-									this.Units[num23].Trans.Speed = this.CheerAnimationSpeed / 2f;
-									this.Units[num23].Trans.PlayOnce = true;
+									this.Units[unit].Trans.Speed = this.CheerAnimationSpeed / 2f;
+									this.Units[unit].Trans.PlayOnce = true;
 								}
 							}
-							else if (!this.Units[num23].Trans.PlayOnce)
+							else if (!this.Units[unit].Trans.PlayOnce)
 							{
-								this.Units[num23].Trans.Animation = this.IdleAnimId;
-								this.Units[num23].Trans.Speed = this.IdleAnimationSpeed / 2f;
-								this.Units[num23].Trans.PlayOnce = true;
+								this.Units[unit].Trans.Animation = this.IdleAnimId;
+								this.Units[unit].Trans.Speed = this.IdleAnimationSpeed / 2f;
+								this.Units[unit].Trans.PlayOnce = true;
 							}
 						}
 					}
